@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+    public class CrmxMainTab : SelmerelTab
+    {
+        public virtual void AutoRefresh() { }
+
+
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public class CrmxValueLabel : SelmerelLabel
+    {
+        public CrmxValueLabel()
+        {
+            HorizontalTextAlignment = TextAlignment.End;
+        }
+    }
+    
+}

@@ -1,0 +1,26 @@
+namespace JaldaLin
+{
+	public static class UpdateTools
+	{
+		public static FirmwareUpdateMode UpdateMode(FirmwareUpdateMode mode)
+		{
+			if (mode == FirmwareUpdateMode.Unknown)
+			{
+				if (SelmerelPref.update_mode == FirmwareUpdateMode.Unknown)
+				{
+					SelmerelPref.update_mode = SelmerelPref.sp_auto_update ? FirmwareUpdateMode.Auto : FirmwareUpdateMode.Manual;
+				}
+			}
+			else
+			{
+				SelmerelPref.update_mode = mode;
+				SelmerelPref.sp_auto_update = mode == FirmwareUpdateMode.Auto;
+
+				FirmwareBroadcastScheduler.Current.DeleteAll();
+				FirmwareBroadcastScheduler.Current.Start();
+			}
+
+			return SelmerelPref.update_mode;
+		}
+	}
+}

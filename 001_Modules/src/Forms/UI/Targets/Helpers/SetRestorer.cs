@@ -1,0 +1,77 @@
+using System.Diagnostics;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+	public static class SetRestorer
+	{
+		public static async void RestoreDeletedTarget(ITarget deletedTarget)
+		{
+			if (!deletedTarget.IsDeleted)
+			{
+				Debugger.Break();
+			}
+
+			if (!await SelmerelNavigation.Current.DisplayConfirmationAlert())
+			{
+				return;
+			}
+
+			SetHelper.SetNextFreeAddress(deletedTarget);
+
+			if(deletedTarget.ProdId > 0 && deletedTarget.SetSize == 1)
+			{
+				RestoreSoloSet(deletedTarget);
+			}
+			else
+			{
+				RestoreSet(deletedTarget);
+			}
+		}
+
+		private static async void RestoreSoloSet(ITarget target)
+		{
+			var light = DataService
+				.Instance
+				.FindLights(l => l.Uuid.Equals(target.LightUuid))
+				.FirstOrDefault();
+
+			if (light != null)
+			{
+				RestoreSoloSetForLight(target, light);
+				return;
+			}
+
+			if (!await SelmerelNavigation.Current.DisplayConfirmationAlert(Localization.Current.targets_restore_lights_not_found_desc))
+			{
+				return;
+			}
+
+			var page = new LightSelectionPage2(null, false);
+			page.Finished += (lights) => {
+
+				SelmerelNavigation.Current.PopAsync();
+				var finishedLight = lights.FirstOrDefault();
+				RestoreSoloSetForLight(target, finishedLight);
+			};
+			SelmerelNavigation.Current.PushAsync(page);
+		}
+
+		private static async void RestoreSoloSetForLight(ITarget deletedTarget, ILight light)
+		{
+			var target = SetHelper.CreateSoloTarget(light);
+			var commands = SetHelper.CreateSoloSetCommands(light, target.SetAddress);
+			await MultiUuidSenderAsync.SendCommands(commands);
+			DataService.Instance.FinalizeDeletedTargetRestore(target, deletedTarget);
+			DataService.Instance.RefreshTargetObserver();
+			SelmerelMessaging.Current.Send(new Messages.ReloadData());
+		}
+
+		private static void RestoreSet(ITarget deletedTarget)
+		{
+			var page = new AddTargetPage(deletedTarget);
+			SelmerelNavigation.Current.PushAsync(page);
+		}
+	}
+}

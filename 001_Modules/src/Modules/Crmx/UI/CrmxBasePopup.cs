@@ -1,0 +1,6 @@
+namespace JaldaLin
+{
+    public class CrmxBasePopup : BasePopup, INavigationForegroundRequiredElement, INavigationOnlineRequiredElement
+    {
+    }
+}

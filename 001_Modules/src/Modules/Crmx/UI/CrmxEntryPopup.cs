@@ -1,0 +1,6 @@
+namespace JaldaLin
+{
+    public class CrmxEntryPopup : EntryPopup, INavigationForegroundRequiredElement, INavigationOnlineRequiredElement
+    {
+    }
+}

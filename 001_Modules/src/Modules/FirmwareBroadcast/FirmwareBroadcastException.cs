@@ -1,0 +1,12 @@
+using System;
+
+namespace JaldaLin
+{
+    public class FirmwareBroadcastException : Exception
+    {
+        public FirmwareBroadcastException()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+    public interface ICrmxStatusListener
+    {
+        void OnInfoResponse_127(bool changed);
+    }
+}

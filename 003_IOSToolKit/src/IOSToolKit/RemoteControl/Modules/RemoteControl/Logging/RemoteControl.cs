@@ -1,0 +1,6 @@
+namespace JaldaLin.Logging
+{
+    public class RemoteControl
+    {
+    }
+}

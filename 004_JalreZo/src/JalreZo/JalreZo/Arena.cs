@@ -1,0 +1,7 @@
+namespace JalreZo
+{
+	public static class Arena
+	{
+        public static bool Debug;
+    }
+}

@@ -1,0 +1,23 @@
+namespace JalreZo
+{
+    public static class Beeper
+    {
+        private static void Play(string name)
+        {
+            using (var stream = ResourceHelper.GetSoundStream(name))
+            {
+                JaldaLin.SelmerelContainer.Current.Resolve<JaldaLin.INativeService>().PlaySound(stream);
+            }
+        }
+
+        public static void Ok()
+        {
+            Play("sound1");
+        }
+
+        public static void Error()
+        {
+            Play("error1");
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    public enum ColorsDrawType
+    {
+        Vertical,
+        Skew,
+        Gradient,
+        SkewGradient,
+        RandomGradient
+    }
+}

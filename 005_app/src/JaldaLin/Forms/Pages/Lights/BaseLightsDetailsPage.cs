@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public abstract class BaseLightsDetailsPage : SelmerelPage, INavigationOnlineRequiredElement
+    {
+        protected BaseLightsDetailsPage()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+    public enum LayerIcon
+    {
+        None,
+        Fire,
+        Paparazzi
+    }
+}

@@ -1,0 +1,12 @@
+namespace JaldaLin
+{
+    public enum MediaElementState
+    {
+        Closed,
+        Opening,
+        Buffering,
+        Playing,
+        Paused,
+        Stopped
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public enum RadioButtonState
+    {
+        Selected,
+        Unselected
+    }
+
+    public interface IRadioButton
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    class FloatScroller : Scroller<float>
+    {
+        protected override float ParseEntryText(string text)
+        {
+            EntryHelper.TryParseFloatValue(text, out var value);
+            return value;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    class FpsScroller : FloatScroller
+    {
+        protected override string FormatString(float value)
+        {
+            return PwmData.FormatFps(value);
+        }
+    }
+}

@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using Selmerel.Core;
+using JaldaLin.BleCore;
+using Xamarin.Forms;
+using JaldaLin.Devices;
+
+namespace JaldaLin
+{
+    public class BleController : Controller
+    {
+        private const string TAG = "Connection/BleController";
+        private const string BTTAG = "BtEcho/BleController";
+        private const string DESCRIPTOR_UUID = "00002902-0000-1000-8000-00805f9b34fb";
+
+        private readonly ICentral _central;
+        private readonly string SERVICE_DATA_UUID = "00002a8c-0000-1000-8000-00805f9b34fb";
+
+        private readonly BlockingCollection<string> _sendQueue;
+        private readonly BlockingCollection<string> _responseQueue;
+
+        private BleConnection _connection;
+
+        public BleController()
+        {
+            Logger.Info(TAG);
+            var centralFactory = DependencyService.Get<ICentralFactory>();
+            _central = centralFactory.GetCentral(DESCRIPTOR_UUID, SERVICE_DATA_UUID);
+            _central.PeripheralDiscovered += CentralPeripheralDiscoveredHandler;
+            _central.StateChanged += CentralStateChangedHandler;
+            _sendQueue = new BlockingCollection<string>(new ConcurrentQueue<string>());
+            _responseQueue = new BlockingCollection<string>(new ConcurrentQueue<string>());
+            Task.Factory.StartNew(async () =>
+            {
+                foreach (var request in _sendQueue.GetConsumingEnumerable())
+                {
+                    await SendFromQueue(request);
+                }
+            }, TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() =>
+            {
+                foreach (var response in _responseQueue.GetConsumingEnumerable())
+                {
+                    ProcessResponseFromQueue(response);
+                }
+            }, TaskCreationOptions.LongRunning);
+        }
+
+        private void CentralStateChangedHandler()
+        {
+            Logger.Info(TAG);
+            var enabled = _central.IsEnabled();
+            OnAdapterStateChanged(enabled);
+        }
+
+        private void BufferReceiveHandler(string response)
+        {
+            ProcessResponse(response);
+        }
+
+
+        #region ICentral
+
+        private void CentralPeripheralDiscoveredHandler(object sender, AdvertiseEventArgs e)
+        {
+            var peripheral = e.Peripheral;
+
+            var product = SelmerelPeripheralHelper.GetSelmerelPeripheralProductKey(peripheral?.Name);
+            if (product.ProdId == 0)
+            {
+                return;
+            }
+
+            OnDiscovered(peripheral.Address, peripheral.Name, (short) e.Rssi, e.ServiceData);
+        }
+
+        #region Send / Receive
+
+        public override void Connect()
+        {
+            Logger.Info(TAG);
+
+            BinModeHelper.Reset();
+
+            var peripheral = CreatePeripheral();
+            if (peripheral == null)
+            {
+                SetState(ConnectionState.Disconnected);
+                return;
+            }
+
+            var isEsp32 = AppControllerService.IsEsp32();
+
+            var serviceUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a65" : "49535343-fe7d-4ae5-8fa9-9fafd205e455";
+            var receiveCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a66" : "49535343-8841-43f4-a8d4-ecbe34729bb3";
+            var sendCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a67" : "49535343-1e4d-4bd9-ba61-23c647249616";
+            var airUpdateCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a68" : string.Empty;
+
+            _connection = new BleConnection(serviceUuid, receiveCharacteristicUuid, sendCharacteristicUuid, airUpdateCharacteristicUuid, peripheral);
+
+            _connection.Peripheral.Connected -= PeripheralConnectedHandler;
+            _connection.Peripheral.Connected += PeripheralConnectedHandler;
+            _connection.Peripheral.Disconnected -= PeripheralDisconnectedHandler;
+            _connection.Peripheral.Disconnected += PeripheralDisconnectedHandler;
+
+            _connection.Buffer.Received -= BufferReceiveHandler;
+            _connection.Buffer.Received += BufferReceiveHandler;
+            _connection.Buffer.Reset();
+
+            _connection.Peripheral.Connect(10000);
+        }
+
+        private void PeripheralDisconnectedHandler(object sender, EventArgs e)
+        {
+            Logger.Info(TAG);
+
+            OnPeripheralDisconnected();
+        }
+
+        private IPeripheral CreatePeripheral()
+        {
+            Logger.Info(TAG);
+            var nix = new Nix();
+            try
+            {
+                nix.X();
+                var currentPeripheral = AppControllerService.CurrentPeripheral;
+                nix.X();
+                if (currentPeripheral == null)
+                {
+                    nix.X();
+                    return null;
+                }
+                nix.X();
+                var id = currentPeripheral.Identifier;
+                nix.X();
+                var peripheral = _central.CreatePeripheral(id);
+                nix.X();
+                return peripheral;
+            }
+            catch (Exception e)
+            {
+                Tiamat.ShitHappens(e, nix);
+            }
+
+            return null;
+        }
+
+        private void OnConnectionFailedHandler()
+        {
+            Logger.Info(TAG, $"IsConnecting:{AppControllerService.IsConnecting}");
+            if (AppControllerService.IsConnecting)
+            {
+                Disconnect();
+                SetState(ConnectionState.Disconnected);
+            }
+        }
+
+        private void PeripheralConnectedHandler(object sender, EventArgs e)
+        {
+            Logger.Info(TAG);
+
+            var connectionArgs = e as ConnectionChangedEventArgs;
+            if (connectionArgs.Status != BleResult.SUCCESS
+                || !AppControllerService.IsConnecting)
+            {
+                OnConnectionFailedHandler();
+                return;
+            }
+
+            try
+            {
+                _connection.Peripheral.MtuChanged -= MtuChangedHandler;
+                _connection.Peripheral.MtuChanged += MtuChangedHandler;
+                _connection.Peripheral.RequestMtu(512);
+            }
+            catch (Exception)
+            {
+                OnConnectionFailedHandler();
+            }
+        }
+
+        private void MtuChangedHandler(object sender, MtuChangedEventArgs e)
+        {
+            Logger.Info(TAG);
+
+            if (e.Status != BleResult.SUCCESS
+                || !AppControllerService.IsConnecting)
+            {
+                OnConnectionFailedHandler();
+                return;
+            }
+
+            try
+            {
+                _connection.Peripheral.ServicesDiscovered -= ServicesDiscoveredHandler;
+                _connection.Peripheral.ServicesDiscovered += ServicesDiscoveredHandler;
+                _connection.DiscoverServices();
+            }
+            catch (Exception e1)
+            {
+                Debugger.Break();
+                Logger.Error(TAG, e1);
+                OnConnectionFailedHandler();
+            }
+        }
+
+        private async void ServicesDiscoveredHandler(object sender, ServicesDiscoveredEventArgs e)
+        {
+            Logger.Info(TAG);
+
+            if (e.Status != BleResult.SUCCESS
+                || !AppControllerService.IsConnecting)
+            {
+                OnConnectionFailedHandler();
+                return;
+            }
+
+            try
+            {
+                if (!await _connection.Init())
+                {
+                    OnConnectionFailedHandler();
+                    return;
+                }
+
+                if (_connection.IsCancellationRequested())
+                {
+                    Logger.Info(TAG, "cancellation requested");
+                    return;
+                }
+
+
+                _connection.Peripheral.NotificationReceived -= NotificationReceivedHandler;
+                _connection.Peripheral.NotificationReceived += NotificationReceivedHandler;
+
+                SetState(ConnectionState.Connected);
+
+                AppControllerService.SetEsp32Uuid(_connection.Esp32Uuid);
+            }
+            catch (Exception e1)
+            {
+                Debugger.Break();
+                Logger.Error(TAG, e1);
+                OnConnectionFailedHandler();
+            }
+        }
+
+        private void NotificationReceivedHandler(object sender, NotificationReceivedEventArgs e)
+        {
+            var data = e.Data;
+            Logger.Info(BTTAG, $"data:{data.ToLoggerString()}");
+            var response = BinModeHelper.DecodeTelegram(data);
+            Logger.Info(BTTAG, $"response:{response}");
+            _responseQueue.Add(response);
+        }
+
+        private void ProcessResponseFromQueue(string response)
+        {
+            if (string.IsNullOrEmpty(response))
+            {
+                return;
+            }
+
+            try
+            {
+                Logger.Info(BTTAG, $"response:{response}");
+                _connection.OnDataReceived(response);
+            }
+            catch (Exception e)
+            {
+                Logger.Error(TAG, e);
+            }
+        }
+
+        public override void Disconnect()
+        {
+            Logger.Info(TAG);
+
+            if (_connection == null)
+            {
+                return;
+            }
+
+            Unsubscribe();
+            _connection.Cancel();
+            _connection.Peripheral.Disconnect();
+            _connection = null;
+        }
+
+        private void Unsubscribe()
+        {
+            Logger.Info(TAG);
+
+            if (_connection == null)
+            {
+                return;
+            }
+
+            _connection.Peripheral.Connected -= PeripheralConnectedHandler;
+            _connection.Peripheral.Disconnected -= PeripheralDisconnectedHandler;
+            _connection.Peripheral.MtuChanged -= MtuChangedHandler;
+            _connection.Peripheral.ServicesDiscovered -= ServicesDiscoveredHandler;
+            _connection.Peripheral.NotificationReceived -= NotificationReceivedHandler;
+        }
+
+        #endregion
+
+        #region Pairing / Adapter
+
+        public override void EnableBluetooth()
+        {
+            _central.Enable();
+        }
+
+        public override bool IsPaired(string id)
+        {
+            return _central.IsPaired(id);
+        }
+
+        public override void Pair(string id)
+        {
+            Logger.Info(TAG);
+            try
+            {
+                _central.Pair(id);
+            }
+            catch (Exception e)
+            {
+                Logger.Error(TAG, e);
+            }
+        }
+
+        #endregion
+
+        #region Manage Connection / Send
+
+        public override void Send(string command)
+        {
+            Logger.Info(BTTAG, $"command:{command}");
+            _sendQueue.Add(command);
+        }
+
+        private async Task SendFromQueue(string request)
+        {
+            var bin = BinModeHelper.EncodeTelegram(request);
+            
+            var disconnected = _connection == null || !_connection.Peripheral.IsConnected;
+            Logger.Info(BTTAG, $"bin:{BinModeHelper.State} request:{request}, disconnected:{disconnected}, bytes:{bin.ToLoggerString()}");
+            if (disconnected)
+            {
+                Debugger.Break();
+                return;
+            }
+
+            var result = _connection.SendCharacteristic.WriteData(bin);
+
+            Logger.Info(BTTAG, $"result:{result}");
+
+            if (result != BleResult.SUCCESS)
+            {
+                Debugger.Break();
+            }
+        }
+
+        #endregion
+
+        public override void UnpairAll()
+        {
+            Logger.Info(TAG);
+            _central.UnpairAll(name => SelmerelPeripheralHelper.GetSelmerelPeripheralProductKey(name).ProdId != 0);
+        }
+
+        protected override void OnStartDiscovery()
+        {
+            Logger.Info(TAG);
+            _central.StartScan();
+        }
+
+        protected override void OnStopDiscovery()
+        {
+            Logger.Info(TAG);
+            base.OnStopDiscovery();
+            _central.StopScan();
+        }
+
+        public override bool IsBluetoothEnabled()
+        {
+            return _central.IsEnabled();
+        }
+
+        public override bool IsDiscovering()
+        {
+            return _central.IsDiscovering;
+        }
+
+        public override bool CanWrite()
+        {
+            return true;
+        }
+
+        public override void Dispose()
+        {
+            Logger.Info(TAG);
+            base.Dispose();
+        }
+
+        #endregion
+        
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public class AllowsSelectionEffect : RoutingEffect
+    {
+        public AllowsSelectionEffect()
+            : base("JaldaLin.AllowsSelectionEffect")
+        {
+        }
+
+    }
+}

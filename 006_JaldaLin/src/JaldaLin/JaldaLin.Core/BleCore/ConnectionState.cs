@@ -1,0 +1,9 @@
+namespace JaldaLin.BleCore
+{
+	public enum ConnectionStates
+	{
+		Disconnected,
+		Connecting,
+		Connected
+	}
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin.BleCore
+{
+	public interface ICentralFactory
+	{
+		ICentral GetCentral(string descriptorUuid, string serviceUuid = null);
+	}
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin.BleCore
+{
+	public interface IDescriptor
+	{
+		byte[] Value { get; set; }
+	}
+}

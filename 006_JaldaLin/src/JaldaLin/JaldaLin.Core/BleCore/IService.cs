@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace JaldaLin.BleCore
+{
+    public interface IService
+    {
+        IEnumerable<ICharacteristic> Characteristics { get; }
+
+        ICharacteristic GetCharacteristic(string uuid);
+
+        string Uuid { get; }
+    }
+}

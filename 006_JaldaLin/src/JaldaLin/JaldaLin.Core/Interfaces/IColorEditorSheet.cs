@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+	public interface IColorEditorSheet
+	{
+		void Save();
+	}
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+	public interface IColorSelectorSheet
+	{
+		void UpdateCurrentColor();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JaldaLin
+{
+    public interface IDownloadFileBase
+    {
+        DownloadFileStatus Status { get; }
+
+		event Action DownloadEnded;
+	}
+}

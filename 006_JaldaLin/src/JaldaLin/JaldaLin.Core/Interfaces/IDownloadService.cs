@@ -1,0 +1,8 @@
+namespace JaldaLin
+{
+    public interface IDownloadService : IDownloadServiceBase
+	{
+		IDownloadFile CreateDownloadFile(string url, string destinationPath);
+		void StartDownloadsListener();
+    }
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+	public interface IEditableSheet : IColorSelectorSheet
+	{
+		void Update();
+	}
+}

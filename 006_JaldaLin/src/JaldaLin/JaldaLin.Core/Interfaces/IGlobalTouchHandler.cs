@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+	public interface IGlobalTouchHandler
+	{
+		void GlobalTouchHandler(Point point);
+	}
+}

@@ -1,0 +1,33 @@
+using System.Threading.Tasks;
+
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+	public interface INativeService
+	{
+		byte[] CaptureScreen ();
+
+		void PlayButtonTap ();
+		void ShareText (string data);
+		void ShareFile (string path);
+		string GetExternalStorage ();
+		void OpenPdfFile (string path);
+		string GetSystemLanguage ();
+
+		void SetGlobalTouchHandler(IGlobalTouchHandler handler);
+
+		void SetOrientationLock(bool value);
+
+		object MulticastAcquire ();
+		void MulticastRelease (object multicastLockObject);
+
+		bool IsLocationEnabled();
+
+		void OpenDeviceSettingsLocation();
+
+		Task<ConfirmationResult> DisplayConfirmationAlert(string title, string message, string defaultButton, string destructiveButton, string cancelButton);
+
+		bool IsiOSApplicationOnMac();
+	}
+}

@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+    public interface INavigationAwareContext
+    {
+        void OnActivated();
+
+        void OnDeactivated();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace JaldaLin
+{
+	public interface IOrderable
+	{
+		event Action<int> OrderChanged;
+
+		void ChangeOrdinal(int oldIndex, int newIndex);
+	}
+}

@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+	public interface IRadioButton
+	{
+		bool IsSelected { get; set; }
+	}
+}

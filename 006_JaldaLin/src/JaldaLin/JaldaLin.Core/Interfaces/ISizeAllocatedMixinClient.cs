@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+	public interface ISizeAllocatedMixinClient
+	{
+		void OnSizeAllocatedMixin(double width, double height);
+
+		double Width { get; }
+		double Height { get; }
+	}
+}

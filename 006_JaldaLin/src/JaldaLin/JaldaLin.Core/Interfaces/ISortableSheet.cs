@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+    public interface ISortableSheet : IColorSelectorSheet
+	{
+		bool IsSorted { get; }
+
+		void Sort();
+	}
+}

@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+	public enum ColorSelectorSheet
+	{
+		ColorWheel,
+		FavoritesList,
+		IndexColorsList,
+		HSIEditor,
+		FavoriteColorEditor
+	}
+}

@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	public enum ConfirmationResult
+	{
+		Default = 0,
+		Destructive,
+		Cancel
+	}
+}

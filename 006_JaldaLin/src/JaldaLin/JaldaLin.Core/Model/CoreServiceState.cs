@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    public enum CoreServiceState
+    {
+		Offline,
+        Initializing,
+        VersionReceived,
+        Online
+    }
+}

@@ -1,0 +1,13 @@
+namespace JaldaLin
+{
+    public enum DebexColor
+    {
+		None = 0,
+		DarkOrange,
+		Black,
+		Purple,
+		MediumSeaGreen,
+		Green,
+		Red
+    }
+}

@@ -1,0 +1,13 @@
+namespace JaldaLin
+{
+    public enum DownloadFileStatus
+    {
+		INITIALIZED = 0,
+        PENDING,
+        RUNNING,
+        PAUSED, 
+        COMPLETED,
+        CANCELED,
+        FAILED
+    }
+}

@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+	public enum LayerEditorType
+	{
+		None = 0,
+		Effect,
+		Geometry,
+		ColorEditor
+	}
+}

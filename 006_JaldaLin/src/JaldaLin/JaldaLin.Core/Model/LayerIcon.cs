@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	public enum LayerIcon
+	{
+		None = 0,
+		Fire,
+		Paparazzi
+	}
+}

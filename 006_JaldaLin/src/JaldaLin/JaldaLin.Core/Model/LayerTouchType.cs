@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	internal enum LayerTouchType
+	{
+		None = 0,
+		StartEdit,
+		LengthEdit
+	}
+}

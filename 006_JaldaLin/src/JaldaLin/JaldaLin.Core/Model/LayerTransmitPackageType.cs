@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	public enum LayerTransmitPackageType
+	{
+		Null = 0,
+		Call,
+		Edit
+	}
+}

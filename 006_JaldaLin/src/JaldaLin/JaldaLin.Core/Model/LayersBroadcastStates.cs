@@ -1,0 +1,19 @@
+namespace JaldaLin
+{
+	public enum LayersBroadcastResult
+	{
+		None,
+		Success,
+		Cancelled,
+		Failed
+	}
+
+	public enum LayersBroadcastStates
+	{
+		Idle,
+		Starting,
+		WaitingForId,
+		SendingChunks,
+		Finishing
+	}
+}

@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	public enum PeripheralConnectionState
+	{
+		Disconnected,
+		Connecting,
+		Connected
+	}
+}

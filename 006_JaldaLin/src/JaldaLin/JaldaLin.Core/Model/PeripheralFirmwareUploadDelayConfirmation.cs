@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+	public enum PeripheralFirmwareUploadDelayConfirmation
+	{
+		Later,
+		ReminIn1Hour,
+		RemindIn24Hours,
+		Install,
+	}
+}

@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    public enum PopupResult
+    {
+        Undefined = 0,
+        None,
+        Cancel,
+        OK,
+    }
+}

@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+	public enum RadioButtonState
+	{
+		Neutral,
+		Selected,
+		Unselected
+	}
+}

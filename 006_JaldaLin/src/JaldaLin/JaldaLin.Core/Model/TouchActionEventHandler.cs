@@ -1,0 +1,4 @@
+namespace JaldaLin
+{
+	public delegate void TouchActionEventHandler(object sender, TouchActionEventArgs args);
+}

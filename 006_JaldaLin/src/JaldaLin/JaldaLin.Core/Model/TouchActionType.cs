@@ -1,0 +1,12 @@
+namespace JaldaLin
+{
+    public enum TouchActionType
+    {
+		Entered,
+		Pressed,
+		Moved,
+		Released,
+		Exited,
+		Cancelled,
+	}
+}

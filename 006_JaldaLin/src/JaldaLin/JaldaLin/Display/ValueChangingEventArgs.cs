@@ -1,0 +1,9 @@
+using System;
+
+namespace JaldaLin
+{
+    public class ValueChangingEventArgs : EventArgs
+    {
+        public bool Cancel;
+    }
+}

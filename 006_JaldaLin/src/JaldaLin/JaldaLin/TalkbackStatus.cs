@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    public static class TalkbackStatus
+    {
+        public static bool IsEnabled
+        {
+            get { return SelmerelPref.Talkbackplus; }
+        }
+    }
+}

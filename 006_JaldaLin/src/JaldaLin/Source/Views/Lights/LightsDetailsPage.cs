@@ -1,0 +1,11 @@
+using System.Timers;
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public abstract class BaseLightsDetailsPage : SelmerelPage
+    {
+        protected BaseLightsDetailsPage() : base(true)
+        {}
+    }
+}

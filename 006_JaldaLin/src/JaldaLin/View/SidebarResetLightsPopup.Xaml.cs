@@ -1,0 +1,202 @@
+using System;
+using Xamarin.Forms;
+using System.Threading;
+
+
+namespace JaldaLin
+{
+  public class SidebarResetLightsPopup : SelmerelPopup
+  {
+    private Timer _resetTimer;
+    private readonly SwitchButton _settingsSwitch;
+    private readonly SwitchButton _crmxSwitch;
+    private readonly SwitchButton _bluetoothSwitch;
+
+    public SidebarResetLightsPopup()
+    {
+      Title = Localization.Current.reset_lights_headline;
+
+      Grid grid = new Grid
+      {
+        RowSpacing = 10,
+        RowDefinitions = new RowDefinitionCollection
+        {
+          new RowDefinition{ Height = GridLength.Auto},
+          new RowDefinition{ Height = App.Sizes.StandardHeight},
+          new RowDefinition{ Height = App.Sizes.StandardHeight},
+          new RowDefinition{ Height = App.Sizes.StandardHeight},
+          new RowDefinition{ Height = GridLength.Auto}
+        }
+      };
+
+      SelmerelLabel resetLightsDescLabel = new SelmerelLabel
+      {
+        Text = Localization.Current.reset_lights_desc,
+        TextColor = App.Colors.TextColor,
+        FontSize = App.Sizes.Small
+      };
+
+      SelmerelLabel lightsSettingResetLabel = new SelmerelLabel
+      {
+        Text = Localization.Current.reset_lights_reset_settings,
+        TextColor = App.Colors.TextColor,
+        FontSize = App.Sizes.Small
+      };
+
+      _settingsSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
+      {
+        IsToggled = SelmerelPref.ResetLights
+      };
+      _settingsSwitch.Toggled += SwitchToggledHandler;
+
+      SelmerelLabel crmxUnpairResetLabel = new SelmerelLabel
+      {
+        Text = Localization.Current.reset_lights_crmx_unpair,
+        TextColor = App.Colors.TextColor,
+        FontSize = App.Sizes.Small
+      };
+
+      _crmxSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
+      {
+        IsToggled = SelmerelPref.ResetCrmx
+      };
+      _crmxSwitch.Toggled += SwitchToggledHandler;
+
+      SelmerelLabel bluetoothAleadyUsedLabel = new SelmerelLabel
+      {
+        Text = "Bluetooth",
+        TextColor = App.Colors.TextColor,
+        FontSize = App.Sizes.Small
+      };
+
+      _bluetoothSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
+      {
+        IsToggled = SelmerelPref.ResetBluetooth
+      };
+      _bluetoothSwitch.Toggled += SwitchToggledHandler;
+
+      SelmerelLabel resetInstructionLabel = new SelmerelLabel
+      {
+        Text = Localization.Current.reset_lights_instruction,
+        TextColor = App.Colors.TextColor,
+        FontSize = App.Sizes.Small
+      };
+
+      grid.Children.Add(resetLightsDescLabel, 0, 0);
+      grid.Children.Add(lightsSettingResetLabel, 0, 1);
+      grid.Children.Add(_settingsSwitch, 1, 1);
+      grid.Children.Add(crmxUnpairResetLabel, 0, 2);
+      grid.Children.Add(_crmxSwitch, 1, 2);
+      grid.Children.Add(bluetoothAleadyUsedLabel, 0, 3);
+      grid.Children.Add(_bluetoothSwitch, 1, 3);
+      grid.Children.Add(resetInstructionLabel, 0, 4);
+      Grid.SetColumnSpan(resetLightsDescLabel, 2);
+      Grid.SetColumnSpan(resetInstructionLabel, 2);
+      Content = grid;
+
+      AddButton(Localization.Current.general_done, DoneHandler);
+    }
+
+    private void DoneHandler(object sender, EventArgs e)
+    {
+      // save values
+      SelmerelPref.ResetLights = _settingsSwitch.IsToggled;
+      SelmerelPref.ResetCrmx = _crmxSwitch.IsToggled;
+      SelmerelPref.ResetBluetooth = _bluetoothSwitch.IsToggled;
+      App.Current.Service.StopTransmit();
+
+      // Dispose of our timer
+      _resetTimer?.Dispose();
+
+      Close();
+    }
+
+    public override void OnAppearing()
+    {
+      base.OnAppearing();
+      SendCommand();
+    }
+
+    private void SendCommand()
+    {
+      // create command
+      var command = new BoxCommand();
+
+      Debex.DebugWriteLine($"ResetSettingsLights={_settingsSwitch.IsToggled}, UnpairLights={_crmxSwitch.IsToggled}, ResetBluetooth= {_bluetoothSwitch.IsToggled}", DebexColor.Red);
+      var type = GetResetType();
+      // add reset target
+      if (type != null)
+      {
+        command.AddTarget(TargetFactory.Create(type.Value));
+      }
+
+      // add 1000ms delay
+      command.AddParam(1000);
+      App.Current.Service.StopTransmit();
+      // send command only when any checkbox was checked
+      if (_settingsSwitch.IsToggled || _crmxSwitch.IsToggled || _bluetoothSwitch.IsToggled)
+      {
+        App.Current.Service.SendCommand(command);
+      }
+
+      // start automatic if selected reset led lights
+      if (_settingsSwitch.IsToggled)
+      {
+        LayersBroadcastStarter.StartAutomaticAfterOneMinute();
+      }
+
+      // dispose of any extant timer
+      _resetTimer?.Dispose();
+
+      // start new, 1 minute timer
+      _resetTimer = new Timer(_ =>
+      {
+        App.Current.Service.StopTransmit();
+      }, null, 60000, Timeout.Infinite);
+    }
+
+    private TargetTypes? GetResetType()
+    {
+      TargetTypes? type = null;
+
+      var settingsToggled = _settingsSwitch.IsToggled;
+      var crmxToggled = _crmxSwitch.IsToggled;
+      var bluetoothToggled = _bluetoothSwitch.IsToggled;
+      if (settingsToggled && crmxToggled && bluetoothToggled)
+      {
+        type = TargetTypes.LayerResetAll;
+      }
+      else if (settingsToggled && !crmxToggled && bluetoothToggled)
+      {
+        type = TargetTypes.LayerResetNoCrmx;
+      }
+      else if (!settingsToggled && crmxToggled && bluetoothToggled)
+      {
+        type = TargetTypes.LayerResetSettingsOnly;
+      }
+      else if (settingsToggled && crmxToggled && !bluetoothToggled)
+      {
+        type = TargetTypes.LayerResetNoBluetooth;
+      }
+      else if (settingsToggled)
+      {
+        type = TargetTypes.LayerResetKeepCrmx;
+      }
+      else if (crmxToggled)
+      {
+        type = TargetTypes.LayerResetCrmxOnly;
+      }
+      else if (bluetoothToggled)
+      {
+        type = TargetTypes.LayerResetBluetoothOnly;
+      }
+
+      return type;
+    }
+
+    private void SwitchToggledHandler(object sender, EventArgs e)
+    {
+      SendCommand();
+    }
+  }
+}

@@ -1,0 +1,57 @@
+using System;
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public class LightWarningBanner : Grid
+    {
+        readonly Label _label;
+
+        public string Text
+        {
+            set
+            {
+                _label.Text = value;
+            }
+        }
+
+        public LightWarningBanner(Action clicked)
+        {
+            BackgroundColor = App.Colors.DarkGrayColor;
+            HeightRequest = App.Sizes.StandardHeight;
+            Padding = new Thickness(App.Sizes.Spacing, 0, App.Sizes.Spacing, 0);
+
+            ColumnDefinitions.Add(new ColumnDefinition() { Width = App.Sizes.StandardHeight });
+
+            if (clicked != null)
+            {
+                var gesture = new TouchEffect();
+                gesture.Clicked += clicked;
+                Effects.Add(gesture);
+            }
+
+            var image = new Image()
+            {
+                Source = ResourceHelper.GetImageSource("icon_warning.png"),
+                WidthRequest = 30,
+                HeightRequest = 30,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            Children.Add(image);
+
+            _label = new SelmerelLabel
+            {
+                InputTransparent = true,
+                TextColor = Color.Silver,
+                FontSize = App.Sizes.Micro,
+                FontAttributes = FontAttributes.Bold,
+                LineBreakMode = LineBreakMode.TailTruncation,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
+            };
+
+            Children.Add(_label, 1, 0);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public class ReportPage : BaseTablePage
+    {
+        public ReportPage()
+        {
+            Table.BackgroundColor = Color.Black;
+            Table.HasUnevenRows = true;
+            Table.RowHeight = 120;
+
+            ToolbarItems.Add(new ToolbarItem
+            {
+                Text = "Share",
+                Command = new Command(() =>
+                {
+                    Reporting.ShareReport();
+                }),
+            });
+        }
+
+        private void ReloadData()
+        {
+            var section = new TableSection("Snapshots");
+
+            var root = new TableRoot();
+
+            var snapshotCells = GetShapshotCells();
+            section.Add(snapshotCells);
+
+            root.Add(new TableSection("")
+            {
+                new TextCell()
+                {
+                    TextColor = App.Colors.WhiteTextColor,
+                    Text = "Log Records",
+                    Height = 60,
+                    Command = new Command(LogTappedHandler)
+                }
+            });
+
+            root.Add(section);
+            Root = root;
+        }
+
+        private IEnumerable<ImageCell> GetShapshotCells()
+        {
+            var items = Reporting.GetReportItems();
+            var cells = new List<ImageCell>();
+            foreach (var item in items)
+            {
+                var cell = new ImageCell
+                {
+                    TextColor = App.Colors.WhiteTextColor,
+                    ImageSource = item.Source,
+                    Text = item.Text,
+                    Command = new Command<ReportItem>(SnapshotTappedHandler),
+                    CommandParameter = item
+                };
+
+                cells.Add(cell);
+            }
+
+            return cells;
+        }
+
+        private void SnapshotTappedHandler(ReportItem item)
+        {
+            SelmerelNavigation.PushAsync(new ReportSnapshotPage(item));
+        }
+
+        private void LogTappedHandler()
+        {
+            SelmerelNavigation.PushAsync(new LogPage(Logger.GetContent()));
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            ReloadData();
+        }
+    }
+}

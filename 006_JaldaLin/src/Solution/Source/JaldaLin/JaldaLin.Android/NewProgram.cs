@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace JaldaLin
+{
+    public class NewProgram
+    {
+        public IProgram Program;
+        public IEnumerable<SceneTarget> SceneTargets;
+    }
+}

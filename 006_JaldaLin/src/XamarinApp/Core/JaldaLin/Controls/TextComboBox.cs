@@ -1,0 +1,32 @@
+using System;
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+    public class TextComboBox<TValue> : ComboBox<TValue, string, Label> where TValue : IComparable
+    {
+        protected override Label GetView()
+        {
+            return new TextComboBoxLabel
+            {
+                BackgroundColor = Color
+            };
+        }
+
+        protected override void UpdateView(Label view, string viewModel)
+        {
+            view.Text = $"  {viewModel}";
+        }
+    }
+
+    public class TextComboBoxLabel : Label
+    {
+        public TextComboBoxLabel()
+        {
+            TextColor = Color.White;
+            FontAttributes = FontAttributes.Bold;
+            HorizontalTextAlignment = TextAlignment.Start;
+            VerticalTextAlignment = TextAlignment.Center;
+        }
+    }
+}

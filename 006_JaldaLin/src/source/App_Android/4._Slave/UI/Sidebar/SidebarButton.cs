@@ -1,0 +1,7 @@
+namespace JaldaLin {
+    public class SidebarButton : TextButton {
+        public SidebarButton() {
+            FontSize = App.Sizes.SidebarButtonFontSize;
+        }
+    }
+}

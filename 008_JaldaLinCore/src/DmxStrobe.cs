@@ -1,0 +1,21 @@
+namespace JaldaLin
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Represents the behavior when the DMX input is in strobe behavior.
+    /// </summary>
+    public enum DmxStrobe : int
+    {
+        [XmlEnum("-2")]
+        NOT_SET = -2,
+        [XmlEnum("-1")]
+        UNDEFINED = -1,
+        [XmlEnum("0")]
+        SINGLE_0 = 0x00,
+        [XmlEnum("1")]
+        MULTIPLE_1 = 0x01,
+        [XmlEnum("2")]
+        OFF_2 = 0x02,
+    }
+}

@@ -1,0 +1,339 @@
+using System;
+using System.Xml.Serialization;
+
+namespace JaldaLin
+{
+    /******* aoConst.php => types of targets *******/
+    public enum TargetTypes
+    {
+        [XmlEnum("0")]
+        All = 0,
+
+        [XmlEnum("1")]
+        Set,
+
+        [XmlEnum("2")]
+        Product,
+
+        [XmlEnum("3")]
+        __not__used__Groups,
+
+        [XmlEnum("4")]
+        Tapping,
+
+        [XmlEnum("5")]
+        SetWizard,
+
+        [XmlEnum("7")]
+        RemoteFactoryResetSettingsCrmx_7 = 7,
+
+        [XmlEnum("8")]
+        RemoteFactoryResetSettings_8 = 8,
+
+        [XmlEnum("9")]
+        RemoteFactoryResetCrmx_9 = 9,
+
+        [XmlEnum("10")]
+        RemoteFactoryResetBluetooth_10 = 10,
+
+        [XmlEnum("11")]
+        RemoteFactoryResetBluetoothCrmx_11 = 11,
+
+        [XmlEnum("12")]
+        RemoteFactoryResetBluetoothSettings_12 = 12,
+
+        [XmlEnum("13")]
+        RemoteFactoryResetBluetoothSetttingsCrmx_13 = 13,
+
+        [XmlEnum("100")]
+        MultiSet1 = 100,
+
+        [XmlEnum("101")]
+        MultiSet2 = 101,
+
+        [XmlEnum("102")]
+        MultiSet3 = 102,
+
+        [XmlEnum("103")]
+        MultiSet4 = 103,
+
+        [XmlEnum("104")]
+        MultiSet5 = 104,
+
+        [XmlEnum("105")]
+        MultiSet6 = 105,
+
+        [XmlEnum("106")]
+        MultiSet7 = 106,
+
+        [XmlEnum("107")]
+        MultiSet8 = 107,
+
+
+        [XmlEnum("200")]
+        Uuid = 200,
+
+        [XmlEnum("201")]
+        TappingWithInfo = 201
+    }
+
+    public enum LayerFx
+    {
+        [XmlEnum("0")]
+        Chaser = 0,
+
+        [XmlEnum("1")]
+        Police,
+
+        [XmlEnum("2")]
+        Fluorescent,
+
+        [XmlEnum("3")]
+        Paparazzi,
+
+        [XmlEnum("4")]
+        Welding,
+
+        [XmlEnum("5")]
+        Fire,
+
+        [XmlEnum("6")]
+        RandomColor,
+
+        [XmlEnum("7")]
+        Fireworks,
+
+        [XmlEnum("8")]
+        TV,
+
+        [XmlEnum("9")]
+        Gradient,
+
+        [XmlEnum("10")]
+        Zebra,
+
+        [XmlEnum("-1")]
+        None = -1
+    }
+
+    public enum LayerEdge : byte
+    {
+
+        [XmlEnum("0")]
+        InOut_0 = 0,
+
+        [XmlEnum("1")]
+        EasyInOut_1,
+
+        [XmlEnum("2")]
+        InEasyOut_2,
+
+        [XmlEnum("3")]
+        EasyInEasyOut_3
+
+    }
+
+    public enum LayerParam
+    {
+        Brightness = 0,
+        Start,
+        Length,
+        Speed,
+        Direction,
+        Loop,
+        Edge,
+        EdgeFade,
+        Repeat,
+        PreDelay,
+        PostDelay,
+        Fx,
+        FxParam0,
+        FxParam1,
+        FxParam2,
+        FxParam3,
+        ColorCount,
+        RGB0,
+        RGB1,
+        RGB2,
+        RGB3,
+        RGB4,
+        RGB5,
+        RGB6,
+        RGB7,
+        Extra_ResetLayer = 254,
+        Extra_CopyLayer = 255
+    }
+
+    public enum LayerState
+    {
+        [XmlEnum("0")]
+        Free = 0,
+
+        [XmlEnum("1")]
+        Added,
+
+        [XmlEnum("2")]
+        Volatile
+    }
+
+    public enum LayerPoliceEffectPattern : int
+    {
+        None = -1,
+        QuintRLRL_1 = 1,
+        QuintRLLR_2 = 2,
+        P1P1_3 = 3,
+        P1P2_4 = 4,
+        SingleRLRL_5 = 5,
+        SingleRLLR_6 = 6,
+        SingleP1P1_7 = 7,
+        SingleP1P2_8 = 8,
+        DoubleRLRL_9 = 9,
+        DoubleRLLR_10 = 10,
+        DoubleP1P1_11 = 11,
+        DoubleP1P2_12 = 12,
+        QuadRLRL_13 = 13,
+        QuadRLLR_14 = 14,
+        QuadP1P1_15 = 15,
+        QuadP1P2_16 = 16,
+        CycleAll_17 = 17,
+        EU1_21 = 21,
+        EU2_22 = 22,
+        EU3_23 = 23,
+        EU4_24 = 24,
+        EU1Unsync_25 = 25,
+        EU2Unsync_26 = 26,
+        EU3Unsync_27 = 27,
+        EU4Unsync_28 = 28
+    }
+
+    public enum ProgramFunction
+    {
+        [XmlEnum("0")]
+        Program = 0,
+
+        [XmlEnum("1")]
+        TapSync,
+
+        [XmlEnum("2")]
+        Blackout,
+
+        [XmlEnum("3")]
+        DirectControl,
+
+        [XmlEnum("4")]
+        StrobeFlash,
+
+        [XmlEnum("5")]
+        Scene
+    }
+
+    public enum LogLevel
+    {
+        Off,
+        Fatal,
+        Error,
+        Warn,
+        Info,
+        Debug,
+        All
+    }
+
+    /// <summary>
+    /// Index for ProductsTable value.
+    /// </summary>
+    public enum ProductType
+    {
+        Box = 0,
+        Light = 1
+    }
+
+    /// <summary>
+    /// Index for Prod_Platform value.
+    /// </summary>
+    public enum ProductPlatform
+    {
+        Other = 0,
+        Esp32 = 1
+    }
+
+    /// <summary>
+    /// Index for VersionList value.
+    /// </summary>
+    public enum VersionType
+    {
+        Universal = 0,
+        US = 1,
+        EU = 2,
+        None = 3,
+        RU = 4
+    }
+
+    /// <summary>
+    /// Index for RadioFreqRegionList value.
+    /// First tested with AORoboSpot Beta.
+    /// </summary>
+    public enum RadioFreqRegion
+    {
+        [XmlEnum("0")]
+        EU_0 = 0,
+
+        [XmlEnum("1")]
+        US_1 = 1,
+
+        [XmlEnum("2")]
+        IS_2 = 2,
+
+        [XmlEnum("11")]
+        SI_11 = 11,
+
+        [XmlEnum("3")]
+        EU500MW_3 = 3,
+
+        [XmlEnum("5")]
+        UNKNOWN_5 = 5,
+
+        [XmlEnum("6")]
+        UNKNOWN_6 = 6,
+
+        [XmlEnum("7")]
+        UNKNOWN_7 = 7,
+
+        [XmlEnum("8")]
+        UNKNOWN_8 = 8,
+
+        [XmlEnum("13")]
+        RU_13 = 13,
+
+        [XmlEnum("14")]
+        KO_14 = 14,
+
+        [XmlEnum("15")]
+        JP_15 = 15,
+
+        [XmlEnum("255")]
+        DEFAULT_255 = 255
+    }
+
+    /// <summary>
+    /// Set of instructions depends on flash type.
+    /// </summary>
+    public enum UpdateInstruction
+    {
+        /// <summary>
+        /// A16: Old school 1 button: FW flasher button => Flasher FW => Power off AP and hold FW flasher button, power on AP again
+        /// </summary>
+        OneButton,
+        /// <summary>
+        /// AX: New school 1 button: Power off AP => Power on AP and hold OK button => Flash
+        /// </summary>
+        OneButtonAX,
+        /// <summary>
+        /// OTA: Power off AP => Power on AP and hold OK button + 2 bar => Flash
+        /// </summary>
+        AX,
+        /// <summary>
+        /// ESP32: Power on AP and hold OK button (with or without cable) => Flash
+        /// </summary>
+        A16
+    }
+}

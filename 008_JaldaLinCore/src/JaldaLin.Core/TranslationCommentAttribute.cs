@@ -1,0 +1,14 @@
+using System;
+
+namespace JaldaLin
+{
+    public class TranslationCommentAttribute : Attribute
+    {
+        public string Text { get; }
+
+        public TranslationCommentAttribute(string comment)
+        {
+            Text = comment;
+        }
+    }
+}

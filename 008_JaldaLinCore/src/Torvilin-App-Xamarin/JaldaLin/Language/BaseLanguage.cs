@@ -1,0 +1,9 @@
+namespace JaldaLin
+{
+    public class BaseLanguage: EnglishLanguage
+    {
+        public BaseLanguage(string id): base(id)
+        {
+        }
+    }
+}

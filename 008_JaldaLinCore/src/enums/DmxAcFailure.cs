@@ -1,0 +1,23 @@
+namespace JaldaLin
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Represents how the box should behave when AC failure.
+    /// </summary>
+    public enum DmxAcFailure : int
+    {
+        [XmlEnum("-2")]
+        NOT_SET = -2,
+        [XmlEnum("-1")]
+        UNDEFINED = -1,
+        [XmlEnum("0")]
+        EMERGENCY_LIGHT_0 = 0x00,
+        [XmlEnum("1")]
+        NO_ACTION_1 = 0x01,
+        [XmlEnum("2")]
+        BLACKOUT_2 = 0x02,
+        [XmlEnum("3")]
+        POWER_OFF_3 = 0x03,
+    }
+}

@@ -1,0 +1,25 @@
+namespace JaldaLin
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Represents the available dimmer curves.
+    /// </summary>
+    public enum DmxDimmerCurve : int
+    {
+        [XmlEnum("-2")]
+        NOT_SET = -2,
+        [XmlEnum("-1")]
+        UNDEFINED = -1,
+        [XmlEnum("0")]
+        FAST_0 = 0x00,
+        [XmlEnum("1")]
+        STANDARD_1 = 0x01,
+        [XmlEnum("2")]
+        HALOGEN_2 = 0x02,
+        [XmlEnum("3")]
+        THEATER_3 = 0x03,
+        [XmlEnum("4")]
+        TV_4 = 0x04,
+    }
+}

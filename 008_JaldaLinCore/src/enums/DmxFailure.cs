@@ -1,0 +1,23 @@
+namespace JaldaLin
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Represents how the box should behavior when DMX Failure.
+    /// </summary>
+    public enum DmxFailure : int
+    {
+        [XmlEnum("-2")]
+        NOT_SET = -2,
+        [XmlEnum("-1")]
+        UNDEFINED = -1,
+        [XmlEnum("0")]
+        HOLD_0 = 0x00,
+        [XmlEnum("1")]
+        EMERGENCYLIGHT_1 = 0x01,
+        [XmlEnum("2")]
+        BLACKOUT_2 = 0x02,
+        [XmlEnum("3")]
+        STANDALONE_3 = 0x03,
+    }
+}

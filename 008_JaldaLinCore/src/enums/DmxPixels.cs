@@ -1,0 +1,23 @@
+namespace JaldaLin
+{
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Represents the video pixels setting.
+    /// </summary>
+    public enum DmxPixels : int
+    {
+        [XmlEnum("-2")]
+        NOT_SET = -2,
+        [XmlEnum("-1")]
+        UNDEFINED = -1,
+        [XmlEnum("0")]
+        ONE_0 = 0x00,
+        [XmlEnum("1")]
+        QUARTER_1 = 0x01,
+        [XmlEnum("2")]
+        ALL_2 = 0x02,
+        [XmlEnum("3")]
+        HALF_3 = 0x03,
+    }
+}

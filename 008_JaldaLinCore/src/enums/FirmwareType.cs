@@ -1,0 +1,15 @@
+namespace JaldaLin
+{
+    /// <summary>
+    /// Represents the type of the firmware.
+    /// </summary>
+    public enum FirmwareType
+    {
+        Undefined,
+        ResourceCurrent,
+        ResourceCustom,
+        FileCurrent,
+        FileLast,
+        FileCustom,
+    }
+}
