@@ -7,13 +7,4 @@ namespace JaldaLin
 		Cancelled,
 		Failed
 	}
-
-	public enum LayersBroadcastStates
-	{
-		Idle,
-		Starting,
-		WaitingForId,
-		SendingChunks,
-		Finishing
-	}
 }
