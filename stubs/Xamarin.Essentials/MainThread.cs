@@ -1,0 +1,29 @@
+// Stands in for Xamarin.Essentials.MainThread. The main thread is the process's first thread (the one that
+// runs Main, managed id 1); an action handed to it runs at once on the calling thread, which counts as the
+// main thread while the action runs.
+using System;
+using System.Threading;
+
+namespace Xamarin.Essentials
+{
+    public static class MainThread
+    {
+        [ThreadStatic]
+        private static int _dispatchDepth;
+
+        public static bool IsMainThread => Thread.CurrentThread.ManagedThreadId == 1 || _dispatchDepth > 0;
+
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            _dispatchDepth++;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                _dispatchDepth--;
+            }
+        }
+    }
+}
