@@ -8,7 +8,7 @@ namespace Xamarin.Essentials
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            Console.WriteLine($"[email] to {string.Join(", ", message.To)}: {message.Subject}\n{message.Body}");
+            Console.WriteLine($"[email] to {string.Join(", ", message.To)}: {message.Subject} {message.Body}");
             return Task.CompletedTask;
         }
     }
