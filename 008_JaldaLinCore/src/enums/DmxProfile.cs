@@ -198,5 +198,8 @@ namespace JaldaLin
 
         o4_RGBS_RGBS,
         o5_RGB_RGB_SS,
+
+        i1002_UNKNOWN = 1002,
+        i1003_UNKNOWN = 1003,
     }
 }

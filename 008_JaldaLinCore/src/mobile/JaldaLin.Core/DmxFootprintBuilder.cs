@@ -13,7 +13,7 @@ namespace JaldaLin {
 		private static List <DmxChannel> BuildChannels (DmxTable table, int pixelCount, int strobeCount) {
 			var chs = new List <DmxChannel> ();
 
-			if (table == DmxTable.RGB_0) {
+			if (table == DmxTable.RGBSRGBS_0_0) {
 				for (var i = 0; i < pixelCount; i++) {
 					AddPattern (chs, DmxPatterns.RGB);
 					if (strobeCount > i) {
