@@ -144,6 +144,11 @@ namespace JaldaLin
             _output.AppendLine(output);
         }
 
+        public static string FormatCaller(string callerFilePath, string callerMemberName, int callerLineNumber)
+        {
+            return $"{Path.GetFileNameWithoutExtension(callerFilePath ?? string.Empty)}.{callerMemberName}:{callerLineNumber}";
+        }
+
         public static string GetContent()
         {
             return _output.GetContent();

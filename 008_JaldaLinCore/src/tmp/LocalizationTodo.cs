@@ -5,6 +5,7 @@ namespace JaldaLin
     public static class LocalizationTodo
     {
         public static string TODO(this String me) { return me; }
+        public static string DevTODO(string text) { return text; }
 
         public static string feature_not_supported = "This feature is not supported by you device. Please contact us for help.";
         public static string enabling_bluetooth_interface = "Enabling Bluetooth interface...";

@@ -1141,5 +1141,235 @@ namespace JaldaLin
         public string theft_alarm_siren_delayed = DefaultString;
 
         public string theft_alarm_title = DefaultString;
+
+        public string all_target_prefix = DefaultString;
+
+        public string bridge_update_break_message = DefaultString;
+
+        public string bridge_update_desc = DefaultString;
+
+        public string bridge_update_header = DefaultString;
+
+        public string bridge_update_powercycle = DefaultString;
+
+        public string bridge_update_rebooting = DefaultString;
+
+        public string bridge_update_try_again = DefaultString;
+
+        public string dmx_settings_send_instuction = DefaultString;
+
+        public string dmx_settings_sending_1 = DefaultString;
+
+        public string dmx_settings_sending_2 = DefaultString;
+
+        public string fan_by_dmx = DefaultString;
+
+        public string general_from = DefaultString;
+
+        public string general_of = DefaultString;
+
+        public string general_to = DefaultString;
+
+        public string hint_connect_btb = DefaultString;
+
+        public string legacy_features_use_alert = DefaultString;
+
+        public string lights_sending_to_lights = DefaultString;
+
+        public string scenes = DefaultString;
+
+        public string sidebar_add_asterabox = DefaultString;
+
+        public string sidebar_add_btb_light = DefaultString;
+
+        public string sidebar_btb_floating_menu_disconnect = DefaultString;
+
+        public string sidebar_btb_floating_menu_manage = DefaultString;
+
+        public string sidebar_connect_bluemode = DefaultString;
+
+        public string sidebar_connect_failed = DefaultString;
+
+        public string sidebar_connect_failed_btb_addendum = DefaultString;
+
+        public string sidebar_connect_radio_pin_zero = DefaultString;
+
+        public string sidebar_manage_btb = DefaultString;
+
+        public string sidebar_manage_btbs = DefaultString;
+
+        public string sidebar_searching_bridges = DefaultString;
+
+        public string siren = DefaultString;
+
+        public string todo_active = DefaultString;
+
+        public string todo_add_bluetoothbridge = DefaultString;
+
+        public string todo_auto_start = DefaultString;
+
+        public string todo_barcode = DefaultString;
+
+        public string todo_bluetoothbridge_update_ready = DefaultString;
+
+        public string todo_choose_new_pin = DefaultString;
+
+        public string todo_confirm_new_masterpin = DefaultString;
+
+        public string todo_crmx = DefaultString;
+
+        public string todo_crmx_address = DefaultString;
+
+        public string todo_crmx_auto = DefaultString;
+
+        public string todo_crmx_coexistence_settings = DefaultString;
+
+        public string todo_crmx_dmx_tester = DefaultString;
+
+        public string todo_crmx_dont_link = DefaultString;
+
+        public string todo_crmx_fade = DefaultString;
+
+        public string todo_crmx_link_with_lights = DefaultString;
+
+        public string todo_crmx_manual = DefaultString;
+
+        public string todo_crmx_no_dmx = DefaultString;
+
+        public string todo_crmx_no_signal = DefaultString;
+
+        public string todo_crmx_not_installed = DefaultString;
+
+        public string todo_crmx_not_paired = DefaultString;
+
+        public string todo_crmx_not_powered = DefaultString;
+
+        public string todo_crmx_pattern = DefaultString;
+
+        public string todo_crmx_press_to_unlink = DefaultString;
+
+        public string todo_crmx_receiving_dmx = DefaultString;
+
+        public string todo_crmx_rgb_chase = DefaultString;
+
+        public string todo_crmx_rx_mode = DefaultString;
+
+        public string todo_crmx_signal = DefaultString;
+
+        public string todo_crmx_speed = DefaultString;
+
+        public string todo_crmx_status = DefaultString;
+
+        public string todo_crmx_tx_mode = DefaultString;
+
+        public string todo_crmx_universe_color = DefaultString;
+
+        public string todo_crmx_universe_name = DefaultString;
+
+        public string todo_crmx_unlink = DefaultString;
+
+        public string todo_crmx_unlink_all_lights = DefaultString;
+
+        public string todo_crmx_unlink_from_transmitter = DefaultString;
+
+        public string todo_crmx_updating = DefaultString;
+
+        public string todo_deactivate_talkback = DefaultString;
+
+        public string todo_deselect_all = DefaultString;
+
+        public string todo_direct_update = DefaultString;
+
+        public string todo_disable_random_flashing = DefaultString;
+
+        public string todo_disconnecting = DefaultString;
+
+        public string todo_download_log_file = DefaultString;
+
+        public string todo_enter_masterpin_unlock_name = DefaultString;
+
+        public string todo_file_is_not_recognized = DefaultString;
+
+        public string todo_firmware_too_old = DefaultString;
+
+        public string todo_firmware_version_already_exists = DefaultString;
+
+        public string todo_fixture_number = DefaultString;
+
+        public string todo_fixture_number_assistant = DefaultString;
+
+        public string todo_highlight = DefaultString;
+
+        public string todo_import_firmware = DefaultString;
+
+        public string todo_increment = DefaultString;
+
+        public string todo_label = DefaultString;
+
+        public string todo_link_by_key = DefaultString;
+
+        public string todo_lock_control_panel = DefaultString;
+
+        public string todo_locked_name = DefaultString;
+
+        public string todo_my_bridges = DefaultString;
+
+        public string todo_name = DefaultString;
+
+        public string todo_name_currently_sent = DefaultString;
+
+        public string todo_new_masterpin = DefaultString;
+
+        public string todo_old_masterpin = DefaultString;
+
+        public string todo_onboard_lights = DefaultString;
+
+        public string todo_other_bridges = DefaultString;
+
+        public string todo_pins_notification = DefaultString;
+
+        public string todo_prefix = DefaultString;
+
+        public string todo_preview = DefaultString;
+
+        public string todo_reading_firmware_version = DefaultString;
+
+        public string todo_remote_control = DefaultString;
+
+        public string todo_save_radiopin = DefaultString;
+
+        public string todo_scan_barcode = DefaultString;
+
+        public string todo_search_new_lights = DefaultString;
+
+        public string todo_select_all = DefaultString;
+
+        public string todo_selmerel_recommendation_box = DefaultString;
+
+        public string todo_selmerel_recommendation_connection = DefaultString;
+
+        public string todo_selmerel_recommendation_pin = DefaultString;
+
+        public string todo_set_and_lock_name = DefaultString;
+
+        public string todo_setting_up_security = DefaultString;
+
+        public string todo_start_name = DefaultString;
+
+        public string todo_suffix = DefaultString;
+
+        public string todo_tap_add_bluetoothbridge = DefaultString;
+
+        public string todo_this_take_one_minute = DefaultString;
+
+        public string todo_turn_by = DefaultString;
+
+        public string todo_turn_off_identify = DefaultString;
+
+        public string todo_unlock_control_panel = DefaultString;
+
+        public string todo_unlock_locked_name = DefaultString;
+
+        public string todo_upload_consequences = DefaultString;
     }
 }

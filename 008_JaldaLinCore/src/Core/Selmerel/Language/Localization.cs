@@ -23,6 +23,7 @@ namespace JaldaLin
         }
 
         public static Language Current => _current;
+        public static string Format(string format, params object[] args) => string.Format(_culture, format, args);
         public static CultureInfo CurrentCulture => _culture;
 
         public static void Init(string lastSelectedLanguageId, string systemLanguageId)
