@@ -57,6 +57,14 @@ namespace JaldaLin {
 			return false;
 		}
 
+		public static bool IsBox (ProductKey prodKey) {
+			return prodKey.ProdId == ART6_25 || prodKey.ProdId == ART3_101;
+		}
+
+		public static bool IsLight (ProductKey prodKey) {
+			return prodKey.ProdId != NONE && !IsBox (prodKey);
+		}
+
 	}
 
 	public struct ProductKey {
