@@ -113,7 +113,32 @@ namespace JaldaLin
         Zebra,
 
         [XmlEnum("-1")]
-        None = -1
+        None = -1,
+
+        [XmlIgnore]
+        LayerNone = None,
+        [XmlIgnore]
+        LayerOneColorFade = Chaser,
+        [XmlIgnore]
+        LayerPoliceLights = Police,
+        [XmlIgnore]
+        LayerFluorescent = Fluorescent,
+        [XmlIgnore]
+        LayerPaparazzi = Paparazzi,
+        [XmlIgnore]
+        LayerWelding = Welding,
+        [XmlIgnore]
+        LayerFire = Fire,
+        [XmlIgnore]
+        LayerRandom = RandomColor,
+        [XmlIgnore]
+        LayerFireworks = Fireworks,
+        [XmlIgnore]
+        LayerTV = TV,
+        [XmlIgnore]
+        LayerGradient = Gradient,
+        [XmlIgnore]
+        LayerZebra = Zebra,
     }
 
     public enum LayerEdge : byte
@@ -129,8 +154,19 @@ namespace JaldaLin
         InEasyOut_2,
 
         [XmlEnum("3")]
-        EasyInEasyOut_3
+        EasyInEasyOut_3,
 
+        [XmlIgnore]
+        InOut = InOut_0,
+
+        [XmlIgnore]
+        EasyInOut = EasyInOut_1,
+
+        [XmlIgnore]
+        InEasyOut = InEasyOut_2,
+
+        [XmlIgnore]
+        EasyInEasyOut = EasyInEasyOut_3,
     }
 
     public enum LayerParam
@@ -161,7 +197,28 @@ namespace JaldaLin
         RGB6,
         RGB7,
         Extra_ResetLayer = 254,
-        Extra_CopyLayer = 255
+        Extra_CopyLayer = 255,
+
+        [XmlIgnore]
+        Color_Count = ColorCount,
+        [XmlIgnore]
+        Color_0 = RGB0,
+        [XmlIgnore]
+        Color0 = RGB0,
+        [XmlIgnore]
+        Color1 = RGB1,
+        [XmlIgnore]
+        Color2 = RGB2,
+        [XmlIgnore]
+        Color3 = RGB3,
+        [XmlIgnore]
+        Color4 = RGB4,
+        [XmlIgnore]
+        Color5 = RGB5,
+        [XmlIgnore]
+        Color6 = RGB6,
+        [XmlIgnore]
+        Color7 = RGB7,
     }
 
     public enum LayerState
@@ -203,7 +260,58 @@ namespace JaldaLin
         EU1Unsync_25 = 25,
         EU2Unsync_26 = 26,
         EU3Unsync_27 = 27,
-        EU4Unsync_28 = 28
+        EU4Unsync_28 = 28,
+
+        [XmlIgnore]
+        Quint_RL_RL = QuintRLRL_1,
+        [XmlIgnore]
+        Quint_RL_LR = QuintRLLR_2,
+        [XmlIgnore]
+        Quint_P1_P1 = P1P1_3,
+        [XmlIgnore]
+        Quint_P1_P2 = P1P2_4,
+        [XmlIgnore]
+        Single_RL_RL = SingleRLRL_5,
+        [XmlIgnore]
+        Single_RL_LR = SingleRLLR_6,
+        [XmlIgnore]
+        Single_P1_P1 = SingleP1P1_7,
+        [XmlIgnore]
+        Single_P1_P2 = SingleP1P2_8,
+        [XmlIgnore]
+        Double_RL_RL = DoubleRLRL_9,
+        [XmlIgnore]
+        Double_RL_LR = DoubleRLLR_10,
+        [XmlIgnore]
+        Double_P1_P1 = DoubleP1P1_11,
+        [XmlIgnore]
+        Double_P1_P2 = DoubleP1P2_12,
+        [XmlIgnore]
+        Quad_RL_RL = QuadRLRL_13,
+        [XmlIgnore]
+        Quad_RL_LR = QuadRLLR_14,
+        [XmlIgnore]
+        Quad_P1_P1 = QuadP1P1_15,
+        [XmlIgnore]
+        Quad_P1_P2 = QuadP1P2_16,
+        [XmlIgnore]
+        Cycle_All = CycleAll_17,
+        [XmlIgnore]
+        EU_1_Flash = EU1_21,
+        [XmlIgnore]
+        EU_2_Flashes = EU2_22,
+        [XmlIgnore]
+        EU_3_Flashes = EU3_23,
+        [XmlIgnore]
+        EU_4_Flashes = EU4_24,
+        [XmlIgnore]
+        EU_1_Flash_Alt = EU1Unsync_25,
+        [XmlIgnore]
+        EU_2_Flashes_Alt = EU2Unsync_26,
+        [XmlIgnore]
+        EU_3_Flashes_Alt = EU3Unsync_27,
+        [XmlIgnore]
+        EU_4_Flashes_Alt = EU4Unsync_28,
     }
 
     public enum ProgramFunction
@@ -334,6 +442,13 @@ namespace JaldaLin
         /// <summary>
         /// ESP32: Power on AP and hold OK button (with or without cable) => Flash
         /// </summary>
-        A16
+        A16,
+
+        [XmlIgnore]
+        ONEBUTTON = OneButton,
+        [XmlIgnore]
+        ONEBUTTON_AX = OneButtonAX,
+        [XmlIgnore]
+        AL6 = A16,
     }
 }
