@@ -17,5 +17,22 @@ namespace JaldaLin
         MULTIPLE_1 = 0x01,
         [XmlEnum("2")]
         OFF_2 = 0x02,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        Undefined = UNDEFINED,
+        [XmlIgnore]
+        Unknown = UNDEFINED,
+        [XmlIgnore]
+        Single = SINGLE_0,
+        [XmlIgnore]
+        Strobe0 = SINGLE_0,
+        [XmlIgnore]
+        Multiple = MULTIPLE_1,
+        [XmlIgnore]
+        Off = OFF_2,
+        [XmlIgnore]
+        OFF = OFF_2,
     }
 }

@@ -41,5 +41,12 @@ namespace JaldaLin
         D16CCTGMHSAT_13_11 = 0x0D,
         [XmlEnum("14")]
         D16XY_14_12 = 0x0E,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        TABLE_0 = RGBSRGBS_0_0,
+        [XmlIgnore]
+        Table10 = DCCTGMCRORGB_10_8,
     }
 }

@@ -19,5 +19,20 @@ namespace JaldaLin
         BLACKOUT_2 = 0x02,
         [XmlEnum("3")]
         POWER_OFF_3 = 0x03,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        NotAvailable = UNDEFINED,
+        [XmlIgnore]
+        EmergencyState = EMERGENCY_LIGHT_0,
+        [XmlIgnore]
+        Ignore = NO_ACTION_1,
+        [XmlIgnore]
+        Failure1 = NO_ACTION_1,
+        [XmlIgnore]
+        Blackout = BLACKOUT_2,
+        [XmlIgnore]
+        ReturnToOutOfBox = POWER_OFF_3,
     }
 }

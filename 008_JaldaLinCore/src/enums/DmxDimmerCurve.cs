@@ -21,5 +21,22 @@ namespace JaldaLin
         THEATER_3 = 0x03,
         [XmlEnum("4")]
         TV_4 = 0x04,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        Undefined = UNDEFINED,
+        [XmlIgnore]
+        Fast = FAST_0,
+        [XmlIgnore]
+        Standard = STANDARD_1,
+        [XmlIgnore]
+        Halogen = HALOGEN_2,
+        [XmlIgnore]
+        Curve2 = HALOGEN_2,
+        [XmlIgnore]
+        Theater = THEATER_3,
+        [XmlIgnore]
+        Tv = TV_4,
     }
 }

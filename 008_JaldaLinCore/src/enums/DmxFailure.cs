@@ -19,5 +19,20 @@ namespace JaldaLin
         BLACKOUT_2 = 0x02,
         [XmlEnum("3")]
         STANDALONE_3 = 0x03,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        Undefined = UNDEFINED,
+        [XmlIgnore]
+        Hold = HOLD_0,
+        [XmlIgnore]
+        Emergency = EMERGENCYLIGHT_1,
+        [XmlIgnore]
+        Blackout = BLACKOUT_2,
+        [XmlIgnore]
+        Failure2 = BLACKOUT_2,
+        [XmlIgnore]
+        Standalone = STANDALONE_3,
     }
 }

@@ -19,5 +19,26 @@ namespace JaldaLin
         ALL_2 = 0x02,
         [XmlEnum("3")]
         HALF_3 = 0x03,
+
+        [XmlIgnore]
+        NoChange = NOT_SET,
+        [XmlIgnore]
+        Undefined = UNDEFINED,
+        [XmlIgnore]
+        Unknown = UNDEFINED,
+        [XmlIgnore]
+        One = ONE_0,
+        [XmlIgnore]
+        None = ONE_0,
+        [XmlIgnore]
+        Pixels0 = ONE_0,
+        [XmlIgnore]
+        Quarter = QUARTER_1,
+        [XmlIgnore]
+        All = ALL_2,
+        [XmlIgnore]
+        Full = ALL_2,
+        [XmlIgnore]
+        Half = HALF_3,
     }
 }
