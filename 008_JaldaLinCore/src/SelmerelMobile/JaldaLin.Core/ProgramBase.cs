@@ -115,7 +115,7 @@ namespace JaldaLin
         [XmlAttribute("speed")]
         public int __Speed8bit
         {
-            get { return SpeedConvert.To8bit(Speed16bit); }
+            get { return (int)SpeedConvert.To8bit(Speed16bit); }
             set { Speed16bit = SpeedConvert.To16bit(value); }
         }
 
