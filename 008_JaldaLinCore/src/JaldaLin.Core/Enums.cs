@@ -74,7 +74,10 @@ namespace JaldaLin
         Uuid = 200,
 
         [XmlEnum("201")]
-        TappingWithInfo = 201
+        TappingWithInfo = 201,
+
+        [XmlIgnore]
+        AllLights = All,
     }
 
     public enum LayerFx
@@ -332,7 +335,18 @@ namespace JaldaLin
         StrobeFlash,
 
         [XmlEnum("5")]
-        Scene
+        Scene,
+
+        [XmlIgnore]
+        PGM = Program,
+        [XmlIgnore]
+        TAP = TapSync,
+        [XmlIgnore]
+        BLO = Blackout,
+        [XmlIgnore]
+        STROBE = StrobeFlash,
+        [XmlIgnore]
+        SCENE = Scene,
     }
 
     public enum LogLevel
