@@ -1,0 +1,528 @@
+// Stand-in for a bridge's firmware (ESP32 bridge over LE, or the SelmerelBox with its BM77 module over LE or classic
+// RFCOMM): it reads the app's text commands "s<n>[=<v>]&...\n", keeps their values, drives its lights and answers
+// each line with exactly one "<?xml version=\"1.0\" ?>\n<reply>\n<sN>v</sN>...</reply>\n".
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace SimDevice
+{
+    public class SimBridge
+    {
+        public const string CccdUuid = "00002902-0000-1000-8000-00805f9b34fb";
+        public const string SppUuid = "00001101-0000-1000-8000-00805f9b34fb";
+        public const string ServiceDataUuid = "00002a8c-0000-1000-8000-00805f9b34fb";
+
+        private const int MaxAcksPerReply = 4;
+
+        // Parameters whose set value the firmware answers with (bin table response type, plus 1500 and 2903).
+        private static readonly HashSet<int> Echoed = new HashSet<int>(new[]
+        {
+            0, 1, 54, 60, 63, 79, 81, 86, 137, 138, 139, 140, 145, 163, 181, 805, 1500, 2000, 2003, 2004, 2006, 2015,
+            2021, 2030, 2031, 2060, 2061, 2062, 2063, 2903, 4005, 4006, 4008
+        }.Concat(Enumerable.Range(129, 8)).Concat(Enumerable.Range(146, 17)));
+
+        private static readonly HashSet<int> TargetParams = new HashSet<int>(new[] { 99, 88, 84, 505, 507 }.Concat(Enumerable.Range(620, 8)));
+
+        private readonly object _locker = new object();
+        private readonly StringBuilder _rx = new StringBuilder();
+        private readonly List<(SimLight Light, byte Type)> _acks = new List<(SimLight, byte)>();
+        private readonly long _start = Environment.TickCount64;
+        private ISimLink _link;
+
+        private MemoryStream _update;
+        private int _updateSize;
+        private int _updateChunk;
+
+        private uint _broadcastId;
+        private byte[] _broadcastData;
+        private byte[] _broadcastHeader;
+        private int _broadcastSent;
+
+        public SimBridge(SimBridgeKind kind, string name, string address, uint uuid, int index, int lights)
+        {
+            Kind = kind;
+            Name = name;
+            Address = address;
+            Uuid = uuid;
+            BlueMode = kind == SimBridgeKind.Esp32;
+            var (prodId, hwRev) = kind == SimBridgeKind.Esp32 ? (46, 3) : (38, 2);
+            for (var i = 1; i <= lights; i++)
+            {
+                Lights.Add(new SimLight(0x0001E240u + (uint)(index * 16 + i), prodId, hwRev, $"{name} light {i}"));
+            }
+        }
+
+        public SimBridgeKind Kind { get; }
+        public string Name { get; set; }
+        public string Address { get; }
+        public uint Uuid { get; }
+        public short Rssi { get; set; } = -55;
+        public bool PoweredOn { get; set; } = true;
+        public string Version { get; set; } = "V5.15.42.U";
+        public int BatteryPercent { get; set; } = 100;
+
+        // ESP32: the user's button that lets a new phone pair (service data byte0 bit0, status flags bit0).
+        public bool BlueMode { get; set; }
+        public bool Paired { get; set; }
+
+        // When set, the firmware takes commands but sends no reply.
+        public bool Silent { get; set; }
+
+        public List<SimLight> Lights { get; } = new List<SimLight>();
+
+        // Bridge parameters as last set, value as sent (radio pin 63, rf region 2031, talkback 2006, ...).
+        public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
+
+        public bool IsConnected => _link != null;
+
+        public byte[] UpdateFile { get; private set; }
+
+        // GATT profile: the app writes to WriteUuid, gets notifications from NotifyUuid, reads StatusUuid (ESP32 only).
+        public string ServiceUuid => Kind == SimBridgeKind.Esp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a65" : "49535343-fe7d-4ae5-8fa9-9fafd205e455";
+        public string WriteUuid => Kind == SimBridgeKind.Esp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a66" : "49535343-8841-43f4-a8d4-ecbe34729bb3";
+        public string NotifyUuid => Kind == SimBridgeKind.Esp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a67" : "49535343-1e4d-4bd9-ba61-23c647249616";
+        public string StatusUuid => Kind == SimBridgeKind.Esp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a68" : null;
+        public int MaxMtu => Kind == SimBridgeKind.Esp32 ? 517 : 247;
+        public bool HasClassic => Kind == SimBridgeKind.Box;
+
+        // Advertised under ServiceDataUuid.
+        public byte[] ServiceData => new[] { (byte)(BlueMode ? 1 : 0) };
+
+        // Esp32Status: uint flags (bit0 blue mode), uint bridge uuid, little-endian.
+        public byte[] ReadStatus()
+        {
+            return BitConverter.GetBytes(BlueMode ? 1u : 0u).Concat(BitConverter.GetBytes(Uuid)).ToArray();
+        }
+
+        // Reading the notify characteristic gives a value once this phone is paired.
+        public byte[] ReadPairing()
+        {
+            return Paired ? new byte[] { 1 } : Array.Empty<byte>();
+        }
+
+        public bool Connect(ISimLink link)
+        {
+            lock (_locker)
+            {
+                if (!PoweredOn)
+                {
+                    return false;
+                }
+                _link = link;
+                _rx.Clear();
+                Paired |= BlueMode;
+                return true;
+            }
+        }
+
+        public void Disconnect(ISimLink link)
+        {
+            lock (_locker)
+            {
+                if (_link == link)
+                {
+                    _link = null;
+                }
+            }
+        }
+
+        // The link breaks from the device's side (out of range, power off, reboot).
+        public void DropLink()
+        {
+            ISimLink link;
+            lock (_locker)
+            {
+                link = _link;
+                _link = null;
+            }
+            link?.Dropped();
+        }
+
+        // Bytes from the phone; every complete line is executed and answered.
+        public void Receive(byte[] data)
+        {
+            var replies = new List<string>();
+            ISimLink link;
+            lock (_locker)
+            {
+                link = _link;
+                _rx.Append(Encoding.UTF8.GetString(data));
+                var text = _rx.ToString();
+                int end;
+                while ((end = text.IndexOf('\n')) >= 0)
+                {
+                    var line = text.Substring(0, end).TrimEnd('\r');
+                    text = text.Substring(end + 1);
+                    if (line.Length > 0)
+                    {
+                        replies.Add(Execute(line));
+                    }
+                }
+                _rx.Clear().Append(text);
+            }
+            if (Silent || link == null)
+            {
+                return;
+            }
+            foreach (var reply in replies)
+            {
+                link.Notify(Encoding.UTF8.GetBytes(reply));
+            }
+        }
+
+        public string Execute(string line)
+        {
+            var reply = new StringBuilder("<?xml version=\"1.0\" ?>\n<reply>\n");
+            List<SimLight> targets = null;
+            var lastWasTarget = false;
+            foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                var eq = item.IndexOf('=');
+                var keyText = eq < 0 ? item : item.Substring(0, eq);
+                var value = eq < 0 ? null : item.Substring(eq + 1).Replace("%20", " ").Replace("%3F", "?");
+                var prefix = keyText.StartsWith("sh") ? "sh" : "s";
+                if (!int.TryParse(keyText.Substring(prefix.Length), NumberStyles.None, CultureInfo.InvariantCulture, out var key))
+                {
+                    continue;
+                }
+                if (TargetParams.Contains(key))
+                {
+                    if (!lastWasTarget)
+                    {
+                        targets = new List<SimLight>();
+                    }
+                    targets.AddRange(Select(key, value));
+                    lastWasTarget = true;
+                    continue;
+                }
+                lastWasTarget = false;
+                if (key == 2012)
+                {
+                    targets = null;
+                }
+                foreach (var answer in Run(key, value, targets))
+                {
+                    reply.Append($"<{prefix}{key}>{Escape(answer)}</{prefix}{key}>\n");
+                }
+            }
+            return reply.Append("</reply>\n").ToString();
+        }
+
+        private IEnumerable<SimLight> Select(int key, string value)
+        {
+            switch (key)
+            {
+                case 99:
+                    return Lights;
+                case 88:
+                    return Lights.Where(l => l.InSet(int.Parse(value)));
+                case 84:
+                    return Lights.Where(l => l.ProdId == int.Parse(value));
+                case 505:
+                case 507:
+                    var uuid = uint.Parse(value, NumberStyles.HexNumber);
+                    return Lights.Where(l => l.Uuid == uuid);
+                default: // 620..627: bit n of the mask = set (key - 620) * 32 + n
+                    var mask = uint.Parse(value);
+                    return Lights.Where(l => l.SetAddress.Any(s => s != 0 && (s - 1) / 32 == key - 620 && (mask & (1u << ((s - 1) % 32))) != 0));
+            }
+        }
+
+        private IEnumerable<string> Run(int key, string value, List<SimLight> targets)
+        {
+            switch (key)
+            {
+                case 1002:
+                    return new[] { Version };
+                case 1000:
+                    return new[] { "TX: IDLE" };
+                case 1004:
+                    return new[] { BatteryPercent.ToString(CultureInfo.InvariantCulture) };
+                case 127:
+                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0);
+                    return new[] { info.ToString(CultureInfo.InvariantCulture) };
+                case 500:
+                    foreach (var light in Lights)
+                    {
+                        QueueAck(light, 0x01);
+                    }
+                    return new[] { Lights.Count.ToString(CultureInfo.InvariantCulture) };
+                case 501:
+                    return TakeAckRecords();
+                case 525:
+                    return new[] { TakeAcksCompressed(value == null ? 30 : int.Parse(value)) };
+                case 524:
+                    _acks.Clear();
+                    return Array.Empty<string>();
+                case 603:
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        QueueAck(light, byte.Parse(value, NumberStyles.HexNumber));
+                    }
+                    return Array.Empty<string>();
+                case 606:
+                    for (var i = 0; i + 10 <= value.Length; i += 10)
+                    {
+                        var uuid = uint.Parse(value.Substring(i, 8), NumberStyles.HexNumber);
+                        var light = Lights.FirstOrDefault(l => l.Uuid == uuid);
+                        if (light != null)
+                        {
+                            QueueAck(light, byte.Parse(value.Substring(i + 8, 2), NumberStyles.HexNumber));
+                        }
+                    }
+                    return Array.Empty<string>();
+                case 600:
+                    Rename(value, targets);
+                    return Array.Empty<string>();
+                case 1100:
+                    Task.Delay(200).ContinueWith(t => DropLink());
+                    return Array.Empty<string>();
+                case 4005:
+                    _update = new MemoryStream();
+                    _updateSize = 0;
+                    _updateChunk = 0;
+                    return new[] { value };
+                case 4006:
+                    _updateSize = int.Parse(value);
+                    return new[] { value };
+                case 4007:
+                case 4009:
+                    return new[] { UpdateChunk(key, HexToBytes(value)) };
+                case 4004:
+                    Params[4004] = value;
+                    return new[] { "FORMATTED" };
+                case 700:
+                    StartBroadcast(HexToBytes(value));
+                    return Array.Empty<string>();
+                case 701:
+                    return new[] { BroadcastStatus() };
+                case 702:
+                    return new[] { BroadcastChunk(HexToBytes(value)) };
+                case 703:
+                    _broadcastId = 0;
+                    _broadcastData = null;
+                    return new[] { value };
+            }
+            if (value == null)
+            {
+                return new[] { Params.TryGetValue(key, out var stored) ? stored : "0" };
+            }
+            if (targets != null)
+            {
+                foreach (var light in targets)
+                {
+                    light.Params[key] = value;
+                }
+            }
+            else
+            {
+                Params[key] = value;
+            }
+            return Echoed.Contains(key) ? new[] { value } : Array.Empty<string>();
+        }
+
+        private void QueueAck(SimLight light, byte type)
+        {
+            if (!_acks.Contains((light, type)))
+            {
+                _acks.Add((light, type));
+            }
+        }
+
+        private uint Timestamp => (uint)(Environment.TickCount64 - _start) + 2;
+
+        private IEnumerable<string> TakeAckRecords()
+        {
+            var taken = _acks.Take(MaxAcksPerReply).ToList();
+            _acks.RemoveRange(0, taken.Count);
+            var records = taken.Select(a => Convert.ToHexString(a.Light.BuildRecord(a.Type, Timestamp))).ToList();
+            if (_acks.Count > 0)
+            {
+                var more = new byte[SimLight.RecordSize];
+                more[4] = 1;
+                records.Add(Convert.ToHexString(more));
+            }
+            if (records.Count == 0)
+            {
+                records.Add(Convert.ToHexString(new byte[SimLight.RecordSize]));
+            }
+            return records;
+        }
+
+        // zlib block of [count][flags bit0 = finished] + count records.
+        private string TakeAcksCompressed(int max)
+        {
+            var taken = _acks.Take(max).ToList();
+            _acks.RemoveRange(0, taken.Count);
+            var block = new List<byte> { (byte)taken.Count, (byte)(_acks.Count == 0 ? 1 : 0) };
+            foreach (var ack in taken)
+            {
+                block.AddRange(ack.Light.BuildRecord(ack.Type, Timestamp));
+            }
+            var output = new MemoryStream();
+            using (var zlib = new ZLibStream(output, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(block.ToArray());
+            }
+            return Convert.ToHexString(output.ToArray());
+        }
+
+        // 600 = <uuid x8><master pin x8><flags x2><name hex>; uuid 0 renames the targeted lights.
+        private void Rename(string value, List<SimLight> targets)
+        {
+            var uuid = uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber);
+            var name = Encoding.Latin1.GetString(HexToBytes(value.Substring(18)));
+            var lights = uuid == 0 ? targets ?? new List<SimLight>() : Lights.Where(l => l.Uuid == uuid).ToList();
+            foreach (var light in lights)
+            {
+                light.Name = name;
+                QueueAck(light, 0x02);
+            }
+        }
+
+        // 4009 = <index x4><size x4><data><crc16 x4>; 4007 = <data>. The answer is the decimal CRC-16 of the data.
+        private string UpdateChunk(int key, byte[] raw)
+        {
+            if (_update == null)
+            {
+                return "ERROR: FAILED TO CREATE FILE";
+            }
+            var data = raw;
+            if (key == 4009)
+            {
+                var index = (raw[0] << 8) | raw[1];
+                var size = (raw[2] << 8) | raw[3];
+                if (index != _updateChunk)
+                {
+                    return $"ERROR: EXPECTED {_updateChunk}";
+                }
+                if (size != raw.Length - 6)
+                {
+                    return "ERROR: INCORRECT SIZE";
+                }
+                data = raw.Skip(4).Take(size).ToArray();
+                var crc = Crc16(data);
+                if (crc != ((raw[raw.Length - 2] << 8) | raw[raw.Length - 1]))
+                {
+                    return crc.ToString(CultureInfo.InvariantCulture);
+                }
+            }
+            if (_update.Length + data.Length > _updateSize)
+            {
+                return "ERROR: INCORRECT SIZE";
+            }
+            _update.Write(data);
+            _updateChunk++;
+            if (_update.Length == _updateSize)
+            {
+                UpdateFile = _update.ToArray();
+            }
+            return Crc16(data).ToString(CultureInfo.InvariantCulture);
+        }
+
+        // 700 = <v1><v2><v3><prod><hw> <total bytes x8><crc32 x8><minor>: the bridge takes the file, then radios it to
+        // the lights of that product; each 701 poll moves the radio part on.
+        private void StartBroadcast(byte[] header)
+        {
+            _broadcastHeader = header;
+            var total = (header[5] << 24) | (header[6] << 16) | (header[7] << 8) | header[8];
+            _broadcastData = new byte[total];
+            _broadcastSent = -1;
+            _broadcastId = (uint)Random.Shared.Next(1, int.MaxValue);
+        }
+
+        private string BroadcastChunk(byte[] raw)
+        {
+            var id = (uint)((raw[0] << 24) | (raw[1] << 16) | (raw[2] << 8) | raw[3]);
+            var offset = (raw[4] << 24) | (raw[5] << 16) | (raw[6] << 8) | raw[7];
+            var size = (raw[8] << 8) | raw[9];
+            if (_broadcastData == null || id != _broadcastId)
+            {
+                return "ERROR: WRONG ID";
+            }
+            if (size != raw.Length - 10 || offset + size > _broadcastData.Length)
+            {
+                return "ERROR: INCORRECT SIZE";
+            }
+            Array.Copy(raw, 10, _broadcastData, offset, size);
+            return Crc16(raw.Skip(10).ToArray()).ToString(CultureInfo.InvariantCulture);
+        }
+
+        private string BroadcastStatus()
+        {
+            if (_broadcastId == 0 || _broadcastData == null)
+            {
+                return "IDLE";
+            }
+            var id = $"ID {_broadcastId:X8} ";
+            var total = _broadcastData.Length;
+            if (_broadcastSent < 0)
+            {
+                var crc = (uint)((_broadcastHeader[9] << 24) | (_broadcastHeader[10] << 16) | (_broadcastHeader[11] << 8) | _broadcastHeader[12]);
+                if (Crc32(_broadcastData) != crc)
+                {
+                    return id + $"SENDING 0 OF {total}";
+                }
+                _broadcastSent = 0;
+            }
+            if (_broadcastSent < total)
+            {
+                _broadcastSent = Math.Min(total, _broadcastSent + Math.Max(1, total / 4));
+                return id + $"SENDING {_broadcastSent} OF {total}";
+            }
+            foreach (var light in Lights.Where(l => l.ProdId == _broadcastHeader[3] && l.HwRev == _broadcastHeader[4]))
+            {
+                light.Firmware = _broadcastHeader.Take(3).ToArray();
+            }
+            _broadcastId = 0;
+            _broadcastData = null;
+            return id + "POST DELIVERY ";
+        }
+
+        private static string Escape(string value)
+        {
+            return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+        }
+
+        private static byte[] HexToBytes(string hex)
+        {
+            return Convert.FromHexString(hex.Length % 2 == 0 ? hex : hex.Substring(0, hex.Length - 1));
+        }
+
+        // CRC-16/MODBUS (init 0xFFFF, poly 0xA001).
+        public static int Crc16(byte[] data)
+        {
+            var crc = 0xFFFF;
+            foreach (var b in data)
+            {
+                crc ^= b;
+                for (var i = 0; i < 8; i++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xA001 : crc >> 1;
+                }
+            }
+            return crc;
+        }
+
+        // CRC-32 (IEEE, reflected, as Crc32.NET computes it).
+        public static uint Crc32(byte[] data)
+        {
+            var crc = 0xFFFFFFFFu;
+            foreach (var b in data)
+            {
+                crc ^= b;
+                for (var i = 0; i < 8; i++)
+                {
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+                }
+            }
+            return ~crc;
+        }
+    }
+}
