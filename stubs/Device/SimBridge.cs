@@ -33,6 +33,7 @@ namespace SimDevice
         private readonly StringBuilder _rx = new StringBuilder();
         private readonly List<(SimLight Light, byte Type)> _acks = new List<(SimLight, byte)>();
         private readonly long _start = Environment.TickCount64;
+        private readonly Dictionary<int, string> _alarms = new Dictionary<int, string>();
         private ISimLink _link;
 
         private MemoryStream _update;
@@ -277,6 +278,12 @@ namespace SimDevice
                         }
                     }
                     return Array.Empty<string>();
+                case 5010: // <utc seconds x16><alarm type x4>
+                    _alarms[int.Parse(value.Substring(16, 4), NumberStyles.HexNumber)] = value.Substring(0, 16);
+                    return Array.Empty<string>();
+                case 5011:
+                    var type = int.Parse(value);
+                    return new[] { (_alarms.TryGetValue(type, out var alarm) ? alarm : "0000000000000000") + type.ToString("X4") };
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
