@@ -273,9 +273,13 @@ namespace Android.Bluetooth
 
         private void Post(Action action)
         {
-            if (!_events.IsAddingCompleted)
+            try
             {
                 _events.Add(action);
+            }
+            catch (InvalidOperationException)
+            {
+                // closed: Android drops callbacks of a closed client
             }
         }
 
