@@ -21,6 +21,13 @@ namespace Android.Bluetooth
         TurningOff = 13
     }
 
+    public enum Bond
+    {
+        None = 10,
+        Bonding = 11,
+        Bonded = 12
+    }
+
     public enum ProfileState
     {
         Disconnected = 0,
@@ -74,11 +81,70 @@ namespace Android.Bluetooth
         public const string ActionDiscoveryFinished = "android.bluetooth.adapter.action.DISCOVERY_FINISHED";
         public const string ExtraState = "android.bluetooth.adapter.extra.STATE";
 
+        private readonly HashSet<string> _bonded = new HashSet<string>();
         private CancellationTokenSource _discovery;
+        private State _state = State.On;
 
         public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
 
-        public bool IsEnabled => true;
+        public bool IsEnabled => _state == State.On;
+
+        public State State => _state;
+
+        public ICollection<BluetoothDevice> BondedDevices
+        {
+            get
+            {
+                lock (_bonded)
+                {
+                    return _bonded.Select(a => new BluetoothDevice(a)).ToList();
+                }
+            }
+        }
+
+        // Switching the radio off drops every link; both report ACTION_STATE_CHANGED.
+        public bool Enable() => SetState(State.On);
+
+        public bool Disable()
+        {
+            if (IsEnabled)
+            {
+                CancelDiscovery();
+                foreach (var bridge in SimWorld.Current.Bridges.Where(b => b.IsConnected))
+                {
+                    bridge.DropLink();
+                }
+            }
+            return SetState(State.Off);
+        }
+
+        private bool SetState(State state)
+        {
+            if (_state != state)
+            {
+                _state = state;
+                var intent = new Intent(ActionStateChanged);
+                intent.PutExtra(ExtraState, (int)state);
+                Android.App.Application.Context.SendBroadcast(intent);
+            }
+            return true;
+        }
+
+        internal bool IsBonded(string address)
+        {
+            lock (_bonded)
+            {
+                return _bonded.Contains(address);
+            }
+        }
+
+        internal bool SetBonded(string address, bool bonded)
+        {
+            lock (_bonded)
+            {
+                return bonded ? _bonded.Add(address) : _bonded.Remove(address);
+            }
+        }
 
         public Android.Bluetooth.LE.BluetoothLeScanner BluetoothLeScanner { get; } = new Android.Bluetooth.LE.BluetoothLeScanner();
 
@@ -89,6 +155,10 @@ namespace Android.Bluetooth
         // Classic inquiry: ACTION_FOUND for every powered device with a classic radio, then DISCOVERY_FINISHED.
         public bool StartDiscovery()
         {
+            if (!IsEnabled)
+            {
+                return false;
+            }
             CancelDiscovery();
             var cts = new CancellationTokenSource();
             _discovery = cts;
@@ -137,6 +207,7 @@ namespace Android.Bluetooth
         public const string ActionAclDisconnected = "android.bluetooth.device.action.ACL_DISCONNECTED";
         public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
         public const string ExtraRssi = "android.bluetooth.device.extra.RSSI";
+        public const string ExtraBondState = "android.bluetooth.device.extra.BOND_STATE";
 
         internal BluetoothDevice(string address)
         {
@@ -147,6 +218,44 @@ namespace Android.Bluetooth
 
         // The name is known while the device is in range.
         public string Name => SimWorld.Current.Find(Address)?.Name;
+
+        public Bond BondState => BluetoothAdapter.DefaultAdapter.IsBonded(Address) ? Bond.Bonded : Bond.None;
+
+        // Bonding succeeds with a device in range and reports ACTION_BOND_STATE_CHANGED.
+        public bool CreateBond()
+        {
+            if (!BluetoothAdapter.DefaultAdapter.IsEnabled || SimWorld.Current.Find(Address) == null)
+            {
+                return false;
+            }
+            if (BluetoothAdapter.DefaultAdapter.SetBonded(Address, true))
+            {
+                ReportBondState();
+            }
+            return true;
+        }
+
+        // Android's hidden removeBond() (called through JNIEnv).
+        internal bool RemoveBond()
+        {
+            if (BluetoothAdapter.DefaultAdapter.SetBonded(Address, false))
+            {
+                ReportBondState();
+            }
+            return true;
+        }
+
+        private void ReportBondState()
+        {
+            var intent = new Intent(ActionBondStateChanged);
+            intent.PutExtra(ExtraDevice, this);
+            intent.PutExtra(ExtraBondState, (int)BondState);
+            Android.App.Application.Context.SendBroadcast(intent);
+        }
+
+        public override bool Equals(object obj) => obj is BluetoothDevice other && other.Address == Address;
+
+        public override int GetHashCode() => Address.GetHashCode();
 
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback, BluetoothTransports transport)
         {
@@ -293,7 +402,7 @@ namespace Android.Bluetooth
             Post(() =>
             {
                 Thread.Sleep(ConnectSetupMs);
-                var device = SimWorld.Current.Find(_address);
+                var device = BluetoothAdapter.DefaultAdapter.IsEnabled ? SimWorld.Current.Find(_address) : null;
                 if (device == null || !device.Connect(this))
                 {
                     Thread.Sleep(ConnectFailMs);
@@ -496,7 +605,7 @@ namespace Android.Bluetooth
 
         public void Connect()
         {
-            var device = SimWorld.Current.Find(_address);
+            var device = BluetoothAdapter.DefaultAdapter.IsEnabled ? SimWorld.Current.Find(_address) : null;
             if (device == null || !device.HasClassic || !_uuid.Equals(Java.Util.UUID.FromString(SimBridge.SppUuid)) || !device.Connect(this))
             {
                 Thread.Sleep(1000);

@@ -82,7 +82,8 @@ namespace Android.Bluetooth.LE
                     while (true)
                     {
                         await Task.Delay(100, cts.Token);
-                        foreach (var bridge in SimWorld.Current.Bridges.Where(b => b.PoweredOn))
+                        var radioOn = BluetoothAdapter.DefaultAdapter.IsEnabled;
+                        foreach (var bridge in SimWorld.Current.Bridges.Where(b => radioOn && b.PoweredOn))
                         {
                             if (cts.IsCancellationRequested)
                             {
