@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace JaldaLin
 {
-	public static class SelmerelPref
+	public static partial class SelmerelPref
 	{
 		static class Keys
 		{

@@ -5,7 +5,7 @@ using SQLite;
 
 namespace JaldaLin
 {
-	public class SelmerelConnection : SQLiteConnection
+	public partial class SelmerelConnection : SQLiteConnection
 	{
 		public static readonly int DB_VERSION = 55;
 		public static SelmerelConnection Create ()

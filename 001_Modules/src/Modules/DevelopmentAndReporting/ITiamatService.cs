@@ -1,0 +1,13 @@
+namespace JaldaLin
+{
+    public interface ITiamatService
+    {
+        void OnAppStart();
+
+        void OnAppResume();
+
+        void SessionStart();
+
+        void SessionSend();
+    }
+}
