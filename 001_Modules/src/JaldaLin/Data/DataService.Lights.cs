@@ -24,7 +24,7 @@ namespace JaldaLin
             var list = lights.ToList();
             Connection.RunInTransaction(() =>
             {
-                foreach (var light in list) Connection.InsertOrReplace(light, typeof(LightEntity));
+                foreach (var light in list) Store(light, typeof(LightEntity), light.Id, true);
             });
         }
 

@@ -76,6 +76,13 @@ namespace JaldaLin
             EditedScene = null;
         }
 
+        private void Store(object item, Type type, int id, bool keepId)
+        {
+            if (id == 0) Connection.Insert(item, type);
+            else if (keepId) Connection.InsertOrReplace(item, type);
+            else Connection.Update(item, type);
+        }
+
         private void OnPropertyChanged([CallerMemberName] string name = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
@@ -397,8 +404,7 @@ namespace JaldaLin
                 {
                     if (program.UniqueId == Guid.Empty) program.UniqueId = Guid.NewGuid();
                     program.LoadColorToColorData();
-                    if (keepIds || program.Id == 0) Connection.InsertOrReplace(program, typeof(ProgramEntity));
-                    else Connection.Update(program, typeof(ProgramEntity));
+                    Store(program, typeof(ProgramEntity), program.Id, keepIds);
                 }
             });
         }
@@ -529,8 +535,7 @@ namespace JaldaLin
             {
                 foreach (var page in pages)
                 {
-                    if (keepIds || page.Id == 0) Connection.InsertOrReplace(page, typeof(ProgramPage));
-                    else Connection.Update(page, typeof(ProgramPage));
+                    Store(page, typeof(ProgramPage), page.Id, keepIds);
                 }
             });
         }
