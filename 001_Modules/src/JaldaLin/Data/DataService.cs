@@ -205,12 +205,6 @@ namespace JaldaLin
             return targets;
         }
 
-        public IEnumerable<Product> ExcludeWithExistingTargets(IEnumerable<Product> products)
-        {
-            var prodIds = FindTargets(t => t.Type == TargetTypes.Product).Select(t => t.ProdId).ToList();
-            return products.Where(p => !prodIds.Contains(p.Key.ProdId)).ToList();
-        }
-
         private int GetNextTargetPosition()
         {
             var targets = GetTargets().ToList();

@@ -1,13 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace JaldaLin
 {
     /// <summary>
     /// Makes the targets that commands are sent to and that the targets tab keeps.
     /// </summary>
-    public static class TargetFactory
+    public static partial class TargetFactory
     {
         public static ITarget Create()
         {
@@ -35,16 +33,6 @@ namespace JaldaLin
             if (type == TargetTypes.Product) target.ProdId = value;
             else target.SetAddress = value;
             return target;
-        }
-
-        public static ITarget Create(Product product)
-        {
-            return CreateForProduct(product.Key.ProdId, product.Name);
-        }
-
-        public static IEnumerable<ITarget> Create(IEnumerable<Product> products)
-        {
-            return products.Select(Create).ToList();
         }
 
         public static ITarget CreateForProduct(int prodId, string name)
