@@ -24,7 +24,7 @@ namespace JaldaLin
             var list = lights.ToList();
             Connection.RunInTransaction(() =>
             {
-                foreach (var light in list) Store(light, typeof(LightEntity), light.Id, true);
+                foreach (var light in list) Store(light, typeof(LightEntity), light.Id, false);
             });
         }
 
@@ -59,7 +59,14 @@ namespace JaldaLin
                 _lights.RemoveAll(l => list.Any(n => n.Uuid == l.Uuid));
                 _lights.AddRange(list);
             }
-            SaveLights(list);
+            Connection.RunInTransaction(() =>
+            {
+                foreach (var light in list)
+                {
+                    Connection.Execute("DELETE FROM lights WHERE Uuid = ?", light.Uuid);
+                    Connection.Insert(light, typeof(LightEntity));
+                }
+            });
             RefreshLightsVmCollection();
         }
 

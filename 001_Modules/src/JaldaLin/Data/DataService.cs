@@ -76,10 +76,9 @@ namespace JaldaLin
             EditedScene = null;
         }
 
-        private void Store(object item, Type type, int id, bool keepId)
+        private void Store(object item, Type type, int id, bool asNew)
         {
-            if (id == 0) Connection.Insert(item, type);
-            else if (keepId) Connection.InsertOrReplace(item, type);
+            if (asNew || id == 0) Connection.Insert(item, type);
             else Connection.Update(item, type);
         }
 
@@ -214,15 +213,20 @@ namespace JaldaLin
 
         public void InsertTarget(ITarget target)
         {
-            if (target.UniqueId == Guid.Empty) target.UniqueId = Guid.NewGuid();
-            Connection.Insert(target, typeof(Target));
-            RaiseTargetsUpdated(new List<ITarget> { target }, TargetUpdateType.Added);
+            AddTarget(target, false);
         }
 
-        public void AddTarget(ITarget target, bool keepPosition)
+        public void AddTarget(ITarget target, bool silent)
         {
-            if (!keepPosition) target.Position = GetNextTargetPosition();
-            InsertTarget(target);
+            if (target.UniqueId == Guid.Empty) target.UniqueId = Guid.NewGuid();
+            Connection.Insert(target, typeof(Target));
+            if (!silent) RaiseTargetsUpdated(new List<ITarget> { target }, TargetUpdateType.Added);
+        }
+
+        private void AddNewTarget(ITarget target)
+        {
+            target.Position = GetNextTargetPosition();
+            AddTarget(target, false);
         }
 
         public void AddSetTarget(ITarget target)
@@ -233,7 +237,7 @@ namespace JaldaLin
                 UpdateTarget(target);
                 return;
             }
-            AddTarget(target, false);
+            AddNewTarget(target);
         }
 
         public void AddProductTarget(ITarget target, int prodId, string name)
@@ -241,7 +245,7 @@ namespace JaldaLin
             target.Type = TargetTypes.Product;
             target.ProdId = prodId;
             target.Name = name;
-            AddTarget(target, false);
+            AddNewTarget(target);
         }
 
         public void AddAllLightsTarget(ITarget target)
@@ -249,13 +253,13 @@ namespace JaldaLin
             target.Type = TargetTypes.All;
             target.ProdId = 0;
             target.LightUuid = 0;
-            AddTarget(target, false);
+            AddNewTarget(target);
         }
 
         public void AddTappingTarget(ITarget target)
         {
             target.Type = TargetTypes.Tapping;
-            AddTarget(target, false);
+            AddNewTarget(target);
         }
 
         public void UpdateTarget(ITarget target)
@@ -390,7 +394,7 @@ namespace JaldaLin
             SavePrograms(programs, false);
         }
 
-        public void SavePrograms(IEnumerable<IProgram> programs, bool keepIds)
+        public void SavePrograms(IEnumerable<IProgram> programs, bool asNew)
         {
             Connection.RunInTransaction(() =>
             {
@@ -398,7 +402,7 @@ namespace JaldaLin
                 {
                     if (program.UniqueId == Guid.Empty) program.UniqueId = Guid.NewGuid();
                     program.LoadColorToColorData();
-                    Store(program, typeof(ProgramEntity), program.Id, keepIds);
+                    Store(program, typeof(ProgramEntity), program.Id, asNew);
                 }
             });
         }
@@ -523,13 +527,13 @@ namespace JaldaLin
             InsertOrUpdateProgramPages(pages, false);
         }
 
-        public void InsertOrUpdateProgramPages(IEnumerable<ITileGridPage> pages, bool keepIds)
+        public void InsertOrUpdateProgramPages(IEnumerable<ITileGridPage> pages, bool asNew)
         {
             Connection.RunInTransaction(() =>
             {
                 foreach (var page in pages)
                 {
-                    Store(page, typeof(ProgramPage), page.Id, keepIds);
+                    Store(page, typeof(ProgramPage), page.Id, asNew);
                 }
             });
         }
@@ -624,7 +628,7 @@ namespace JaldaLin
         {
             var list = lastPrograms.ToList();
             foreach (var program in list) program.LoadColorToColorData();
-            Connection.InsertAll(list, "OR REPLACE");
+            Connection.InsertAll(list);
         }
 
         public void DeleteAllLastPrograms()
