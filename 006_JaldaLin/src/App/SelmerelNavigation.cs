@@ -6,7 +6,7 @@ namespace JaldaLin
     /**
      * default animation parameters of asterabox app
      */
-    public static class SelmerelNavigation
+    public static partial class SelmerelNavigation
     {
         private static bool _animated;
 

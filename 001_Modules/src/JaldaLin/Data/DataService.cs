@@ -468,7 +468,7 @@ namespace JaldaLin
 
         public void UpdateTilePrograms(IProgram program)
         {
-            foreach (var sceneProgram in GetScenePrograms().Where(s => s.ProgramId == program.Id && s.IsTile))
+            foreach (var sceneProgram in GetScenePrograms().Where(s => s.UniqueId == program.UniqueId && s.IsTile))
             {
                 CloneProgramTo(program, sceneProgram);
                 UpdateSceneProgram(sceneProgram);
