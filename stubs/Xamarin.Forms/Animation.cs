@@ -33,7 +33,7 @@ namespace Xamarin.Forms
         public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * ((1.70158 + 1) * (x - 1) + 1.70158) + 1);
     }
 
-    public class Animation
+    public class Animation : System.Collections.IEnumerable
     {
         private readonly Action<double> _step;
         private readonly double _start, _end;
@@ -49,6 +49,8 @@ namespace Xamarin.Forms
         }
 
         public void Add(double beginAt, double finishAt, Animation animation) => _children.Add((beginAt, finishAt, animation));
+
+        public System.Collections.IEnumerator GetEnumerator() => _children.Select(c => c.animation).GetEnumerator();
 
         public Animation Insert(double beginAt, double finishAt, Animation animation) { Add(beginAt, finishAt, animation); return this; }
 

@@ -128,6 +128,13 @@ namespace Xamarin.Forms
         protected virtual void OnDetached() { }
     }
 
+    // The platform side of an effect: the native container and control it is attached to.
+    public abstract class PlatformEffect<TContainer, TControl> : Effect where TContainer : class where TControl : class
+    {
+        public TContainer Container { get; set; }
+        public TControl Control { get; set; }
+    }
+
     public class RoutingEffect : Effect
     {
         protected RoutingEffect(string effectId) : base(effectId) { }

@@ -21,6 +21,8 @@ namespace Xamarin.Forms
 
         public event EventHandler LayoutChanged;
 
+        public IReadOnlyList<Element> Children => LogicalChildren;
+
         internal override void ArrangeChildren()
         {
             if (Width < 0 || Height < 0)

@@ -282,6 +282,7 @@ namespace Xamarin.Forms
         public string Title { get; set; }
         public TableSection() { }
         public TableSection(string title) { Title = title; }
+        public void Add(IEnumerable<Cell> cells) => AddRange(cells);
     }
 
     public class TableRoot : List<TableSection>

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.Markup;
 
 namespace JaldaLin {
     public class EffectGroupSelectorView : ScrollView  {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.Markup;
 using System.Threading.Tasks;
 
 namespace JaldaLin

@@ -1,5 +1,6 @@
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.Markup;
 
 namespace JaldaLin
 {

@@ -4,6 +4,7 @@ using Selmerel.UI.Forms;
 using System;
 using System.Diagnostics;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.Markup;
 
 namespace JaldaLin
 {

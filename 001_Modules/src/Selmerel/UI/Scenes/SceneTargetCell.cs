@@ -1,4 +1,5 @@
 using System;
+using Xamarin.CommunityToolkit.Markup;
 
 namespace JaldaLin
 {

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.Markup;
 
 using Selmerel.Base.Logging;
 using Selmerel.UI.Forms.Components;
