@@ -66,7 +66,9 @@ namespace SkiaSharp.Views.Forms
     public static class Extensions
     {
         public static SKColor ToSKColor(this Color color) =>
-            new SKColor((byte)(color.R * 255), (byte)(color.G * 255), (byte)(color.B * 255), (byte)(color.A * 255));
+            new SKColor(Round(color.R), Round(color.G), Round(color.B), Round(color.A));
+
+        private static byte Round(double v) => (byte)Math.Round(v * 255);
 
         public static SKPoint ToSKPoint(this Point point) => new SKPoint((float)point.X, (float)point.Y);
 

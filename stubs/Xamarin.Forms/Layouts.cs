@@ -122,7 +122,7 @@ namespace Xamarin.Forms
     {
         private ElementCollection<T> _children;
 
-        public IList<T> Children => InternalChildren;
+        public new IList<T> Children => InternalChildren;
 
         internal ElementCollection<T> InternalChildren => _children ??= CreateChildren();
 

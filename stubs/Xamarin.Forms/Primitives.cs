@@ -87,7 +87,8 @@ namespace Xamarin.Forms
         public Color WithSaturation(double s) => FromHsla(Hue, s, Luminosity, A);
         public Color AddLuminosity(double delta) => FromHsla(Hue, Saturation, Luminosity + delta, A);
 
-        public string ToHex() => $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
+        public string ToHex() => $"#{Byte(A):X2}{Byte(R):X2}{Byte(G):X2}{Byte(B):X2}";
+        internal static byte Byte(double v) => (byte)Math.Round(v * 255);
 
         public bool Equals(Color o) => _set == o._set && R == o.R && G == o.G && B == o.B && A == o.A;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
