@@ -71,6 +71,7 @@ namespace Xamarin.Forms
         {
             if (child == null || _children.Contains(child))
                 return;
+            child.Parent?._children.Remove(child);
             _children.Add(child);
             child.Parent = this;
             OnChildAdded(child);

@@ -48,10 +48,11 @@ namespace Xamarin.Forms
 
     public static class Dialogs
     {
-        // Set by the screen; without it every dialog is answered with cancel.
+        // Set by the screen; without it every dialog is answered with cancel (the cancel button of an action sheet).
         public static Func<DialogRequest, Task<string>> Handler { get; set; }
 
-        internal static Task<string> Ask(DialogRequest request) => Handler == null ? Task.FromResult<string>(null) : Handler(request);
+        internal static Task<string> Ask(DialogRequest request) =>
+            Handler != null ? Handler(request) : Task.FromResult(request.Kind == DialogKind.ActionSheet ? request.Cancel : null);
     }
 
     public class MenuItem : Element
@@ -336,6 +337,17 @@ namespace Xamarin.Forms
         public void SendResume() => OnResume();
 
         public Task SavePropertiesAsync() => Task.CompletedTask;
+
+        // The phone's back key: the top modal page may handle it or is popped; otherwise the main page handles it.
+        public bool SendBackButtonPressed()
+        {
+            var top = Modals.LastOrDefault();
+            if (top == null)
+                return MainPage?.SendBackButtonPressed() ?? false;
+            if (!top.SendBackButtonPressed())
+                PopModal();
+            return true;
+        }
 
         internal void PushModal(Page page)
         {
