@@ -150,13 +150,16 @@ namespace Xamarin.Forms
 
     public class VisualElement : Element, IAnimatable
     {
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
+        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true,
+            propertyChanged: Relayout);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1.0,
             coerceValue: (b, v) => Math.Min(1, Math.Max(0, (double)v)));
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
-        public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1.0);
-        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1.0);
+        public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1.0,
+            propertyChanged: Relayout);
+        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1.0,
+            propertyChanged: Relayout);
         public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create(nameof(MinimumWidthRequest), typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0.0);
@@ -176,6 +179,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(double), typeof(VisualElement), -1.0);
 
         private bool _focused;
+
+        // A change of size request, visibility or margin lets the parent place its children again.
+        internal static void Relayout(BindableObject b, object o, object n) => ((b as Element)?.Parent as VisualElement)?.ArrangeChildren();
 
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
@@ -223,11 +229,36 @@ namespace Xamarin.Forms
                 OnSizeAllocated(bounds.Width, bounds.Height);
                 SizeChanged?.Invoke(this, EventArgs.Empty);
             }
-            else
-                ArrangeChildren();
         }
 
-        internal virtual void ArrangeChildren() { }
+        private bool _arranging, _again;
+
+        // Places the children again; a change made while placing them is followed by a few more rounds, not by recursion.
+        internal void ArrangeChildren()
+        {
+            if (_arranging)
+            {
+                _again = true;
+                return;
+            }
+            _arranging = true;
+            try
+            {
+                int rounds = 0;
+                do
+                {
+                    _again = false;
+                    ArrangeCore();
+                }
+                while (_again && ++rounds < 3);
+            }
+            finally
+            {
+                _arranging = false;
+            }
+        }
+
+        internal virtual void ArrangeCore() { }
 
         protected virtual void OnSizeAllocated(double width, double height) => ArrangeChildren();
 
@@ -270,7 +301,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty HorizontalOptionsProperty = BindableProperty.Create(nameof(HorizontalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
         public static readonly BindableProperty VerticalOptionsProperty = BindableProperty.Create(nameof(VerticalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
-        public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness));
+        public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness),
+            propertyChanged: Relayout);
 
         private ObservableCollection<IGestureRecognizer> _gestures;
 

@@ -123,7 +123,7 @@ namespace Xamarin.Forms
         // The screen's back key: the page may handle it; otherwise the navigation pops.
         public bool SendBackButtonPressed() => OnBackButtonPressed();
 
-        internal override void ArrangeChildren()
+        internal override void ArrangeCore()
         {
             if (Width < 0 || Height < 0)
                 return;
@@ -315,6 +315,8 @@ namespace Xamarin.Forms
                 if (value != null)
                 {
                     AddLogicalChild(value);
+                    if (old != null && old.Width > 0)
+                        value.Layout(old.Bounds);
                     if (Modals.Count == 0)
                         value.SendAppearing();
                 }
@@ -354,6 +356,8 @@ namespace Xamarin.Forms
             var below = Modals.LastOrDefault() ?? MainPage;
             Modals.Add(page);
             AddLogicalChild(page);
+            if (MainPage != null && MainPage.Width > 0)
+                page.Layout(MainPage.Bounds);
             below?.SendDisappearing();
             page.SendAppearing();
             ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
