@@ -85,7 +85,7 @@ namespace Xamarin.Forms
 
         private BindableObject _target;
         private BindableProperty _property;
-        private readonly List<INotifyPropertyChanged> _watched = new List<INotifyPropertyChanged>();
+        private readonly List<(INotifyPropertyChanged source, PropertyChangedEventHandler handler)> _watched = new List<(INotifyPropertyChanged, PropertyChangedEventHandler)>();
         private bool _writing;
 
         public Binding() { }
@@ -114,11 +114,21 @@ namespace Xamarin.Forms
 
         private void Unwatch()
         {
-            foreach (var n in _watched) n.PropertyChanged -= OnSourceChanged;
+            foreach (var w in _watched) w.source.PropertyChanged -= w.handler;
             _watched.Clear();
         }
 
-        private void OnSourceChanged(object sender, PropertyChangedEventArgs e) => Refresh();
+        // Watches one step of the path: only a change of that property (or of all) reads the value again.
+        private void Watch(INotifyPropertyChanged source, string name)
+        {
+            PropertyChangedEventHandler handler = (s, e) =>
+            {
+                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name)
+                    Refresh();
+            };
+            source.PropertyChanged += handler;
+            _watched.Add((source, handler));
+        }
 
         // Walks the path from the source, watching each step, and pushes the value to the target.
         internal void Refresh()
@@ -127,11 +137,13 @@ namespace Xamarin.Forms
                 return;
             Unwatch();
             object current = Source ?? _target.BindingContext;
+            if (current == null && FallbackValue == null)
+                return;
             bool found = current != null;
             foreach (var part in Parts)
             {
                 if (current == null) { found = false; break; }
-                if (current is INotifyPropertyChanged npc) { npc.PropertyChanged += OnSourceChanged; _watched.Add(npc); }
+                if (current is INotifyPropertyChanged npc) Watch(npc, part);
                 var prop = current.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.Instance);
                 if (prop == null) { found = false; break; }
                 current = prop.GetValue(current);
