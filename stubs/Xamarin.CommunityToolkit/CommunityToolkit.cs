@@ -111,12 +111,11 @@ namespace Xamarin.CommunityToolkit.UI.Views
     }
 }
 
+// The following namespaces are imported by the app but none of their members is used; one type each makes them exist.
 namespace Xamarin.CommunityToolkit.UI.Views.Options
 {
     public class ToastOptions
     {
-        public string Message { get; set; }
-        public TimeSpan Duration { get; set; } = TimeSpan.FromSeconds(3);
     }
 }
 
@@ -129,10 +128,8 @@ namespace Xamarin.CommunityToolkit.Extensions
 
 namespace Xamarin.CommunityToolkit.ObjectModel
 {
-    public class ObservableObject : System.ComponentModel.INotifyPropertyChanged
+    public abstract class ObservableObject
     {
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
     }
 }
 
