@@ -48,10 +48,11 @@ namespace Xamarin.Forms
 
     public static class Dialogs
     {
-        // Set by the screen; without it every dialog is answered with cancel.
+        // Set by the screen; without it every dialog is answered with cancel (the cancel button of an action sheet).
         public static Func<DialogRequest, Task<string>> Handler { get; set; }
 
-        internal static Task<string> Ask(DialogRequest request) => Handler == null ? Task.FromResult<string>(null) : Handler(request);
+        internal static Task<string> Ask(DialogRequest request) =>
+            Handler != null ? Handler(request) : Task.FromResult(request.Kind == DialogKind.ActionSheet ? request.Cancel : null);
     }
 
     public class MenuItem : Element
@@ -122,7 +123,7 @@ namespace Xamarin.Forms
         // The screen's back key: the page may handle it; otherwise the navigation pops.
         public bool SendBackButtonPressed() => OnBackButtonPressed();
 
-        internal override void ArrangeChildren()
+        internal override void ArrangeCore()
         {
             if (Width < 0 || Height < 0)
                 return;
@@ -314,6 +315,8 @@ namespace Xamarin.Forms
                 if (value != null)
                 {
                     AddLogicalChild(value);
+                    if (old != null && old.Width > 0)
+                        value.Layout(old.Bounds);
                     if (Modals.Count == 0)
                         value.SendAppearing();
                 }
@@ -337,11 +340,24 @@ namespace Xamarin.Forms
 
         public Task SavePropertiesAsync() => Task.CompletedTask;
 
+        // The phone's back key: the top modal page may handle it or is popped; otherwise the main page handles it.
+        public bool SendBackButtonPressed()
+        {
+            var top = Modals.LastOrDefault();
+            if (top == null)
+                return MainPage?.SendBackButtonPressed() ?? false;
+            if (!top.SendBackButtonPressed())
+                PopModal();
+            return true;
+        }
+
         internal void PushModal(Page page)
         {
             var below = Modals.LastOrDefault() ?? MainPage;
             Modals.Add(page);
             AddLogicalChild(page);
+            if (MainPage != null && MainPage.Width > 0)
+                page.Layout(MainPage.Bounds);
             below?.SendDisappearing();
             page.SendAppearing();
             ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
