@@ -37,6 +37,7 @@ namespace JaldaLin.Strings { }
 namespace JaldaLin.Util { }
 namespace JaldaLin.Utilities { }
 namespace JaldaLin.Video { }
+namespace K6 { }
 namespace MobileCore.Logs { }
 namespace Selbelor.Selmerel.Types { }
 namespace Selbelor.Selmerel.Types.Interfaces { }

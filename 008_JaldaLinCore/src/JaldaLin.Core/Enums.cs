@@ -464,5 +464,9 @@ namespace JaldaLin
         ONEBUTTON_AX = OneButtonAX,
         [XmlIgnore]
         AL6 = A16,
+        Old,
+        Peripheral,
+        LegacyConnection,
+        Immediate,
     }
 }

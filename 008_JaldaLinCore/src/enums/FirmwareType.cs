@@ -11,5 +11,12 @@ namespace JaldaLin
         FileCurrent,
         FileLast,
         FileCustom,
+        Current,
+        Last,
+        Custom,
+        Box,
+        ImportFile,
+        Older,
+        Latest,
     }
 }

@@ -17,5 +17,6 @@ namespace JaldaLin
         /// Compares the selected file and box's version
         /// </summary>
         Custom,
+        Default,
     }
 }

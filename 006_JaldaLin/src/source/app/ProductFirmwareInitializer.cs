@@ -9,10 +9,11 @@ namespace JaldaLin
     public class ProductFirmwareInitializer
     {
         private readonly VersionType _currentRegionVersionType;
+        private readonly IEnumerable<string> _resources;
 
-        public ProductFirmwareInitializer()
+        public ProductFirmwareInitializer(RadioFreqRegion rfRegion, IEnumerable<string> resources)
         {
-            var rfRegion = SelmerelPref.RfRegion;
+            _resources = resources;
 
             _currentRegionVersionType = FirmwareVersion.GetFirmwareTypeFromRegion(rfRegion);
         }
@@ -24,7 +25,7 @@ namespace JaldaLin
 
         public void InitProductResources(Product product)
         {
-            var resourcesPaths = ResourceHelper.GetAllResourcesByPattern(product.FirmwarePattern);
+            var resourcesPaths = _resources.Where(r => r.EndsWith(".FR2") && product.FirmwarePatternMatchPrefix(FirmwareSourceFactory.Parse(FirmwareType.Older, r).Prefix)).ToList();
 
             if (resourcesPaths.Any() == false)
                 return;
@@ -86,7 +87,7 @@ namespace JaldaLin
         {
             switch (firmware.Version.Type)
             {
-                case VersionType.Any:
+                case VersionType.Universal:
                 case VersionType x when x == _currentRegionVersionType:
                     break;
                 default:

@@ -13,15 +13,13 @@ namespace JaldaLin
         static ProductRepository()
         {
             _products = CreateProducts();
-
-            Init();
         }
 
-        public static void Init()
+        public static void Init(string customDir, string lastDir, string currentDir, RadioFreqRegion region, IEnumerable<string> resources)
         {
             try
             {
-                InitInternal();
+                InitInternal(customDir, lastDir, currentDir, region, resources);
             }
             catch (Exception ex)
             {
@@ -30,9 +28,9 @@ namespace JaldaLin
             }
         }
 
-        private static void InitInternal()
+        private static void InitInternal(string customDir, string lastDir, string currentDir, RadioFreqRegion region, IEnumerable<string> resources)
         {
-            var initializer = new ProductFirmwareInitializer();
+            var initializer = new ProductFirmwareInitializer(region, resources);
 
             foreach (var product in _products)
             {
@@ -42,13 +40,27 @@ namespace JaldaLin
 
             try
             {
-                initializer.InitFiles(SelmerelFileTools.FirmwaresCustomDirectory, FirmwareType.Custom);
-                initializer.InitFiles(SelmerelFileTools.FirmwaresLastDirectory, FirmwareType.Last);
-                initializer.InitFiles(SelmerelFileTools.FirmwaresCurrentDirectory, FirmwareType.Current);
+                initializer.InitFiles(customDir, FirmwareType.Custom);
+                initializer.InitFiles(lastDir, FirmwareType.Last);
+                initializer.InitFiles(currentDir, FirmwareType.Current);
             }
             catch (Exception)
             {
                 Debugger.Break();
+            }
+        }
+
+        public static void AddDummyCustom()
+        {
+            foreach (var product in _products)
+            {
+                var latest = product.Firmwares.GetFirmware(product.Firmwares.GetLatest());
+                if (latest != null && product.Firmwares.GetCustom() == null)
+                {
+                    var type = latest.Type.IsResource() ? FirmwareType.ResourceCustom : FirmwareType.Custom;
+                    var source = new FirmwareSource() { Type = type, Version = latest.Version, Prefix = product.FirmwarePattern, Key = product.Key };
+                    product.Firmwares.Add(new ProductFirmware(product, source) { Value = latest.Value });
+                }
             }
         }
 
@@ -106,7 +118,7 @@ namespace JaldaLin
 
         public static IEnumerable<Product> GetLightsProductsForTalkbackUpdate()
         {
-            var minLightCount = App.Current.Features.Dev.DeveloperMode ? 0 : 1;
+            var minLightCount = SystemInfo.Current.DeveloperMode ? 0 : 1;
 
             return _products
                 .Where(p => p.Firmwares.Count > 0)
