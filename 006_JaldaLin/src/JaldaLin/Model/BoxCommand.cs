@@ -20,6 +20,7 @@ namespace JaldaLin
         public bool IsHighSpeedCommand { get; set; }
         public bool IsLightsObserverCommand { get; set; }
         public bool IsBackgroundCommand { get; set; }
+        public bool SendToFront { get; set; }
 
         public BoxCommand(BoxCommand command)
         {

@@ -65,10 +65,10 @@ namespace JaldaLin
 		[FieldOffset(0)]
 		public ulong uint64;
 
-		[FieldOffset(0)]
+		[FieldOffset(8)]
 		public byte[] item;
 
-		[FieldOffset(0)]
+		[FieldOffset(16)]
 		public List<byte> items;
 	};
 }

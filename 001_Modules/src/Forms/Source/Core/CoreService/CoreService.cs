@@ -428,7 +428,7 @@ namespace JaldaLin
             LayersBroadcaster.Current.Start();
             }
 
-        private void StopBackgroundWorkers()
+        public void StopBackgroundWorkers()
             {
             Logger.Info(TAG, "");
             _informer?.Stop();
@@ -458,9 +458,10 @@ namespace JaldaLin
         /// <param name="command">Command to send</param>
         /// <param name="additionalLifespan">extends the lifespan temporary (ms)</param>
         /// <param name="allowRetransmit"></param>
-        public void SendCommand(BoxCommand command, bool allowRetransmit = true, int additionalLifespan = 0)
+        public void SendCommand(BoxCommand command, bool allowRetransmit = true, int additionalLifespan = 0, bool isGeneralCommand = false)
             {
             Logger.Info(TAG, $"command:{command}");
+            command.IsNoTargetCommand |= isGeneralCommand;
 
             if (command.Size == 0) // empty command
                 return;
@@ -701,7 +702,7 @@ namespace JaldaLin
                 }
             }
 
-        public void SendDiscoveryCommand(int value)
+        public void SendDiscoveryCommand(int value = 1)
             {
             Logger.Info(TAG, $"value:{value}");
 

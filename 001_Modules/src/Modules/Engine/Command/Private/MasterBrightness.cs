@@ -17,7 +17,7 @@ namespace JaldaLin
 			CoreService.Current.SendCommand(command);
 		}
 
-		public static void SetMaster(IEnumerable<ITarget> targets)
+		public static void SetMaster(IEnumerable<ITarget> targets, bool shortTimed = false)
 		{
 			if (DataService.Instance.IsOnlySetTargetsSelected())
 			{
@@ -29,6 +29,7 @@ namespace JaldaLin
 						var command = new BoxCommand();
 						command.AddParam(10000, "-1");
 						command.AddTarget(target);
+						command.ShortTimed = shortTimed;
 						commands.Add(command);
 					}
 
@@ -40,6 +41,7 @@ namespace JaldaLin
 					t.IsSetBrightnessCommand = true;
 					t.SetTargetList(targets);
 					t.AddParam(10004);
+					t.ShortTimed = shortTimed;
 					CoreService.Current.SendCommand(t);
 				}
 			}
@@ -48,6 +50,7 @@ namespace JaldaLin
 				var command = new BoxCommand();
 				command.AddParam(10000, "-1");
 				command.SetTargetList(targets);
+				command.ShortTimed = shortTimed;
 				CoreService.Current.SendCommand(command);
 			}
 		}
@@ -98,6 +101,12 @@ namespace JaldaLin
 		{
 			var targets = MasterBrightnessPref.SetMaster(brightness, flashing);
 			MasterBrightnessCommander.SetMaster(targets);
+		}
+
+		public static void SetMaster(float brightness, bool shortTimed, bool flashing)
+		{
+			var targets = MasterBrightnessPref.SetMaster(brightness, flashing);
+			MasterBrightnessCommander.SetMaster(targets, shortTimed);
 		}
 
 		static void SetSubMaster(ITarget target, double brightness, bool flashing = false)

@@ -1,0 +1,13 @@
+namespace JaldaLin
+{
+    public enum LightsObserverMode
+    {
+        No,
+        Idle,
+        UI,
+        YesNo,
+        YesManyLights,
+        BatchUpdateInProgress,
+        RebootInProgress
+    }
+}

@@ -1,0 +1,44 @@
+using System.Text;
+
+namespace JaldaLin
+{
+    /// <summary>
+    /// Text or binary telegrams to the bridge: with bin mode on, a request line goes out as BinSendStringConverter's
+    /// compressed parameters; otherwise as its ASCII text. Replies are XML text either way.
+    /// </summary>
+    public static class BinModeHelper
+    {
+        private const string TAG = "BinModeHelper";
+
+        private static bool _enabled;
+
+        public static BinModeStates State { get; private set; } = BinModeStates.Unknown;
+
+        public static bool Enabled
+        {
+            get => _enabled;
+            set
+            {
+                Logger.Info(TAG, $"enabled:{value}");
+                _enabled = value;
+                State = value ? BinModeStates.Activated : BinModeStates.Deactivated;
+            }
+        }
+
+        public static void Reset()
+        {
+            _enabled = false;
+            State = BinModeStates.Unknown;
+        }
+
+        public static byte[] EncodeTelegram(string request)
+        {
+            return _enabled ? BinSendStringConverter.Convert(request) : Encoding.ASCII.GetBytes(request);
+        }
+
+        public static string DecodeTelegram(byte[] data)
+        {
+            return data == null ? null : Encoding.ASCII.GetString(data);
+        }
+    }
+}
