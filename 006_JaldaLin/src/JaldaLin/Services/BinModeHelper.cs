@@ -8,8 +8,6 @@ namespace JaldaLin
     /// </summary>
     public static class BinModeHelper
     {
-        private const string TAG = "BinModeHelper";
-
         private static bool _enabled;
 
         public static BinModeStates State { get; private set; } = BinModeStates.Unknown;
@@ -19,7 +17,6 @@ namespace JaldaLin
             get => _enabled;
             set
             {
-                Logger.Info(TAG, $"enabled:{value}");
                 _enabled = value;
                 State = value ? BinModeStates.Activated : BinModeStates.Deactivated;
             }
