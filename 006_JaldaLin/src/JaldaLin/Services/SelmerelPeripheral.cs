@@ -96,6 +96,7 @@ namespace JaldaLin
         public BleCore.ICharacteristic StatusCharacteristic { get; private set; }
 
         public uint Esp32Uuid { get; private set; }
+        public bool NotInBlueMode { get; private set; }
         public void OnDataReceived(string response)
         {
             Buffer.OnDataReceived(response);
@@ -173,7 +174,7 @@ namespace JaldaLin
                 return false;
             }
 
-            bool esp32 = AppControllerService.IsEsp32();
+            bool esp32 = StatusCharacteristic != null;
             Logger.Info(TAG, $"esp32:{esp32}");
 
             if (!esp32)
@@ -216,8 +217,7 @@ namespace JaldaLin
 
             if (!blueMode)
             {
-                AppControllerService.Disconnect(true);
-                await AppControllerService.PeripheralIsNotInBlueModeHandler();
+                NotInBlueMode = true;
                 return false;
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading.Tasks;
 using Selmerel.Core;
 using JaldaLin.BleCore;
@@ -9,7 +10,7 @@ using JaldaLin.Devices;
 
 namespace JaldaLin
 {
-    public class BleController : Controller
+    public class BleController : ControllerBluetooth
     {
         private const string TAG = "Connection/BleController";
         private const string BTTAG = "BtEcho/BleController";
@@ -22,10 +23,14 @@ namespace JaldaLin
         private readonly BlockingCollection<string> _responseQueue;
 
         private BleConnection _connection;
+        private readonly BleContext _context;
+        private readonly object _sendLocker = new object();
+        private int _mtu = 23;
 
-        public BleController()
+        public BleController(BleContext context)
         {
             Logger.Info(TAG);
+            _context = context;
             var centralFactory = DependencyService.Get<ICentralFactory>();
             _central = centralFactory.GetCentral(DESCRIPTOR_UUID, SERVICE_DATA_UUID);
             _central.PeripheralDiscovered += CentralPeripheralDiscoveredHandler;
@@ -91,12 +96,10 @@ namespace JaldaLin
                 return;
             }
 
-            var isEsp32 = AppControllerService.IsEsp32();
-
-            var serviceUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a65" : "49535343-fe7d-4ae5-8fa9-9fafd205e455";
-            var receiveCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a66" : "49535343-8841-43f4-a8d4-ecbe34729bb3";
-            var sendCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a67" : "49535343-1e4d-4bd9-ba61-23c647249616";
-            var airUpdateCharacteristicUuid = isEsp32 ? "0a6c6c72-9ca6-ffaf-3440-b2dae8c86a68" : string.Empty;
+            var serviceUuid = _context.ServiceId;
+            var receiveCharacteristicUuid = _context.SendCharacteristicId;
+            var sendCharacteristicUuid = _context.ReceiveCharacteristicId;
+            var airUpdateCharacteristicUuid = _context.StatusCharacteristicId ?? string.Empty;
 
             _connection = new BleConnection(serviceUuid, receiveCharacteristicUuid, sendCharacteristicUuid, airUpdateCharacteristicUuid, peripheral);
 
@@ -126,7 +129,7 @@ namespace JaldaLin
             try
             {
                 nix.X();
-                var currentPeripheral = AppControllerService.CurrentPeripheral;
+                var currentPeripheral = Address;
                 nix.X();
                 if (currentPeripheral == null)
                 {
@@ -134,7 +137,7 @@ namespace JaldaLin
                     return null;
                 }
                 nix.X();
-                var id = currentPeripheral.Identifier;
+                var id = currentPeripheral;
                 nix.X();
                 var peripheral = _central.CreatePeripheral(id);
                 nix.X();
@@ -150,8 +153,8 @@ namespace JaldaLin
 
         private void OnConnectionFailedHandler()
         {
-            Logger.Info(TAG, $"IsConnecting:{AppControllerService.IsConnecting}");
-            if (AppControllerService.IsConnecting)
+            Logger.Info(TAG, $"IsConnecting:{IsConnecting}");
+            if (IsConnecting)
             {
                 Disconnect();
                 SetState(ConnectionState.Disconnected);
@@ -163,8 +166,8 @@ namespace JaldaLin
             Logger.Info(TAG);
 
             var connectionArgs = e as ConnectionChangedEventArgs;
-            if (connectionArgs.Status != BleResult.SUCCESS
-                || !AppControllerService.IsConnecting)
+            if (connectionArgs.Status != PeripheralOperationStates.Success
+                || !IsConnecting)
             {
                 OnConnectionFailedHandler();
                 return;
@@ -186,12 +189,14 @@ namespace JaldaLin
         {
             Logger.Info(TAG);
 
-            if (e.Status != BleResult.SUCCESS
-                || !AppControllerService.IsConnecting)
+            if (e.Status != PeripheralOperationStates.Success
+                || !IsConnecting)
             {
                 OnConnectionFailedHandler();
                 return;
             }
+
+            _mtu = e.Mtu;
 
             try
             {
@@ -211,8 +216,8 @@ namespace JaldaLin
         {
             Logger.Info(TAG);
 
-            if (e.Status != BleResult.SUCCESS
-                || !AppControllerService.IsConnecting)
+            if (e.Status != PeripheralOperationStates.Success
+                || !IsConnecting)
             {
                 OnConnectionFailedHandler();
                 return;
@@ -222,6 +227,7 @@ namespace JaldaLin
             {
                 if (!await _connection.Init())
                 {
+                    if (_connection.NotInBlueMode) AddError(ControllerErrorType.ModeChanged, "not in blue mode");
                     OnConnectionFailedHandler();
                     return;
                 }
@@ -236,9 +242,9 @@ namespace JaldaLin
                 _connection.Peripheral.NotificationReceived -= NotificationReceivedHandler;
                 _connection.Peripheral.NotificationReceived += NotificationReceivedHandler;
 
-                SetState(ConnectionState.Connected);
+                Esp32Uuid = _connection.Esp32Uuid;
 
-                AppControllerService.SetEsp32Uuid(_connection.Esp32Uuid);
+                SetState(ConnectionState.Connected);
             }
             catch (Exception e1)
             {
@@ -362,6 +368,29 @@ namespace JaldaLin
             if (result != BleResult.SUCCESS)
             {
                 Debugger.Break();
+            }
+        }
+
+        // One GATT write carries at most MTU-3 bytes: a longer telegram goes in pieces, in order.
+        public override void Send(byte[] data)
+        {
+            var connection = _connection;
+            if (connection == null || !connection.Peripheral.IsConnected)
+            {
+                Logger.Warn(BTTAG, "disconnected");
+                return;
+            }
+            lock (_sendLocker)
+            {
+                for (var offset = 0; offset < data.Length; offset += _mtu - 3)
+                {
+                    var result = connection.SendCharacteristic.WriteData(data.Skip(offset).Take(_mtu - 3).ToArray());
+                    if (result != BleResult.SUCCESS)
+                    {
+                        Logger.Warn(BTTAG, $"result:{result}");
+                        return;
+                    }
+                }
             }
         }
 

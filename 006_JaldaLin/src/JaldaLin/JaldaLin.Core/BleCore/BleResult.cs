@@ -9,5 +9,9 @@ namespace JaldaLin.BleCore
         NotAbleToConnect,// when a plugin cannot connect to the peripheral
         NotSupported, // for instance when in iOS where Bonding requests not supported
         Failure,//= when generic implementation Error occurred
+        SUCCESS = Success,
+        DEVICE_NOT_CONNECTED = NotConnected,
+        OPERATION_FAILED = Failure,
+        NOT_SUPPORTED = NotSupported,
     }
 }

@@ -14,6 +14,7 @@ namespace JaldaLin.BleCore
         InsufficientEncryption      = 0x000F,
 
         Failure = 0x0101,
+        OperationFailed = Failure,
         Timeout = 0x10000000
     }
 }

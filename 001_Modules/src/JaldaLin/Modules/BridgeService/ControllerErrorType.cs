@@ -1,0 +1,12 @@
+namespace JaldaLin
+{
+    public enum ControllerErrorType
+    {
+        ConnectFailed,
+        ModeChanged,
+        HardwareFailed,
+        NoSound,
+        AdapterOff,
+        WifiError,
+    }
+}

@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    public enum ControllerType
+    {
+        Physical,
+        Bridge,
+        Ownership,
+        Classic = Physical,
+        LE = Bridge,
+    }
+}

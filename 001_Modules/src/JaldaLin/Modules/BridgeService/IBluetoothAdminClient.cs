@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+    public interface IBluetoothAdminClient
+    {
+        void OnControllerAdapterStateChanged(bool on);
+    }
+}
