@@ -39,7 +39,7 @@ namespace JaldaLin
 
         private async Task Poll(CancellationToken token)
         {
-            var address = IPAddress.Parse(Xamarin.Essentials.Preferences.Get(AddressSetting, "127.0.0.1"));
+            var address = IPAddress.Parse(Xamarin.Essentials.Preferences.Get(AddressSetting, "127.0.0.1", null));
             Logger.Info(TAG, $"address:{address}");
             var poll = Encoding.ASCII.GetBytes("Art-Net\0").Concat(new byte[] { 0x00, 0x20, 0x00, 0x0E, 0x00, 0x00 }).ToArray();
             using (var udp = new UdpClient(0))
