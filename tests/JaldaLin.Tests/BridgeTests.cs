@@ -15,6 +15,11 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class BridgeTests
     {
+        public BridgeTests()
+        {
+            Logger.ActiveCategories ??= new List<string>();
+        }
+
         private class Client : IControllerClient
         {
             public readonly BlockingCollection<string> Responses = new BlockingCollection<string>();
