@@ -89,5 +89,20 @@ namespace JaldaLin.Tests
             Assert.False(result.Success);
             Assert.Contains(controller.GetErrors(), e => e.Type == ControllerErrorType.ModeChanged);
         }
-    }
+            [Fact]
+        public async Task SimController_AnswersHandshakeAndKeepsParameters()
+        {
+            var controller = new SimController();
+            var client = new Client();
+            controller.Init(client);
+            Assert.True((await controller.Connect(BridgeScannerSimulation.SimulationId, CancellationToken.None)).Success);
+
+            controller.Send(Encoding.UTF8.GetBytes("s2015=2147470331&s1002&s63=1234\ns63\n"));
+
+            Assert.True(client.Responses.TryTake(out var reply, 2000));
+            Assert.Contains("<s1002>" + SimController.VERSION + "</s1002>", reply);
+            Assert.True(client.Responses.TryTake(out reply, 2000));
+            Assert.Contains("<s63>1234</s63>", reply);
+        }
+}
 }

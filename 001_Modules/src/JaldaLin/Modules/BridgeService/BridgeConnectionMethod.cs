@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    public enum BridgeConnectionMethod
+    {
+        None,
+        Unknown,
+        Ble,
+        Wifi,
+        COM_PORT,
+    }
+}
