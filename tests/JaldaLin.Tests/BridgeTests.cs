@@ -104,5 +104,5 @@ namespace JaldaLin.Tests
             Assert.True(client.Responses.TryTake(out reply, 2000));
             Assert.Contains("<s63>1234</s63>", reply);
         }
-}
+    }
 }
