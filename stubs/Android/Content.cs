@@ -71,7 +71,7 @@ namespace Android.Content
         }
     }
 
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionView = "android.intent.action.VIEW";
@@ -221,7 +221,7 @@ namespace Android.App
         public static Android.Content.Context Context { get; } = new Application();
     }
 
-    public class Activity : Android.Content.Context
+    public partial class Activity : Android.Content.Context
     {
         public Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; } = Android.Content.PM.ScreenOrientation.Unspecified;
 

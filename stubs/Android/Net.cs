@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public partial class Uri : Java.Lang.Object
     {
         private readonly string _value;
 

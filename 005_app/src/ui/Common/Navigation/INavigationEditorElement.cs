@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    /// <summary>
+    /// A view told by SelmerelNavigationMessageBroker that the program in the editor changed.
+    /// </summary>
+    public interface INavigationEditorElement
+    {
+        void OnProgramForEditorChanged();
+    }
+}

@@ -1,0 +1,8 @@
+namespace JaldaLin
+{
+    public enum SelmerelAlertStyle
+    {
+        Alert,
+        ActionSheet
+    }
+}

@@ -1,0 +1,466 @@
+// Stand-in for the phone's screen and finger, as text. It prints the page on top (Application.Current.MainPage, its
+// navigation and modal stacks, an open alert/action sheet/prompt, an open popup of the page) as an indented list of
+// what a person sees, each control numbered, and reads commands from standard input (or a file):
+// tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit.
+// It is the phone's main thread: what the app hands to Device.BeginInvokeOnMainThread runs here, between commands.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Screen
+{
+    public sealed class PhoneScreen
+    {
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> _queue;
+            public MainThreadContext(BlockingCollection<Action> queue) { _queue = queue; }
+            public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
+            public override void Send(SendOrPostCallback d, object state) => d(state);
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        private sealed class Dialog
+        {
+            public DialogRequest Request;
+            public TaskCompletionSource<string> Answer;
+        }
+
+        // One numbered thing on the screen and what the finger does to it.
+        private sealed class Control
+        {
+            public string Text;
+            public Element Element;
+            public object Item;
+        }
+
+        private readonly TextReader _input;
+        private readonly TextWriter _output;
+        private readonly BlockingCollection<Action> _callbacks = new BlockingCollection<Action>();
+        private readonly List<Dialog> _dialogs = new List<Dialog>();
+        private List<Control> _controls = new List<Control>();
+
+        public PhoneScreen(TextReader input, TextWriter output)
+        {
+            _input = input;
+            _output = output;
+        }
+
+        // Runs the phone until `quit` or the end of the input: first `start` on the main thread, then the commands.
+        public void Run(Action start)
+        {
+            var context = new MainThreadContext(_callbacks);
+            SynchronizationContext.SetSynchronizationContext(context);
+            Device.MainThread = context;
+            Dialogs.Handler = Ask;
+            var reader = new Thread(ReadCommands) { IsBackground = true, Name = "stdin" };
+            reader.Start();
+            Execute(start);
+            Pump(TimeSpan.FromMilliseconds(200));
+            _output.Write(Render());
+            var queues = new[] { _callbacks, _commandActions };
+            while (true)
+            {
+                BlockingCollection<Action>.TakeFromAny(queues, out Action next);
+                if (next == _quit)
+                    return;
+                Execute(next);
+            }
+        }
+
+        private readonly BlockingCollection<Action> _commandActions = new BlockingCollection<Action>();
+        private readonly Action _quit = () => { };
+
+        private void ReadCommands()
+        {
+            string line;
+            while ((line = _input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                if (line == "quit")
+                    break;
+                var command = line;
+                var done = new ManualResetEventSlim();
+                _commandActions.Add(() => { try { Command(command); } finally { done.Set(); } });
+                done.Wait();
+            }
+            _commandActions.Add(_quit);
+        }
+
+        private void Execute(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                _output.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+            }
+        }
+
+        // Runs what the app posted to the main thread for a while.
+        private void Pump(TimeSpan time)
+        {
+            var until = DateTime.UtcNow + time;
+            while (true)
+            {
+                var left = until - DateTime.UtcNow;
+                if (left <= TimeSpan.Zero)
+                    return;
+                if (_callbacks.TryTake(out var callback, left))
+                    Execute(callback);
+            }
+        }
+
+        private Task<string> Ask(DialogRequest request)
+        {
+            var dialog = new Dialog { Request = request, Answer = new TaskCompletionSource<string>() };
+            lock (_dialogs)
+                _dialogs.Add(dialog);
+            return dialog.Answer.Task;
+        }
+
+        private Dialog TopDialog
+        {
+            get { lock (_dialogs) return _dialogs.LastOrDefault(); }
+        }
+
+        private void Command(string line)
+        {
+            _output.WriteLine("> " + line);
+            var parts = line.Split(new[] { ' ' }, 2);
+            string verb = parts[0].ToLowerInvariant();
+            string rest = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (verb)
+            {
+                case "tap": Tap(rest); break;
+                case "type": WithArgument(rest, (c, text) => TypeInto(c, text)); break;
+                case "toggle": Toggle(Find(rest)); break;
+                case "slide": WithArgument(rest, (c, v) => Slide(c, v)); break;
+                case "pick": WithArgument(rest, (c, item) => Pick(c, item)); break;
+                case "answer": AnswerDialog(rest); break;
+                case "back": Back(); break;
+                case "wait": Pump(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); break;
+                case "show": break;
+                default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit");
+            }
+            Pump(TimeSpan.FromMilliseconds(100));
+            _output.Write(Render());
+        }
+
+        private void WithArgument(string rest, Action<Control, string> act)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2);
+            act(Find(parts[0]), parts.Length > 1 ? parts[1] : "");
+        }
+
+        private Control Find(string what)
+        {
+            if (int.TryParse(what, out int n))
+            {
+                if (n < 1 || n > _controls.Count)
+                    throw new ArgumentException("no control " + n);
+                return _controls[n - 1];
+            }
+            return _controls.FirstOrDefault(c => string.Equals(c.Text, what, StringComparison.OrdinalIgnoreCase))
+                ?? _controls.FirstOrDefault(c => c.Text != null && c.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new ArgumentException("nothing named '" + what + "' on the screen");
+        }
+
+        private void Tap(string what)
+        {
+            var dialog = TopDialog;
+            if (dialog != null)
+            {
+                AnswerDialog(what);
+                return;
+            }
+            var c = Find(what);
+            switch (c.Element)
+            {
+                case Button b: b.SendClicked(); return;
+                case ImageButton ib: ib.SendClicked(); return;
+                case Switch s: s.IsToggled = !s.IsToggled; return;
+                case InputView input: input.Focus(); return;
+                case Cell cell: cell.SendTapped(); return;
+                case MenuItem item: item.Activate(); return;
+                case ListView list: list.SendItemTapped(c.Item); return;
+                case SelectableItemsView items: items.SelectedItem = c.Item; return;
+                case View v:
+                    var taps = v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                    if (taps.Count == 0)
+                        throw new ArgumentException("control " + what + " cannot be tapped");
+                    foreach (var tap in taps)
+                        tap.SendTapped(v);
+                    return;
+            }
+        }
+
+        private static void TypeInto(Control c, string text)
+        {
+            var input = c.Element as InputView ?? throw new ArgumentException("not an entry");
+            input.Focus();
+            input.Text = text;
+            input.SendCompleted();
+            input.Unfocus();
+        }
+
+        private static void Toggle(Control c)
+        {
+            var s = c.Element as Switch ?? throw new ArgumentException("not a switch");
+            s.IsToggled = !s.IsToggled;
+        }
+
+        private static void Slide(Control c, string value)
+        {
+            var s = c.Element as Slider ?? throw new ArgumentException("not a slider");
+            s.Value = double.Parse(value, CultureInfo.InvariantCulture);
+        }
+
+        // A list: the row with that text is tapped; a picker-like view (ItemsSource and SelectedItem): the item is selected.
+        private void Pick(Control c, string item)
+        {
+            var source = ItemsOf(c.Element);
+            var chosen = source?.Cast<object>().FirstOrDefault(i => string.Equals(TextOf(i), item, StringComparison.OrdinalIgnoreCase))
+                ?? throw new ArgumentException("no item '" + item + "'");
+            switch (c.Element)
+            {
+                case ListView list: list.SendItemTapped(chosen); return;
+                default:
+                    var selected = c.Element.GetType().GetProperty("SelectedItem");
+                    if (selected == null)
+                        throw new ArgumentException("cannot pick in this control");
+                    selected.SetValue(c.Element, chosen);
+                    return;
+            }
+        }
+
+        private void AnswerDialog(string text)
+        {
+            var dialog = TopDialog ?? throw new ArgumentException("no alert is open");
+            var r = dialog.Request;
+            string answer;
+            if (r.Kind == DialogKind.Prompt)
+                answer = string.Equals(text, r.Cancel, StringComparison.OrdinalIgnoreCase) ? null : text;
+            else
+            {
+                var choices = new[] { r.Accept, r.Cancel, r.Destruction }.Concat(r.Buttons ?? new string[0]).Where(b => b != null);
+                answer = choices.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase))
+                    ?? throw new ArgumentException("the alert has no button '" + text + "'");
+                if (answer == r.Cancel && r.Kind == DialogKind.ActionSheet)
+                    answer = r.Cancel;
+            }
+            lock (_dialogs)
+                _dialogs.Remove(dialog);
+            dialog.Answer.SetResult(answer);
+        }
+
+        private void Back()
+        {
+            var dialog = TopDialog;
+            if (dialog != null)
+            {
+                lock (_dialogs)
+                    _dialogs.Remove(dialog);
+                dialog.Answer.SetResult(dialog.Request.Kind == DialogKind.ActionSheet ? dialog.Request.Cancel : null);
+                return;
+            }
+            var app = Application.Current;
+            var modal = app?.ModalStack.LastOrDefault();
+            if (modal != null)
+            {
+                if (!modal.SendBackButtonPressed())
+                    modal.Navigation.PopModalAsync();
+                return;
+            }
+            if (app?.MainPage?.SendBackButtonPressed() != true)
+                _output.WriteLine("(nothing to go back to: the app goes to the background)");
+        }
+
+        // ---- what the screen shows ----
+
+        public string Render()
+        {
+            _controls = new List<Control>();
+            var sb = new System.Text.StringBuilder();
+            var app = Application.Current;
+            Page page = app?.ModalStack.LastOrDefault() ?? app?.MainPage;
+            while (page is NavigationPage nav && nav.CurrentPage != null)
+                page = nav.CurrentPage;
+            sb.AppendLine("==== screen ====");
+            if (page == null)
+                sb.AppendLine("(no page)");
+            else
+            {
+                sb.AppendLine("page: " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\""));
+                foreach (var item in page.ToolbarItems)
+                    Add(sb, 1, "toolbar \"" + item.Text + "\"", item);
+                var popups = page.Descendants().OfType<VisualElement>().Where(e => IsPopup(e) && Visible(e)).ToList();
+                if (popups.Count > 0)
+                {
+                    sb.AppendLine("  (under a popup)");
+                    sb.AppendLine("popup: " + popups.Last().GetType().Name);
+                    WalkChildren(sb, popups.Last(), 1, skipLabels: false);
+                }
+                else
+                    Walk(sb, page, 1);
+            }
+            var dialog = TopDialog;
+            if (dialog != null)
+            {
+                var r = dialog.Request;
+                sb.AppendLine(r.Kind.ToString().ToLowerInvariant() + ": " + r.Title);
+                if (!string.IsNullOrEmpty(r.Message))
+                    sb.AppendLine("  " + r.Message.Replace("\n", "\n  "));
+                var buttons = new[] { r.Accept, r.Destruction }.Concat(r.Buttons ?? new string[0]).Concat(new[] { r.Cancel }).Where(b => b != null);
+                sb.AppendLine("  answer: " + string.Join(" | ", buttons.Select(b => "\"" + b + "\"")) + (r.Kind == DialogKind.Prompt ? " or the text" : ""));
+            }
+            sb.AppendLine("================");
+            return sb.ToString();
+        }
+
+        private static bool IsPopup(Element e)
+        {
+            for (var t = e.GetType(); t != null; t = t.BaseType)
+                if (t.Name.EndsWith("PopupContainer", StringComparison.Ordinal))
+                    return true;
+            return false;
+        }
+
+        private static bool Visible(Element e)
+        {
+            for (; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+
+        private void Add(System.Text.StringBuilder sb, int depth, string line, Element element, object item = null, string text = null)
+        {
+            _controls.Add(new Control { Element = element, Item = item, Text = text ?? line });
+            sb.Append(' ', depth * 2).Append('[').Append(_controls.Count).Append("] ").AppendLine(line);
+        }
+
+        private void Walk(System.Text.StringBuilder sb, Element e, int depth)
+        {
+            if (e is VisualElement ve && !ve.IsVisible)
+                return;
+            string indent = new string(' ', depth * 2);
+            switch (e)
+            {
+                case Label l:
+                    var text = l.Text ?? l.FormattedText?.ToString();
+                    if (!string.IsNullOrWhiteSpace(text))
+                        sb.Append(indent).AppendLine(text.Replace("\n", " "));
+                    return;
+                case Button b:
+                    Add(sb, depth, "button \"" + b.Text + "\"" + Disabled(b), b, null, b.Text);
+                    return;
+                case ImageButton ib:
+                    Add(sb, depth, "image button " + ib.Source + Disabled(ib), ib, null, ib.Source?.ToString());
+                    return;
+                case Entry en:
+                    Add(sb, depth, "entry \"" + en.Text + "\"" + (string.IsNullOrEmpty(en.Placeholder) ? "" : " (" + en.Placeholder + ")") + Disabled(en), en, null, en.Placeholder);
+                    return;
+                case Editor ed:
+                    Add(sb, depth, "editor \"" + ed.Text + "\"" + Disabled(ed), ed, null, ed.Placeholder);
+                    return;
+                case Switch s:
+                    Add(sb, depth, "switch " + (s.IsToggled ? "on" : "off") + Disabled(s), s);
+                    return;
+                case Slider sl:
+                    Add(sb, depth, "slider " + Num(sl.Value) + " (" + Num(sl.Minimum) + ".." + Num(sl.Maximum) + ")" + Disabled(sl), sl);
+                    return;
+                case ProgressBar pb:
+                    sb.Append(indent).AppendLine("progress " + Math.Round(pb.Progress * 100) + "%");
+                    return;
+                case ActivityIndicator ai:
+                    if (ai.IsRunning)
+                        sb.Append(indent).AppendLine("(busy)");
+                    return;
+                case TextCell tc:
+                    Add(sb, depth, "row \"" + tc.Text + "\"" + (string.IsNullOrEmpty(tc.Detail) ? "" : " " + tc.Detail), tc, null, tc.Text);
+                    return;
+                case ListView list:
+                    sb.Append(indent).AppendLine("list:");
+                    var cells = list.TemplatedItems;
+                    var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    for (int i = 0; i < items.Count && i < cells.Count; i++)
+                        AddRow(sb, depth + 1, list, items[i], cells[i]);
+                    return;
+                case ItemsView iv:
+                    sb.Append(indent).AppendLine("list:");
+                    var views = iv.ItemViews;
+                    var its = iv.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    for (int i = 0; i < its.Count && i < views.Count; i++)
+                        AddRow(sb, depth + 1, iv, its[i], views[i] as Element);
+                    return;
+            }
+            if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                var texts = Texts(view);
+                Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view.GetType().Name), view, null, texts);
+                WalkChildren(sb, e, depth + 1, skipLabels: true);
+                return;
+            }
+            if (e is Element picker && !(e is Layout) && ItemsOf(e) != null && e.GetType().GetProperty("SelectedItem") != null)
+            {
+                var sel = e.GetType().GetProperty("SelectedItem").GetValue(e);
+                Add(sb, depth, "picker \"" + TextOf(sel) + "\" of " + string.Join(", ", ItemsOf(e).Cast<object>().Select(TextOf)), picker);
+                return;
+            }
+            WalkChildren(sb, e, depth, skipLabels: false);
+        }
+
+        private void WalkChildren(System.Text.StringBuilder sb, Element e, int depth, bool skipLabels)
+        {
+            var kids = e.LogicalChildren.Where(k => !(k is VisualElement v) || v.IsVisible).ToList();
+            int inner = kids.Count > 1 && e is Layout ? depth + 1 : depth;
+            foreach (var k in kids)
+            {
+                if (!(skipLabels && k is Label))
+                    Walk(sb, k, inner);
+            }
+        }
+
+        private void AddRow(System.Text.StringBuilder sb, int depth, Element list, object item, Element row)
+        {
+            var texts = row is TextCell tc ? tc.Text : row != null ? Texts(row) : TextOf(item);
+            Add(sb, depth, "row: " + (string.IsNullOrEmpty(texts) ? TextOf(item) : texts), list, item, texts);
+            if (row != null && !(row is TextCell))
+                WalkChildren(sb, row, depth + 1, skipLabels: true);
+        }
+
+        private static string Texts(Element e) => string.Join(" ", e.Descendants().Where(Visible).OfType<Label>()
+            .Select(l => l.Text ?? l.FormattedText?.ToString()).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Replace("\n", " ")));
+
+        private static IEnumerable ItemsOf(Element e)
+        {
+            var p = e.GetType().GetProperty("ItemsSource") ?? e.GetType().GetProperty("Items");
+            return p?.GetValue(e) as IEnumerable;
+        }
+
+        private static string TextOf(object item)
+        {
+            if (item == null)
+                return "";
+            var p = item.GetType().GetProperty("Name") ?? item.GetType().GetProperty("Text") ?? item.GetType().GetProperty("Title");
+            return p?.GetValue(item)?.ToString() ?? item.ToString();
+        }
+
+        private static string Disabled(VisualElement v) => v.IsEnabled ? "" : " (disabled)";
+
+        private static string Num(double v) => v.ToString("0.##", CultureInfo.InvariantCulture);
+    }
+}
