@@ -48,7 +48,7 @@ namespace JaldaLin
             }
         }
 
-        public static IEnumerable<T> Find<T>(Element element)
+        public static IEnumerable<T> Find<T>(this Element element)
         {
             foreach (var child in element.LogicalChildren)
             {

@@ -12,16 +12,16 @@ namespace JaldaLin
 
         public static Task PushAsync(Page page)
         {
-            return App.Current.Navigation.PushAsync(page, _animated);
+            return Application.Current.MainPage.Navigation.PushAsync(page, _animated);
         }
         public static Task PopAsync()
         {
-            return App.Current.Navigation.PopAsync(_animated);
+            return Application.Current.MainPage.Navigation.PopAsync(_animated);
         }
 
         public static Task PopToRootAsync()
         {
-            return App.Current.Navigation.PopToRootAsync(_animated);
+            return Application.Current.MainPage.Navigation.PopToRootAsync(_animated);
         }
 
     }
