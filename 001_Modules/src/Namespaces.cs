@@ -29,6 +29,7 @@ namespace JaldaLin.Messages { }
 namespace JaldaLin.Modules.KeypadPairing { }
 namespace JaldaLin.Modules.Ledswarm { }
 namespace JaldaLin.Modules.LightMixer { }
+namespace JaldaLin.Pages { }
 namespace JaldaLin.RemoteControl { }
 namespace JaldaLin.Resources { }
 namespace JaldaLin.Resx { }

@@ -258,8 +258,6 @@ namespace Screen
                 var choices = new[] { r.Accept, r.Cancel, r.Destruction }.Concat(r.Buttons ?? new string[0]).Where(b => b != null);
                 answer = choices.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase))
                     ?? throw new ArgumentException("the alert has no button '" + text + "'");
-                if (answer == r.Cancel && r.Kind == DialogKind.ActionSheet)
-                    answer = r.Cancel;
             }
             lock (_dialogs)
                 _dialogs.Remove(dialog);
@@ -356,6 +354,14 @@ namespace Screen
         {
             if (e is VisualElement ve && !ve.IsVisible)
                 return;
+            if (e is View view && !(e is Button || e is ImageButton || e is InputView || e is Switch || e is Slider)
+                && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                var texts = view is Label tl ? tl.Text ?? tl.FormattedText?.ToString() ?? "" : Texts(view);
+                Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view.GetType().Name), view, null, texts);
+                WalkChildren(sb, e, depth + 1, skipLabels: true);
+                return;
+            }
             string indent = new string(' ', depth * 2);
             switch (e)
             {
@@ -406,13 +412,6 @@ namespace Screen
                     for (int i = 0; i < its.Count && i < views.Count; i++)
                         AddRow(sb, depth + 1, iv, its[i], views[i] as Element);
                     return;
-            }
-            if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-            {
-                var texts = Texts(view);
-                Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view.GetType().Name), view, null, texts);
-                WalkChildren(sb, e, depth + 1, skipLabels: true);
-                return;
             }
             if (e is Element picker && !(e is Layout) && ItemsOf(e) != null && e.GetType().GetProperty("SelectedItem") != null)
             {

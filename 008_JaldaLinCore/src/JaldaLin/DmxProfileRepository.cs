@@ -10,6 +10,8 @@ namespace JaldaLin
 
         static DmxProfileRepository() { BuildData(); BuildReverseData(); }
 
+        public static void Init() { } // the first call builds the tables (static constructor)
+
         public static Dictionary<DmxTable, string> GetOptions(bool ax, DmxStrobe strobe, DmxPixels pixels)
         {
             Dictionary<DmxTable, string> rv = new Dictionary<DmxTable, string>();

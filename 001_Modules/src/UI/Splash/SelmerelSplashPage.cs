@@ -136,7 +136,7 @@ namespace JaldaLin
 
             using (stream)
             {
-                var bi = BackupManager.ReadXml(stream, _config.LoadMode, _config.OverwriteMode, _config.ProgramPages);
+                var bi = BackupManager.ReadXml(stream, (int)_config.LoadMode, (int)_config.OverwriteMode, _config.ProgramPages);
                 return bi;
             }
         }

@@ -26,7 +26,7 @@ namespace JaldaLin
             {
                 using (var stream = File.OpenRead(path))
                 {
-                    var context = BackupManager.ReadXml(stream, BackupMode.LightDMX, BackupMode.MaskDMX, null);
+                    var context = BackupManager.ReadXml(stream, (int)BackupMode.LightDMX, (int)BackupMode.MaskDMX, null);
                     result.IsSettings = context != null;
                     result.IsRuntime = result.IsSettings && context.IsRuntimeBackup;
                 }
