@@ -274,15 +274,7 @@ namespace Screen
                 dialog.Answer.SetResult(dialog.Request.Kind == DialogKind.ActionSheet ? dialog.Request.Cancel : null);
                 return;
             }
-            var app = Application.Current;
-            var modal = app?.ModalStack.LastOrDefault();
-            if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed())
-                    modal.Navigation.PopModalAsync();
-                return;
-            }
-            if (app?.MainPage?.SendBackButtonPressed() != true)
+            if (Application.Current?.SendBackButtonPressed() != true)
                 _output.WriteLine("(nothing to go back to: the app goes to the background)");
         }
 
@@ -293,6 +285,7 @@ namespace Screen
             _controls = new List<Control>();
             var sb = new System.Text.StringBuilder();
             var app = Application.Current;
+            FitWindow(app?.MainPage);
             Page page = app?.ModalStack.LastOrDefault() ?? app?.MainPage;
             while (page is NavigationPage nav && nav.CurrentPage != null)
                 page = nav.CurrentPage;
@@ -326,6 +319,15 @@ namespace Screen
             }
             sb.AppendLine("================");
             return sb.ToString();
+        }
+
+        // The main page fills the phone's screen (in device-independent units), as the activity's window gives it.
+        private static void FitWindow(Page page)
+        {
+            if (page == null || page.Width > 0)
+                return;
+            var display = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
+            page.Layout(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
         }
 
         private static bool IsPopup(Element e)
