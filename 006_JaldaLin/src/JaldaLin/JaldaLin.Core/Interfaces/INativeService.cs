@@ -29,5 +29,7 @@ namespace JaldaLin
 		Task<ConfirmationResult> DisplayConfirmationAlert(string title, string message, string defaultButton, string destructiveButton, string cancelButton);
 
 		bool IsiOSApplicationOnMac();
+
+		SelmerelAlert CreateAlert(SelmerelAlertStyle style, string caller);
 	}
 }
