@@ -116,7 +116,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class Effect
+    public partial class Effect
     {
         public Element Element { get; private set; }
         public bool IsAttached { get; private set; }

@@ -7,17 +7,17 @@ namespace JaldaLin
     {
         public SelmerelPopup()
         {
-            _title.FontSize = App.Sizes.Small;
-            _title.HeightRequest = App.Sizes.PopupHeaderHeight;
+            _title.FontSize = SelmerelSizes.Small;
+            _title.HeightRequest = SelmerelSizes.PopupHeaderHeight;
 
-            _buttons.HeightRequest = App.Sizes.PopupHeaderHeight;
-            _content.Padding = App.Sizes.Small;
+            _buttons.HeightRequest = SelmerelSizes.PopupHeaderHeight;
+            _content.Padding = SelmerelSizes.Small;
         }
 
         protected override Button CreateButton(string text, EventHandler clicked)
         {
             var btn = base.CreateButton(text, clicked);
-            btn.FontSize = App.Sizes.Small;
+            btn.FontSize = SelmerelSizes.Small;
             return btn;
         }
 
@@ -29,7 +29,7 @@ namespace JaldaLin
 
         protected void OnKeyboardShow()
         {
-            TranslateY(-App.Sizes.ShowKeyboardTranslation);
+            TranslateY(-SelmerelSizes.ShowKeyboardTranslation);
         }
 
         protected void OnKeyboardHide()

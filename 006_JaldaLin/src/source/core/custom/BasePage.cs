@@ -17,7 +17,7 @@ namespace JaldaLin
         {
             _sizer = new SizeAllocatedMixin(this);
 
-            BackgroundColor = App.Colors.DefaultBackgroundColor;
+            BackgroundColor = SelmerelColors.DefaultBackgroundColor;
 
             AddSafeAreaEffect();
         }
