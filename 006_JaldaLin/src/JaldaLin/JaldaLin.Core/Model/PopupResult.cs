@@ -6,5 +6,18 @@ namespace JaldaLin
         None,
         Cancel,
         OK,
+        Ok,
+        Okay,
+        Accepted,
+        Primary,
+        Positive,
+        Negative,
+        Delete,
+        Canceled,
+        LeftButton,
+        Additional,
+        Third,
+        DONE,
+        CONFIRM,
     }
 }

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using JaldaLin;
+using Xamarin.Forms;
+
+namespace PelreZo
+{
+	/// <summary>
+	/// The main page of the Exhibition Player: the gallery that GalleryIO loads (from a zip, or downloaded from the
+	/// links of download.txt), with its progress; tapping the title goes back to the app.
+	/// </summary>
+	public class PlayerPage : ContentPage, IMainPagePlayer
+	{
+		private const String TAG = "PelreZo/PlayerPage";
+
+		private readonly Label _title;
+		private readonly Label _status;
+		private readonly GalleryItemCollectionView _gallery;
+		private Action _tapCallback;
+
+		public PlayerPage()
+		{
+			NavigationPage.SetHasNavigationBar(this, false);
+			_title = new Label { Text = "Selmerel Exhibition Player" };
+			_title.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => _tapCallback?.Invoke()) });
+			_status = new Label();
+			_gallery = new GalleryItemCollectionView();
+			Content = new StackLayout { Children = { _title, _status, _gallery } };
+		}
+
+		public void Init(Action tapCallback)
+		{
+			_tapCallback = tapCallback;
+		}
+
+		public async void OpenUrl(String url)
+		{
+			Logger.Info(TAG, url);
+			if (!string.IsNullOrEmpty(url))
+				File.WriteAllText(FileTools.GetPath("download.txt"), url);
+
+			var data = await GalleryIO.Reload(text => Device.BeginInvokeOnMainThread(() => _status.Text = text));
+			_status.Text = data.Count == 0 ? data.Log : null;
+			_gallery.ItemsSource = data;
+		}
+	}
+}
