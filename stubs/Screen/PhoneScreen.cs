@@ -38,6 +38,7 @@ namespace Screen
         private sealed class Control
         {
             public string Text;
+            public string Id;
             public Element Element;
             public object Item;
         }
@@ -173,7 +174,7 @@ namespace Screen
                     throw new ArgumentException("no control " + n);
                 return _controls[n - 1];
             }
-            return _controls.FirstOrDefault(c => string.Equals(c.Text, what, StringComparison.OrdinalIgnoreCase))
+            return _controls.FirstOrDefault(c => string.Equals(c.Text, what, StringComparison.OrdinalIgnoreCase) || c.Id == what.TrimStart('#'))
                 ?? _controls.FirstOrDefault(c => c.Text != null && c.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
                 ?? throw new ArgumentException("nothing named '" + what + "' on the screen");
         }
@@ -199,7 +200,15 @@ namespace Screen
                 case SelectableItemsView items: items.SelectedItem = c.Item; return;
                 case View v:
                     var taps = v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
-                    if (taps.Count == 0)
+                    var touch = TouchView(v);
+                    if (touch != null)
+                    {
+                        var display = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
+                        float x = (float)(Math.Max(v.Width, 0) / 2 * display.Density), y = (float)(Math.Max(v.Height, 0) / 2 * display.Density);
+                        touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, x, y));
+                        touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, x, y));
+                    }
+                    else if (taps.Count == 0)
                         throw new ArgumentException("control " + what + " cannot be tapped");
                     foreach (var tap in taps)
                         tap.SendTapped(v);
@@ -330,6 +339,10 @@ namespace Screen
             page.Layout(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
         }
 
+        // The Android view of a touch effect on the element (a platform effect listening to the native view's touches).
+        private static Android.Views.View TouchView(Element e) =>
+            e.Effects.OfType<PlatformEffect<Android.Views.View, Android.Views.View>>().Select(fx => fx.Control ?? fx.Container).FirstOrDefault(v => v != null);
+
         private static bool IsPopup(Element e)
         {
             for (var t = e.GetType(); t != null; t = t.BaseType)
@@ -348,8 +361,9 @@ namespace Screen
 
         private void Add(System.Text.StringBuilder sb, int depth, string line, Element element, object item = null, string text = null)
         {
-            _controls.Add(new Control { Element = element, Item = item, Text = text ?? line });
-            sb.Append(' ', depth * 2).Append('[').Append(_controls.Count).Append("] ").AppendLine(line);
+            string id = item == null ? element.AutomationId : null;
+            _controls.Add(new Control { Element = element, Item = item, Text = text ?? line, Id = id });
+            sb.Append(' ', depth * 2).Append('[').Append(_controls.Count).Append("] ").Append(line).AppendLine(string.IsNullOrEmpty(id) ? "" : " #" + id);
         }
 
         private void Walk(System.Text.StringBuilder sb, Element e, int depth)
@@ -357,10 +371,10 @@ namespace Screen
             if (e is VisualElement ve && !ve.IsVisible)
                 return;
             if (e is View view && !(e is Button || e is ImageButton || e is InputView || e is Switch || e is Slider)
-                && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || TouchView(view) != null))
             {
                 var texts = view is Label tl ? tl.Text ?? tl.FormattedText?.ToString() ?? "" : Texts(view);
-                Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view.GetType().Name), view, null, texts);
+                Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view is Image img ? "image " + img.Source : view.GetType().Name), view, null, texts);
                 WalkChildren(sb, e, depth + 1, skipLabels: true);
                 return;
             }

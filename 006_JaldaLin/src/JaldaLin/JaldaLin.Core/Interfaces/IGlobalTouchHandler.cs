@@ -4,6 +4,8 @@ namespace JaldaLin
 {
 	public interface IGlobalTouchHandler
 	{
-		void GlobalTouchHandler(Point point);
+		bool CanTouch(double x, double y);
+
+		void GlobalTouchHandler(TouchActionType type, double x, double y);
 	}
 }
