@@ -5,7 +5,7 @@ using SkiaSharp.Views.Forms;
 
 namespace JaldaLin
 {
-    public static class ViewExtensions
+    public static partial class ViewExtensions
     {
         /// <summary>
         /// Color Transition for Visual element

@@ -31,12 +31,6 @@ namespace JaldaLin
             set => Pref.Set("update_mode", (int)value);
         }
 
-        public static SelmerelDeviceIdiom device_idiom
-        {
-            get => (SelmerelDeviceIdiom)Pref.Get("device_idiom", (int)default(SelmerelDeviceIdiom));
-            set => Pref.Set("device_idiom", (int)value);
-        }
-
         public static AppMode app_mode
         {
             get => (AppMode)Pref.Get("app_mode", (int)default(AppMode));

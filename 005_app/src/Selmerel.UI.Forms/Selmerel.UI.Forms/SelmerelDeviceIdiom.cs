@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+    public enum SelmerelDeviceIdiom
+    {
+        Auto,
+        Phone,
+        Tablet,
+        Unknown
+    }
+}
