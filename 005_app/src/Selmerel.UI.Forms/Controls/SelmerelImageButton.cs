@@ -7,7 +7,7 @@ namespace JaldaLin
     /// An image button of the app: an image from the resources, a selected state shown by its colour,
     /// Clicked and, when IsLongPressable, LongPress.
     /// </summary>
-    public class SelmerelImageButton : ImageButton
+    public class SelmerelImageButton : ImageButton, IRadioButton
     {
         private const String TAG = "SelmerelImageButton";
 

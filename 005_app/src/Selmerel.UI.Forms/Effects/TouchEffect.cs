@@ -47,8 +47,7 @@ namespace JaldaLin
                     if (!_pressed)
                         break;
                     _pressed = false;
-                    // StartPoint is the offset from the start of the touch to here
-                    if (args.StartPoint.Distance(Point.Zero) > TapDistance)
+                    if (args.StartPoint.Distance(args.Location) > TapDistance)
                         break;
                     if (IsLongPressable && LongPress != null && (DateTime.Now - _pressedAt).TotalMilliseconds >= LongPressMilliseconds)
                         LongPress.Invoke(args.Location);
