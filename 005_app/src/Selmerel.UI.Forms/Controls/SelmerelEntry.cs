@@ -15,6 +15,15 @@ namespace JaldaLin
         }
 
         /// <summary>
+        /// Selects the whole text, so that typing replaces it.
+        /// </summary>
+        public void SelectAll()
+        {
+            this.CursorPosition = 0;
+            this.SelectionLength = Text?.Length ?? 0;
+        }
+
+        /// <summary>
         /// Ends the editing: the entry loses the focus (Unfocused is raised).
         /// </summary>
         public void EndEditing()
