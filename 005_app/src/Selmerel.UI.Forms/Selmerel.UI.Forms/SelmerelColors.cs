@@ -22,6 +22,9 @@ namespace JaldaLin
         public static Color ComboBoxSeparatorColor => Color.FromHex("#3C3C3C");
         public static Color TextColor => Color.FromHex("#E6E6E6");
         public static Color WhiteTextColor => Color.White;
+        public static Color HighColor => Color.FromHex("#4CAF50");
+        public static Color MediumColor => Color.FromHex("#FFC107");
+        public static Color LowColor => Color.FromHex("#F44336");
 
         public static void Init(bool isNext)
         {

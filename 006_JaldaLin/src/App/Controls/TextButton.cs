@@ -18,7 +18,7 @@ namespace JaldaLin
 		{
 			if (IsEnabled && TouchEffectEnabled)
 			{
-				BackgroundColor = App.Colors.AccentColor;
+				BackgroundColor = SelmerelColors.AccentColor;
 			}
 			base.OnTouchBegin();
 		}

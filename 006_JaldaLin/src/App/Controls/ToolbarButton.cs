@@ -6,9 +6,9 @@ namespace JaldaLin
 	{
 		public ToolbarButton(string image) : base(image)
 		{
-			BackgroundColor = App.Colors.DefaultBackgroundColor;
-			WidthRequest = App.Sizes.StandardHeight;
-			HeightRequest = App.Sizes.StandardHeight;
+			BackgroundColor = SelmerelColors.DefaultBackgroundColor;
+			WidthRequest = SelmerelSizes.StandardHeight;
+			HeightRequest = SelmerelSizes.StandardHeight;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace JaldaLin
 		{
 			if (IsEnabled)
 			{
-				BackgroundColor = App.Colors.AccentColor;
+				BackgroundColor = SelmerelColors.AccentColor;
 			}
 		}
 

@@ -17,11 +17,11 @@ namespace JaldaLin
 
         public LightWarningBanner(Action clicked)
         {
-            BackgroundColor = App.Colors.DarkGrayColor;
-            HeightRequest = App.Sizes.StandardHeight;
-            Padding = new Thickness(App.Sizes.Spacing, 0, App.Sizes.Spacing, 0);
+            BackgroundColor = SelmerelColors.DarkGrayColor;
+            HeightRequest = SelmerelSizes.StandardHeight;
+            Padding = new Thickness(SelmerelSizes.Spacing, 0, SelmerelSizes.Spacing, 0);
 
-            ColumnDefinitions.Add(new ColumnDefinition() { Width = App.Sizes.StandardHeight });
+            ColumnDefinitions.Add(new ColumnDefinition() { Width = SelmerelSizes.StandardHeight });
 
             if (clicked != null)
             {
@@ -44,7 +44,7 @@ namespace JaldaLin
             {
                 InputTransparent = true,
                 TextColor = Color.Silver,
-                FontSize = App.Sizes.Micro,
+                FontSize = SelmerelSizes.Micro,
                 FontAttributes = FontAttributes.Bold,
                 LineBreakMode = LineBreakMode.TailTruncation,
                 VerticalTextAlignment = TextAlignment.Center,

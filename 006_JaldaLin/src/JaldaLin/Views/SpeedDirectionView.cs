@@ -23,7 +23,7 @@ namespace JaldaLin
 
         public SpeedDirectionView()
         {
-            HeightRequest = App.Sizes.EditorButtonHeight;
+            HeightRequest = SelmerelSizes.EditorButtonHeight;
 
             ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });

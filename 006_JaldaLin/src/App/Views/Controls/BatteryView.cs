@@ -113,7 +113,7 @@ namespace JaldaLin
             
             if (_box.IsVisible)
             {
-                _box.Color = _isCharging ? App.Colors.HighColor : _level <= 10 ? App.Colors.LowColor : _level < 90 ? App.Colors.MediumColor : App.Colors.HighColor;
+                _box.Color = _isCharging ? SelmerelColors.HighColor : _level <= 10 ? SelmerelColors.LowColor : _level < 90 ? SelmerelColors.MediumColor : SelmerelColors.HighColor;
             }
             UpdateImage();
             if (_label.IsVisible)

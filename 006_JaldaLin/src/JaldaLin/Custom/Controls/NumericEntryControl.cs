@@ -11,7 +11,7 @@ namespace JaldaLin
         {
             MaximumValue = 100;
             _formatter = formatter;
-            HeightRequest = App.Sizes.StandardHeight;
+            HeightRequest = SelmerelSizes.StandardHeight;
             ColumnSpacing = 5;
             var colsDef = new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) };
             ColumnDefinitions.Add(colsDef);

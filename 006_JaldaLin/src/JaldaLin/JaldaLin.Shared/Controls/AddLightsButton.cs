@@ -14,7 +14,7 @@ namespace JaldaLin
 			var icon = new Image
 			{
 				Source = ResourceHelper.GetImageSource("icons_add_from_lights.png"),
-				WidthRequest = App.Sizes.Header,
+				WidthRequest = SelmerelSizes.Header,
 				Margin = new Thickness(5)
 			};
 			Children.Add(icon);
@@ -45,7 +45,7 @@ namespace JaldaLin
 			{
 				case TouchActionType.Pressed:
 					_backgroundColor = BackgroundColor;
-					BackgroundColor = App.Colors.AccentColor;
+					BackgroundColor = SelmerelColors.AccentColor;
 					break;
 				case TouchActionType.Released:
 				case TouchActionType.Cancelled:

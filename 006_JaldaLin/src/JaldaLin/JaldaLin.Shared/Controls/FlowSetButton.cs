@@ -26,7 +26,7 @@ namespace JaldaLin
 
 		public FlowSetButton(bool withIcon = true)
 		{
-			BackgroundColor = App.Colors.DarkGrayColor;
+			BackgroundColor = SelmerelColors.DarkGrayColor;
 			ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 			ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) });
 
@@ -42,7 +42,7 @@ namespace JaldaLin
 				Aspect = Aspect.AspectFill,
 				Source = ResourceHelper.GetImageSource("ic_big_icon_arrow_right.png"),
 				VerticalOptions = LayoutOptions.Fill,
-				Margin = new Thickness(0, App.Sizes.Spacing),
+				Margin = new Thickness(0, SelmerelSizes.Spacing),
 			};
 			var stackLayout = new StackLayout
 			{
@@ -72,7 +72,7 @@ namespace JaldaLin
 			{
 				case TouchActionType.Pressed:
 					_backgroundColor = BackgroundColor;
-					BackgroundColor = App.Colors.AccentColor;
+					BackgroundColor = SelmerelColors.AccentColor;
 					break;
 				case TouchActionType.Released:
 				case TouchActionType.Cancelled:

@@ -13,7 +13,7 @@ namespace JaldaLin
         {
             right.InputTransparent = true;
 
-            ColumnSpacing = App.Sizes.Spacing;
+            ColumnSpacing = SelmerelSizes.Spacing;
 
             ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1 - PHI, GridUnitType.Star) });
             ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(PHI, GridUnitType.Star) });
@@ -49,7 +49,7 @@ namespace JaldaLin
             {
                 case TouchActionType.Pressed:
                     _backgroundColor = BackgroundColor;
-                    BackgroundColor = App.Colors.AccentColor;
+                    BackgroundColor = SelmerelColors.AccentColor;
                     break;
                 case TouchActionType.Cancelled:
                 case TouchActionType.Released:

@@ -6,7 +6,7 @@ namespace JaldaLin
     {
         public CoreLabel()
         {
-            FontSize = App.Sizes.Micro;
+            FontSize = SelmerelSizes.Micro;
             VerticalOptions = LayoutOptions.Center;
             HorizontalOptions = LayoutOptions.Center;
             TextColor = Color.DarkOrange;
