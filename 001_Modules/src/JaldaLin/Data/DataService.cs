@@ -355,7 +355,7 @@ namespace JaldaLin
 
         public void RefreshTargetObserver()
         {
-            var master = (double)SelmerelPref.MasterBrightness;
+            var master = (double)SelmerelPref.sp_master_brightness;
             TargetsObserver.Refresh(new TargetsObserver.Configuration
             {
                 CurrentMaster = master,

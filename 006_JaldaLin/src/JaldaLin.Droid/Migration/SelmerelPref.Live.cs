@@ -327,6 +327,12 @@ namespace JaldaLin
             set => Pref.Set("dmx_pixels", (int)value);
         }
 
+        public static float sp_master_brightness
+        {
+            get => Pref.Get("sp_master_brightness", 1f);
+            set => Pref.Set("sp_master_brightness", value);
+        }
+
         public static void ResetTodo()
         {
             Pref.Set("reset_lights", true);
