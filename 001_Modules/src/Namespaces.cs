@@ -10,6 +10,7 @@ namespace Diagnostics { }
 namespace Eltaza.Core { }
 namespace Eltaza.EffectSets { }
 namespace FontAwesome { }
+namespace FR2Reader.Info { }
 namespace JaldaLin.Classes { }
 namespace JaldaLin.CommonAbstractions { }
 namespace JaldaLin.CommonAbstractions.BinaryWriters { }

@@ -387,7 +387,8 @@ namespace JaldaLin
         US = 1,
         EU = 2,
         None = 3,
-        RU = 4
+        RU = 4,
+        Release = Universal
     }
 
     /// <summary>

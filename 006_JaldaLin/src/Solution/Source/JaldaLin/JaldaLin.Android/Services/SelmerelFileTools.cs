@@ -48,6 +48,8 @@ namespace JaldaLin
 
         public static string FirmwaresCurrentReleaseNotesFile { get { return Path.Combine(FirmwaresCurrentDirectory, "release_notes.html"); } }
 
+        public static string KeypadStoreFile { get { return Path.Combine(AppDataDirectory, "keypad_store.json"); } }
+
         public static string LoggerFileOutputFile { get { return Path.Combine(AppDataDirectory, "logger_output.txt"); } }
 
         public static string GetLightLogPathDecompressed(string name) { return Path.Combine(AppDataDirectory, name); }
