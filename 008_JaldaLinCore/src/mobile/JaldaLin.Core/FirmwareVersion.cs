@@ -103,11 +103,6 @@ namespace JaldaLin
             Valid = false;
         }
 
-        public bool Check(int v1, int v2, int v3)
-        {
-            return CompareTo(new FirmwareVersion(v1, v2, v3)) >= 0;
-        }
-
         public int CompareTo(FirmwareVersion other)
         {
             return other == null ? 1 : VersionNumber.CompareTo(other.VersionNumber);
