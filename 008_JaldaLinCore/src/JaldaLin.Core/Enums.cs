@@ -78,6 +78,15 @@ namespace JaldaLin
 
         [XmlIgnore]
         AllLights = All,
+
+        [XmlIgnore]
+        Single = SetWizard,
+
+        [XmlIgnore]
+        Master = -1,
+
+        [XmlIgnore]
+        Node = -2,
     }
 
     public enum LayerFx

@@ -29,7 +29,7 @@ namespace JaldaLin
             Add(key, value.ToString());
         }
 
-        public void AddSetCurrentSlot(int value, bool forced = false)
+        public void AddSetCurrentSlot(int value = 1, bool forced = false)
         {
             if (!forced) if (_lastSetCurrentSlotValue == value) return;
             Add(2011, value);

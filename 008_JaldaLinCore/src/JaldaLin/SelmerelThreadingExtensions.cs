@@ -1,0 +1,23 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace JaldaLin
+{
+    public static class SelmerelThreadingExtensions
+    {
+        private const string TAG = "SelmerelThreadingExtensions";
+
+        /// <summary>The task's result if it ends within ms; true if the time runs out first (still more to wait for).</summary>
+        public static async Task<bool> WaitForTaskWithTimeout2(Task<bool> task, int ms, CancellationToken token, string tag)
+        {
+            var finished = await Task.WhenAny(task, Task.Delay(ms, token));
+            token.ThrowIfCancellationRequested();
+            if (finished != task)
+            {
+                Logger.Info(TAG, $"{tag}: timeout {ms} ms");
+                return true;
+            }
+            return await task;
+        }
+    }
+}
