@@ -24,6 +24,16 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public void BoxCommandFactory_AddressesTargetsAsTheBridgeExpects()
+        {
+            var light = TargetFactory.Create(0x0001E240);
+            Assert.Equal("s505=0001E240", light.BuildFromTarget());
+            light.IsSpecialUuid = true;
+            Assert.Equal("s507=0001E240", light.BuildFromTarget());
+            Assert.Equal("s99=19", TargetFactory.Create(TargetTypes.All).BuildFromTarget());
+        }
+
+        [Fact]
         public void BinMode_EncodesCompressedParams()
         {
             BinModeHelper.Enabled = true;
