@@ -92,7 +92,7 @@ namespace SimDevice
                 case 0x0D: // ack_013_set_info_t: 4 x {size, pos, num, flags}
                     foreach (var set in SetAddress)
                     {
-                        w.Write(0u);
+                        w.Write(set != 0 ? 1u : 0u);         // size: the app counts a set only with size > 0
                         w.Write(0u);
                         w.Write(set);
                         w.Write((byte)0);
