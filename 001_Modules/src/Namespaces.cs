@@ -45,6 +45,8 @@ namespace Selbelor.Selmerel.Types.Interfaces { }
 namespace Selmerel { }
 namespace Selmerel.Base { }
 namespace Selmerel.Base.Logging { }
+namespace Selmerel.Base.Timer { }
+namespace Selmerel.Base.Udp { }
 namespace Selmerel.Components { }
 namespace Selmerel.Connection { }
 namespace Selmerel.Connection.Forms { }
@@ -58,6 +60,7 @@ namespace Selmerel.Keypad.Common { }
 namespace Selmerel.Logic.UI.Pages { }
 namespace Selmerel.PartsDetector { }
 namespace Selmerel.Remote.Forms { }
+namespace Selmerel.ScanTool.ScanView { }
 namespace Selmerel.SelmerelCore { }
 namespace Selmerel.UI { }
 namespace Selmerel.UI.Forms { }
