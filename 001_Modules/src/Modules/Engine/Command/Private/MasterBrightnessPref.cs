@@ -58,7 +58,7 @@ namespace JaldaLin
 
                 if (onlySetTargets)
                 {
-                    SelmerelPref.MasterBrightness = brightness;
+                    SelmerelPref.sp_master_brightness = brightness;
                     DataService.Instance.RefreshTargetObserver();
                 }
             }
