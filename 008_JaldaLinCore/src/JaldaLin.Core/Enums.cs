@@ -24,6 +24,9 @@ namespace JaldaLin
         [XmlEnum("5")]
         SetWizard,
 
+        [XmlEnum("6")]
+        Mood = 6,
+
         [XmlEnum("7")]
         RemoteFactoryResetSettingsCrmx_7 = 7,
 
@@ -78,6 +81,9 @@ namespace JaldaLin
 
         [XmlIgnore]
         AllLights = All,
+
+        [XmlIgnore]
+        SelectAll = All,
 
         [XmlIgnore]
         Single = SetWizard,
@@ -242,7 +248,13 @@ namespace JaldaLin
         Added,
 
         [XmlEnum("2")]
-        Volatile
+        Volatile,
+
+        [XmlEnum("3")]
+        Modified,
+
+        [XmlEnum("4")]
+        Saved
     }
 
     public enum LayerPoliceEffectPattern : int
