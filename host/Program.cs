@@ -17,6 +17,7 @@ public static class Program
                 throw new InvalidOperationException("the app has no main launcher activity (is MainActivity in the build?)");
             Xamarin.Forms.Application.Current?.SendStart();
         });
+        Environment.Exit(0); // quit ends the app, whatever threads it still runs
         return 0;
     }
 }

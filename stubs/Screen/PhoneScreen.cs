@@ -3,6 +3,8 @@
 // what a person sees, each control numbered, and reads commands from standard input (or a file):
 // tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit.
 // It is the phone's main thread: what the app hands to Device.BeginInvokeOnMainThread runs here, between commands.
+// A control is named by its number, its text or its AutomationId (#id); a view with a tap gesture or an Android touch
+// effect is tapped through it (the touch effect gets Down and Up on its native view).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
