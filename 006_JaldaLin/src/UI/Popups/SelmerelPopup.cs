@@ -8,9 +8,9 @@ namespace JaldaLin
         public SelmerelPopup()
         {
             _title.FontSize = SelmerelSizes.Small;
-            _title.HeightRequest = SelmerelSizes.PopupHeaderHeight;
+            _title.HeightRequest = SelmerelSizes.StandardHeight;
 
-            _buttons.HeightRequest = SelmerelSizes.PopupHeaderHeight;
+            _buttons.HeightRequest = SelmerelSizes.StandardHeight;
             _content.Padding = SelmerelSizes.Small;
         }
 

@@ -1,8 +1,11 @@
+using System.Threading;
 using Xamarin.Forms;
 
 namespace JaldaLin {
-    public class SelmerelProgressPopup : BasePopup {
+    public class SelmerelProgressPopup : BasePopup, IProgressPopup {
         private readonly Label _message;
+        private readonly ProgressBar _progress;
+        private readonly CancellationTokenSource _cts;
 
         public string Message {
             set {
@@ -10,9 +13,16 @@ namespace JaldaLin {
             }
         }
 
-        public SelmerelProgressPopup() {
+        public double Progress {
+            set {
+                _progress.Progress = value;
+            }
+        }
+
+        public SelmerelProgressPopup(CancellationTokenSource cts = null, bool showProgress = false, string cancelText = null) {
             Title = Localization.Current.general_jaldalin;
             IsModal = true;
+            _cts = cts;
 
             _message = new Label {
                 LineBreakMode = LineBreakMode.WordWrap,
@@ -20,7 +30,20 @@ namespace JaldaLin {
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = "..."
             };
-            Content = _message;
+            _progress = new ProgressBar { IsVisible = showProgress };
+            Content = new StackLayout { Children = { _message, _progress } };
+
+            if (cts != null || cancelText != null)
+                AddButton(cancelText ?? Localization.Current.general_cancel, (s, e) => Cancel());
+        }
+
+        protected virtual void OnCancel() {
+        }
+
+        public void Cancel() {
+            _cts?.Cancel();
+            OnCancel();
+            Close();
         }
     }
 }
