@@ -5,6 +5,9 @@ namespace Xamarin.Essentials
     {
         public static string Name => "JaldaLin";
 
+        // The name the app's screens show (CoreNavbar reads it here).
+        public static string AppName => Name;
+
         public static string PackageName => "com.lanromex.jaldalin10";
 
         public static string VersionString => "2.0.8";

@@ -10,7 +10,7 @@ namespace JaldaLin
     public class BasePage : ContentPage, ISizeAllocatedMixinClient
 	{
         private View _pleaseWaitContainer;
-        private Effect _effect;
+        private Xamarin.Forms.Effect _effect;
 
         protected BasePage()
             : base()
@@ -24,7 +24,7 @@ namespace JaldaLin
 
         private void AddSafeAreaEffect()
         {
-            _effect = Effect.Resolve("JaldaLin.SafeAreaPaddingEffect");
+            _effect = Xamarin.Forms.Effect.Resolve("JaldaLin.SafeAreaPaddingEffect");
 
             Effects.Add(_effect);
         }
