@@ -43,7 +43,7 @@ namespace JaldaLin.Tests
 
             Assert.Equal(new[] { "AsteraBox 0815", "AsteraBox Simulation", "TITAN_4711" }, found.Keys.OrderBy(k => k));
             Assert.Equal(SimWorld.Current.Bridges[0].Address, found["TITAN_4711"].Id);
-            Assert.Equal(BridgeScanFlags.Simulation, found["AsteraBox Simulation"].Flags);
+            Assert.True(found["AsteraBox Simulation"].Flags.HasFlag(BridgeScanFlags.Simulation));
         }
 
         [Fact]

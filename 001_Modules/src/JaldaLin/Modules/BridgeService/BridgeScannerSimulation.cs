@@ -17,7 +17,7 @@ namespace JaldaLin
         protected override void OnScanStart()
         {
             _scanning = true;
-            Report(new BridgeScan(SimulationId, SimulationName, BridgeScanFlags.Simulation, -40));
+            Report(new BridgeScan(SimulationId, SimulationName, BridgeScanFlags.Simulation | BridgeScanFlags.Bluetooth, -40));
         }
 
         protected override void OnScanStop()
