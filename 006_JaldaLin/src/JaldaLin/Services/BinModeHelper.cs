@@ -2,30 +2,40 @@ using System.Text;
 
 namespace JaldaLin
 {
-    // Text mode (the default over Bluetooth) passes the command line through as ASCII; bin mode packs it with
-    // BinSendStringConverter.
+    /// <summary>
+    /// Text or binary telegrams to the bridge: with bin mode on, a request line goes out as BinSendStringConverter's
+    /// compressed parameters; otherwise as its ASCII text. Replies are XML text either way.
+    /// </summary>
     public static class BinModeHelper
     {
-        private const string TAG = "Connection/BinModeHelper";
+        private static bool _enabled;
 
-        public static bool Enabled { get; set; }
+        public static BinModeStates State { get; private set; } = BinModeStates.Unknown;
 
-        public static BinModeStates State => Enabled ? BinModeStates.Activated : BinModeStates.Deactivated;
+        public static bool Enabled
+        {
+            get => _enabled;
+            set
+            {
+                _enabled = value;
+                State = value ? BinModeStates.Activated : BinModeStates.Deactivated;
+            }
+        }
 
         public static void Reset()
         {
-            Logger.Info(TAG);
-            Enabled = false;
+            _enabled = false;
+            State = BinModeStates.Unknown;
         }
 
         public static byte[] EncodeTelegram(string request)
         {
-            return Enabled ? BinSendStringConverter.Convert(request) : Encoding.ASCII.GetBytes(request);
+            return _enabled ? BinSendStringConverter.Convert(request) : Encoding.ASCII.GetBytes(request);
         }
 
         public static string DecodeTelegram(byte[] data)
         {
-            return data == null ? null : Encoding.UTF8.GetString(data);
+            return data == null ? null : Encoding.ASCII.GetString(data);
         }
     }
 }

@@ -4,32 +4,33 @@ using System.Threading.Tasks;
 
 namespace JaldaLin
 {
-    // Checks a condition every period until it holds or the timeout passes; Cancel stops a running check.
+    /// <summary>Checks a condition every period ms until it holds, the timeout (ms) passes or Cancel is called.</summary>
     public class ConditionValidator
     {
         private CancellationTokenSource _cts = new CancellationTokenSource();
 
-        public async Task<bool> Run(Func<bool> condition, int timeoutMs, int periodMs)
+        public async Task<bool> Run(Func<bool> condition, int timeout, int period)
         {
+            _cts = new CancellationTokenSource();
             var token = _cts.Token;
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            try
+            var end = Environment.TickCount64 + timeout;
+            while (!token.IsCancellationRequested)
             {
-                while (!token.IsCancellationRequested)
+                if (condition())
                 {
-                    if (condition())
-                    {
-                        return true;
-                    }
-                    if (DateTime.UtcNow >= end)
-                    {
-                        return false;
-                    }
-                    await Task.Delay(periodMs, token);
+                    return true;
                 }
-            }
-            catch (OperationCanceledException)
-            {
+                if (Environment.TickCount64 >= end)
+                {
+                    return false;
+                }
+                try
+                {
+                    await Task.Delay(period, token);
+                }
+                catch (TaskCanceledException)
+                {
+                }
             }
             return false;
         }
