@@ -36,7 +36,7 @@ namespace JaldaLin.Tests
         {
             SimWorld.Current = new SimWorld("esp32:TITAN_4711:1;box:AsteraBox 0815:1;esp32:Kettle_12:1");
             var found = new ConcurrentDictionary<string, BridgeScan>();
-            var scanners = new List<IBridgeScanner> { new BridgeScannerBluetooth_android(BridgeScanFlags.Bluetooth), new BridgeScannerSimulation(BridgeScanFlags.Simulation) };
+            var scanners = new ConnectionFactory().CreateBridgeScanners(BridgeScanFlags.Bluetooth | BridgeScanFlags.Simulation).ToList();
             scanners.ForEach(s => s.StartScan(scan => found[scan.Name] = scan));
             await Task.Delay(1500);
             scanners.ForEach(s => s.StopScan());
@@ -51,7 +51,7 @@ namespace JaldaLin.Tests
         {
             SimWorld.Current = new SimWorld("esp32:TITAN_4711:1");
             var bridge = SimWorld.Current.Bridges[0];
-            var controller = new BleController(BleContext.CreateForBridge());
+            var controller = new ConnectionFactory().CreateController(ControllerType.LE);
             var client = new Client();
             controller.Init(client);
             controller.Open();
@@ -76,12 +76,29 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public async Task ConnectBoxOverClassic_AnswersVersion()
+        {
+            SimWorld.Current = new SimWorld("box:AsteraBox 0815:1");
+            var box = SimWorld.Current.Bridges[0];
+            var controller = new ConnectionFactory().CreateController(ControllerType.Classic);
+            var client = new Client();
+            controller.Init(client);
+
+            Assert.True((await controller.Connect(box.Address, CancellationToken.None)).Success);
+            controller.Send(Encoding.UTF8.GetBytes("s1002\n"));
+
+            Assert.True(client.Responses.TryTake(out var reply, 5000));
+            Assert.Contains(">V5.15.42.U</", reply);
+            await controller.Disconnect(CancellationToken.None);
+        }
+
+        [Fact]
         public async Task ConnectEsp32_NotPairedAndNotInBlueMode_FailsWithModeChanged()
         {
             SimWorld.Current = new SimWorld("esp32:TITAN_4711:1");
             var bridge = SimWorld.Current.Bridges[0];
             bridge.BlueMode = false;
-            var controller = new BleController(BleContext.CreateForBridge());
+            var controller = new ConnectionFactory().CreateController(ControllerType.LE);
             controller.Init(new Client());
 
             var result = await controller.Connect(bridge.Address, CancellationToken.None);

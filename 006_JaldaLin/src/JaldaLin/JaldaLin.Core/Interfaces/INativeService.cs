@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -29,5 +31,7 @@ namespace JaldaLin
 		Task<ConfirmationResult> DisplayConfirmationAlert(string title, string message, string defaultButton, string destructiveButton, string cancelButton);
 
 		bool IsiOSApplicationOnMac();
+
+		Task<IEnumerable<string>> WifiScanAvailableNetworks(CancellationToken token);
 	}
 }
