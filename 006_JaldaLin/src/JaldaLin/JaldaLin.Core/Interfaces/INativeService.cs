@@ -33,5 +33,7 @@ namespace JaldaLin
 		bool IsiOSApplicationOnMac();
 
 		Task<IEnumerable<string>> WifiScanAvailableNetworks(CancellationToken token);
+
+		SelmerelAlert CreateAlert(SelmerelAlertStyle style, string caller);
 	}
 }
