@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+    // A peer phone found over LE (AppInstanceBle.Peripheral).
+    public interface IBlePeripheral
+    {
+    }
+}

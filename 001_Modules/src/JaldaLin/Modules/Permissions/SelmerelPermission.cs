@@ -1,0 +1,13 @@
+namespace JaldaLin
+{
+    public enum SelmerelPermission
+    {
+        Bluetooth,
+        BluetoothConnect,
+        Location,
+        LocationWhenInUse,
+        PendantClient,
+        PendantAdmin,
+        StorageRead,
+    }
+}
