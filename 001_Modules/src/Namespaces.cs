@@ -10,6 +10,7 @@ namespace Diagnostics { }
 namespace Eltaza.Core { }
 namespace Eltaza.EffectSets { }
 namespace FontAwesome { }
+namespace FR2Reader.Info { }
 namespace JaldaLin.Classes { }
 namespace JaldaLin.CommonAbstractions { }
 namespace JaldaLin.CommonAbstractions.BinaryWriters { }
@@ -45,6 +46,8 @@ namespace Selbelor.Selmerel.Types.Interfaces { }
 namespace Selmerel { }
 namespace Selmerel.Base { }
 namespace Selmerel.Base.Logging { }
+namespace Selmerel.Base.Timer { }
+namespace Selmerel.Base.Udp { }
 namespace Selmerel.Components { }
 namespace Selmerel.Connection { }
 namespace Selmerel.Connection.Forms { }
@@ -58,6 +61,7 @@ namespace Selmerel.Keypad.Common { }
 namespace Selmerel.Logic.UI.Pages { }
 namespace Selmerel.PartsDetector { }
 namespace Selmerel.Remote.Forms { }
+namespace Selmerel.ScanTool.ScanView { }
 namespace Selmerel.SelmerelCore { }
 namespace Selmerel.UI { }
 namespace Selmerel.UI.Forms { }

@@ -78,6 +78,15 @@ namespace JaldaLin
 
         [XmlIgnore]
         AllLights = All,
+
+        [XmlIgnore]
+        Single = SetWizard,
+
+        [XmlIgnore]
+        Master = -1,
+
+        [XmlIgnore]
+        Node = -2,
     }
 
     public enum LayerFx
@@ -387,7 +396,8 @@ namespace JaldaLin
         US = 1,
         EU = 2,
         None = 3,
-        RU = 4
+        RU = 4,
+        Release = Universal
     }
 
     /// <summary>
