@@ -51,7 +51,7 @@ namespace JaldaLin
 
         public bool CanBluetooth() => Simulation || !string.IsNullOrEmpty(BluetoothAddress) || Runtime.ScanFlags.HasFlag(BridgeScanFlags.Bluetooth);
 
-        public bool CanWifi() => !Simulation && (ProductId.IsEsp32(Runtime.ProdKey) || !string.IsNullOrEmpty(NetworkAddress));
+        public bool CanWifi() => !Simulation && (ProductId.IsBox(Runtime.ProdKey) || !string.IsNullOrEmpty(NetworkAddress));
 
         public void SetLastConnectionMethod(BridgeConnectionMethod method)
         {
