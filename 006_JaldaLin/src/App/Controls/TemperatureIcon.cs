@@ -46,7 +46,7 @@ namespace JaldaLin
 		public TemperatureIcon()
 		{
 			_cts = new CancellationTokenSource();
-			Margin = new Thickness(0, App.Sizes.Spacing * 0.75);
+			Margin = new Thickness(0, SelmerelSizes.Spacing * 0.75);
 
 			var effect = new TouchEffect();
 			effect.Clicked += OnClicked;

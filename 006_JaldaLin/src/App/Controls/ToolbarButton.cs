@@ -4,7 +4,7 @@ namespace JaldaLin
 {
 	public class ToolbarButton : SelmerelImageButton
 	{
-		public ToolbarButton(string image) : base(image)
+		public ToolbarButton(string images) : base(images)
 		{
 			BackgroundColor = SelmerelColors.DefaultBackgroundColor;
 			WidthRequest = SelmerelSizes.StandardHeight;

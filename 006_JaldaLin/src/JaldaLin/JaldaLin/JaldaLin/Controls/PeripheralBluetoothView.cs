@@ -17,7 +17,7 @@ namespace JaldaLin
 
         public PeripheralBluetoothView()
         {
-            ActiveColor = App.Colors.AccentColor;
+            ActiveColor = SelmerelColors.AccentColor;
             InactiveColor = Color.FromRgb(113, 113, 113);
 
             _currentColor = InactiveColor;

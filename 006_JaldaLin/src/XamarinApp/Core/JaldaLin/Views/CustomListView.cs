@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using JalreZo;
 namespace JaldaLin
 {
     public class CustomListView: Xamarin.Forms.ListView

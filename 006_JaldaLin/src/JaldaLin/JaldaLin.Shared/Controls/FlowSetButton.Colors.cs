@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace JaldaLin
+{
+	public partial class FlowSetButton
+	{
+		// the background kept while the button shows its pressed colour
+		private Color _backgroundColor;
+	}
+}
