@@ -10,6 +10,7 @@ namespace Diagnostics { }
 namespace Eltaza.Core { }
 namespace Eltaza.EffectSets { }
 namespace FontAwesome { }
+namespace FR2Reader.Info { }
 namespace JaldaLin.Classes { }
 namespace JaldaLin.CommonAbstractions { }
 namespace JaldaLin.CommonAbstractions.BinaryWriters { }
@@ -29,6 +30,7 @@ namespace JaldaLin.Messages { }
 namespace JaldaLin.Modules.KeypadPairing { }
 namespace JaldaLin.Modules.Ledswarm { }
 namespace JaldaLin.Modules.LightMixer { }
+namespace JaldaLin.Pages { }
 namespace JaldaLin.RemoteControl { }
 namespace JaldaLin.Resources { }
 namespace JaldaLin.Resx { }
