@@ -45,6 +45,8 @@ namespace JaldaLin
 
         public static double ShowKeyboardTranslation => ScreenWidth / 3.6;
         public static double StandardHeight => 44;
+        public static double PopupHeaderHeight => StandardHeight;
+        public static double ListViewCellHeight => StandardHeight;
         public static double PopupPadding => IsPhone ? 20 : StandardHeight;
         public static double StandardSpacing => 14;
         public static double EffectEditorHeight => StandardHeight;
