@@ -9,6 +9,12 @@ namespace JaldaLin
         {
         }
 
+        public double Value
+        {
+            get => NumericValue.GetValueOrDefault();
+            set => NumericValue = value;
+        }
+
         protected override bool TryParse(String text, out double value)
         {
             return Double.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);

@@ -9,6 +9,12 @@ namespace JaldaLin
         {
         }
 
+        public int? Value
+        {
+            get => NumericValue;
+            set => NumericValue = value;
+        }
+
         protected override bool TryParse(String text, out int value)
         {
             return Int32.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);

@@ -9,6 +9,12 @@ namespace JaldaLin
         {
         }
 
+        public long Value
+        {
+            get => NumericValue.GetValueOrDefault();
+            set => NumericValue = value;
+        }
+
         protected override bool TryParse(String text, out long value)
         {
             return Int64.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);

@@ -36,7 +36,8 @@ namespace JaldaLin
             ShowValue();
         }
 
-        public T? Value
+        /// <summary>The value, null while the entry is empty.</summary>
+        protected T? NumericValue
         {
             get => _value;
             set => SetValueCore(Clamp(value), true);
