@@ -65,6 +65,16 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public void ComboBox_SelectsKnownItemElseFirst()
+        {
+            var combo = new TextComboBox<int> { Data = new Dictionary<int, string> { { 1, "One" }, { 2, "Two" } } };
+            combo.Value = 2;
+            Assert.Equal(2, combo.Value);
+            combo.Value = 7;
+            Assert.Equal(1, combo.Value);
+        }
+
+        [Fact]
         public void TouchEffect_ShortTouchClicksAndMovedTouchDoesNot()
         {
             var effect = new TouchEffect { TapDistance = 10 };
