@@ -81,7 +81,7 @@ namespace JaldaLin
                 System.Diagnostics.Debugger.Break();
         }
 
-        public static Point GetLocationOnPage(Element element)
+        public static Point GetLocationOnPage(this Element element)
         {
             double x = 0, y = 0;
 
@@ -114,7 +114,7 @@ namespace JaldaLin
         /// <summary>
         /// Pretraku parente i vrati prvog od tipa.
         /// </summary>
-        public static T GetSuperParent<T>(Element element) where T : Element
+        public static T GetSuperParent<T>(this Element element) where T : Element
         {
             while (true)
             {
@@ -129,7 +129,7 @@ namespace JaldaLin
         /// <summary>
         /// Trazi djete s tim styleId.
         /// </summary>
-        public static Element FindChild(Element element, string styleId)
+        public static Element FindChild(this Element element, string styleId)
         {
             if (styleId.Equals(element.StyleId))
                 return element;

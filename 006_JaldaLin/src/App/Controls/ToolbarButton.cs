@@ -10,5 +10,10 @@ namespace JaldaLin
 			WidthRequest = SelmerelSizes.StandardHeight;
 			HeightRequest = SelmerelSizes.StandardHeight;
 		}
+
+		public ToolbarButton(string images, bool isLongPressable) : this(images)
+		{
+			IsLongPressable = isLongPressable;
+		}
 	}
 }

@@ -1,0 +1,7 @@
+namespace JaldaLin
+{
+    public static class SelmerelScale
+    {
+        public static double ButtonsCornerRadius => 4;
+    }
+}
