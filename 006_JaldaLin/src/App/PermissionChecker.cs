@@ -40,7 +40,7 @@ namespace JaldaLin
         public static async Task ReportPermissionNotGranted(Permission permission)
         {
             var message = $"Required {permission} permission is not granted.";
-            await App.CurrentPage.DisplayAlert(message);
+            await SelmerelNavigation.Current.DisplayAlert(message);
         }
 
         public static Task<bool> CheckStoragePermission()

@@ -11,17 +11,17 @@ namespace JaldaLin
 
         private static string _firmwaresUrl
         {
-            get { return @"update.vendor.example/firmwares/"; }
+            get { return SelmerelPref.download_server + "/firmwares/"; }
         }
 
         private static string _xmlUrl
         {
-            get { return @"update.vendor.example/release_notes/xml"; }
+            get { return SelmerelPref.download_server + "/release_notes/xml"; }
         }
 
         private static string _htmlUrl
         {
-            get { return @"update.vendor.example/release_notes/html"; }
+            get { return SelmerelPref.download_server + "/release_notes/html"; }
         }
 
         public static string GetReleaseNotesXmlUrl(string fileName)

@@ -368,8 +368,8 @@ namespace JaldaLin
         private static IDownloadFile CreateDownloadFile(string url, string destinationPath)
         {
             bool fileExists = _service.Queue.Any(x => x.Url == url 
-                && x.Status != DownloadFileStatus.Canceled
-                && x.Status != DownloadFileStatus.Failed);
+                && x.Status != DownloadFileStatus.CANCELED
+                && x.Status != DownloadFileStatus.FAILED);
             Logger.Info(TAG, $"url:{url} destinationPath:{destinationPath} fileExists:{fileExists}");
             if (fileExists)
             {
@@ -449,12 +449,12 @@ namespace JaldaLin
                 Logger.Info(TAG, "aborted");
                 return;
             }
-            var success = file.Status == DownloadFileStatus.Downloaded;
+            var success = file.Status == DownloadFileStatus.COMPLETED;
             var downloading = IsDownloadingState();
             Logger.Info(TAG, $"_state:{_state}, file.Status:{file.Status}, downloading:{downloading}, file.Url:{file.Url}");
             if (downloading)
             {
-                _queue.GetItemByUrl(file.Url).State = success ? DownloadItem.States.Downloaded : DownloadItem.States.Error;
+                _queue.GetItemByUrl(file.Url).State = success ? DownloadItem.States.Downloaded : DownloadItem.States.Failed;
             }
             if (!success)
             {

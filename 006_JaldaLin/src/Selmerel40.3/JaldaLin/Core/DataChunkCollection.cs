@@ -91,10 +91,12 @@ namespace JaldaLin
 				LastReceivedCrc = (c.Crc == 0) ? 1 : 0;
 		}
 
-		public void Start()
+		public void Start(int restoredChunkIndex = 0)
 		{
 			_currentChunkIndex = 0;
 		}
+
+		public int Progress => ChunkCount == 0 ? 100 : Math.Min(_currentChunkIndex, ChunkCount) * 100 / ChunkCount;
 
 		public int CurrentChunkIndex
 		{

@@ -2,7 +2,7 @@ namespace JaldaLin
 {
 	public static class UpdateTools
 	{
-		public static FirmwareUpdateMode UpdateMode(FirmwareUpdateMode mode)
+		public static FirmwareUpdateMode UpdateMode(FirmwareUpdateMode mode = FirmwareUpdateMode.Unknown)
 		{
 			if (mode == FirmwareUpdateMode.Unknown)
 			{

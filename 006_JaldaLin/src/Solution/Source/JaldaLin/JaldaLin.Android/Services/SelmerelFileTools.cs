@@ -47,6 +47,9 @@ namespace JaldaLin
         public static string FirmwaresCustomDirectory { get { return Path.Combine(FirmwaresDirectory, FirmwareType.Custom.ToDirectory()); } }
 
         public static string FirmwaresCurrentReleaseNotesFile { get { return Path.Combine(FirmwaresCurrentDirectory, "release_notes.html"); } }
+        public static string ReleaseNotesHtml { get { return Path.Combine(AppDataDirectory, "release_notes.html"); } }
+        public static string DownloadedReleaseNotesXml { get { return Path.Combine(FirmwaresDirectory, "release_notes.xml"); } }
+        public static string DownloadedReleaseNotesHtml { get { return Path.Combine(FirmwaresDirectory, "release_notes_downloaded.html"); } }
 
         public static string KeypadStoreFile { get { return Path.Combine(AppDataDirectory, "keypad_store.json"); } }
 
