@@ -195,6 +195,7 @@ namespace JaldaLin
         UserBreak               = 0x0A,
         Disconnected            = 0x0B,
         PowerCycleTimeout       = 0x0C,
+        Exhausted               = 0x0D,
     }
 
     public enum filetransfer_socket_error_e : ushort {
@@ -210,6 +211,7 @@ namespace JaldaLin
     }
 
     public enum BridgeUpdateDelay {
+        NONE = -1,
         Later = 0,
         ReminIn1Hour = 1,
         RemindIn24Hours = 2,

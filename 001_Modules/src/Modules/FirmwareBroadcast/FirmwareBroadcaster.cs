@@ -556,7 +556,7 @@ namespace JaldaLin
 
         private static int GetChunkSize()
         {
-            var mac = JaldaLinlication.Current.Container.Resolve<JaldaLin.INativeService>().IsIOSApplicationOnMac();
+            var mac = SelmerelContainer.Current.Resolve<JaldaLin.INativeService>().IsIOSApplicationOnMac();
             var droid = SystemInfo.Current.IsAndroid;
             var esp32 = BridgeData.Current.IsEsp32();
             var result = (droid || mac) && esp32 ? 448 : 1024;

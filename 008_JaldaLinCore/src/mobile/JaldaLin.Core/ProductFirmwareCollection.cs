@@ -63,6 +63,10 @@ namespace JaldaLin {
 			return _data.FirstOrDefault (f => f.Version.Equals (version));
 		}
 
+		public ProductFirmware GetFirmwareByVersionNumber (FirmwareVersion version) {
+			return _data.FirstOrDefault (f => f.Version.VersionNumber == version.VersionNumber);
+		}
+
 		public FirmwareVersion GetLatest () {
 			return _data.Where (f => f.Type.IsCurrent ()).OrderByDescending (x => x.IsDowngrade).ThenByDescending (x => x.Version).FirstOrDefault ()?.Version;
 		}

@@ -47,6 +47,17 @@ namespace JaldaLin
             get { return _product.Devices.MaxBuildNumber; }
         }
 
+        public void OnBroadcastStart(FirmwareBroadcast broadcast)
+        {
+            _product.Devices.LightsBroadcast.State = ProductLightsBroadcast.States.Broadcasting;
+            _product.Devices.LightsBroadcast.OnBroadcastStarted(broadcast.BroadcastId);
+        }
+
+        public void OnBroadcastStop()
+        {
+            _product.Devices.LightsBroadcast.OnBroadcastFinished(true);
+        }
+
         public bool CanStartAction()
         {
             return !_product.Devices.LightsBroadcast.IsBroadcasting();

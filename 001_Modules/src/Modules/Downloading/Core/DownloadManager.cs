@@ -256,7 +256,11 @@ namespace JaldaLin
                 Debugger.Break();
                 return;
             }
-            if (_state == States.IndexCurrent)
+            if (_state == States.ReleaseNotes)
+            {
+                StartFile(CreateDownloadFile(DownloadHelper.GetReleaseNotesXmlUrl("release_notes.xml"), SelmerelFileTools.DownloadedReleaseNotesXml));
+            }
+            else if (_state == States.IndexCurrent)
             {
                 _indexPath = RunIndex(FirmwareType.Current);
             }

@@ -24,6 +24,8 @@ namespace JaldaLin
 
 		bool IsLocationEnabled();
 
+		bool IsIOSApplicationOnMac();
+
 		void OpenDeviceSettingsLocation();
 
 		Task<ConfirmationResult> DisplayConfirmationAlert(string title, string message, string defaultButton, string destructiveButton, string cancelButton);
