@@ -81,7 +81,7 @@ namespace JaldaLin
                 System.Diagnostics.Debugger.Break();
         }
 
-        public static Point GetLocationOnPage(Element element)
+        public static Point GetLocationOnPage(this Element element)
         {
             double x = 0, y = 0;
 
@@ -114,7 +114,7 @@ namespace JaldaLin
         /// <summary>
         /// Pretraku parente i vrati prvog od tipa.
         /// </summary>
-        public static T GetSuperParent<T>(Element element) where T : Element
+        public static T GetSuperParent<T>(this Element element) where T : Element
         {
             while (true)
             {

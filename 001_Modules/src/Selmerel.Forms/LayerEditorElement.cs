@@ -144,7 +144,7 @@ namespace JaldaLin
 				e.Cancel = !OnStartLayerChange();
 			});
 
-			control.ValueChanged += ((oldValue, newValue) =>
+			control.ValueChanged += (newValue =>
 			{
 				ChangeLayer(parameter, (byte)newValue);
 			});

@@ -157,6 +157,32 @@ namespace JaldaLin
         LayerGradient = Gradient,
         [XmlIgnore]
         LayerZebra = Zebra,
+        [XmlIgnore]
+        NONE = None,
+        [XmlIgnore]
+        Static = None,
+        [XmlIgnore]
+        Random = RandomColor,
+        [XmlIgnore]
+        Rainbow = Gradient,
+        [XmlIgnore]
+        ColorGradient = Gradient,
+        [XmlIgnore]
+        Flicker = RandomColor,
+        [XmlIgnore]
+        FLICKER = RandomColor,
+        [XmlIgnore]
+        FLUORESCENT = Fluorescent,
+        [XmlIgnore]
+        Firework = Fireworks,
+        [XmlIgnore]
+        SPARK_1 = Paparazzi,
+        [XmlIgnore]
+        SPARK_AND_SHINE_1 = Welding,
+        [XmlIgnore]
+        WAVE_1 = Gradient,
+        [XmlIgnore]
+        THEATER_1 = Chaser,
     }
 
     public enum LayerEdge : byte
@@ -237,6 +263,62 @@ namespace JaldaLin
         Color6 = RGB6,
         [XmlIgnore]
         Color7 = RGB7,
+
+        // names the editor elements use
+        [XmlIgnore]
+        Repetitions = Repeat,
+        [XmlIgnore]
+        Speed16Bit = Speed,
+        [XmlIgnore]
+        Red = RGB0,
+        [XmlIgnore]
+        Green = RGB0,
+        [XmlIgnore]
+        Blue = RGB0,
+        [XmlIgnore]
+        Red2 = RGB1,
+        [XmlIgnore]
+        Green2 = RGB1,
+        [XmlIgnore]
+        Blue2 = RGB1,
+        [XmlIgnore]
+        C1 = RGB0,
+        [XmlIgnore]
+        C2 = RGB1,
+        [XmlIgnore]
+        C3 = RGB2,
+        [XmlIgnore]
+        C4 = RGB3,
+        [XmlIgnore]
+        C5 = RGB4,
+        [XmlIgnore]
+        C6 = RGB5,
+        [XmlIgnore]
+        C7 = RGB6,
+        [XmlIgnore]
+        C8 = RGB7,
+        [XmlIgnore]
+        C9 = ColorCount,
+
+        // not stored in the layer's values (beyond ColorCount)
+        [XmlIgnore]
+        None = 100,
+        [XmlIgnore]
+        Speed16Bit_H,
+        [XmlIgnore]
+        FxSound,
+        [XmlIgnore]
+        Resolution,
+        [XmlIgnore]
+        Orientation,
+        [XmlIgnore]
+        Emphasis,
+    }
+
+    public enum LayerExtraParam
+    {
+        Reset = LayerParam.Extra_ResetLayer,
+        Copy = LayerParam.Extra_CopyLayer,
     }
 
     public enum LayerState
@@ -254,7 +336,13 @@ namespace JaldaLin
         Modified,
 
         [XmlEnum("4")]
-        Saved
+        Saved,
+
+        [XmlIgnore]
+        ReadOnly = Saved,
+
+        [XmlIgnore]
+        On = Added,
     }
 
     public enum LayerPoliceEffectPattern : int

@@ -146,6 +146,13 @@ namespace JaldaLin
             SetRGB(GetRGB());
         }
 
+        // the editor's views: the colour as Xamarin.Forms shows it, and back; a CIE point at the present lightness
+        public Xamarin.Forms.Color ToColor() => Xamarin.Forms.Color.FromUint(0xFF000000u | (uint)(GetRGBInt() & 0xFFFFFF));
+        public static implicit operator Xamarin.Forms.Color(TrueColor color) => color?.ToColor() ?? Xamarin.Forms.Color.Default;
+        public static implicit operator TrueColor(Xamarin.Forms.Color? color) => color.HasValue
+            ? new TrueColor(unchecked((int)0xFF000000) | ((int)Math.Round(color.Value.R * 255) << 16) | ((int)Math.Round(color.Value.G * 255) << 8) | (int)Math.Round(color.Value.B * 255)) : null;
+        public void SetCIE(float x, float y) => SetCIE(x, y, _lightness);
+
         public void SetCIE(float x, float y, float L)
         {
             float Y = 1f;

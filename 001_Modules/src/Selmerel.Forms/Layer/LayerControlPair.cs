@@ -14,7 +14,7 @@ namespace JaldaLin
             Control = new CustomSlider { Minimum = _converter.Min, Maximum = _converter.Max };
             Control.ValueChanged += ControlValueChangedHandler;
             Control.DoubleTapped += ControlDoubleTappedHandler;
-            var value = layer.GetValue(parameter);
+            int value = layer.GetValue(parameter);
             if (value == 255 && converter.Max > 255)
                 value = (int)converter.Max;
             Control.Value = value;

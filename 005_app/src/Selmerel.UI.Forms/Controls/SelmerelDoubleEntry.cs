@@ -9,6 +9,13 @@ namespace JaldaLin
         {
         }
 
+        // the callers read a double (an empty entry reads 0)
+        public new double Value
+        {
+            get => base.Value ?? 0;
+            set => base.Value = value;
+        }
+
         protected override bool TryParse(String text, out double value)
         {
             return Double.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);

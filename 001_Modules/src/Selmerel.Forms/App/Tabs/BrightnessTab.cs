@@ -50,7 +50,7 @@ namespace JaldaLin
             var masterOnly = DataService.Instance.IsOnlySetTargetsSelected();
             var setTargets = masterOnly ? DataService.Instance.GetSortedSetTargets() : new List<ITarget>();
 
-           _elementGrid = new ElementGrid(rowsCount: 3 + setTargets.Count + PADDING, columnsCount: 2, columnIndex: 5);
+           _elementGrid = new ElementGrid(3 + setTargets.Count() + PADDING, 2, 5);
            var elementIndex = 0;
             var header = new SelmerelLabel()
             {

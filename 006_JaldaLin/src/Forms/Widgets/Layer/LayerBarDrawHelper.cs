@@ -26,6 +26,7 @@ namespace JaldaLin
         private static SKCanvas _canvas;
         private static LayerFx _icon;
         private static byte _brightness;
+        private static List<Color> _colors = new List<Color>();
 
         public static void DrawLayerBar(SKRect rect,
             SKCanvas canvas,

@@ -84,7 +84,7 @@ namespace JaldaLin
             _layerTransmitThrottler = new LayerTransmitThrottler(200);
             _layerSaveThrottler = new LayerSaveThrottler();
 
-            _elementGrid = new ElementGrid(100) { Padding = new Thickness(App.Sizes.EditorPadding, 0) };
+            _elementGrid = new ElementGrid(100) { Padding = new Thickness(SelmerelSizes.EditorPadding, 0) };
 
             _mainlayout = new Grid();
 
@@ -295,8 +295,8 @@ namespace JaldaLin
 
             DataService.Instance.SaveLayers(Program.Layers);
 
-            App.Current.CorePage.ShowProgramsTab();
-            App.Current.OnImportantChanges();
+            SelmerelNavigation.Current.ShowTab(2);
+            PassOnControl.OnImportantChanges();
         }
 
         public void RemoveElementControls(params View[] controls)
@@ -381,8 +381,20 @@ namespace JaldaLin
                 .Where(x => _elementGrid.RowDefinitions.IndexOf(x) < index)
                 .Sum(x => x.Height.Value);
 
-            await _scrollView.ScrollTo(0, height, 0);
+            await _scrollView.ScrollToAsync(0, height, false);
             callback?.Invoke();
+        }
+
+        public void SetScrollable(bool scrollable) => ScrollEnabled = scrollable;
+
+        public Task ScrollToControl(Element element = null, bool animate = false) => element == null
+            ? _scrollView.ScrollToAsync(0, 0, animate) : _scrollView.ScrollToAsync(element, ScrollToPosition.Start, animate);
+
+        public Task ScrollToControl(int index, bool animate = false)
+        {
+            var scrolled = new TaskCompletionSource<bool>();
+            ScrollToControl(index, 0.0, () => scrolled.TrySetResult(true));
+            return scrolled.Task;
         }
 
         public void TransmitFullProgram()
@@ -407,7 +419,7 @@ namespace JaldaLin
 
         private void OnTransmitProgram(bool sendFull, bool shortTimed)
         {
-            App.Current.Service.SendProgramFromEditor(Program, sendFull, shortTimed);
+            CoreService.Current.SendProgramFromEditor(Program, sendFull, shortTimed);
         }
 
         public void ToggleEditor(LayerElement layerElement, LayerEditorType editorType)
@@ -492,7 +504,7 @@ namespace JaldaLin
                 layer = DataService.Instance.CopyProgramLayer(Program, layer);
                 if (layer == null)
                 {
-                    App.CurrentPage.DisplayAlert("Unable to create layer copy");
+                    SelmerelNavigation.Current.DisplayAlert("Unable to create layer copy");
                     return false;
                 }
 
@@ -544,12 +556,11 @@ namespace JaldaLin
 
         public void DebugLayer(LayerElement layerElement)
         {
-            App.CurrentPage.DisplayActionSheetCommands("debug layer",
-                new CancelCommand("Cancel", () => { }),
-                null,
-                new ActionCommand("copy -> one-pixel", () => DebugLayerCopyOnePixel(layerElement)),
-                new ActionCommand("copy", () => DebugLayerCopy(layerElement)),
-                new ActionCommand("one-pixel", () => DebugLayerOnePixel(layerElement)));
+            SelmerelNavigation.Current.CreateActionSheet().SetTitle("debug layer")
+                .AddCancel("Cancel", () => { })
+                .AddItem("copy -> one-pixel", () => DebugLayerCopyOnePixel(layerElement))
+                .AddItem("copy", () => DebugLayerCopy(layerElement))
+                .AddItem("one-pixel", () => DebugLayerOnePixel(layerElement)).Display();
         }
 
         private async void DebugLayerCopyOnePixel(LayerElement layerElement)

@@ -23,7 +23,7 @@ namespace JaldaLin
         public void StartUploadingChunks(uint broadcastId)
         {
             BroadcastId = broadcastId;
-            Chunks.Start(0);
+            Chunks.Start();
         }
     }
 }
