@@ -9,11 +9,10 @@ namespace JaldaLin
         {
         }
 
-        // the callers read a double (an empty entry reads 0)
-        public new double Value
+        public double Value
         {
-            get => base.Value ?? 0;
-            set => base.Value = value;
+            get => NumericValue.GetValueOrDefault();
+            set => NumericValue = value;
         }
 
         protected override bool TryParse(String text, out double value)
