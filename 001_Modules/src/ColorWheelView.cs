@@ -74,7 +74,7 @@ namespace JaldaLin
 
             if (_overlay != null)
             {
-                _overlay.RemoveFromParent();
+                UIUtils.RemoveFromParent(_overlay);
                 _overlay = null;
             }
             _parent.SetEditorScrollEnabled(true);

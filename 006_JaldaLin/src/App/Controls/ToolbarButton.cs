@@ -10,5 +10,10 @@ namespace JaldaLin
 			WidthRequest = SelmerelSizes.StandardHeight;
 			HeightRequest = SelmerelSizes.StandardHeight;
 		}
+
+		public ToolbarButton(string image, bool isLongPressable) : this(image)
+		{
+			IsLongPressable = isLongPressable;
+		}
 	}
 }

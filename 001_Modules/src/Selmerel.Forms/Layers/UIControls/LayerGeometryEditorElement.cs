@@ -138,7 +138,7 @@ namespace JaldaLin
         private async void SliderDoubleTappedHandler()
         {
             var speed = SpeedConvert.To16bit(_speedSlider.Value);
-            var popup = TimeValueEntryPopup.CreateFor16Bit(Localization.Current.editor_speed, speed);
+            var popup = TimeValueEntryPopup.CreateFor16Bit(Localization.Current.editor_speed, speed, 0.09, 5610 / 10d);
             if (await SelmerelNavigation.Current.ShowPopup(popup) != PopupResult.OK)
                 return;
 

@@ -158,7 +158,7 @@ namespace JaldaLin
             }
 
             float scaleFactor = (_rect.Height - _rect.Height/4f) / path.Bounds.Height;
-            path.Transform(SKMatrix.MakeScale(scaleFactor, scaleFactor));
+            path.Transform(SKMatrix.CreateScale(scaleFactor, scaleFactor));
             float height = path.Bounds.Height;
             float width = path.Bounds.Width;
             var point = new SKPoint(_rect.MidX - width /2f, _rect.MidY - height /2f);
