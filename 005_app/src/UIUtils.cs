@@ -129,7 +129,7 @@ namespace JaldaLin
         /// <summary>
         /// Trazi djete s tim styleId.
         /// </summary>
-        public static Element FindChild(Element element, string styleId)
+        public static Element FindChild(this Element element, string styleId)
         {
             if (styleId.Equals(element.StyleId))
                 return element;

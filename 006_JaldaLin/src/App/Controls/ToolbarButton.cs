@@ -11,7 +11,7 @@ namespace JaldaLin
 			HeightRequest = SelmerelSizes.StandardHeight;
 		}
 
-		public ToolbarButton(string image, bool isLongPressable) : this(image)
+		public ToolbarButton(string images, bool isLongPressable) : this(images)
 		{
 			IsLongPressable = isLongPressable;
 		}
