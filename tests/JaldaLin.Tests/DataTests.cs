@@ -6,6 +6,9 @@ using JaldaLin;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
+// The app's services are singletons (DataService, SelmerelContainer, Localization...): test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace JaldaLin.Tests
 {
     internal static class TestDataFolder

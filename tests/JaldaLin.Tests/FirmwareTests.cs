@@ -26,6 +26,7 @@ namespace JaldaLin.Tests
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            ProductRepositoryHelper.Init();
         }
 
         // A small file server on 127.0.0.1 that the download_server preference points at.
