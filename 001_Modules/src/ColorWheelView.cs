@@ -85,7 +85,7 @@ namespace JaldaLin
             Logger.Info(TAG, ">>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>", "DisableScroll");
             _overlay = new BoxView { BackgroundColor = Colors.Transparent };
 
-            var page = this.GetSuperParent<EditorTab>();
+            var page = this.GetSuperParent<SelmerelTab>() as IEditor;
             page.SetScrollable(false);
             page.AddView(_overlay);
         }

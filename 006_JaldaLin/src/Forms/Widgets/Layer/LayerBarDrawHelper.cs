@@ -174,8 +174,7 @@ namespace JaldaLin
                 0,
                 shadowSigma, // blur
                 shadowSigma, // blur
-                SKColors.Black,
-                SKDropShadowImageFilterShadowMode.DrawShadowAndForeground);
+                SKColors.Black);
             _canvas.DrawPath(path, paint);
         }
 
@@ -237,8 +236,7 @@ namespace JaldaLin
                     shadowDy,
                     shadowSigmaX, // blur
                     shadowSigmaY, // blur
-                    SKColors.Black,
-                    SKDropShadowImageFilterShadowMode.DrawShadowAndForeground);
+                    SKColors.Black);
                 
                 if (withAlphaEffect)
                 {
@@ -358,8 +356,7 @@ namespace JaldaLin
                 shadowDy,
                 shadowSigmaX, // blur
                 shadowSigmaY, // blur
-                SKColors.Black,
-                SKDropShadowImageFilterShadowMode.DrawShadowAndForeground);
+                SKColors.Black);
             
             _canvas.DrawPath(path, paint);
         }
