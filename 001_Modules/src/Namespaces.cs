@@ -31,7 +31,6 @@ namespace JaldaLin.Modules.KeypadPairing { }
 namespace JaldaLin.Modules.Ledswarm { }
 namespace JaldaLin.Modules.LightMixer { }
 namespace JaldaLin.Pages { }
-namespace JaldaLin.RemoteControl { }
 namespace JaldaLin.Resources { }
 namespace JaldaLin.Resx { }
 namespace JaldaLin.Services { }

@@ -79,7 +79,7 @@ namespace JaldaLin
             CurrentApplication.MainPage.SetValue(NavigationPage.BarTextColorProperty, Color.White);
         }
 
-        public void StartPlayer(String url = null, Boolean prepareUrl = true)
+        public void StartPlayer(String url = null, Boolean prepareUrl = true, Boolean hidden = false)
         {
             Logger.Info(TAG);
             var currentPlayerPage = CurrentApplication.MainPage?.Navigation?.NavigationStack?.LastOrDefault() as IMainPagePlayer;
@@ -88,7 +88,7 @@ namespace JaldaLin
                 currentPlayerPage.OpenUrl(url);
                 return;
             }
-            var page = CreatePlayerPage(url);
+            var page = CreatePlayerPage(url, hidden);
             if (page != null)
             {
                 CurrentApplication.MainPage = page;
@@ -105,7 +105,7 @@ namespace JaldaLin
             }
         }
 
-        private Page CreatePlayerPage(String url = null)
+        private Page CreatePlayerPage(String url = null, Boolean hidden = false)
         {
             Logger.Info(TAG);
             if (!CheckDisconnected()) return null;
@@ -114,7 +114,7 @@ namespace JaldaLin
 
             try
             {
-                page.Init(IntoDefaultMode);
+                page.Init(hidden ? null : (Action)IntoDefaultMode);
                 page.OpenUrl(url);
                 SelmerelPref.extras_player = true;
                 SelmerelPref.app_mode = AppMode.Player;

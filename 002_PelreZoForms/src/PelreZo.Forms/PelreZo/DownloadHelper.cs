@@ -11,7 +11,8 @@ namespace PelreZo
 	public static class DownloadHelper
 	{
 		public static readonly int BufferSize = 4096;
-		public static string BASE_URL = "update.vendor.example/exhibition";
+		public const string DefaultBaseUrl = "update.vendor.example/exhibition";
+		public static string BASE_URL => JaldaLin.SelmerelPref.player_base_url;
 		public static string DownloadsUrl => (JaldaLin.SystemInfo.Current.DeveloperMode ? "http://update.vendor.example/exhibition/test" : "http://download.vendor.example/ExhibitionPlayer_files");
 
 		public static async Task CreateDownloadTask(string urlToDownload,

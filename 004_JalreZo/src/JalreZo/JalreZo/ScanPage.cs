@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using JaldaLin;
 using JalreZo.UX;
+using ActionSheetBuilder = JalreZo.UX.ActionSheetBuilder;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

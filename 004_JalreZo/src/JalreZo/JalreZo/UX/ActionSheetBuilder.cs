@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using JalreZo.UX;
+using JaldaLin;
 
 namespace JalreZo.UX
 {

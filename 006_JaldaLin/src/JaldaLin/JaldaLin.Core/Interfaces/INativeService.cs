@@ -11,6 +11,7 @@ namespace JaldaLin
 		byte[] CaptureScreen ();
 
 		void PlayButtonTap ();
+		void PlaySound (System.IO.Stream soundStream);
 		void ShareText (string data);
 		void ShareFile (string path);
 		string GetExternalStorage ();

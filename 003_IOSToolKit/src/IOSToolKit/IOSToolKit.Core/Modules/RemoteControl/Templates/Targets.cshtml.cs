@@ -1,5 +1,5 @@
 using System;
-using JaldaLin.RemoteControl;
+using static JaldaLin.RemoteControl;
 
 namespace JaldaLin.Modules.RemoteControl.Templates
 {
