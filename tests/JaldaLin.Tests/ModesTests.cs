@@ -35,6 +35,7 @@ namespace JaldaLin.Tests
             Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
             SelmerelContainer.Setup2(new ServiceCollection()
                 .AddSingleton<IPrefService, PrefServiceImplementation>()
+                .AddSingleton<ISelmerelMessaging, SelmerelMessagingImplementation>()
                 .AddSingleton(DispatchProxy.Create<INativeService, SoundRecorder>())
                 .BuildServiceProvider());
         }

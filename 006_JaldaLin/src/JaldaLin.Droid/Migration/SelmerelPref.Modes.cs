@@ -1,7 +1,8 @@
 namespace JaldaLin
 {
     /// <summary>
-    /// The addresses the remote control and the Exhibition Player use; runs and tests point them at 127.0.0.1.
+    /// The addresses the remote control (and its developer Tiamat host) and the Exhibition Player use; runs and tests
+    /// point them at 127.0.0.1.
     /// </summary>
     public static partial class SelmerelPref
     {
@@ -15,6 +16,12 @@ namespace JaldaLin
         {
             get => Pref.Get("remotecontrol_port", 8080);
             set => Pref.Set("remotecontrol_port", value);
+        }
+
+        public static string tiamat_host
+        {
+            get => Pref.Get("tiamat_host", "");
+            set => Pref.Set("tiamat_host", value);
         }
 
         public static string player_base_url

@@ -115,6 +115,8 @@ namespace JaldaLin {
                 _grid.RowDefinitions[Index].Height = value ?_height : 0;
             }
         }
+
+        public ElementGridRow AddElementControls(int rowIndex, Label label, params View[] controls) => _grid.AddElementControls(rowIndex, label, controls);
     }
 
 }
