@@ -1,6 +1,7 @@
 // Stand-in for ZXing.Net.Mobile's Forms scanner view (ZXing.Net.Mobile.Forms.ZXingScannerView) and its scanning
 // options. The "camera" is an image file named by $JALDALIN_CAMERA: while scanning, each new picture in that file
-// (a new path or a newer write time) is one frame, decoded by ZXing.Net and handed to OnScanResult.
+// (a new path or a newer write time) is one frame, decoded by ZXing.Net and handed to OnScanResult. The camera sees
+// only while the view is on a page, and stops once the view is taken off it.
 using System;
 using System.IO;
 using System.Threading;
@@ -27,6 +28,8 @@ namespace ZXing.Net.Mobile.Forms
         private Timer _frames;
         private string _lastFrame;
         private bool _isScanning;
+        private bool _shown;
+        private readonly object _gate = new object();
 
         public delegate void ScanResultDelegate(Result result);
 
@@ -47,7 +50,7 @@ namespace ZXing.Net.Mobile.Forms
             {
                 _isScanning = value;
                 _frames?.Dispose();
-                _frames = value ? new Timer(_ => NextFrame(), null, 0, 250) : null;
+                _frames = value ? new Timer(_ => { lock (_gate) NextFrame(); }, null, 0, 250) : null;
             }
         }
 
@@ -58,8 +61,15 @@ namespace ZXing.Net.Mobile.Forms
 
         private void NextFrame()
         {
+            Element element = this;
+            while (element != null && !(element is Page))
+                element = element.Parent;
+            if (element == null && _shown)
+                IsScanning = false;
+            _shown |= element != null;
+
             var path = Environment.GetEnvironmentVariable(CameraVariable);
-            if (!IsAnalyzing || string.IsNullOrEmpty(path) || !File.Exists(path))
+            if (element == null || !IsAnalyzing || string.IsNullOrEmpty(path) || !File.Exists(path))
                 return;
             var frame = path + "@" + File.GetLastWriteTimeUtc(path).Ticks;
             if (frame == _lastFrame)
