@@ -368,6 +368,8 @@ namespace JaldaLin
         STROBE = StrobeFlash,
         [XmlIgnore]
         SCENE = Scene,
+        [XmlIgnore]
+        Toggle = Blackout, Advanced = TapSync, Effect = Scene,
     }
 
     public enum LogLevel

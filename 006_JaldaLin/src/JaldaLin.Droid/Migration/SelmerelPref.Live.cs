@@ -57,6 +57,12 @@ namespace JaldaLin
             set => Pref.Set("programs_page_count", value);
         }
 
+        public static int targets_page_count
+        {
+            get => Pref.Get("targets_page_count", 0);
+            set => Pref.Set("targets_page_count", value);
+        }
+
         public static int programs_current_page
         {
             get => Pref.Get("programs_current_page", 0);

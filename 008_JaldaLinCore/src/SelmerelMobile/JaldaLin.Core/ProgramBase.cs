@@ -648,5 +648,5 @@ namespace JaldaLin
     }
 
     [Table("programs")]
-    public class ProgramEntity : Program { }
+    public class ProgramEntity : Program { public static ProgramEntity Create() => new ProgramEntity { UniqueId = Guid.NewGuid() }; }
 }

@@ -44,7 +44,7 @@ namespace JaldaLin
             Logger.Info(TAG, $"Target:{_target}");
 
             var location = new SKPoint(CanvasView.Density * _location.X, CanvasView.Density * _location.Y);
-            var context = new MapDrawContext(canvas, new System.Collections.Generic.List<TargetMapModuleType>() { TargetMapModuleType.Target });
+            var context = new MapDrawContext(canvas, new System.Collections.Generic.List<TargetMapModuleType>() { TargetMapModuleType.Target }, 96, CanvasView.Density, CanvasView.Density);
             var color = _droppable ? Color.Chartreuse : Color.Gray;
             MapDraw.DrawTarget(context, _target, location, color);
         }

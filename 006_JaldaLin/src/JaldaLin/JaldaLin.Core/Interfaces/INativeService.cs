@@ -31,5 +31,7 @@ namespace JaldaLin
 		bool IsiOSApplicationOnMac();
 
 		SelmerelAlert CreateAlert(SelmerelAlertStyle style, string caller);
+
+		Task<System.Drawing.Size> GetResizedImage(string source, int compression, string destination);
 	}
 }

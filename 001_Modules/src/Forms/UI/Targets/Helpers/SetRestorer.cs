@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Linq;
 using Xamarin.Forms;
@@ -6,7 +7,7 @@ namespace JaldaLin
 {
 	public static class SetRestorer
 	{
-		public static async void RestoreDeletedTarget(ITarget deletedTarget)
+		public static async void RestoreDeletedTarget(ITarget deletedTarget, Action callback = null)
 		{
 			if (!deletedTarget.IsDeleted)
 			{
@@ -22,7 +23,7 @@ namespace JaldaLin
 
 			if(deletedTarget.ProdId > 0 && deletedTarget.SetSize == 1)
 			{
-				RestoreSoloSet(deletedTarget);
+				RestoreSoloSet(deletedTarget, callback);
 			}
 			else
 			{
@@ -30,7 +31,7 @@ namespace JaldaLin
 			}
 		}
 
-		private static async void RestoreSoloSet(ITarget target)
+		private static async void RestoreSoloSet(ITarget target, Action callback)
 		{
 			var light = DataService
 				.Instance
@@ -39,7 +40,7 @@ namespace JaldaLin
 
 			if (light != null)
 			{
-				RestoreSoloSetForLight(target, light);
+				RestoreSoloSetForLight(target, light, callback);
 				return;
 			}
 
@@ -53,12 +54,12 @@ namespace JaldaLin
 
 				SelmerelNavigation.Current.PopAsync();
 				var finishedLight = lights.FirstOrDefault();
-				RestoreSoloSetForLight(target, finishedLight);
+				RestoreSoloSetForLight(target, finishedLight, callback);
 			};
 			SelmerelNavigation.Current.PushAsync(page);
 		}
 
-		private static async void RestoreSoloSetForLight(ITarget deletedTarget, ILight light)
+		private static async void RestoreSoloSetForLight(ITarget deletedTarget, ILight light, Action callback)
 		{
 			var target = SetHelper.CreateSoloTarget(light);
 			var commands = SetHelper.CreateSoloSetCommands(light, target.SetAddress);
@@ -66,6 +67,7 @@ namespace JaldaLin
 			DataService.Instance.FinalizeDeletedTargetRestore(target, deletedTarget);
 			DataService.Instance.RefreshTargetObserver();
 			SelmerelMessaging.Current.Send(new Messages.ReloadData());
+			callback?.Invoke();
 		}
 
 		private static void RestoreSet(ITarget deletedTarget)
