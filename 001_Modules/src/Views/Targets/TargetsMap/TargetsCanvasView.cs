@@ -18,6 +18,7 @@ namespace JaldaLin
         private readonly TargetMap _map;
 
         public bool Unlocked { get; set; }
+        private TargetMapBackground MapBackground => _map.Background;
 
         public TargetsCanvasView(TargetMap map)
         {
