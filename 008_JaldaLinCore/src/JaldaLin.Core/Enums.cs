@@ -87,9 +87,13 @@ namespace JaldaLin
 
         [XmlIgnore]
         Single = SetWizard,
+        [XmlIgnore]
+        Target = Set, Titled = Set, Sync = Set,
 
         [XmlIgnore]
         Master = -1,
+        [XmlIgnore]
+        Normal = Master,
 
         [XmlIgnore]
         Node = -2,
