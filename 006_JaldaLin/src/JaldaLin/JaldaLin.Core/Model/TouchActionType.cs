@@ -8,5 +8,6 @@ namespace JaldaLin
 		Released,
 		Exited,
 		Cancelled,
+		Move = Moved,
 	}
 }
