@@ -87,9 +87,13 @@ namespace JaldaLin
 
         [XmlIgnore]
         Single = SetWizard,
+        [XmlIgnore]
+        Target = Set, Titled = Set, Sync = Set,
 
         [XmlIgnore]
         Master = -1,
+        [XmlIgnore]
+        Normal = Master,
 
         [XmlIgnore]
         Node = -2,
@@ -456,6 +460,8 @@ namespace JaldaLin
         STROBE = StrobeFlash,
         [XmlIgnore]
         SCENE = Scene,
+        [XmlIgnore]
+        Toggle = Blackout, Advanced = TapSync, Effect = Scene,
     }
 
     public enum LogLevel
