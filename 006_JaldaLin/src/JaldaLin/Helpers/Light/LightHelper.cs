@@ -6,7 +6,7 @@ namespace JaldaLin
     {
         public static FormattedString GetFormattedConnectionStatus(ILight light)
         {
-            return GetFormattedConnectionStatus(light, App.Colors.TextColor);
+            return GetFormattedConnectionStatus(light, SelmerelColors.TextColor);
         }
 
         public static FormattedString GetFormattedConnectionStatus(ILight light, Color textColor)
@@ -15,7 +15,7 @@ namespace JaldaLin
             var span1 = new Span()
             {
                 TextColor = textColor,
-                FontSize = App.Sizes.Micro,
+                FontSize = SelmerelSizes.Micro,
                 FontAttributes = FontAttributes.Italic | FontAttributes.Bold
             };
             formattedString.Spans.Add(span1);
@@ -32,12 +32,12 @@ namespace JaldaLin
             {
                 switch (DmxInputSelect.FromInputSelectRaw(light.InputSelectRaw).CurrentSource)
                 {
-                    case DmxInputSelect.SRC_CRMX:
+                    case DmxInputSelect.CRMX:
                         span1.Text = $"{Localization.Current.lights_input_crmx}: ";
                         var spanCrmx = new Span()
                         {
                             TextColor = Color.Red,
-                            FontSize = App.Sizes.Micro,
+                            FontSize = SelmerelSizes.Micro,
                             FontAttributes = FontAttributes.Italic | FontAttributes.Bold
                         };
                         if(!light.IsCrmxInstalled)
@@ -71,20 +71,20 @@ namespace JaldaLin
                         }
                         formattedString.Spans.Add(spanCrmx);
                         break;
-                    case DmxInputSelect.SRC_BLUETOOTH_DMX:
+                    case DmxInputSelect.SELMEREL_WIRELESS_DMX:
                         span1.Text = Localization.Current.lights_input_selmerel_wireless_dmx;
                         break;
-                    case DmxInputSelect.SRC_SHIELD_DMX:
+                    case DmxInputSelect.XLR:
                         span1.Text = Localization.Current.lights_input_xlr_dmx;
                         break;
-                    case DmxInputSelect.SRC_LIGHT_ALONE:
+                    case DmxInputSelect.STANDALONE:
                         span1.Text = Localization.Current.lights_input_standalone;
                         break;
                     case 2:
                     case 4:
                         span1.Text = Localization.Current.lights_input_app_control;
                         break;
-                    case DmxInputSelect.SRC_AUTO:
+                    case DmxInputSelect.DETECTING:
                         span1.Text = Localization.Current.lights_input_detecting_input_source;
                         break;
                 }

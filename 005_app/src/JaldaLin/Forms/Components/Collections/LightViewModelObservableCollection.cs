@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JalreZo;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;

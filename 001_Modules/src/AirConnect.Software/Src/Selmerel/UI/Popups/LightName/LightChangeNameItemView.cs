@@ -31,7 +31,7 @@ namespace JaldaLin
 
             _oldName.SetBinding(Label.TextProperty, "OldName");
             _name.SetBinding(Label.TextProperty, "Name");
-            SetBinding(IsEnabledProperty, "IsEnabled");
+            this.SetBinding(IsEnabledProperty, "IsEnabled");
 
             var arrow = new Image { Source = ResourceHelper.GetImageSource("ic_fa_angle_double_right.png") };
 
