@@ -62,6 +62,19 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public void LightRowShowsLightAndRunsListCommandsWithIt()
+        {
+            var vm = new LightVM(LightsTests.Light(1, "Spot 1", 10, 5));
+            LightVM identified = null;
+            var row = new LightItemTemplate(new LightToAdditionalInfoConverter(), true) { IdentifySelectedCommand = new Xamarin.Forms.Command<LightVM>(v => identified = v) };
+            row.BindingContext = vm;
+
+            Assert.Equal("Spot 1", row.Children.OfType<SelmerelLabel>().First().Text);
+            row.Children.OfType<SelmerelImageButton>().Last().SendClicked();
+            Assert.Same(vm, identified);
+        }
+
+        [Fact]
         public void StatusLineTellsPoweredOffBeforeInputSource()
         {
             var light = LightsTests.Light(1, "A", 10, 1);

@@ -156,7 +156,7 @@ namespace JaldaLin
             public void Add(ILight light, int fixtureNumber)
             {
                 var fixtureNumberString = fixtureNumber.ToString();
-                var item = new LightChangeNameItem(light, fixtureNumberString, true, true);
+                var item = new LightChangeNameItem(light, fixtureNumberString, true, true, 0);
                 _items.Add(item);
             }
 
