@@ -11,6 +11,8 @@ namespace JaldaLin
         NOT_SET = -2,
         [XmlEnum("-1")]
         UNDEFINED = -1,
+        [XmlIgnore]
+        None = UNDEFINED,
         [XmlEnum("0")]
         RGBSRGBS_0_0 = 0x00,
         [XmlEnum("1")]
