@@ -152,7 +152,7 @@ namespace JaldaLin
                 _nextButton.IsEnabled = false;
                 LegacyUpdater.Current.StopMagicPacket();
 
-                if (SelmerelPref.sp_rf_region == RadioFreqRegion.UNKNOWN)
+                if (SelmerelPref.sp_rf_region == RadioFreqRegion.DEFAULT_255)
                 {
                     throw new Exception("RF Region unknown");
                 }

@@ -57,6 +57,8 @@ namespace JaldaLin
 
         public static string GetLightLogPathDecompressed(string name) { return Path.Combine(AppDataDirectory, name); }
 
+        public static string GenerateCachedFilePath(string name, string extension) { return Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, $"{name}_{GenerateFileName()}.{extension}"); }
+
         private static string GenerateFileName()
         {
             DateTime dateTime = DateTime.UtcNow;
