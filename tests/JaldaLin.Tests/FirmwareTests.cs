@@ -26,6 +26,8 @@ namespace JaldaLin.Tests
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            DownloadManager.AbortAndPause();
+            ProductRepositoryHelper.Init(); // the repository of the app's firmware folders, as at start
         }
 
         // A small file server on 127.0.0.1 that the download_server preference points at.
@@ -55,10 +57,8 @@ namespace JaldaLin.Tests
             return listener;
         }
 
-        // as UpdatePage does: the background downloader pauses, the foreground one runs
         private static Task Download()
         {
-            DownloadManager.AbortAndPause();
             return ForegroundDownloader.Download(new Progress<DownloadProgressArgs>(), CancellationToken.None);
         }
 
