@@ -151,6 +151,10 @@ namespace JaldaLin
 			return Android.Text.Format.Formatter.FormatIpAddress(ip_int);
 		}
 
+		public void ShareFile(string path) => Share.RequestAsync(new ShareFileRequest { File = new ShareFile(path) });
+
+		public string GetExternalStorage() => Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
+
 		public bool IsBleSupported()
 		{
 			return Build.VERSION.SdkInt >= BuildVersionCodes.M;

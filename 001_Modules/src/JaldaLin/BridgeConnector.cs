@@ -44,7 +44,7 @@ namespace JaldaLin {
             var method = bridge.LastConnectionMethod;
 
             try {
-                await BridgeService.Current.Disconnect (intentional: true);
+                await BridgeService.Current.Disconnect (true);
 
                 if (switchMethod) {
                     if (method == BridgeConnectionMethod.Wifi) {

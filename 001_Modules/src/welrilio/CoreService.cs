@@ -611,7 +611,7 @@ namespace JaldaLin
 			{
 				Device.BeginInvokeOnMainThread(delegate
 				{
-					BridgeService.Current.Disconnect(showLog: false, "queue 10s timeout");
+					BridgeService.Current.Disconnect(false, "queue 10s timeout");
 				});
 			}
 			if (_currentRequest != null || !BridgeData.Current.IsConnected)

@@ -63,7 +63,7 @@ namespace JaldaLin
 						if (num)
 						{
 							Logger.Info("CoreService/CoreServiceInformerAsync", "disconnect...", "Worker", 79);
-							BridgeService.Current.Disconnect(showLog: false, null);
+							BridgeService.Current.Disconnect(false, null);
 							return;
 						}
 						if (SelmerelPref.talkbackplus)

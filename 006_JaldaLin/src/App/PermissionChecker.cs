@@ -37,6 +37,16 @@ namespace JaldaLin
             return false;
         }
 
+        public static async Task<bool> Check(SelmerelPermission permission, bool feedback)
+        {
+            var granted = await SelmerelContainer.Current.Resolve<ISelmerelPermissionService>().CheckPermission(permission, true);
+            if (!granted && feedback)
+            {
+                await SelmerelNavigation.Current.DisplayAlert($"Required {permission} permission is not granted.");
+            }
+            return granted;
+        }
+
         public static async Task ReportPermissionNotGranted(Permission permission)
         {
             var message = $"Required {permission} permission is not granted.";

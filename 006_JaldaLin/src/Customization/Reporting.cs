@@ -134,7 +134,7 @@ namespace JaldaLin
 
         public static void TakeScreenshot()
         {
-            var content = DependencyService.Get<INativeService>().CaptureScreen();
+            var content = DependencyService.Get<INativeService>().CaptureScreen().Result;
             var screenshotFilePath = GetReportFileName(SCREENSHOT_PREFIX, "jpg");
             File.WriteAllBytes(screenshotFilePath, content);
 

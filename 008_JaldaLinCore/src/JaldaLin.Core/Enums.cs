@@ -455,7 +455,10 @@ namespace JaldaLin
         JP_15 = 15,
 
         [XmlEnum("255")]
-        DEFAULT_255 = 255
+        DEFAULT_255 = 255,
+
+        [XmlIgnore]
+        NONE = DEFAULT_255
     }
 
     /// <summary>

@@ -19,5 +19,18 @@ namespace JaldaLin
             }
             return await task;
         }
+
+        /// <summary>The task's result if it ends within ms; default if the time runs out first.</summary>
+        public static async Task<T> WaitForTaskWithTimeout2<T>(this Task<T> task, int ms, CancellationToken token, string tag)
+        {
+            var finished = await Task.WhenAny(task, Task.Delay(ms, token));
+            token.ThrowIfCancellationRequested();
+            if (finished != task)
+            {
+                Logger.Info(TAG, $"{tag}: timeout {ms} ms");
+                return default;
+            }
+            return await task;
+        }
     }
 }

@@ -8,13 +8,12 @@ namespace JaldaLin
 {
 	public interface INativeService
 	{
-		byte[] CaptureScreen ();
+		Task<byte[]> CaptureScreen ();
 
-		void PlayButtonTap ();
 		void ShareText (string data);
 		void ShareFile (string path);
 		string GetExternalStorage ();
-		void OpenPdfFile (string path);
+		void OpenPdfFile (string path, string appName);
 		string GetSystemLanguage ();
 
 		void SetGlobalTouchHandler(IGlobalTouchHandler handler);
@@ -30,9 +29,15 @@ namespace JaldaLin
 
 		void OpenDeviceSettingsLocation();
 
-		Task<ConfirmationResult> DisplayConfirmationAlert(string title, string message, string defaultButton, string destructiveButton, string cancelButton);
+		bool IsBleSupported();
 
-		bool IsiOSApplicationOnMac();
+		void PlaySound(System.IO.Stream soundStream);
+
+		Task<System.Drawing.Size> GetResizedImage(string source, int compression, string destination);
+
+		Task<bool> WifiConnect(string ssid, string password, CancellationToken token);
+
+		Task<string> WifiGetCurrentNetwork(CancellationToken token);
 
 		Task<IEnumerable<string>> WifiScanAvailableNetworks(CancellationToken token);
 

@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    /// <summary>Names of bridges: the access point a Wi-Fi bridge opens carries its name.</summary>
+    public static class BridgeName
+    {
+        public static string ToSsid(string name)
+        {
+            return name;
+        }
+    }
+}

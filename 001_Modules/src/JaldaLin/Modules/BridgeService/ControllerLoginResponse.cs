@@ -1,0 +1,11 @@
+namespace JaldaLin
+{
+    public enum ControllerLoginResponse
+    {
+        Unknown,
+        EnterAppKey,
+        EnterApiKey,
+        Success,
+        Failure
+    }
+}

@@ -1,0 +1,12 @@
+namespace JaldaLin
+{
+    public enum ControllerLoginState
+    {
+        Initial,
+        RequestingAppKey,
+        RequestingApiKey,
+        RequestingPin,
+        Success,
+        Failure
+    }
+}

@@ -1,0 +1,15 @@
+namespace JaldaLin.Messages
+{
+    /// <summary>
+    /// Sent by CoreService when it goes online or offline.
+    /// </summary>
+    public class OnlineState
+    {
+        public bool IsOnline { get; }
+
+        public OnlineState(bool isOnline)
+        {
+            IsOnline = isOnline;
+        }
+    }
+}
