@@ -26,6 +26,7 @@ namespace JaldaLin
         private static SKCanvas _canvas;
         private static LayerFx _icon;
         private static byte _brightness;
+        private static List<Color> _colors = new List<Color>();
 
         public static void DrawLayerBar(SKRect rect,
             SKCanvas canvas,
@@ -157,7 +158,7 @@ namespace JaldaLin
             }
 
             float scaleFactor = (_rect.Height - _rect.Height/4f) / path.Bounds.Height;
-            path.Transform(SKMatrix.MakeScale(scaleFactor, scaleFactor));
+            path.Transform(SKMatrix.CreateScale(scaleFactor, scaleFactor));
             float height = path.Bounds.Height;
             float width = path.Bounds.Width;
             var point = new SKPoint(_rect.MidX - width /2f, _rect.MidY - height /2f);
