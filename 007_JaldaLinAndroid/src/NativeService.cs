@@ -153,7 +153,7 @@ namespace JaldaLin
 
 		public void ShareFile(string path) => Share.RequestAsync(new ShareFileRequest { File = new ShareFile(path) });
 
-		public string GetExternalStorage() => Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
+		public string GetExternalStorage() => FileSystem.AppDataDirectory;
 
 		public bool IsBleSupported()
 		{

@@ -23,6 +23,7 @@ namespace JaldaLin
 
         private bool _isSending;
         private object _multicastLock;
+        private readonly INativeService _nativeService;
 
         private readonly SelmerelLabel _status;
 

@@ -20,6 +20,11 @@ namespace JaldaLin
             return await task;
         }
 
+        public static void RegisterForCancellation(this CancellationToken token, System.Action action)
+        {
+            token.Register(action);
+        }
+
         /// <summary>The task's result if it ends within ms; default if the time runs out first.</summary>
         public static async Task<T> WaitForTaskWithTimeout2<T>(this Task<T> task, int ms, CancellationToken token, string tag)
         {

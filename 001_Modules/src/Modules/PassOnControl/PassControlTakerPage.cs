@@ -21,6 +21,7 @@ namespace JaldaLin
         private readonly SelmerelLabel _status;
         private List<byte[]> _buffer;
         private object _multicastLock;
+        private readonly INativeService _nativeService;
         private int _length;
 
         public PassControlTakerPage()

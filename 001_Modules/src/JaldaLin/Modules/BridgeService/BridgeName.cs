@@ -7,5 +7,10 @@ namespace JaldaLin
         {
             return name;
         }
+
+        public static BridgeNameParsed ParseName(string name)
+        {
+            return new BridgeNameParsed(name);
+        }
     }
 }

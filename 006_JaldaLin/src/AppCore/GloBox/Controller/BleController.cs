@@ -372,6 +372,8 @@ namespace JaldaLin
         }
 
         // One GATT write carries at most MTU-3 bytes: a longer telegram goes in pieces, in order.
+        public void Write(byte[] data) => Send(data);
+
         public override void Send(byte[] data)
         {
             var connection = _connection;

@@ -31,7 +31,7 @@ namespace JaldaLin
             Clicked?.Invoke();
         }
 
-        void TouchEffectLongPressHandler(object sender, LongPressEventArgs e)
+        void TouchEffectLongPressHandler(Point point)
         {
             LongPress?.Invoke();
         }
@@ -40,7 +40,7 @@ namespace JaldaLin
         {
             if (args.Type == TouchActionType.Pressed)
             {
-                BackgroundColor = App.Colors.AccentColor;
+                BackgroundColor = SelmerelColors.AccentColor;
                 return;
             }
             if (args.Type == TouchActionType.Released || args.Type == TouchActionType.Cancelled)
@@ -51,7 +51,7 @@ namespace JaldaLin
 
         private void UpdateBackgroundColor()
         {
-            BackgroundColor = _isSelected ? App.Colors.AccentColor : Color.Transparent;
+            BackgroundColor = _isSelected ? SelmerelColors.AccentColor : Color.Transparent;
         }
 
         public ProductKey ProdKey

@@ -192,7 +192,7 @@ namespace JaldaLin
 
         private async void AddDirectNetworkBridge()
         {
-            var popup = new TextEntryPopup(autoComplete: true, showHistory: true)
+            var popup = new TextEntryPopup(required: true, selectTextOnFocus: true)
             {
                 Title = "WIFI hostname/IP",
                 Text = "192.168.1.131",
@@ -245,7 +245,7 @@ namespace JaldaLin
                 }
 
 
-                var bluetoothStatus = await BridgeService.Current.CheckBluetoothStatus();
+                var bluetoothStatus = await BridgeService.Current.CheckBluetoothStatus(true);
                 Logger.Info(TAG, $"bluetoothStatus:{bluetoothStatus}");
 
                 if (bluetoothStatus)
@@ -518,7 +518,7 @@ namespace JaldaLin
 
             if (flags.HasFlag(BridgeScanFlags.WifiNetwork) && vm.CanWifi)
             {
-                vm.AvailableOnWifi = _currentSsid;
+                vm.AvailableOnWifi = !string.IsNullOrEmpty(_currentSsid);
             }
 
             if (flags.HasFlag(BridgeScanFlags.WifiAccessPoint) && vm.CanWifi)
