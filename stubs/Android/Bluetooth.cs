@@ -148,6 +148,9 @@ namespace Android.Bluetooth
 
         public Android.Bluetooth.LE.BluetoothLeScanner BluetoothLeScanner { get; } = new Android.Bluetooth.LE.BluetoothLeScanner();
 
+        // No LE peripheral role on the simulated phone (see BluetoothServer.cs).
+        public Android.Bluetooth.LE.BluetoothLeAdvertiser BluetoothLeAdvertiser => null;
+
         public bool IsDiscovering => _discovery != null;
 
         public BluetoothDevice GetRemoteDevice(string address) => new BluetoothDevice(address);
@@ -296,6 +299,11 @@ namespace Android.Bluetooth
         private readonly List<BluetoothGattDescriptor> _descriptors = new List<BluetoothGattDescriptor>();
         private byte[] _value = Array.Empty<byte>();
 
+        public BluetoothGattCharacteristic(Java.Util.UUID uuid, GattProperty properties, GattPermission permissions)
+            : this(uuid.ToString(), properties, permissions)
+        {
+        }
+
         internal BluetoothGattCharacteristic(string uuid, GattProperty properties, GattPermission permissions)
         {
             Uuid = Java.Util.UUID.FromString(uuid);
@@ -326,6 +334,17 @@ namespace Android.Bluetooth
 
     public class BluetoothGattService : Java.Lang.Object
     {
+        public BluetoothGattService(Java.Util.UUID uuid, GattServiceType serviceType)
+            : this(uuid.ToString(), new List<BluetoothGattCharacteristic>())
+        {
+        }
+
+        public bool AddCharacteristic(BluetoothGattCharacteristic characteristic)
+        {
+            Characteristics.Add(characteristic);
+            return true;
+        }
+
         internal BluetoothGattService(string uuid, IList<BluetoothGattCharacteristic> characteristics)
         {
             Uuid = Java.Util.UUID.FromString(uuid);

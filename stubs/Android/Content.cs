@@ -14,6 +14,7 @@ namespace Android.Content
         public const string ConnectivityService = "connectivity";
         public const string LocationService = "location";
         public const string PowerService = "power";
+        public const string BluetoothService = "bluetooth";
 
         private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
         private static readonly Dictionary<string, Java.Lang.Object> Services = new Dictionary<string, Java.Lang.Object>();
@@ -30,6 +31,7 @@ namespace Android.Content
                         ConnectivityService => new Android.Net.ConnectivityManager(),
                         LocationService => new Android.Locations.LocationManager(),
                         PowerService => new Android.OS.PowerManager(),
+                        BluetoothService => new Android.Bluetooth.BluetoothManager(),
                         _ => null
                     };
                     Services[name] = service;
