@@ -42,7 +42,5 @@ namespace JaldaLin
 		Task<IEnumerable<string>> WifiScanAvailableNetworks(CancellationToken token);
 
 		SelmerelAlert CreateAlert(SelmerelAlertStyle style, string caller);
-
-		Task<System.Drawing.Size> GetResizedImage(string source, int compression, string destination);
 	}
 }
