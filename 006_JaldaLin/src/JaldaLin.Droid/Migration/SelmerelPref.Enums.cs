@@ -36,11 +36,5 @@ namespace JaldaLin
             get => (AppMode)Pref.Get("app_mode", (int)default(AppMode));
             set => Pref.Set("app_mode", (int)value);
         }
-
-        internal static TargetsViewMode targets_view
-        {
-            get => (TargetsViewMode)Pref.Get("targets_view", (int)default(TargetsViewMode));
-            set => Pref.Set("targets_view", (int)value);
-        }
     }
 }
