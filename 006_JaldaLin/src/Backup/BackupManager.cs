@@ -27,7 +27,7 @@ namespace JaldaLin
         {
             var filePath = SelmerelFileTools.GenerateBackupFilePath();
             var backup = CreateBackup(filePath, "Auto Backup", false, true);
-            SelmerelPref.LastAutobackupTimestamp = backup.timestamp;
+            SelmerelPref.last_autobackup_timestamp = backup.timestamp;
         }
 
         public static jaldalin_backup CreateBackup(string destinationPath, string name, bool withRuntime, bool autobackup = false)

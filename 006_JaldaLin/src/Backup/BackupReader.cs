@@ -87,7 +87,7 @@ namespace JaldaLin
         {
             if (restore_programs & overwrite_programs)
             {
-                SelmerelPref.ProgramsPageCount = backup.program_block.page_count;
+                SelmerelPref.programs_page_count = backup.program_block.page_count;
                 DataService.Instance.DeleteAllPrograms();
                 DataService.Instance.DeleteAllScenePrograms();
                 DataService.Instance.DeleteAllProgramPages();
@@ -95,7 +95,7 @@ namespace JaldaLin
 
             if (restore_targets & overwrite_targets)
             {
-                SelmerelPref.TargetsPageCount = backup.target_block.page_count;
+                SelmerelPref.targets_page_count = backup.target_block.page_count;
                 DataService.Instance.DeleteAllTargets();
                 DataService.Instance.DeleteAllLastPrograms();
             }
@@ -146,7 +146,7 @@ namespace JaldaLin
             if (restore_programs)
             {
                 int moveOffset = 0;
-                if (!overwrite_programs) moveOffset = SelmerelPref.ProgramsPageCount;
+                if (!overwrite_programs) moveOffset = SelmerelPref.programs_page_count;
 
 				List<IProgram> programs = new List<IProgram>();
 				foreach (ProgramEntity program in backup.program_block.program)
@@ -203,8 +203,8 @@ namespace JaldaLin
                     }
 
                     DataService.Instance.InsertOrUpdateProgramPages(programPages, true);
-                    if (overwrite_programs) SelmerelPref.ProgramsPageCount = programPages.Count();
-                    else SelmerelPref.ProgramsPageCount += programPages.Count();
+                    if (overwrite_programs) SelmerelPref.programs_page_count = programPages.Count();
+                    else SelmerelPref.programs_page_count += programPages.Count();
                 }
 
 
@@ -280,7 +280,7 @@ namespace JaldaLin
                     foreach (var target in DataService.Instance.GetTargets())
                         moveOffset = Math.Max(moveOffset, TilePositionCalc.GetPage(target.Position));
                     moveOffset ++; //Index page count to count
-                    moveOffset = Math.Max(moveOffset, SelmerelPref.TargetsPageCount);
+                    moveOffset = Math.Max(moveOffset, SelmerelPref.targets_page_count);
                 }
 
                 var isRuntimeBackup = backup.runtime != null;
@@ -350,7 +350,7 @@ namespace JaldaLin
         private static void ReadRuntime(runtime_type runtime)
         {
             //Stop device wide LightsTimeoutObserver
-            App.Current.Service.LightsTimeoutObserver.StopObserve();
+            AckReceiver.Current.Stop();
 
             DataService.Instance.DeleteAllLights();
             IProgram cprog;
@@ -378,14 +378,14 @@ namespace JaldaLin
                 DataService.Instance.TargetFilter = JsonConvert.DeserializeObject<TargetFilter>(runtime.target_filter);
 
             //Restart device wide LightsTimeoutObserver
-            App.Current.Service.LightsTimeoutObserver.StartObserve(10000);
+            AckReceiver.Current.Start();
         }
 
         private static void ReadBrightnessRuntime(jaldalin_backup backup, int load_mode, int overwrite_mode)
         {
-            SelmerelPref.MasterBrightness = BrightnessConvert.Int100ToFloat(backup.brightness.master);
-            SelmerelPref.Runtime = backup.brightness.runtime_h;
-            SelmerelPref.SeamlessRuntime = backup.brightness.runtime_seamless;
+            SelmerelPref.sp_master_brightness = BrightnessConvert.Int100ToFloat(backup.brightness.master);
+            SelmerelPref.runtime = backup.brightness.runtime_h;
+            SelmerelPref.seamless_runtime = backup.brightness.runtime_seamless;
         }
 
         private static void ReadBrightness(jaldalin_backup backup, int load_mode, int overwrite_mode)
@@ -397,21 +397,21 @@ namespace JaldaLin
 				if (brightness.runtime_h == Double.NegativeInfinity)
 					brightness.runtime_seamless = false;
 
-				MasterBrightnessHelper.SetMaster(BrightnessConvert.Int100ToFloat(brightness.master), true, false);
+				MasterBrightnessPref.SetMaster(BrightnessConvert.Int100ToFloat(brightness.master), false);
 				if (brightness.runtime != null)
 				{
 					if (brightness.runtime == 0)
-						PowerSchemeHelper.SetRuntimeNoSendOut(12);
+						PowerSchemePref.SetRuntime(12);
 					else if (brightness.runtime == 1)
-						PowerSchemeHelper.SetRuntimeNoSendOut(8);
+						PowerSchemePref.SetRuntime(8);
 					else
-						PowerSchemeHelper.SetRuntimeNoSendOut(5);
+						PowerSchemePref.SetRuntime(5);
 
-					PowerSchemeHelper.IsSeamlessModeEnabled = false;
+					PowerSchemePref.IsSeamlessModeEnabled = false;
 				} else
                 {
-					PowerSchemeHelper.SetRuntimeNoSendOut(brightness.runtime_h);
-					PowerSchemeHelper.IsSeamlessModeEnabled = brightness.runtime_seamless;
+					PowerSchemePref.SetRuntime(brightness.runtime_h);
+					PowerSchemePref.IsSeamlessModeEnabled = brightness.runtime_seamless;
 				}
 			   
 			}
@@ -445,52 +445,52 @@ namespace JaldaLin
                 info.Mode |= 8;
             else system_settings.radio_pin = 0; // old backup does not support radio pin
             if ((load_mode & 8) > 0)
-                App.Current.Service.SetRadioPin(system_settings.radio_pin);
+                CoreService.Current.SetRadioPin_FromPopup(system_settings.radio_pin);
 
-            if ((load_mode & 16) > 0 && system_settings.rf_region != RadioFreqRegion.CNT_UNKNOWN)
+            if ((load_mode & 16) > 0 && system_settings.rf_region != RadioFreqRegion.DEFAULT_255)
             {
                 info.Mode |= 16;
-                App.Current.Service.SetRegion(system_settings.rf_region);
+                CoreService.Current.SetRegion(system_settings.rf_region);
             }
 
             if ((load_mode & 64) > 0 && backup.file_version >= 2)
             {
-                SelmerelPref.DmxLightModel = system_settings.dmx_light_model;
-                SelmerelPref.DmxDimmerCurve = system_settings.dmx_dimmer_curve;
-                SelmerelPref.DmxTable = system_settings.dmx_table;
-                SelmerelPref.DmxStrobe = system_settings.dmx_strobe;
-                SelmerelPref.DmxAddress = system_settings.dmx_address;
-                SelmerelPref.DmxInputSelect = system_settings.dmx_inputselect;
-                SelmerelPref.DmxFailure = system_settings.dmx_dmxfailure;
-                SelmerelPref.DmxAcFailure = system_settings.dmx_acfailure;
-                SelmerelPref.DmxPixels = system_settings.dmx_pixels;
-                SelmerelPref.AlarmSiren = system_settings.alarm_siren;
-                SelmerelPref.AlarmSensitivity = system_settings.alarm_sensitivity;
-                SelmerelPref.AlarmPermanent = system_settings.alarm_permanent;
-                SelmerelPref.AlarmBlink = system_settings.alarm_blink;
-                SelmerelPref.AlarmArmed = system_settings.alarm_armed;
-                SelmerelPref.AntiflickerFps = system_settings.antiflicker_fps;
-                SelmerelPref.AntiflickerPwm = system_settings.antiflicker_pwm;
-                SelmerelPref.RuntimeSendToAll = system_settings.runtime_send_to_all;
-                SelmerelPref.NoAutoBpm = system_settings.no_auto_bpm;
-                SelmerelPref.ExpertMode = system_settings.expert_mode;
-                SelmerelPref.ScreenKeepAlive = system_settings.scree_keep_alive;
-                SelmerelPref.Runtime = system_settings.runtime;
-                SelmerelPref.StandbyOnMode = system_settings.standby_on_mode;
-                SelmerelPref.StandbyOnHour = system_settings.standby_on_hour;
-                SelmerelPref.StandbyOnMinute = system_settings.standby_on_minute;
-                SelmerelPref.StandbyOffMode = system_settings.standby_off_mode;
-                SelmerelPref.StandbyOffHour = system_settings.standby_off_hour;
-                SelmerelPref.StandbyOffMinute = system_settings.standby_off_minute;
-                SelmerelPref.SceneDeletesTargetSelection = system_settings.scene_deletes_target_selection;
-                SelmerelPref.Tem = system_settings.tem;
-                SelmerelPref.CustomFirmwareCode = system_settings.custom_firmware_code;
-                SelmerelPref.AutoUpdate = system_settings.auto_update;
-                SelmerelPref.NamePages = system_settings.name_pages;
-                SelmerelPref.LockButtons = system_settings.lock_buttons;
-                SelmerelPref.FlashButtons = system_settings.flash_buttons;
+                SelmerelPref.dmx_light_model = system_settings.dmx_light_model;
+                SelmerelPref.dmx_dimmer_curve = system_settings.dmx_dimmer_curve;
+                SelmerelPref.dmx_table = system_settings.dmx_table;
+                SelmerelPref.dmx_strobe = system_settings.dmx_strobe;
+                SelmerelPref.dmx_address = system_settings.dmx_address;
+                SelmerelPref.dmx_inputselect = system_settings.dmx_inputselect;
+                SelmerelPref.dmx_failure = system_settings.dmx_dmxfailure;
+                SelmerelPref.ac_failure = system_settings.dmx_acfailure;
+                SelmerelPref.dmx_pixels = system_settings.dmx_pixels;
+                SelmerelPref.alarm_siren_state = (silent_state_t)system_settings.alarm_siren;
+                SelmerelPref.alarm_sensitivity = system_settings.alarm_sensitivity;
+                SelmerelPref.alarm_permanent = system_settings.alarm_permanent;
+                SelmerelPref.alarm_blink = system_settings.alarm_blink;
+                SelmerelPref.alarm_armed = system_settings.alarm_armed;
+                SelmerelPref.antiflicker_fps = system_settings.antiflicker_fps;
+                SelmerelPref.antiflicker_pwm = system_settings.antiflicker_pwm;
+                SelmerelPref.runtime_send_to_all = system_settings.runtime_send_to_all;
+                SelmerelPref.no_auto_bpm = system_settings.no_auto_bpm;
+                SelmerelPref.sp_expert_mode = system_settings.expert_mode;
+                SelmerelPref.screen_keepalive = system_settings.scree_keep_alive;
+                SelmerelPref.runtime = system_settings.runtime;
+                SelmerelPref.standby_on_mode = system_settings.standby_on_mode;
+                SelmerelPref.standby_on_hour = system_settings.standby_on_hour;
+                SelmerelPref.standby_on_minute = system_settings.standby_on_minute;
+                SelmerelPref.standby_off_mode = system_settings.standby_off_mode;
+                SelmerelPref.standby_off_hour = system_settings.standby_off_hour;
+                SelmerelPref.standby_off_minute = system_settings.standby_off_minute;
+                SelmerelPref.scene_deletes_target_selection = system_settings.scene_deletes_target_selection;
+                SelmerelPref.targets_tem = system_settings.tem;
+                SelmerelPref.custom_firmware_code_string = system_settings.custom_firmware_code == 0 ? "" : system_settings.custom_firmware_code.ToString();
+                SelmerelPref.sp_auto_update = system_settings.auto_update;
+                SelmerelPref.name_pages = system_settings.name_pages;
+                SelmerelPref.lock_buttons = system_settings.lock_buttons;
+                SelmerelPref.flash_buttons = system_settings.flash_buttons;
 
-				App.Current.Service.SetTalkback(system_settings.talkback_p);
+				CoreService.Current.SetTalkback(system_settings.talkback_p);
             }
            
         }

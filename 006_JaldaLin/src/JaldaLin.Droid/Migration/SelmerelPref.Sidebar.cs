@@ -28,5 +28,83 @@ namespace JaldaLin
             get => Pref.Get("alarm_blink", false);
             set => Pref.Set("alarm_blink", value);
         }
+
+        public static bool sp_expert_mode
+        {
+            get => Pref.Get("sp_expert_mode", false);
+            set => Pref.Set("sp_expert_mode", value);
+        }
+
+        public static int sp_last_used_target_id
+        {
+            get => Pref.Get("sp_last_used_target_id", 0);
+            set => Pref.Set("sp_last_used_target_id", value);
+        }
+
+        public static int targets_page_count
+        {
+            get => Pref.Get("targets_page_count", 0);
+            set => Pref.Set("targets_page_count", value);
+        }
+
+        public static bool seamless_runtime
+        {
+            get => Pref.Get("seamless_runtime", false);
+            set => Pref.Set("seamless_runtime", value);
+        }
+
+        public static int standby_on_mode
+        {
+            get => Pref.Get("standby_on_mode", 0);
+            set => Pref.Set("standby_on_mode", value);
+        }
+
+        public static int standby_on_hour
+        {
+            get => Pref.Get("standby_on_hour", 20);
+            set => Pref.Set("standby_on_hour", value);
+        }
+
+        public static int standby_on_minute
+        {
+            get => Pref.Get("standby_on_minute", 0);
+            set => Pref.Set("standby_on_minute", value);
+        }
+
+        public static int standby_off_mode
+        {
+            get => Pref.Get("standby_off_mode", 0);
+            set => Pref.Set("standby_off_mode", value);
+        }
+
+        public static int standby_off_hour
+        {
+            get => Pref.Get("standby_off_hour", 20);
+            set => Pref.Set("standby_off_hour", value);
+        }
+
+        public static int standby_off_minute
+        {
+            get => Pref.Get("standby_off_minute", 0);
+            set => Pref.Set("standby_off_minute", value);
+        }
+
+        public static bool reset_lights
+        {
+            get => Pref.Get("reset_lights", true);
+            set => Pref.Set("reset_lights", value);
+        }
+
+        public static bool reset_crmx
+        {
+            get => Pref.Get("reset_crmx", false);
+            set => Pref.Set("reset_crmx", value);
+        }
+
+        public static bool reset_bluetooth
+        {
+            get => Pref.Get("reset_bluetooth", false);
+            set => Pref.Set("reset_bluetooth", value);
+        }
     }
 }

@@ -40,49 +40,49 @@ namespace JaldaLin
         {
             return new system_settings_type
             {
-                radio_pin = SelmerelPref.Radiopin,
+                radio_pin = SelmerelPref.sp_radiopin,
                 talkback_p = TalkbackStatus.IsEnabled,
-                background_upd = SelmerelPref.AutoUpdate,
-                rf_region = SelmerelPref.RfRegion,
-                expert_mode = SelmerelPref.ExpertMode,
-                runtime_send_to_all = SelmerelPref.RuntimeSendToAll,
-                no_auto_bpm = SelmerelPref.NoAutoBpm,
+                background_upd = SelmerelPref.sp_auto_update,
+                rf_region = SelmerelPref.sp_rf_region,
+                expert_mode = SelmerelPref.sp_expert_mode,
+                runtime_send_to_all = SelmerelPref.runtime_send_to_all,
+                no_auto_bpm = SelmerelPref.no_auto_bpm,
 
-                scree_keep_alive = SelmerelPref.ScreenKeepAlive,
-                runtime = SelmerelPref.Runtime,
-                standby_on_mode = SelmerelPref.StandbyOnMode,
-                standby_on_hour = SelmerelPref.StandbyOnHour,
-                standby_on_minute = SelmerelPref.StandbyOnMinute,
-                standby_off_mode = SelmerelPref.StandbyOffMode,
-                standby_off_hour = SelmerelPref.StandbyOffHour,
-                standby_off_minute = SelmerelPref.StandbyOffMinute,
+                scree_keep_alive = SelmerelPref.screen_keepalive,
+                runtime = SelmerelPref.runtime,
+                standby_on_mode = SelmerelPref.standby_on_mode,
+                standby_on_hour = SelmerelPref.standby_on_hour,
+                standby_on_minute = SelmerelPref.standby_on_minute,
+                standby_off_mode = SelmerelPref.standby_off_mode,
+                standby_off_hour = SelmerelPref.standby_off_hour,
+                standby_off_minute = SelmerelPref.standby_off_minute,
 
-                dmx_light_model = SelmerelPref.DmxLightModel,
-                dmx_dimmer_curve = SelmerelPref.DmxDimmerCurve,
-                dmx_table = SelmerelPref.DmxTable,
-                dmx_strobe = SelmerelPref.DmxStrobe,
-                dmx_address = SelmerelPref.DmxAddress,
-                dmx_inputselect = SelmerelPref.DmxInputSelect,
-                dmx_dmxfailure = SelmerelPref.DmxFailure,
-                dmx_acfailure = SelmerelPref.DmxAcFailure,
-                dmx_pixels = SelmerelPref.DmxPixels,
+                dmx_light_model = SelmerelPref.dmx_light_model,
+                dmx_dimmer_curve = SelmerelPref.dmx_dimmer_curve,
+                dmx_table = SelmerelPref.dmx_table,
+                dmx_strobe = SelmerelPref.dmx_strobe,
+                dmx_address = SelmerelPref.dmx_address,
+                dmx_inputselect = SelmerelPref.dmx_inputselect,
+                dmx_dmxfailure = SelmerelPref.dmx_failure,
+                dmx_acfailure = SelmerelPref.ac_failure,
+                dmx_pixels = SelmerelPref.dmx_pixels,
 
-                alarm_siren = SelmerelPref.AlarmSiren,
-                alarm_sensitivity = SelmerelPref.AlarmSensitivity,
-                alarm_permanent = SelmerelPref.AlarmPermanent,
-                alarm_blink = SelmerelPref.AlarmBlink,
-                alarm_armed = SelmerelPref.AlarmArmed,
+                alarm_siren = (int)SelmerelPref.alarm_siren_state,
+                alarm_sensitivity = SelmerelPref.alarm_sensitivity,
+                alarm_permanent = SelmerelPref.alarm_permanent,
+                alarm_blink = SelmerelPref.alarm_blink,
+                alarm_armed = SelmerelPref.alarm_armed,
 
-                antiflicker_fps = SelmerelPref.AntiflickerFps,
-                antiflicker_pwm = SelmerelPref.AntiflickerPwm,
+                antiflicker_fps = SelmerelPref.antiflicker_fps,
+                antiflicker_pwm = SelmerelPref.antiflicker_pwm,
 
-                scene_deletes_target_selection = SelmerelPref.SceneDeletesTargetSelection,
-                tem = SelmerelPref.Tem,
-                custom_firmware_code = SelmerelPref.CustomFirmwareCode,
-                auto_update = SelmerelPref.AutoUpdate,
-                name_pages = SelmerelPref.NamePages,
-                lock_buttons = SelmerelPref.LockButtons,
-                flash_buttons = SelmerelPref.FlashButtons,
+                scene_deletes_target_selection = SelmerelPref.scene_deletes_target_selection,
+                tem = SelmerelPref.targets_tem,
+                custom_firmware_code = int.TryParse(SelmerelPref.custom_firmware_code_string, out var code) ? code : 0,
+                auto_update = SelmerelPref.sp_auto_update,
+                name_pages = SelmerelPref.name_pages,
+                lock_buttons = SelmerelPref.lock_buttons,
+                flash_buttons = SelmerelPref.flash_buttons,
             };
         }
 
@@ -90,9 +90,9 @@ namespace JaldaLin
         {
             return new brightness_type
             {
-                master = TargetsObserver.MasterForSubmasters.DoubleToInt100(),
-                runtime_h = PowerSchemeHelper.GetRuntime(),
-                runtime_seamless = PowerSchemeHelper.IsSeamlessModeEnabled,
+                master = BrightnessConvert.DoubleToInt100(TargetsObserver.MasterForSubmasters),
+                runtime_h = PowerSchemePref.GetRuntime(),
+                runtime_seamless = PowerSchemePref.IsSeamlessModeEnabled,
             };
         }
 
@@ -116,8 +116,8 @@ namespace JaldaLin
         {
             return new target_block_type
             {
-                page_count = SelmerelPref.TargetsPageCount,
-                current_target = SelmerelPref.LastUsedTargetId,
+                page_count = SelmerelPref.targets_page_count,
+                current_target = SelmerelPref.sp_last_used_target_id,
                 target = DataService.Instance.GetAllTargets().Cast<Target>().ToList(),
             };
         }
@@ -141,7 +141,7 @@ namespace JaldaLin
         private static program_block_type CreateProgramBlock()
         {
             var programBlock = new program_block_type();
-            programBlock.page_count = SelmerelPref.ProgramsPageCount;
+            programBlock.page_count = SelmerelPref.programs_page_count;
             programBlock.program = DataService.Instance.GetPrograms(true).Cast<ProgramEntity>().ToList();
 
             foreach (var item in programBlock.program)
@@ -176,11 +176,11 @@ namespace JaldaLin
         {
             var runtime = new runtime_type
             {
-                box_name = SelmerelPref.LastConnectedName,
+                box_name = SelmerelPref.last_connected_name,
             };
 
-            ((Program)App.Current.CorePage.EditorProgram)?.LoadColorToColorData();
-            runtime.editor_program = App.Current.CorePage.EditorProgram;
+            ((Program)DataService.Instance.TakeProgramForEditor())?.LoadColorToColorData();
+            runtime.editor_program = (ProgramEntity)DataService.Instance.TakeProgramForEditor();
             runtime.selected_program = DataService.Instance.SelectedProgram?.UniqueId ?? Guid.Empty;
             runtime.light_filter = JsonConvert.SerializeObject(DataService.Instance.LightFilter);
             runtime.target_filter = JsonConvert.SerializeObject(DataService.Instance.TargetFilter);

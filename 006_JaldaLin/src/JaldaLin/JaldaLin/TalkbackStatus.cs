@@ -4,7 +4,7 @@ namespace JaldaLin
     {
         public static bool IsEnabled
         {
-            get { return SelmerelPref.Talkbackplus; }
+            get { return SelmerelPref.talkbackplus; }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace JaldaLin
 
         readonly ListView _listView;
 
-        public BackupAndRestorePage() : base(false)
+        public BackupAndRestorePage()
         {
             Title = Localization.Current.sidebar_backup_and_restore;
 
@@ -31,9 +31,9 @@ namespace JaldaLin
             var addButton = new ToolbarButton("toolbar_ic_action_new.png");
             addButton.Clicked += AddClickedHandler;
 
-            _navigationBar.Children.Add(_shareButton);
-            _navigationBar.Children.Add(_deleteButton);
-            _navigationBar.Children.Add(addButton);
+            AddNavigationBarItem(_shareButton);
+            AddNavigationBarItem(_deleteButton);
+            AddNavigationBarItem(addButton);
 
             var tileTemplate = new DataTemplate(() =>
             {
@@ -43,7 +43,7 @@ namespace JaldaLin
 
             _listView = new ListView(ListViewCachingStrategy.RecycleElement)
             {
-                RowHeight = App.Sizes.BackupRowHeight,
+                RowHeight = (int)(SelmerelSizes.StandardHeight * 2),
                 BackgroundColor = Color.Transparent,
                 SeparatorColor = Color.Black,
                 ItemTemplate = tileTemplate,
@@ -112,12 +112,12 @@ namespace JaldaLin
 
         void ShareClickedHandler()
         {
-            DependencyService.Get<INativeService>().ShareFile(_selectedItem.Path);
+            _ = FileTransferHelper.ShareFile(_selectedItem.Path);
         }
 
         async void DeleteClickedHandler()
         {
-            var ok = await App.CurrentPage.DisplayConfirmationAlert(Localization.Current.backups_delete_desc);
+            var ok = await SelmerelNavigation.Current.DisplayConfirmationAlert(Localization.Current.backups_delete_desc);
             if (!ok)
             {
                 return;
@@ -126,10 +126,10 @@ namespace JaldaLin
             File.Delete(_selectedItem.Path);
             _items.Remove(_selectedItem);
 
-            var ts = SelmerelPref.LastAutobackupTimestamp;
+            var ts = SelmerelPref.last_autobackup_timestamp;
             if (_selectedItem.TimeStamp == ts && _selectedItem.Autobackup)
             {
-                SelmerelPref.LastAutobackupTimestamp = GetLastAutoBackupTimestamp();
+                SelmerelPref.last_autobackup_timestamp = GetLastAutoBackupTimestamp();
             }
             _selectedItem = null;
 
@@ -150,7 +150,7 @@ namespace JaldaLin
         async void AddClickedHandler()
         {
             var popup = new NewBackupNameEntryPopup();
-            var res = await popup.Show(App.CurrentPage);
+            var res = await SelmerelNavigation.Current.ShowPopup(popup);
             if (res != PopupResult.OK)
             {
                 return;
@@ -163,7 +163,7 @@ namespace JaldaLin
             }
             catch (Exception exc)
             {
-                await App.CurrentPage.DisplayAlert(exc.Message);
+                await SelmerelNavigation.Current.DisplayAlert(exc.Message);
                 return;
             }
 

@@ -45,7 +45,7 @@ namespace JaldaLin
 
       _settingsSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
       {
-        IsToggled = SelmerelPref.ResetLights
+        IsToggled = SelmerelPref.reset_lights
       };
       _settingsSwitch.Toggled += SwitchToggledHandler;
 
@@ -58,7 +58,7 @@ namespace JaldaLin
 
       _crmxSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
       {
-        IsToggled = SelmerelPref.ResetCrmx
+        IsToggled = SelmerelPref.reset_crmx
       };
       _crmxSwitch.Toggled += SwitchToggledHandler;
 
@@ -71,7 +71,7 @@ namespace JaldaLin
 
       _bluetoothSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
       {
-        IsToggled = SelmerelPref.ResetBluetooth
+        IsToggled = SelmerelPref.reset_bluetooth
       };
       _bluetoothSwitch.Toggled += SwitchToggledHandler;
 
@@ -100,9 +100,9 @@ namespace JaldaLin
     private void DoneHandler(object sender, EventArgs e)
     {
       // save values
-      SelmerelPref.ResetLights = _settingsSwitch.IsToggled;
-      SelmerelPref.ResetCrmx = _crmxSwitch.IsToggled;
-      SelmerelPref.ResetBluetooth = _bluetoothSwitch.IsToggled;
+      SelmerelPref.reset_lights = _settingsSwitch.IsToggled;
+      SelmerelPref.reset_crmx = _crmxSwitch.IsToggled;
+      SelmerelPref.reset_bluetooth = _bluetoothSwitch.IsToggled;
       App.Current.Service.StopTransmit();
 
       // Dispose of our timer

@@ -28,14 +28,14 @@ namespace JaldaLin
         {
             var popup = new BackupRestorePopup(this);
 
-            if (await popup.Show(App.CurrentPage) != PopupResult.OK)
+            if (await SelmerelNavigation.Current.ShowPopup(popup) != PopupResult.OK)
             {
                 return;
             }
 
             var config = popup.GetConfig();
             config.Path = Path;
-            App.Current.StartSplash(config);
+            AppNavigation.Current.StartSplash(config);
         }
 
         public DateTime Date { get; private set; }

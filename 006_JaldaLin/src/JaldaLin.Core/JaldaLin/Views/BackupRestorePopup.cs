@@ -5,7 +5,7 @@ namespace JaldaLin
 {
     public class BackupRestorePopup : SelmerelPopup
     {
-        private static readonly double DefaultHeight = App.Sizes.StandardHeight * 2.1;
+        private static readonly double DefaultHeight = SelmerelSizes.StandardHeight * 2.1;
         private readonly StackLayout _options;
         private readonly StackLayout _programOptions;
         private readonly StackLayout _programPages;
@@ -157,7 +157,7 @@ namespace JaldaLin
 
         private void RefreshOptions()
         {
-            var height = _data.RestoreAll ? DefaultHeight : App.Sizes.StandardHeight * 9;
+            var height = _data.RestoreAll ? DefaultHeight : SelmerelSizes.StandardHeight * 9;
             _scrollView.HeightRequest = height;
             _options.IsVisible = _data.RestoreAll == false;
         }
@@ -206,8 +206,8 @@ namespace JaldaLin
 
             return new BackupConfig()
             {
-                LoadMode = loadMode,
-                OverwriteMode = overwriteMode,
+                LoadMode = (BackupMode)loadMode,
+                OverwriteMode = (BackupMode)overwriteMode,
                 ProgramPages = _model.ProgramPages
             };
         }
@@ -222,7 +222,7 @@ namespace JaldaLin
                 ColumnDefinitions.Add(new ColumnDefinition() {Width = new GridLength(4, GridUnitType.Star)});
 
                 TextButton button = null;
-                var control = new SelmerelSwitch {IsToggled = isToggled, HeightRequest = App.Sizes.StandardHeight};
+                var control = new SelmerelSwitch {IsToggled = isToggled, HeightRequest = SelmerelSizes.StandardHeight};
                 control.Toggled += (a, b) =>
                 {
                     if (button != null)

@@ -5,7 +5,7 @@ namespace JaldaLin
 {
     public class RfRegionPopup : SelmerelPopup
     {
-        private RadioButton _currentButton;
+        private TextRadioButton _currentButton;
 
         private readonly Button _ok;
 
@@ -19,8 +19,8 @@ namespace JaldaLin
             _ok = this.AddButton(Localization.Current.general_ok, OkHandler);
             _ok.IsEnabled = false;
 
-            FirmwareVersion version = App.Current.Service.FirmwareVersion;
-            bool esp32 = (version != null && version.Type == VersionType.ESP32);
+            FirmwareVersion version = BridgeData.Current.FirmwareVersion;
+            bool esp32 = (version != null && version.Type == VersionType.Esp32);
 
             Grid part2 = new Grid();
 
@@ -38,15 +38,15 @@ namespace JaldaLin
             part2.Children.Add(new Image() { Source = ResourceHelper.GetImageSource("icon_warning.png") });
             part2.Children.Add(new SelmerelLabel()
             {
-                Text = esp32 ? Utils.Esp32OrBox(Localization.Current.rf_region_russian_box_warning) : Localization.Current.rf_region_warning1,
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                Text = esp32 ? Localization.Current.rf_region_russian_box_warning : Localization.Current.rf_region_warning1,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
             }, 1, 0);
             part2.Children.Add(new SelmerelLabel()
             {
                 Text = Localization.Current.rf_region_warning2,
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
             }, 1, 2);
 
             StackLayout list2 = new StackLayout
@@ -54,24 +54,24 @@ namespace JaldaLin
                 Spacing = 10
             };
 
-            RadioFreqRegion[] regions = esp32 ? new RadioFreqRegion[] { RadioFreqRegion.UR } : new RadioFreqRegion[] {
-                RadioFreqRegion.ST1,
-                RadioFreqRegion.ST2,
-                RadioFreqRegion.ST3,
-                RadioFreqRegion.SRP,
-                RadioFreqRegion.JP,
-                RadioFreqRegion.KR,
-                RadioFreqRegion.UR
+            RadioFreqRegion[] regions = esp32 ? new RadioFreqRegion[] { RadioFreqRegion.RU_13 } : new RadioFreqRegion[] {
+                RadioFreqRegion.EU_0,
+                RadioFreqRegion.US_1,
+                RadioFreqRegion.IS_2,
+                RadioFreqRegion.SI_11,
+                RadioFreqRegion.JP_15,
+                RadioFreqRegion.KO_14,
+                RadioFreqRegion.RU_13
             };
 
-            RadioFreqRegion current = SelmerelPref.RfRegion;
+            RadioFreqRegion current = SelmerelPref.sp_rf_region;
 
             foreach (RadioFreqRegion region in regions)
             {
-                RadioButton button = new RadioButton();
-                button.Tag = region;
+                TextRadioButton button = new TextRadioButton();
+                button.BindingContext = region;
                 button.Clicked += ButtonClickedHandler;
-                button.FormatTitle = RegionToString(region);
+                button.Text = RegionToString(region);
                 if (current == region)
                 {
                     SetCurrentButton(button);
@@ -91,45 +91,45 @@ namespace JaldaLin
             Content = scroller;
         }
 
-        private string RegionToString(RadioFreqRegion region)
+        public static string RegionToString(RadioFreqRegion region)
         {
             switch (region)
             {
-                case RadioFreqRegion.UR: return Localization.Current.rf_region_option_ru;
-                case RadioFreqRegion.ST1: return Localization.Current.rf_region_option_eu;
-                case RadioFreqRegion.ST2: return Localization.Current.rf_region_option_us;
-                case RadioFreqRegion.ST3: return Localization.Current.rf_region_option_is;
-                case RadioFreqRegion.SRP: return Localization.Current.rf_region_option_si;
-                case RadioFreqRegion.JP: return Localization.Current.rf_region_option_jp;
-                case RadioFreqRegion.KR: return Localization.Current.rf_region_option_ko;
+                case RadioFreqRegion.RU_13: return Localization.Current.rf_region_option_ru;
+                case RadioFreqRegion.EU_0: return Localization.Current.rf_region_option_eu;
+                case RadioFreqRegion.US_1: return Localization.Current.rf_region_option_us;
+                case RadioFreqRegion.IS_2: return Localization.Current.rf_region_option_is;
+                case RadioFreqRegion.SI_11: return Localization.Current.rf_region_option_si;
+                case RadioFreqRegion.JP_15: return Localization.Current.rf_region_option_jp;
+                case RadioFreqRegion.KO_14: return Localization.Current.rf_region_option_ko;
             }
             return "--";
         }
 
-        private void SetCurrentButton(RadioButton button)
+        private void SetCurrentButton(TextRadioButton button)
         {
             _currentButton = button;
-            _currentButton.State = RadioButtonState.Selected;
+            _currentButton.IsSelected = true;
             _ok.IsEnabled = true;
         }
 
         private void ButtonClickedHandler(object sender, EventArgs e)
         {
-            RadioButton button = (RadioButton)sender;
+            TextRadioButton button = (TextRadioButton)sender;
             if (_currentButton != null)
             {
-                _currentButton.State = RadioButtonState.Unselected;
+                _currentButton.IsSelected = false;
             }
             SetCurrentButton(button);
         }
 
         private void OkHandler(object sender, EventArgs e)
         {
-            RadioFreqRegion region = (RadioFreqRegion)_currentButton.Tag;
-            if (region != SelmerelPref.RfRegion)
+            RadioFreqRegion region = (RadioFreqRegion)_currentButton.BindingContext;
+            if (region != SelmerelPref.sp_rf_region)
             {
                 PopupResult = PopupResult.OK;
-                App.Current.Service.SetRegion(region);
+                CoreService.Current.SetRegion(region);
             }
             else
             {

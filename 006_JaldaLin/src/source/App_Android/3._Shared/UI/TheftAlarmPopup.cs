@@ -110,10 +110,10 @@ namespace JaldaLin {
             AddButton(Localization.Current.general_cancel, CancelHandler);
             AddButton(Localization.Current.general_ok, OkHandler);
 
-            _sirenGroup.Value = SelmerelPref.AlarmSiren;
-            _sensitivitySlider.Value = SelmerelPref.AlarmSensitivity;
-            _permanentButton.IsToggled = SelmerelPref.AlarmPermanent;
-            _blinkSwitch.IsToggled = SelmerelPref.AlarmBlink;
+            _sirenGroup.Value = (int)SelmerelPref.alarm_siren_state;
+            _sensitivitySlider.Value = SelmerelPref.alarm_sensitivity;
+            _permanentButton.IsToggled = SelmerelPref.alarm_permanent;
+            _blinkSwitch.IsToggled = SelmerelPref.alarm_blink;
 
             UpdateSensitivityLabelDetail();
         }
@@ -133,11 +133,11 @@ namespace JaldaLin {
         }
 
         private void OkHandler(object sender, System.EventArgs e) {
-            SelmerelPref.AlarmArmed = true;
-            SelmerelPref.AlarmSiren = _sirenGroup.Value;
-            SelmerelPref.AlarmSensitivity = (int)_sensitivitySlider.Value;
-            SelmerelPref.AlarmPermanent = _permanentButton.IsToggled;
-            SelmerelPref.AlarmBlink = _blinkSwitch.IsToggled;
+            SelmerelPref.alarm_armed = true;
+            SelmerelPref.alarm_siren_state = (silent_state_t)_sirenGroup.Value;
+            SelmerelPref.alarm_sensitivity = (int)_sensitivitySlider.Value;
+            SelmerelPref.alarm_permanent = _permanentButton.IsToggled;
+            SelmerelPref.alarm_blink = _blinkSwitch.IsToggled;
 
             PopupResult = PopupResult.OK;
             Close();
