@@ -48,6 +48,7 @@ namespace JaldaLin
         public static double PopupHeaderHeight => StandardHeight;
         public static double ListViewCellHeight => StandardHeight;
         public static double PopupPadding => IsPhone ? 20 : StandardHeight;
+        public static double MaxPopupWidth => ScreenWidth - 2 * PopupPadding;
         public static double StandardSpacing => 14;
         public static double EffectEditorHeight => StandardHeight;
         public static double EditorButtonHeight => StandardHeight;

@@ -22,9 +22,9 @@ namespace JaldaLin
         RowDefinitions = new RowDefinitionCollection
         {
           new RowDefinition{ Height = GridLength.Auto},
-          new RowDefinition{ Height = App.Sizes.StandardHeight},
-          new RowDefinition{ Height = App.Sizes.StandardHeight},
-          new RowDefinition{ Height = App.Sizes.StandardHeight},
+          new RowDefinition{ Height = SelmerelSizes.StandardHeight},
+          new RowDefinition{ Height = SelmerelSizes.StandardHeight},
+          new RowDefinition{ Height = SelmerelSizes.StandardHeight},
           new RowDefinition{ Height = GridLength.Auto}
         }
       };
@@ -32,15 +32,15 @@ namespace JaldaLin
       SelmerelLabel resetLightsDescLabel = new SelmerelLabel
       {
         Text = Localization.Current.reset_lights_desc,
-        TextColor = App.Colors.TextColor,
-        FontSize = App.Sizes.Small
+        TextColor = SelmerelColors.TextColor,
+        FontSize = SelmerelSizes.Small
       };
 
       SelmerelLabel lightsSettingResetLabel = new SelmerelLabel
       {
         Text = Localization.Current.reset_lights_reset_settings,
-        TextColor = App.Colors.TextColor,
-        FontSize = App.Sizes.Small
+        TextColor = SelmerelColors.TextColor,
+        FontSize = SelmerelSizes.Small
       };
 
       _settingsSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
@@ -52,8 +52,8 @@ namespace JaldaLin
       SelmerelLabel crmxUnpairResetLabel = new SelmerelLabel
       {
         Text = Localization.Current.reset_lights_crmx_unpair,
-        TextColor = App.Colors.TextColor,
-        FontSize = App.Sizes.Small
+        TextColor = SelmerelColors.TextColor,
+        FontSize = SelmerelSizes.Small
       };
 
       _crmxSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
@@ -65,8 +65,8 @@ namespace JaldaLin
       SelmerelLabel bluetoothAleadyUsedLabel = new SelmerelLabel
       {
         Text = "Bluetooth",
-        TextColor = App.Colors.TextColor,
-        FontSize = App.Sizes.Small
+        TextColor = SelmerelColors.TextColor,
+        FontSize = SelmerelSizes.Small
       };
 
       _bluetoothSwitch = new SwitchButton(Localization.Current.general_no, Localization.Current.general_yes)
@@ -78,8 +78,8 @@ namespace JaldaLin
       SelmerelLabel resetInstructionLabel = new SelmerelLabel
       {
         Text = Localization.Current.reset_lights_instruction,
-        TextColor = App.Colors.TextColor,
-        FontSize = App.Sizes.Small
+        TextColor = SelmerelColors.TextColor,
+        FontSize = SelmerelSizes.Small
       };
 
       grid.Children.Add(resetLightsDescLabel, 0, 0);
@@ -103,7 +103,7 @@ namespace JaldaLin
       SelmerelPref.reset_lights = _settingsSwitch.IsToggled;
       SelmerelPref.reset_crmx = _crmxSwitch.IsToggled;
       SelmerelPref.reset_bluetooth = _bluetoothSwitch.IsToggled;
-      App.Current.Service.StopTransmit();
+      CoreService.Current.StopTransmit();
 
       // Dispose of our timer
       _resetTimer?.Dispose();
@@ -132,11 +132,11 @@ namespace JaldaLin
 
       // add 1000ms delay
       command.AddParam(1000);
-      App.Current.Service.StopTransmit();
+      CoreService.Current.StopTransmit();
       // send command only when any checkbox was checked
       if (_settingsSwitch.IsToggled || _crmxSwitch.IsToggled || _bluetoothSwitch.IsToggled)
       {
-        App.Current.Service.SendCommand(command);
+        CoreService.Current.SendCommand(command);
       }
 
       // start automatic if selected reset led lights
@@ -151,7 +151,7 @@ namespace JaldaLin
       // start new, 1 minute timer
       _resetTimer = new Timer(_ =>
       {
-        App.Current.Service.StopTransmit();
+        CoreService.Current.StopTransmit();
       }, null, 60000, Timeout.Infinite);
     }
 
@@ -164,31 +164,31 @@ namespace JaldaLin
       var bluetoothToggled = _bluetoothSwitch.IsToggled;
       if (settingsToggled && crmxToggled && bluetoothToggled)
       {
-        type = TargetTypes.LayerResetAll;
+        type = TargetTypes.RemoteFactoryResetBluetoothSetttingsCrmx_13;
       }
       else if (settingsToggled && !crmxToggled && bluetoothToggled)
       {
-        type = TargetTypes.LayerResetNoCrmx;
+        type = TargetTypes.RemoteFactoryResetBluetoothSettings_12;
       }
       else if (!settingsToggled && crmxToggled && bluetoothToggled)
       {
-        type = TargetTypes.LayerResetSettingsOnly;
+        type = TargetTypes.RemoteFactoryResetBluetoothCrmx_11;
       }
       else if (settingsToggled && crmxToggled && !bluetoothToggled)
       {
-        type = TargetTypes.LayerResetNoBluetooth;
+        type = TargetTypes.RemoteFactoryResetSettingsCrmx_7;
       }
       else if (settingsToggled)
       {
-        type = TargetTypes.LayerResetKeepCrmx;
+        type = TargetTypes.RemoteFactoryResetSettings_8;
       }
       else if (crmxToggled)
       {
-        type = TargetTypes.LayerResetCrmxOnly;
+        type = TargetTypes.RemoteFactoryResetCrmx_9;
       }
       else if (bluetoothToggled)
       {
-        type = TargetTypes.LayerResetBluetoothOnly;
+        type = TargetTypes.RemoteFactoryResetBluetooth_10;
       }
 
       return type;

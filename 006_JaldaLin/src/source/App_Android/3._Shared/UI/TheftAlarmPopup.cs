@@ -15,18 +15,18 @@ namespace JaldaLin {
         private readonly Switch _blinkSwitch;
 
         public TheftAlarmPopup() {
-            WidthRequest = App.Sizes.MaxPopupWidth;
+            WidthRequest = SelmerelSizes.MaxPopupWidth;
             Title = Localization.Current.theft_alarm_title;
 
             Grid grid = new Grid {
-                RowSpacing = App.Sizes.Small,
-                ColumnSpacing = App.Sizes.Small,
+                RowSpacing = SelmerelSizes.Small,
+                ColumnSpacing = SelmerelSizes.Small,
                 RowDefinitions = {
-                    new RowDefinition{ Height = new GridLength(App.Sizes.StandardHeight) },
-                    new RowDefinition{ Height = new GridLength(App.Sizes.StandardHeight) },
-                    new RowDefinition{ Height = new GridLength(App.Sizes.StandardHeight) },
-                    new RowDefinition{ Height = new GridLength(App.Sizes.StandardHeight) },
-                    new RowDefinition{ Height = new GridLength(App.Sizes.StandardHeight) },
+                    new RowDefinition{ Height = new GridLength(SelmerelSizes.StandardHeight) },
+                    new RowDefinition{ Height = new GridLength(SelmerelSizes.StandardHeight) },
+                    new RowDefinition{ Height = new GridLength(SelmerelSizes.StandardHeight) },
+                    new RowDefinition{ Height = new GridLength(SelmerelSizes.StandardHeight) },
+                    new RowDefinition{ Height = new GridLength(SelmerelSizes.StandardHeight) },
                 }
             };
 
