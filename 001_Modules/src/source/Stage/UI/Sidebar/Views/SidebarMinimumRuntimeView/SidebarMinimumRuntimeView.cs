@@ -57,13 +57,13 @@ namespace JaldaLin
             var sendToAllLightsLabel = GetLabel(Localization.Current.sidebar_send_to_all_lights);
             var runtimeDescLabel = GetLabel(Localization.Current.sidebar_runtime_desc);
 
-            Children_Add(_scroller, 0, 0);
-            Children_Add(_seamlessSwitch, 0, 1);
-            Children_Add(_seamlessTouchBox, 0, 1);
-            Children_Add(_seamlessLabel, 1, 1);
-            Children_Add(_sendToAllLightsSwitch, 0, 2);
-            Children_Add(sendToAllLightsLabel, 1, 2);
-            Children_Add(runtimeDescLabel, 0, 3);
+            this.Children_Add(_scroller, 0, 0);
+            this.Children_Add(_seamlessSwitch, 0, 1);
+            this.Children_Add(_seamlessTouchBox, 0, 1);
+            this.Children_Add(_seamlessLabel, 1, 1);
+            this.Children_Add(_sendToAllLightsSwitch, 0, 2);
+            this.Children_Add(sendToAllLightsLabel, 1, 2);
+            this.Children_Add(runtimeDescLabel, 0, 3);
 
             SetColumnSpan(_scroller, 2);
             SetColumnSpan(runtimeDescLabel, 2);

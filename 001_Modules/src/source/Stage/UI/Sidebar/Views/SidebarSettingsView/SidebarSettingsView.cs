@@ -207,7 +207,7 @@ namespace JaldaLin
             {
                 return;
             }
-            if (global::Selmerel.CoreService.Current.TalkbackRequired())
+            if (CoreService.Current.TalkbackRequired())
             {
                 if (!_talkback.Switch.IsToggled)
                 {
@@ -234,7 +234,7 @@ namespace JaldaLin
             }
 
             DataService.Instance.DeleteAllLights();
-            global::Selmerel.CoreService.Current.SetTalkback(!_talkback.Switch.IsToggled);
+            CoreService.Current.SetTalkback(!_talkback.Switch.IsToggled);
             _container.RefreshViews();
         }
 
@@ -263,7 +263,7 @@ namespace JaldaLin
 
         private void QuickstartButtonHandler(object sender, EventArgs e)
         {
-            HintsTracking.Reset();
+            HintsTracking.Reset(true);
             SelmerelNavigation.Current.ShowTab((int)TabBar.Menu);
 
             if (BridgeData.Current.IsConnected)
