@@ -16,7 +16,7 @@ namespace JaldaLin
         public int ColorCount;
         public int TargetCount;
         public bool IsRuntimeBackup;
-        public string RuntimeBoxName;
+        public string RuntimeBridgeName;
         public List<ProgramPage> ProgramPages;
     }
 

@@ -18,7 +18,7 @@ namespace JaldaLin
                 Name = backup.name,
                 Timestamp = backup.timestamp,
                 IsRuntimeBackup = isRuntimeBackup,
-                RuntimeBoxName = backup.runtime?.box_name,
+                RuntimeBridgeName = backup.runtime?.box_name,
                 Autobackup = backup.autobackup,
                 ProgramPages = backup.program_page_block?.program_page,
             };

@@ -62,7 +62,7 @@ namespace JaldaLin
                     .SetMessage(message).DisplayConfirmationOkCancel();
                 if (!result) return;
                 
-                AppNavigation.Current.StartPlayer(hidden: true);
+                AppNavigation.Current.StartPlayer();
             }
         }
 
