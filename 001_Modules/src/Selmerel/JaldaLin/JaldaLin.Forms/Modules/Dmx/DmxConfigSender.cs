@@ -38,7 +38,7 @@ namespace JaldaLin
 
             if (!string.IsNullOrWhiteSpace(fixtureNumber))
             {
-                var lightName = LightNameHelper.GetChangeLightNamePayload(0, fixtureNumber);
+                var lightName = LightNameHelper.GetChangeLightNamePayload(0, fixtureNumber, 0, false, false);
                 command.AddParam(600, lightName);
             }
 
