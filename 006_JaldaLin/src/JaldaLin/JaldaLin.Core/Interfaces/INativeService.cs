@@ -11,6 +11,7 @@ namespace JaldaLin
 		byte[] CaptureScreen ();
 
 		void PlayButtonTap ();
+		void PlaySound (System.IO.Stream soundStream);
 		void ShareText (string data);
 		void ShareFile (string path);
 		string GetExternalStorage ();
@@ -37,5 +38,7 @@ namespace JaldaLin
 		Task<IEnumerable<string>> WifiScanAvailableNetworks(CancellationToken token);
 
 		SelmerelAlert CreateAlert(SelmerelAlertStyle style, string caller);
+
+		Task<System.Drawing.Size> GetResizedImage(string source, int compression, string destination);
 	}
 }
