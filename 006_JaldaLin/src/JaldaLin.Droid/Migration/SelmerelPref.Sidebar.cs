@@ -41,12 +41,6 @@ namespace JaldaLin
             set => Pref.Set("sp_last_used_target_id", value);
         }
 
-        public static int targets_page_count
-        {
-            get => Pref.Get("targets_page_count", 0);
-            set => Pref.Set("targets_page_count", value);
-        }
-
         public static bool seamless_runtime
         {
             get => Pref.Get("seamless_runtime", false);
