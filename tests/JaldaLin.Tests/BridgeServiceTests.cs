@@ -13,7 +13,6 @@ namespace JaldaLin.Tests
     {
         public BridgeServiceTests()
         {
-            Logger.ActiveCategories ??= new List<string>();
         }
 
         [Fact]

@@ -17,7 +17,6 @@ namespace JaldaLin.Tests
     {
         public BridgeTests()
         {
-            Logger.ActiveCategories ??= new List<string>();
         }
 
         private class Client : IControllerClient

@@ -17,6 +17,7 @@ namespace JaldaLin.Tests
         internal static void Init()
         {
             Environment.SetEnvironmentVariable("JALDALIN_DATA", Path.Combine(Path.GetTempPath(), "jaldalin-tests-" + Guid.NewGuid()));
+            JaldaLin.Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
         }
     }
 
@@ -25,7 +26,6 @@ namespace JaldaLin.Tests
     {
         public DataTests()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
         }
 
         private static string NewDatabase()

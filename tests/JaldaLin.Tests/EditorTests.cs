@@ -13,7 +13,6 @@ namespace JaldaLin.Tests
         // sizes and fonts of the views read the preferences; the views log
         public EditorTests()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
             Localization.Init("en", "en");
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());

@@ -22,7 +22,6 @@ namespace JaldaLin.Tests
 
         public FirmwareTests()
         {
-            Logger.ActiveCategories ??= new List<string>();
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);

@@ -12,7 +12,6 @@ namespace JaldaLin.Tests
     {
         public LightsTests()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
         }
 
         internal static LightEntity Light(long uuid, string name, int prodId, int dmx, int firmware = 0x050A02)

@@ -32,7 +32,6 @@ namespace JaldaLin.Tests
 
         public ModesTests()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
             SelmerelContainer.Setup2(new ServiceCollection()
                 .AddSingleton<IPrefService, PrefServiceImplementation>()
                 .AddSingleton<ISelmerelMessaging, SelmerelMessagingImplementation>()

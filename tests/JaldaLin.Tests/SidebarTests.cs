@@ -14,7 +14,6 @@ namespace JaldaLin.Tests
     {
         public SidebarTests()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
         }

@@ -12,7 +12,6 @@ namespace JaldaLin.Tests
     {
         private static ITarget NewDatabaseWithTarget()
         {
-            Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
             var target = TargetFactory.Create();
             DataService.Instance.AddSetTarget(target);
