@@ -674,7 +674,7 @@ namespace JaldaLin
             await Connect2(bridge);
         }
 
-        public async Task Disconnect(bool offline, string message = null)
+        public async Task Disconnect(bool offline = false, string message = null)
         {
             Logger.Info(TAG, $"offline:{offline}, message:{message}");
             await Disconnect2(offline);
