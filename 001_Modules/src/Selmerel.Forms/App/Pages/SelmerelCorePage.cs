@@ -219,11 +219,11 @@ namespace JaldaLin
 			if (!isVisible)
 			{
 				_layout.RaiseChild(_hamburger);
-				_hamburger.RunAnimation(rotateBack: true);
+				_hamburger.RunAnimation(makeCross: false);
 				return;
 			}
 			
-			_hamburger.RunAnimation(rotateBack: false);
+			_hamburger.RunAnimation(makeCross: true);
 		}
 
 		protected override void OnAppearing()
