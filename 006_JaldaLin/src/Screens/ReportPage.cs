@@ -34,7 +34,7 @@ namespace JaldaLin
             {
                 new TextCell()
                 {
-                    TextColor = App.Colors.WhiteTextColor,
+                    TextColor = SelmerelColors.WhiteTextColor,
                     Text = "Log Records",
                     Height = 60,
                     Command = new Command(LogTappedHandler)
@@ -53,7 +53,7 @@ namespace JaldaLin
             {
                 var cell = new ImageCell
                 {
-                    TextColor = App.Colors.WhiteTextColor,
+                    TextColor = SelmerelColors.WhiteTextColor,
                     ImageSource = item.Source,
                     Text = item.Text,
                     Command = new Command<ReportItem>(SnapshotTappedHandler),
@@ -73,7 +73,7 @@ namespace JaldaLin
 
         private void LogTappedHandler()
         {
-            SelmerelNavigation.PushAsync(new LogPage(Logger.GetContent()));
+            SelmerelNavigation.PushAsync(new DevelopmentTextPage("Log", Logger.GetContent(), null));
         }
 
         protected override void OnAppearing()

@@ -4,7 +4,7 @@ namespace JaldaLin
 {
     public class ReportSnapshotPage : SelmerelPage
     {
-        public ReportSnapshotPage(ReportItem reportItem) : base(false)
+        public ReportSnapshotPage(ReportItem reportItem) : base()
         {
             var image = new Image
             {
@@ -18,8 +18,8 @@ namespace JaldaLin
                 Text = reportItem.Text,
                 BindingContext = reportItem,
                 BackgroundColor = Color.White.MultiplyAlpha(0.2),
-                TextColor = App.Colors.WhiteTextColor,
-                FontSize = App.Sizes.Micro
+                TextColor = SelmerelColors.WhiteTextColor,
+                FontSize = SelmerelSizes.Micro
             };
             text.SetBinding(Editor.TextProperty, "Text", BindingMode.TwoWay);
 

@@ -9,7 +9,7 @@ namespace JaldaLin
 {
     public static class BackupWriter
     {
-        public static jaldalin_backup Create(string name, bool withRuntime, bool autobackup)
+        public static jaldalin_backup Create(string name, bool withRuntime = false, bool autobackup = false)
         {
             var v2 = new jaldalin_backup
             {

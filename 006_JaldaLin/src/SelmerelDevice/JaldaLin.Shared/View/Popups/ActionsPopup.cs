@@ -32,7 +32,7 @@ namespace JaldaLin
 
         public void AddAction(string text, System.Action action)
         {
-            var button = new TextButton { BackgroundColor = App.Colors.DarkGrayColor, Text = text };
+            var button = new TextButton { BackgroundColor = SelmerelColors.DarkGrayColor, Text = text };
             _stack.Children.Add(button);
             button.Clicked += async (a, b) =>
             {

@@ -59,6 +59,8 @@ namespace JaldaLin
 
         public static string GenerateCachedFilePath(string name, string extension) { return Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, $"{name}_{GenerateFileName()}.{extension}"); }
 
+        public static string GenerateXmlClassFilePath(string name) { return GenerateCachedFilePath(name, "cs"); }
+
         private static string GenerateFileName()
         {
             DateTime dateTime = DateTime.UtcNow;

@@ -1,0 +1,10 @@
+namespace JaldaLin
+{
+	public partial class PopupProgress<T>
+	{
+		string FormatResult()
+		{
+			return _result?.ToString() ?? "";
+		}
+	}
+}
