@@ -462,6 +462,8 @@ namespace JaldaLin
         SCENE = Scene,
         [XmlIgnore]
         Toggle = Blackout, Advanced = TapSync, Effect = Scene,
+        [XmlIgnore]
+        None = Program, Tempo = Blackout, Crossfader = DirectControl, Flash = StrobeFlash, PresetScene = Scene,
     }
 
     public enum LogLevel
