@@ -463,7 +463,9 @@ namespace JaldaLin
         [XmlIgnore]
         Toggle = Blackout, Advanced = TapSync, Effect = Scene,
         [XmlIgnore]
-        None = Program, Tempo = Blackout, Crossfader = DirectControl, Flash = StrobeFlash, PresetScene = Scene,
+        None = Program, Tempo = Blackout, Crossfader = DirectControl, Flash = StrobeFlash, PresetScene = Scene, Auto = TapSync,
+        [XmlIgnore]
+        NONE = Program, TAP_SYNC = TapSync, BLACKOUT = Blackout, STROBE_FLASH = StrobeFlash,
     }
 
     public enum LogLevel

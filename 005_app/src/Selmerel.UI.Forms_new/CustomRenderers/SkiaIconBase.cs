@@ -33,6 +33,7 @@ namespace JaldaLin
         private bool _withTitle;
         private string _titleText;
         private bool _addMode;
+        private Color _defaultColor = SelmerelColors.DarkGrayColor;
 
         public bool IsSelected
         {
@@ -83,6 +84,15 @@ namespace JaldaLin
         {
             get => _addMode;
             set { _addMode = value; ReDraw(); }
+        }
+
+        /// <summary>
+        /// Colour of the border while the icon is not selected.
+        /// </summary>
+        public Color DefaultColor
+        {
+            get => _defaultColor;
+            set { _defaultColor = value; ReDraw(); }
         }
 
         protected virtual bool RenderingEnabled => true;
@@ -168,7 +178,7 @@ namespace JaldaLin
             {
                 return;
             }
-            var color = IsSelected ? SelmerelColors.AccentColor : SelmerelColors.DarkGrayColor;
+            var color = IsSelected ? SelmerelColors.AccentColor : DefaultColor;
             var half = BorderSize / 2f;
             _canvas.DrawRect(new SKRect(half, half, (float)Width - half, (float)Height - half), GetPaint(color, BorderSize, SKPaintStyle.Stroke));
         }

@@ -15,7 +15,7 @@ namespace JaldaLin
 			_target = target;
 			_callback = callback;
 
-			BorderSize = App.Sizes.EffectRendererBorder;
+			BorderSize = SelmerelSizes.EffectRendererBorder;
 
 			WithTitle = true;
 			TitleText = target.Name;
@@ -40,7 +40,7 @@ namespace JaldaLin
 			{
 				case TouchActionType.Pressed:
 					_backgroundColor = BackgroundColor;
-					BackgroundColor = App.Colors.AccentColor;
+					BackgroundColor = SelmerelColors.AccentColor;
 					break;
 
 				case TouchActionType.Released:

@@ -23,7 +23,7 @@ namespace JaldaLin
 
 			var icon = new SkiaTargetIcon
 			{
-				BorderSize = App.Sizes.EffectRendererBorder,
+				BorderSize = SelmerelSizes.EffectRendererBorder,
 				WithTitle = true,
 				TitleText = target.Name,
 				IsFillFrame = true,
@@ -36,7 +36,7 @@ namespace JaldaLin
 				TextColor = Color.Silver,
 				LineBreakMode = LineBreakMode.WordWrap,
 				VerticalTextAlignment = TextAlignment.Center,
-				FontSize = App.Sizes.Micro
+				FontSize = SelmerelSizes.Micro
 			};
 
 			Init(icon, _descriptionLabel);

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using static JaldaLin.App;
+using Sizes = JaldaLin.SelmerelSizes; using Colors = JaldaLin.SelmerelColors;
 
 namespace JaldaLin
 {

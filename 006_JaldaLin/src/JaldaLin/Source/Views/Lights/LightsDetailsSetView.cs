@@ -8,20 +8,20 @@ namespace JaldaLin
         {
             Target = target;
             Light = light;
-            HeightRequest = App.Sizes.StandardHeight;
+            HeightRequest = SelmerelSizes.StandardHeight;
             Padding = 10;
             ColumnSpacing = 5;
-            BackgroundColor = App.Colors.DarkGrayColor;
+            BackgroundColor = SelmerelColors.DarkGrayColor;
 
-            ColumnDefinitions.Add(new ColumnDefinition { Width = App.Sizes.Header });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = SelmerelSizes.Header });
             ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            ColumnDefinitions.Add(new ColumnDefinition { Width = App.Sizes.Header });
-            ColumnDefinitions.Add(new ColumnDefinition { Width = App.Sizes.Header });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = SelmerelSizes.Header });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = SelmerelSizes.Header });
 
             _icon = new SkiaTargetIcon { VerticalOptions = LayoutOptions.Center };
             _icon.SetTarget(Target);
 
-            _name = new SelmerelLabel { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Start, TextColor = App.Colors.TextColor};
+            _name = new SelmerelLabel { VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Start, TextColor = SelmerelColors.TextColor};
 
             _primaryButton = new SelmerelImageButton { Source = ResourceHelper.GetImageSource("ic_action_brightness_high.png") };
             _primaryButton.Clicked += PrimaryButtonClickedHandler;
@@ -53,16 +53,16 @@ namespace JaldaLin
 
         private async void PrimaryButtonClickedHandler()
         {
-            App.Current.Service.HighPriority = true;
+            CoreService.Current.HighPriority = true;
             await SetHelper.SetPrimarySet(Light, Target.SetAddress);
-            App.Current.Service.HighPriority = false;
+            CoreService.Current.HighPriority = false;
         }
 
         private async void RemoveButtonClickedHandler()
         {
-            App.Current.Service.HighPriority = true;
+            CoreService.Current.HighPriority = true;
             await SetHelper.RemoveLightsFromSet(Light, Target.SetAddress);
-            App.Current.Service.HighPriority = false;
+            CoreService.Current.HighPriority = false;
         }
 
         private readonly SkiaTargetIcon _icon;
