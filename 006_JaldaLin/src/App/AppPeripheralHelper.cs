@@ -15,7 +15,7 @@ namespace JaldaLin
         private PeripheralRebootPopup _rebootPopup;
         private PeripheralFirmwareUploadConfirmationPopup _uploadConfirmationPopup;
 
-        private CoreService Service => App.Current.Service;
+        private CoreService Service => CoreService.Current;
         private PeripheralFirmwareUploader Uploader => Service.PeripheralUploader;
 
         public void OnServiceConnectFailed()
@@ -27,11 +27,11 @@ namespace JaldaLin
         private async Task<bool> CheckIfUpdateSupported()
         {
             //esp32 not need check but if somehow it will connected to lamp hw version handle wrong
-            bool esp32 = AppControllerService.IsEsp32();
+            bool esp32 = BridgeData.Current.IsEsp32();
 
             bool android = Device.RuntimePlatform == Device.Android;
             bool virtualDevice = DeviceInfo.DeviceType == DeviceType.Virtual;
-            FirmwareVersion firmwareVersion = App.Current.Service.FirmwareVersion;
+            FirmwareVersion firmwareVersion = CoreService.Current.FirmwareVersion;
             bool versionValid = firmwareVersion.Valid;
             Logger.Info(TAG, $"esp32:{esp32}, android:{android}, virtualDevice:{virtualDevice}, version:{firmwareVersion.VersionStringUser}, versionValid:{versionValid}");
 
@@ -64,7 +64,7 @@ namespace JaldaLin
             }
 
             //check
-            bool supported = App.Current.Service.FirmwareVersion.CompareTo(BinModeHelper.VersionMinBinModeCorrect_5_7_23) >= 0;
+            bool supported = CoreService.Current.FirmwareVersion.CompareTo(BinModeHelper.VersionMinBinModeCorrect_5_7_23) >= 0;
             Logger.Info(TAG, $"supported:{supported}");
             if (supported)
             {
@@ -76,7 +76,7 @@ namespace JaldaLin
 
         public FirmwareVersion GetLatestVersionForAutoUpdate()
         {
-            var prodKey = AppControllerService.GetCurrentPeripheralProdKey();
+            var prodKey = BridgeData.Current.GetCurrentBridgeProdKey();
             Logger.Info(TAG, $"prodKey:{prodKey}");
             if (prodKey.ProdId == ProductId.NONE)
             {
@@ -109,8 +109,8 @@ namespace JaldaLin
                 return null;
             }
 
-            bool upToDate = App.Current.Service.FirmwareVersion.CompareTo(latestVersion) >= 0;
-            bool esp32 = AppControllerService.IsEsp32();
+            bool upToDate = CoreService.Current.FirmwareVersion.CompareTo(latestVersion) >= 0;
+            bool esp32 = BridgeData.Current.IsEsp32();
 
             var result = latestVersion;
             if (upToDate)
@@ -219,7 +219,7 @@ namespace JaldaLin
             Logger.Info(TAG, $"supported:{supported}");
             if (version != null && supported)
             {
-                var prodKey = AppControllerService.GetCurrentPeripheralProdKey();
+                var prodKey = BridgeData.Current.GetCurrentBridgeProdKey();
                 Logger.Info(TAG, $"prodKey:{prodKey}");
                 if (prodKey.ProdId == ProductId.NONE)
                 {
@@ -259,7 +259,7 @@ namespace JaldaLin
                     return;
                 }
             }
-            AppControllerService.GoOnline();
+            BridgeService.Current.GoOnline();
         }
 
         public void OnPeripheralConnected()
@@ -343,7 +343,7 @@ namespace JaldaLin
             }
 
             _uploadConfirmationPopup = new PeripheralFirmwareUploadConfirmationPopup();
-            await _uploadConfirmationPopup.Show(App.CurrentPage);
+            await SelmerelNavigation.Current.ShowPopup(_uploadConfirmationPopup);
             var result = _uploadConfirmationPopup.Result;
             Logger.Info(TAG, $"result:{result}");
             _uploadConfirmationPopup = null;
@@ -361,7 +361,7 @@ namespace JaldaLin
             }
 
             _uploadPopup = new PeripheralFirmwareUploadPopup();
-            await _uploadPopup.Show(App.CurrentPage);
+            await SelmerelNavigation.Current.ShowPopup(_uploadPopup);
             var result = _uploadPopup.UpdateResult;
             _uploadPopup = null;
             return result;
@@ -377,7 +377,7 @@ namespace JaldaLin
                 return PopupResult.Undefined;
             }
             _rebootPopup = new PeripheralRebootPopup();
-            var result = await _rebootPopup.Show(App.CurrentPage);
+            var result = await SelmerelNavigation.Current.ShowPopup(_rebootPopup);
             _rebootPopup = null;
             return result;
         }
@@ -397,7 +397,7 @@ namespace JaldaLin
                 Message = message,
                 Title = Utils.Esp32OrBox(Localization.Current.box_update_header)
             };
-            await _errorPopup.Show(App.CurrentPage);
+            await SelmerelNavigation.Current.ShowPopup(_errorPopup);
             _errorPopup = null;
         }
 
@@ -411,7 +411,7 @@ namespace JaldaLin
                 return;
             }
             _connectFailedPopup = new ConnectFailedPopup();
-            await _connectFailedPopup.Show(App.CurrentPage);
+            await SelmerelNavigation.Current.ShowPopup(_connectFailedPopup);
             _connectFailedPopup = null;
         }
 

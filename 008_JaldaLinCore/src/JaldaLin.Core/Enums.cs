@@ -490,7 +490,9 @@ namespace JaldaLin
     public enum ProductPlatform
     {
         Other = 0,
-        Esp32 = 1
+        Esp32 = 1,
+        FIXSW = 2,
+        T4Plus = FIXSW
     }
 
     /// <summary>

@@ -165,7 +165,7 @@ namespace JaldaLin
             {
                 Logger.Error(TAG, e);
                 errorMessage = "Internal Error: ASL null response.";
-                BridgeService.Current.Disconnect();
+                BridgeService.Current.Disconnect(false);
             }
             catch (Exception e)
             {

@@ -50,7 +50,7 @@ namespace JaldaLin
         {
             var isMac = DependencyService.Get<INativeService>().IsiOSApplicationOnMac();
             var isAndroid = Device.RuntimePlatform == Device.Android;
-            var isOne = AppControllerService.IsEsp32();
+            var isOne = BridgeData.Current.IsEsp32();
             
             var chunkSize = (isAndroid || isMac) && isOne ? 448 : 1024;
             

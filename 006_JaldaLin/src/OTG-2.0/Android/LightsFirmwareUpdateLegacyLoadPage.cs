@@ -38,16 +38,16 @@ namespace JaldaLin
 
             var note = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Text = Localization.Current.lights_update_legacy_loaded,
             };
             var info = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.WordWrap,
             };
@@ -55,7 +55,7 @@ namespace JaldaLin
 
             var cancelButton = new TextButton
             {
-                TextColor = App.Colors.TextColor,
+                TextColor = SelmerelColors.TextColor,
                 Text = Localization.Current.general_cancel,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
@@ -63,7 +63,7 @@ namespace JaldaLin
 
             var nextButton = new TextButton
             {
-                TextColor = App.Colors.TextColor,
+                TextColor = SelmerelColors.TextColor,
                 Text = Localization.Current.general_next,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 IsEnabled = false,
@@ -73,12 +73,12 @@ namespace JaldaLin
 
             var grid = new Grid
             {
-                Padding = App.Sizes.EditorPadding,
+                Padding = SelmerelSizes.EditorPadding,
                 RowDefinitions = {
                     new RowDefinition { Height = GridLength.Auto },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
                     new RowDefinition { Height = GridLength.Star },
                 },
             };
@@ -144,7 +144,7 @@ namespace JaldaLin
             }
             catch (Exception ex)
             {
-                await App.CurrentPage.DisplayAlert(ex.Message);
+                await SelmerelNavigation.Current.DisplayAlert(ex.Message);
                 SelmerelNavigation.PopToRootAsync();
             }
         }

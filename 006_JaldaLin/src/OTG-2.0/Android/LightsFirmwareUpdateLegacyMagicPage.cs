@@ -19,8 +19,8 @@ namespace JaldaLin
 
             var info = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Text = message,
@@ -40,12 +40,12 @@ namespace JaldaLin
 
             var grid = new Grid
             {
-                Padding = App.Sizes.EditorPadding,
+                Padding = SelmerelSizes.EditorPadding,
                 RowDefinitions =
                 {
-                    new RowDefinition { Height = App.Sizes.StandardHeight * 3 },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight * 3 },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
                     new RowDefinition { Height = GridLength.Star },
                 },
             };

@@ -12,8 +12,8 @@ namespace JaldaLin
 
             var note = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 Text = Localization.Current.lights_update_legacy_description
             };
 
@@ -25,7 +25,7 @@ namespace JaldaLin
 
             Content = new StackLayout
             {
-                Padding = App.Sizes.EditorPadding,
+                Padding = SelmerelSizes.EditorPadding,
                 Children = { note, grid }
             };
         }

@@ -23,15 +23,15 @@ namespace JaldaLin
 
             var info1 = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = message,
             };
             var info2 = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = "0 KB",
             };
@@ -67,8 +67,8 @@ namespace JaldaLin
 
             var doneLabel = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 Text = Localization.Current.lights_update_legacy_finished_info,
                 HorizontalTextAlignment = TextAlignment.Center,
                 IsVisible = false,
@@ -77,14 +77,14 @@ namespace JaldaLin
 
             var grid = new Grid
             {
-                Padding = App.Sizes.EditorPadding,
+                Padding = SelmerelSizes.EditorPadding,
                 RowSpacing = 20,
                 RowDefinitions =
                 {
                     new RowDefinition { Height = GridLength.Star },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
                     new RowDefinition { Height = GridLength.Star },
                 },
             };
@@ -160,7 +160,7 @@ namespace JaldaLin
 
         private void ErrorHandler(string errorMessage)
         {
-            App.CurrentPage.DisplayAlert(errorMessage);
+            SelmerelNavigation.Current.DisplayAlert(errorMessage);
             SelmerelNavigation.PopToRootAsync();
         }
 

@@ -6,5 +6,6 @@ namespace JaldaLin
 		ReminIn1Hour,
 		RemindIn24Hours,
 		Install,
+		None,
 	}
 }

@@ -14,6 +14,7 @@ namespace JaldaLin
         Negative,
         Delete,
         Canceled,
+        UserCanceled,
         LeftButton,
         Additional,
         Third,

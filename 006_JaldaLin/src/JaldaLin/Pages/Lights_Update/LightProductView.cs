@@ -44,11 +44,11 @@ namespace JaldaLin
 
         public LightProductView()
         {
-            var spacing = App.Sizes.Spacing;
+            var spacing = SelmerelSizes.Spacing;
             Padding = spacing;
             Margin = new Thickness(0, 1);
             RowSpacing = 0;
-            ColumnSpacing = App.Sizes.Spacing;
+            ColumnSpacing = SelmerelSizes.Spacing;
             RowDefinitions = new RowDefinitionCollection
             {
                 new RowDefinition {Height = GridLength.Star},
@@ -56,7 +56,7 @@ namespace JaldaLin
             };
             ColumnDefinitions = new ColumnDefinitionCollection
             {
-                new ColumnDefinition {Width = App.Sizes.LightFirmwareCellIconWidth},
+                new ColumnDefinition {Width = SelmerelSizes.LightFirmwareCellIconWidth},
                 new ColumnDefinition {Width = GridLength.Star},
                 new ColumnDefinition {Width = GridLength.Auto}
             };
@@ -64,7 +64,7 @@ namespace JaldaLin
             var background = new BoxView
             {
                 Margin = new Thickness(-spacing, -spacing, -spacing, -spacing + 2),
-                Color = App.Colors.DefaultBackgroundColor
+                Color = SelmerelColors.DefaultBackgroundColor
             };
             Children.Add(background);
             SetRowSpan(background, 2);
@@ -80,12 +80,12 @@ namespace JaldaLin
             _title = new SelmerelLabel
             {
                 TextColor = Color.White,
-                FontSize = App.Sizes.Micro,
+                FontSize = SelmerelSizes.Micro,
             };
             _info = new SelmerelLabel
             {
                 TextColor = Color.White, 
-                FontSize = App.Sizes.Nano,
+                FontSize = SelmerelSizes.Nano,
                 VerticalTextAlignment = TextAlignment.Start,
                 VerticalOptions = LayoutOptions.Start,
             };
@@ -94,7 +94,7 @@ namespace JaldaLin
             _labels.Children.Add(_info);
             _progressBar = new ProgressBar
             {
-                IsEnabled = false, Progress = 1, ProgressColor = App.Colors.AccentColor, VerticalOptions = LayoutOptions.Start,
+                IsEnabled = false, Progress = 1, ProgressColor = SelmerelColors.AccentColor, VerticalOptions = LayoutOptions.Start,
             };
 
             Children.Add(_image, 0, 0);
@@ -111,7 +111,7 @@ namespace JaldaLin
             _image.SetBinding(ProductImageView.ProdKeyProperty, nameof(LightProductViewModel.ProdKey));
             _title.SetBinding(Label.TextProperty, nameof(LightProductViewModel.TitleText));
             _info.SetBinding(Label.TextProperty, nameof(LightProductViewModel.InfoText));
-            SetBinding(ActionsProperty, nameof(LightProductViewModel.Actions));
+            this.SetBinding(ActionsProperty, nameof(LightProductViewModel.Actions));
             _progressBar.SetBinding(IsVisibleProperty, nameof(LightProductViewModel.IsLightsBroadcasting));
             _progressBar.SetBinding(ProgressBar.ProgressProperty, nameof(LightProductViewModel.LightsBroadcastProgress));
             
@@ -140,7 +140,7 @@ namespace JaldaLin
         void ShowDebugDescription()
         {
             var description = ViewModel?.Product.DebugDescription();
-            App.CurrentPage.DisplayAlert(description);
+            SelmerelNavigation.Current.DisplayAlert(description);
         }
     }
 }

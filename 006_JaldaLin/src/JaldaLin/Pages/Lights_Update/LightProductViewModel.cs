@@ -86,7 +86,7 @@ namespace JaldaLin
                 Logger.Info(TAG, $"peripheral == null");
                 return "";
             }
-            var currentVersion = App.Current.Service.FirmwareVersion;
+            var currentVersion = CoreService.Current.FirmwareVersion;
             var currentVersionText = currentVersion.VersionStringUser;
             var text = $"{peripheral.Name} {currentVersionText}";
             return text;
@@ -241,11 +241,11 @@ namespace JaldaLin
         {
             var message = Utils.Esp32OrBox("JaldaLin will stop all background task and start SelmerelBox firmware " + version.VersionStringUser + " upload to it. After uploading SelmerelBox will be disconnected and connected again. Continue?");
                 
-            var confirmation = await App.CurrentPage.DisplayConfirmationAlert(message);
+            var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert(message);
             if (!confirmation) return;
                 
             await SelmerelNavigation.PopToRootAsync();
-            await AppControllerService.UploadSpecificVersion(version);
+            await BridgeService.Current.UploadSpecificVersion(version);
         }
 
         async void DoStartActionForLight(FirmwareVersion version, FirmwareUpdateTypes type)
@@ -266,13 +266,13 @@ namespace JaldaLin
             }
             else if (type == FirmwareUpdateTypes.Last)
             {
-                var confirmation = await App.CurrentPage.DisplayConfirmationAlert("WARNING!", "YOU ARE DOWNGRADING TO AN OLDER VERSION.\n\n" +
+                var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert("WARNING!", "YOU ARE DOWNGRADING TO AN OLDER VERSION.\n\n" +
                     "Please only do this if lights previously worked with the old version.");
                 if (!confirmation) return;
             } 
             else if (type == FirmwareUpdateTypes.Custom)
             {
-                var confirmation = await App.CurrentPage.DisplayConfirmationAlert("WARNING!", "YOU ARE CHANGING TO A CUSTOM VERSION.\n\n" +
+                var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert("WARNING!", "YOU ARE CHANGING TO A CUSTOM VERSION.\n\n" +
                 "THIS MAY ALSO DOWNGRADE YOUR LIGHTS IF NEEDED.\n\n" +
                                                                                  "Please only do this if it was confirmed by the Selmerel support.");
                 if (!confirmation) return;
@@ -281,7 +281,7 @@ namespace JaldaLin
             var message2 = Updater.IsWorking ? 
                 "Stop running other update and start this one?" : 
                 "Start update?";
-            var confirmation2 = await App.CurrentPage.DisplayConfirmationAlert(message2);
+            var confirmation2 = await SelmerelNavigation.Current.DisplayConfirmationAlert(message2);
             if (!confirmation2) return;
                         
             if (Updater.IsWorking) 
@@ -293,7 +293,7 @@ namespace JaldaLin
 
         async void DoStopAction()
         {
-            var confirmation = await App.CurrentPage.DisplayConfirmationAlert();
+            var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert();
             if (!confirmation) return;
             
             if (SelmerelPref.AutoUpdate)
@@ -307,7 +307,7 @@ namespace JaldaLin
         
         async void DoRebootAction()
         {
-            var confirmation = await App.CurrentPage.DisplayConfirmationAlert();
+            var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert();
             if (!confirmation) return;
             
             Logger.Info(TAG, $"Product:{Product}");

@@ -55,7 +55,7 @@ namespace JaldaLin
                 },
                 ColumnDefinitions = new ColumnDefinitionCollection
                 {
-                    new ColumnDefinition {Width = App.Sizes.LightFirmwareCellIconWidth + App.Sizes.Spacing},
+                    new ColumnDefinition {Width = SelmerelSizes.LightFirmwareCellIconWidth + SelmerelSizes.Spacing},
                     new ColumnDefinition {Width = GridLength.Star}
                 }
             };
@@ -74,7 +74,7 @@ namespace JaldaLin
 
             _checkForUpdatesButton = new ToolbarButton("ic_action_refresh.png")
             {
-                WidthRequest = App.Sizes.StandardHeight * 1.2f,
+                WidthRequest = SelmerelSizes.StandardHeight * 1.2f,
                 IsLongPressable = true
             };
             _checkForUpdatesButton.LongPress += ()=> DownloadManager.CheckForUpdatesHandler(_checkForUpdatesButton, newVersion: true);
@@ -122,7 +122,7 @@ namespace JaldaLin
         {
             bool connected = _autoSwitch.IsToggled
                 ? false // not detect devices in auto mode since we don't have reboot or firmware install option here
-                : AppControllerService.IsConnected;
+                : BridgeData.Current.IsConnected;
             _list.Refresh(connected);
         }
         

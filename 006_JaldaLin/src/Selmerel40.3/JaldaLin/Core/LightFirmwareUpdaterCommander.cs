@@ -59,7 +59,7 @@ namespace JaldaLin
 			var cmd = new BoxCommand();
 			cmd.AddTarget(target);
 			cmd.AddParam(705, 30241);
-			App.Current.Service.SendCommand(cmd);
+			CoreService.Current.SendCommand(cmd);
 		}
 	}
 }

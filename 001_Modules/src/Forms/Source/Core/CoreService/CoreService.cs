@@ -157,9 +157,12 @@ namespace JaldaLin
                 Debugger.Break();
 
             Current = new CoreService();
+            Current.PeripheralUploader = new PeripheralFirmwareUploader(Current);
             }
 
         public CoreServiceState State { get; private set; }
+
+        public PeripheralFirmwareUploader PeripheralUploader { get; private set; }
 
         public FirmwareVersion FirmwareVersion
             {

@@ -19,7 +19,7 @@ namespace JaldaLin
             var targets = GetProductTargets();
 
             var grid = new TargetGrid();
-            grid.LoadData(targets, false);
+            grid.LoadData(targets);
             grid.TileClicked += ProductClickedHandler;
 
             var container = new StackLayout()

@@ -27,7 +27,7 @@ namespace JaldaLin
             Content = label;
 
             var button_ok = AddButton("Install", InstallHandler);
-            button_ok.FontSize = App.Sizes.Micro;
+            button_ok.FontSize = SelmerelSizes.Micro;
             button_ok.FontAttributes = FontAttributes.Bold;
 
             _comboBox = new PeripheralDelayedUploadCombobox()
@@ -56,7 +56,7 @@ namespace JaldaLin
 
             if (PopupResult == PopupResult.Cancel)
             {
-                _comboBox.RemoveFromParent();
+                UIUtils.RemoveFromParent(_comboBox);
             }
         }
 
@@ -71,7 +71,7 @@ namespace JaldaLin
 
             this.Close();
 
-            _comboBox.RemoveFromParent();
+            UIUtils.RemoveFromParent(_comboBox);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace JaldaLin
     {
         const string TAG = "PeripheralUpdate/PeripheralFirmwareUploadPopup";
 
-        private PeripheralFirmwareUploader Updater => App.Current.Service.PeripheralUploader;
+        private PeripheralFirmwareUploader Updater => CoreService.Current.PeripheralUploader;
 
         readonly Label _description;
         readonly Label _progress;
@@ -98,7 +98,7 @@ namespace JaldaLin
         {
             Logger.Info(TAG);
 
-            var ok = await App.CurrentPage.DisplayConfirmationAlert(Utils.Esp32OrBox(Localization.Current.box_update_break_message));
+            var ok = await SelmerelNavigation.Current.DisplayConfirmationAlert(Utils.Esp32OrBox(Localization.Current.box_update_break_message));
             Logger.Info(TAG, $"ok:{ok}");
 
             if (!ok)

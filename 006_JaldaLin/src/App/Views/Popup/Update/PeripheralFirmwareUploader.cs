@@ -27,7 +27,7 @@ namespace JaldaLin
         {
             Logger.Info(TAG);
 
-            var curVer = App.Current.Service.FirmwareVersion;
+            var curVer = CoreService.Current.FirmwareVersion;
             var updVer = _currentFirmware.Version;
 
             return string.Format("{0} {1} {2} {3}", Localization.Current.box_update_from, curVer, Localization.Current.box_update_to, updVer);

@@ -27,20 +27,20 @@ namespace JaldaLin
         {
             base.OnAppearing();
 
-            AppControllerService.Rebooting = true;
+            BridgeService.Current.OnRebooting();
 
-            var isl08 = AppControllerService.IsEsp32();
+            var isl08 = BridgeData.Current.IsEsp32();
             Logger.Info(TAG, $"esp32:{isl08}");
 
             if (isl08)
             {
-                AppControllerService.Disconnect(false);
+                BridgeService.Current.Disconnect(false);
             }
             else
             {
                 await Task.Delay(5000);
 
-                App.Current.Service.PeripheralUploader.SendRebootCommand();
+                CoreService.Current.PeripheralUploader.SendRebootCommand();
             }
 
             _timeoutTimer.Change(120000, -1);

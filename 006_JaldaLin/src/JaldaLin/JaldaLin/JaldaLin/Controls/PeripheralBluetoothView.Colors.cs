@@ -7,5 +7,6 @@ namespace JaldaLin
         // the two colours the view blinks between while active
         private Color ActiveColor { get; set; }
         private Color InactiveColor { get; set; }
+        private Color _currentColor;
     }
 }

@@ -50,16 +50,16 @@ namespace JaldaLin
 
         public SelmerelPeripheralImageView()
         {
-            HeightRequest = App.Sizes.StandardHeight + 2 * App.Sizes.Spacing;
+            HeightRequest = SelmerelSizes.StandardHeight + 2 * SelmerelSizes.Spacing;
             ColumnSpacing = 0;
 
             _product = new Image();
             _bluetooth = new PeripheralBluetoothView
             {
-                Margin = new Thickness(0, 0, -App.Sizes.Spacing * 0.5, 0),
+                Margin = new Thickness(0, 0, -SelmerelSizes.Spacing * 0.5, 0),
                 State = PeripheralConnectionState.Disconnected,
-                HeightRequest = App.Sizes.Spacing * 2,
-                WidthRequest = App.Sizes.Spacing * 2.5,
+                HeightRequest = SelmerelSizes.Spacing * 2,
+                WidthRequest = SelmerelSizes.Spacing * 2.5,
                 VerticalOptions = LayoutOptions.End,
                 HorizontalOptions = LayoutOptions.End,
             };

@@ -15,8 +15,8 @@ namespace JaldaLin
             var button = new TextButton
             {
                 Text = "...",
-                FontSize = App.Sizes.Micro,
-                BackgroundColor = App.Colors.GrayColor
+                FontSize = SelmerelSizes.Micro,
+                BackgroundColor = SelmerelColors.GrayColor
             };
             _showAllButton = button;
             _showAllButton.Clicked += (s, e) =>

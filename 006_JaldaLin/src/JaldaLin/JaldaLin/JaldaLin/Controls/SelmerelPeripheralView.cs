@@ -6,14 +6,14 @@ namespace JaldaLin
     {
         public SelmerelPeripheralView()
         {
-            BackgroundColor = App.Colors.GrayColor;
+            BackgroundColor = SelmerelColors.GrayColor;
             ColumnSpacing = 0;
-            Padding = App.Sizes.Spacing;
-            HeightRequest = App.Sizes.StandardHeight;
+            Padding = SelmerelSizes.Spacing;
+            HeightRequest = SelmerelSizes.StandardHeight;
 
             ColumnDefinitions.Add(new ColumnDefinition
             {
-                Width = App.Sizes.StandardHeight
+                Width = SelmerelSizes.StandardHeight
             });
             ColumnDefinitions.Add(new ColumnDefinition
             {
@@ -40,14 +40,14 @@ namespace JaldaLin
             {
                 TextColor = Color.Silver,
                 FontAttributes = FontAttributes.Bold,
-                FontSize = App.Sizes.SidebarButtonFontSize
+                FontSize = SelmerelSizes.SidebarButtonFontSize
             };
             stackLayout.Children.Add(_name);
 
             _subtitle = new SelmerelLabel
             {
                 TextColor = Color.Silver,
-                FontSize = App.Sizes.SidebarButtonFontSize
+                FontSize = SelmerelSizes.SidebarButtonFontSize
             };
             stackLayout.Children.Add(_subtitle);
 
@@ -62,7 +62,7 @@ namespace JaldaLin
             _rssi = new SelmerelLabel
             {
                 TextColor = Color.Silver,
-                FontSize = App.Sizes.Micro,
+                FontSize = SelmerelSizes.Micro,
                 FontAttributes = FontAttributes.None,
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Start
@@ -111,7 +111,7 @@ namespace JaldaLin
                     break;
                 case ConnectionState.Connected:
                     _image.State = PeripheralConnectionState.Connected;
-                    connectionText = App.Current.Service.FirmwareVersion.VersionStringUser;
+                    connectionText = CoreService.Current.FirmwareVersion.VersionStringUser;
                     break;
                 case ConnectionState.NotPaired:
                     _image.State = PeripheralConnectionState.Disconnected;
@@ -140,7 +140,7 @@ namespace JaldaLin
             {
                 case TouchActionType.Pressed:
                     _backgroundColor = BackgroundColor;
-                    BackgroundColor = App.Colors.AccentColor;
+                    BackgroundColor = SelmerelColors.AccentColor;
                     break;
                 case TouchActionType.Released:
                 case TouchActionType.Cancelled:

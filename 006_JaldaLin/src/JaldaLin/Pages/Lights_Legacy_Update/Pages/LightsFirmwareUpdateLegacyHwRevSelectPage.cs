@@ -13,7 +13,7 @@ namespace JaldaLin
 
             var list = new StackLayout
             {
-                Padding = App.Sizes.EditorPadding
+                Padding = SelmerelSizes.EditorPadding
             };
 
             products = products.OrderBy(model => model.HwRev);

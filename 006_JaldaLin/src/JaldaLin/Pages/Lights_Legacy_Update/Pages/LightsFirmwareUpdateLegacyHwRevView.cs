@@ -10,7 +10,7 @@ namespace JaldaLin
         public LightsFirmwareUpdateLegacyHwRevView(int hwrev)
         {
             Padding = 10;
-            BackgroundColor = App.Colors.DarkGrayColor;
+            BackgroundColor = SelmerelColors.DarkGrayColor;
             ColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition {Width = new GridLength(100)}
@@ -50,7 +50,7 @@ namespace JaldaLin
                 case TouchActionType.Pressed:
                 {
                     _backgroundColor = BackgroundColor;
-                    BackgroundColor = App.Colors.AccentColor;
+                    BackgroundColor = SelmerelColors.AccentColor;
                     break;
                 }
                 case TouchActionType.Released:

@@ -17,8 +17,8 @@ namespace JaldaLin
 
         public LightProductActionsView()
         {
-            RowSpacing = App.Sizes.Spacing;
-            WidthRequest = App.Sizes.StandardHeight * 3;
+            RowSpacing = SelmerelSizes.Spacing;
+            WidthRequest = SelmerelSizes.StandardHeight * 3;
 
             for (int i = 0; i < 3; i++)
             {

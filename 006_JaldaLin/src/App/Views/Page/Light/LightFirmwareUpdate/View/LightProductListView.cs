@@ -15,7 +15,7 @@ namespace JaldaLin
         {
             _page = page;
 
-            RowHeight = (int)App.Sizes.LightFirmwareCellHeight;
+            RowHeight = (int)SelmerelSizes.LightFirmwareCellHeight;
             BackgroundColor = Color.Black;
             SeparatorVisibility = SeparatorVisibility.None;
             SeparatorColor = Color.Transparent;
@@ -47,7 +47,7 @@ namespace JaldaLin
             Product peripheralProduct = null;
             if (withPeripheral)
             {
-                peripheralProduct = ProductRepository.GetPeripheralProductForUpdate(AppControllerService.GetCurrentPeripheralProdKey());
+                peripheralProduct = ProductRepository.GetPeripheralProductForUpdate(BridgeData.Current.GetCurrentBridgeProdKey());
             }
 
             // the list "after the update". list of view models
