@@ -165,7 +165,7 @@ namespace JaldaLin
             {
                 Logger.Error(TAG, e);
                 errorMessage = "Internal Error: ASL null response.";
-                BridgeService.Current.Disconnect(false);
+                BridgeService.Current.Disconnect();
             }
             catch (Exception e)
             {
