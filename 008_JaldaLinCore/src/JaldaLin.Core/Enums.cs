@@ -481,7 +481,8 @@ namespace JaldaLin
     public enum ProductType
     {
         Box = 0,
-        Light = 1
+        Light = 1,
+        Lights = Light
     }
 
     /// <summary>
@@ -585,6 +586,12 @@ namespace JaldaLin
         ONEBUTTON_AX = OneButtonAX,
         [XmlIgnore]
         AL6 = A16,
+        [XmlIgnore]
+        OneButtonAx = OneButtonAX,
+        [XmlIgnore]
+        TwoButtonsAx = AX,
+        [XmlIgnore]
+        FourButtonsAl6 = A16,
         Old,
         Peripheral,
         LegacyConnection,

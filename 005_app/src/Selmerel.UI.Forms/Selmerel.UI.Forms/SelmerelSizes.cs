@@ -67,6 +67,10 @@ namespace JaldaLin
         public static float EffectRendererMargin => (float)(4);
         public static double SidebarSelmerelLogo => 120;
         public static double RadioPinPickerHeight => StandardHeight * 4;
+        public static double Nano => Micro * 0.85;
+        public static double SidebarButtonFontSize => Small;
+        public static double LightFirmwareCellHeight => StandardHeight * 2;
+        public static double LightFirmwareCellIconWidth => StandardHeight * 2;
         public static float TileGridSpacing = 2;
     }
 }

@@ -43,6 +43,7 @@ namespace JaldaLin
         readonly StackLayout _navigationBar;
         readonly Grid _grid;
         View _content;
+        protected SelmerelPage(bool scrollable) : this() { }
         protected SelmerelPage()
         {
             BackgroundColor = SelmerelColors.DefaultBackgroundColor;

@@ -8,6 +8,9 @@ namespace JaldaLin
     /// </summary>
     public static class BinModeHelper
     {
+        // the first bridge firmware whose bin mode handles every telegram right
+        public static readonly FirmwareVersion VersionMinBinModeCorrect_5_7_23 = new FirmwareVersion(5, 7, 23);
+
         private static bool _enabled;
 
         public static BinModeStates State { get; private set; } = BinModeStates.Unknown;

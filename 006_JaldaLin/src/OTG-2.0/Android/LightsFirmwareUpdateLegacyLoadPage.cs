@@ -17,7 +17,7 @@ namespace JaldaLin
             {
                 SelmerelNavigation.PushAsync(CreateForProduct(product, version));
             });
-            builder.Show(App.CurrentPage);
+            builder.Show();
         }
 
         private static LightsFirmwareUpdateLegacyLoadPage CreateForProduct(Product product, FirmwareVersion version)
@@ -89,7 +89,7 @@ namespace JaldaLin
             Grid.SetColumnSpan(note, 2);
             Grid.SetColumnSpan(info, 2);
 
-            Content = grid;
+            SetScrollContent(grid);
         }
 
         protected override void OnAppearing()
@@ -114,10 +114,10 @@ namespace JaldaLin
             {
                 _nextButton.IsEnabled = false;
 
-                var updater = App.Current.Service.LightsUpdaterLegacy;
+                var updater = CoreService.Current.LightsUpdaterLegacy;
                 updater.StopMagicPacket();
 
-                if (SelmerelPref.RfRegion == RadioFreqRegion.Unknown)
+                if (SelmerelPref.RfRegion == RadioFreqRegion.DEFAULT_255)
                 {
                     throw new Exception("RF Region unknown");
                 }

@@ -56,12 +56,12 @@ namespace JaldaLin
             grid.Children.Add(_cancelButton, 0, 2);
             grid.Children.Add(_nextButton, 1, 2);
 
-            Content = grid;
+            SetScrollContent(grid);
         }
 
         protected override void OnAppearing()
         {
-            App.Current.Service.LightsUpdaterLegacy.StartMagicPacket();
+            CoreService.Current.LightsUpdaterLegacy.StartMagicPacket();
 
             this.Animate("progress", t => { }, 16, 120000, null, (v, a) =>
             {

@@ -23,11 +23,11 @@ namespace JaldaLin
             grid.LoadData(targets);
             grid.TileClicked += ProductClickedHandler;
 
-            Content = new StackLayout
+            SetScrollContent(new StackLayout
             {
                 Padding = SelmerelSizes.EditorPadding,
                 Children = { note, grid }
-            };
+            });
         }
 
         private IEnumerable<ITarget> GetProductTargets()

@@ -106,8 +106,8 @@ namespace JaldaLin
             grid.Children.Add(doneLabel, 0, 4);
             Grid.SetColumnSpan(doneLabel, 2);
 
-            Content = grid;
-            _updater = App.Current.Service.LightsUpdaterLegacy;
+            SetScrollContent(grid);
+            _updater = CoreService.Current.LightsUpdaterLegacy;
         }
 
         protected override void OnAppearing()
@@ -167,7 +167,7 @@ namespace JaldaLin
         private void ProgressSliderValueChangedHandler(object sender, double value)
         {
             var progress = (float)_progressSlider.Value;
-            App.Current.Service.LightsUpdaterLegacy.SetProgress(progress);
+            CoreService.Current.LightsUpdaterLegacy.SetProgress(progress);
         }
 
         private void ProgressSliderUnfocusedHandler()

@@ -40,6 +40,15 @@ namespace JaldaLin
             _commands.Add(new ActionCommand(text, action));
         }
 
+		public async void Show()
+		{
+			var sheet = SelmerelNavigation.Current.CreateActionSheet().SetTitle(Localization.Current.general_jaldalin);
+			if (_cancel != null) sheet.AddCancel(_cancel.Text, _cancel.Action);
+			if (_destruction != null) sheet.AddDestruction(_destruction.Text, _destruction.Action);
+			foreach (var command in _commands) sheet.AddItem(command.Text, command.Action);
+			await sheet.Display();
+		}
+
 		public void Show(BasePage page)
 		{
 			page.DisplayActionSheetCommands(Localization.Current.general_jaldalin, _cancel, _destruction, _commands.ToArray());

@@ -158,11 +158,14 @@ namespace JaldaLin
 
             Current = new CoreService();
             Current.PeripheralUploader = new PeripheralFirmwareUploader(Current);
+            Current.LightsUpdaterLegacy = new LightsFirmwareUpdaterLegacy(Current);
             }
 
         public CoreServiceState State { get; private set; }
 
         public PeripheralFirmwareUploader PeripheralUploader { get; private set; }
+
+        public LightsFirmwareUpdaterLegacy LightsUpdaterLegacy { get; private set; }
 
         public FirmwareVersion FirmwareVersion
             {

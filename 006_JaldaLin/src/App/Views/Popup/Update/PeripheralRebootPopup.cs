@@ -52,7 +52,7 @@ namespace JaldaLin
 
             Logger.Info(TAG);
 
-            AppControllerService.Rebooting = false;
+            // AppControllerService.Rebooting = false; the live BridgeReconnector ends its reboot wait itself
         }
 
         public void CloseOnReboot()

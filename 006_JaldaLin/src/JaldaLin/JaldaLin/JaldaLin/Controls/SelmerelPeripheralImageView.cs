@@ -41,7 +41,7 @@ namespace JaldaLin
             else
             {
                 var image = ImageNames.GetProductImageName(prodKey.ProdId);
-                view._product.Source = ResourceHelper.GetResourceAsFile(image);
+                view._product.Source = ResourceHelper.GetResourceAsFile(image, Xamarin.Essentials.FileSystem.CacheDirectory);
             }
 
             var showBluetooth = ProductId.IsEsp32(prodKey) || (prodKey.ProdId == 25);

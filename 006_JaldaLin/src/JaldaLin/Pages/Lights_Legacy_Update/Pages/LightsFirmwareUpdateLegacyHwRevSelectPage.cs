@@ -24,7 +24,7 @@ namespace JaldaLin
                 list.Children.Add(view);
             }
 
-            Content = list;
+            SetScrollContent(list);
         }
 
         private void ClickedHandler(Product product)
