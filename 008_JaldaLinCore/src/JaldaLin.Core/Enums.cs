@@ -15,6 +15,9 @@ namespace JaldaLin
         [XmlEnum("2")]
         Product,
 
+        [XmlIgnore]
+        ProductType = Product,
+
         [XmlEnum("3")]
         __not__used__Groups,
 

@@ -18,5 +18,6 @@ namespace JaldaLin
         /// </summary>
         Custom,
         Default,
+        Manual = Default,
     }
 }

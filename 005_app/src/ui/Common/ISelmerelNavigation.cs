@@ -82,6 +82,12 @@ namespace JaldaLin
             return result == (int)SelmerelAlert.Result.Accept;
         }
 
+        public async Task<bool> DisplayConfirmationAlert(string title, string message)
+        {
+            var result = await DisplayAlertImpl(title, message, Localization.Current.general_yes, null, Localization.Current.general_no, null);
+            return result == (int)SelmerelAlert.Result.Accept;
+        }
+
         async Task<int> DisplayAlertImpl(string title, string message, string accept, string destructive, string cancel, string caller)
         {
             int result = (int)SelmerelAlert.Result.Cancel;

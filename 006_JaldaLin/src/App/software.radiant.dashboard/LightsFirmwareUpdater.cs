@@ -48,7 +48,7 @@ namespace JaldaLin
 
         private static int GetChunkSize()
         {
-            var isMac = DependencyService.Get<INativeService>().IsiOSApplicationOnMac();
+            var isMac = SelmerelContainer.Current.Resolve<INativeService>().IsIOSApplicationOnMac();
             var isAndroid = Device.RuntimePlatform == Device.Android;
             var isOne = BridgeData.Current.IsEsp32();
             

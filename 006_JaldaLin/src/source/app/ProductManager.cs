@@ -20,7 +20,7 @@ namespace JaldaLin
 
         private static void RefreshNow()
         {
-            var currentEsp32Uuid = AppControllerService.GetEsp32Uuid();
+            var currentEsp32Uuid = BridgeData.Current.CurrentBridge?.Runtime.Esp32Uuid;
             Logger.Info(TAG, $"currentEsp32Uuid:{currentEsp32Uuid}");
 
             _lastRefreshTime = Environment.TickCount;

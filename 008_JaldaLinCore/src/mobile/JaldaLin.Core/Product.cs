@@ -34,7 +34,12 @@ namespace JaldaLin
             Type = type;
             FirmwarePattern = firmwarePattern;
             HasTalkback = hasTalkback;
-            Devices = new ProductDevices();
+            Devices = new ProductDevices(this);
+        }
+
+        public void OnLightSelectedForBroadcast(FirmwareVersion version, FirmwareUpdateTypes type)
+        {
+            Devices.LightsBroadcast.OnSelectedForBroadcast(Firmwares.GetFirmware(version), type);
         }
 
         public ProductKey Key

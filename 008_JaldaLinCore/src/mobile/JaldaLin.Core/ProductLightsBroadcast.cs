@@ -82,6 +82,7 @@ namespace JaldaLin {
 			Broadcasting = 1,
 			Broadcasted = 2,
 			ReadyForReboot = 3,
+			BroadcastFinished = ReadyForReboot,
 			Rebooted = 4,
 		}
 	}

@@ -101,6 +101,31 @@ namespace JaldaLin
             Logger.Info(TAG, "<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<");
         }
 
+        // the check-for-updates button of the lights update page: a foreground download, then the firmwares it
+        // brought (only the new ones if newVersion)
+        public static async Task CheckForUpdatesHandler(View button, bool newVersion = false)
+        {
+            Logger.Info(TAG, $"newVersion:{newVersion}");
+            if (!ConnectivityHelper.CheckInternetConnection())
+            {
+                await SelmerelNavigation.Current.DisplayAlert("No internet connection.");
+                return;
+            }
+            button.IsEnabled = false;
+            AbortAndPause();
+            try
+            {
+                var existing = ProductRepository.GetAllFileFirmwares().ToList();
+                var downloaded = await ForegroundDownloader.Download(new Progress<DownloadProgressArgs>(), System.Threading.CancellationToken.None);
+                await DisplayDownloadedFirmwares(newVersion ? existing : null, downloaded);
+            }
+            finally
+            {
+                Resume();
+                button.IsEnabled = true;
+            }
+        }
+
         public static void AbortAndPause()
         {
             _service.Paused = true;

@@ -29,6 +29,8 @@ namespace JaldaLin
 
         Task<bool> DisplayConfirmationAlert(string message);
 
+        Task<bool> DisplayConfirmationAlert(string title, string message);
+
         Task<string> DisplayPromptAsync(string title, string message, string initValue = null);
 
         void DismissAlert(int result);

@@ -71,9 +71,9 @@ namespace JaldaLin
             SetColumnSpan(background, 3);
 
             _image = new ProductImageView(true);
-            if (App.Current.Features.Dev.DeveloperMode)
+            if (SystemInfo.Current.DeveloperMode)
             {
-                var recognizer = new MultiTapGestureRecognizer(ShowDebugDescription, tapsCount: 7);
+                var recognizer = new MultiTapGestureRecognizer(ShowDebugDescription, 7);
                 _image.GestureRecognizers.Add(recognizer);
             }
 

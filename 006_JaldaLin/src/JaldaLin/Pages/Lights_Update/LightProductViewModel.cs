@@ -28,16 +28,16 @@ namespace JaldaLin
         public LightProductActions Actions { get; private set; }
         public bool Peripheral { get; }
         
-        private LightsFirmwareUpdater Updater => App.Current.Service.LightsUpdater;
+        private LightsFirmwareUpdater Updater => CoreService.Current.LightsUpdater;
 
         readonly LightProductListView _list;
         FirmwareVersionActions _versions;
         
-        public LightProductViewModel(LightProductListView list, Product product, bool peripheral)
+        public LightProductViewModel(LightProductListView parent, Product product, bool isPeripheral)
         {
-            _list = list;
+            _list = parent;
             Product = product;
-            Peripheral = peripheral;
+            Peripheral = isPeripheral;
             Refresh();
         }
         
@@ -80,7 +80,7 @@ namespace JaldaLin
 
         string BuildInfoTextForPeripheral()
         {
-            var peripheral = AppControllerService.CurrentPeripheral;
+            var peripheral = BridgeData.Current.CurrentBridge;
             if (peripheral == null)
             {
                 Logger.Info(TAG, $"peripheral == null");
@@ -258,10 +258,10 @@ namespace JaldaLin
                     var message = "SOME LIGHTS HAVE NEWER VERSION.\n\n" +
                                   "YOU CAN UPDATE ONLY OLDER VERSIONS OR ALSO DOWNGRADE NEWER VERSIONS\n\n" +
                                   "Please only do this if lights previously worked with the old version.";
-                    var result = await DependencyService.Get<INativeService>().DisplayConfirmationAlert(
-                        "WARNING!", message, "Only update", "Downgrade", "Cancel");
-                    if (result == ConfirmationResult.Cancel) return;
-                    if (result == ConfirmationResult.Destructive) type = FirmwareUpdateTypes.Last;
+                    var result = await SelmerelNavigation.Current.CreateAlert().SetTitle("WARNING!").SetMessage(message)
+                        .AddAccept("Only update").AddDestruction("Downgrade").AddCancel("Cancel").Display();
+                    if (result == (int)SelmerelAlert.Result.Cancel) return;
+                    if (result == (int)SelmerelAlert.Result.Destruction) type = FirmwareUpdateTypes.Last;
                 }
             }
             else if (type == FirmwareUpdateTypes.Last)

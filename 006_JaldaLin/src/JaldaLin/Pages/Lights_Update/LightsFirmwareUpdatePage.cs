@@ -15,11 +15,11 @@ namespace JaldaLin
         readonly Timer _refreshTimer;
 
         public LightsFirmwareUpdatePage()
-            : base(initWithColumns: false)
+            : base(false)
         {
             Logger.Info(TAG);
             
-            _updater = App.Current.Service.LightsUpdater;
+            _updater = CoreService.Current.LightsUpdater;
             
             Title = Localization.Current.sidebar_update_lights;
 
@@ -70,7 +70,7 @@ namespace JaldaLin
             topLayout.Children.Add(_list, 0, 3);
             Grid.SetColumnSpan(_list, 2);
 
-            Content = topLayout;
+            SetContent(topLayout);
 
             _checkForUpdatesButton = new ToolbarButton("ic_action_refresh.png")
             {
@@ -80,7 +80,7 @@ namespace JaldaLin
             _checkForUpdatesButton.LongPress += ()=> DownloadManager.CheckForUpdatesHandler(_checkForUpdatesButton, newVersion: true);
             _checkForUpdatesButton.Clicked += ()=> DownloadManager.CheckForUpdatesHandler(_checkForUpdatesButton);
             
-            _navigationBar.Children.Add(_checkForUpdatesButton);
+            AddNavigationBarItem(_checkForUpdatesButton);
 
             _refreshTimer = new Timer(1000);
             _refreshTimer.Elapsed += RefreshTimerElapsedHandler;
@@ -104,7 +104,7 @@ namespace JaldaLin
                 RefreshList(); 
                 _refreshTimer.Start();
             });
-            App.Current.Service.LightsTimeoutObserver.SlowMode = true;
+            AckReceiver.Current.SetLightsObserverMode(LightsObserverMode.BatchUpdateInProgress);
         }
         
         protected override void OnDisappearing()
@@ -115,7 +115,7 @@ namespace JaldaLin
             
             DeviceDisplay.KeepScreenOn = SelmerelPref.ScreenKeepAlive;
             _refreshTimer.Stop();
-            App.Current.Service.LightsTimeoutObserver.SlowMode = false;
+            AckReceiver.Current.SetLightsObserverMode(LightsObserverMode.Idle);
         }
         
         void RefreshList()
@@ -138,7 +138,7 @@ namespace JaldaLin
                 ? Localization.Current.lights_update_disable_autoupdate
                 : Localization.Current.lights_update_enable_autoupdate;
             
-            var confirmation = await DisplayConfirmationAlert(confirmationPromptTitle, confirmationPromptMessage);
+            var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert(confirmationPromptTitle, confirmationPromptMessage);
            
             if (!confirmation) return;
             

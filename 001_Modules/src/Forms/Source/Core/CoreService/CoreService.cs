@@ -159,6 +159,7 @@ namespace JaldaLin
             Current = new CoreService();
             Current.PeripheralUploader = new PeripheralFirmwareUploader(Current);
             Current.LightsUpdaterLegacy = new LightsFirmwareUpdaterLegacy(Current);
+            Current.LightsUpdater = new LightsFirmwareUpdater(Current);
             }
 
         public CoreServiceState State { get; private set; }
@@ -166,6 +167,10 @@ namespace JaldaLin
         public PeripheralFirmwareUploader PeripheralUploader { get; private set; }
 
         public LightsFirmwareUpdaterLegacy LightsUpdaterLegacy { get; private set; }
+
+        public LightsFirmwareUpdater LightsUpdater { get; private set; }
+
+        public int RequestQueueCount() => _requestQueue.Count();
 
         public FirmwareVersion FirmwareVersion
             {
