@@ -1,7 +1,7 @@
 namespace JaldaLin {
     public static class AppModeHelper {
         public static bool CheckForOfflineMode() {
-            bool isOfflineMode = !AppControllerService.IsConnected;
+            bool isOfflineMode = !BridgeData.Current.IsConnected;
             if (isOfflineMode) {
                 ShowOfflinePopup();
             }
@@ -9,7 +9,7 @@ namespace JaldaLin {
         }
 
         private static void ShowOfflinePopup() {
-            App.CurrentPage.DisplayAlert(Utils.Esp32OrBox(Localization.Current.not_connected_dialog_desc));
+            SelmerelNavigation.Current.DisplayAlert(Utils.Esp32OrBox(Localization.Current.not_connected_dialog_desc));
         }
     }
 }
