@@ -15,6 +15,9 @@ namespace JaldaLin
         [XmlEnum("2")]
         Product,
 
+        [XmlIgnore]
+        ProductType = Product,
+
         [XmlEnum("3")]
         __not__used__Groups,
 
@@ -485,7 +488,8 @@ namespace JaldaLin
     public enum ProductType
     {
         Box = 0,
-        Light = 1
+        Light = 1,
+        Lights = Light
     }
 
     /// <summary>
@@ -494,7 +498,9 @@ namespace JaldaLin
     public enum ProductPlatform
     {
         Other = 0,
-        Esp32 = 1
+        Esp32 = 1,
+        FIXSW = 2,
+        T4Plus = FIXSW
     }
 
     /// <summary>
@@ -587,6 +593,12 @@ namespace JaldaLin
         ONEBUTTON_AX = OneButtonAX,
         [XmlIgnore]
         AL6 = A16,
+        [XmlIgnore]
+        OneButtonAx = OneButtonAX,
+        [XmlIgnore]
+        TwoButtonsAx = AX,
+        [XmlIgnore]
+        FourButtonsAl6 = A16,
         Old,
         Peripheral,
         LegacyConnection,

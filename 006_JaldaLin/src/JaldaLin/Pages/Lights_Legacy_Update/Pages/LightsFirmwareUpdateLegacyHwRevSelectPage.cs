@@ -13,7 +13,7 @@ namespace JaldaLin
 
             var list = new StackLayout
             {
-                Padding = App.Sizes.EditorPadding
+                Padding = SelmerelSizes.EditorPadding
             };
 
             products = products.OrderBy(model => model.HwRev);
@@ -24,7 +24,7 @@ namespace JaldaLin
                 list.Children.Add(view);
             }
 
-            Content = list;
+            SetScrollContent(list);
         }
 
         private void ClickedHandler(Product product)
