@@ -66,7 +66,7 @@ namespace JaldaLin {
             Unknown,
             Bluetooth,
             Wifi,
-            WifiNetworkAddress
+            WifiNetworkAddress, None = Unknown
         }
 
         public static async void ConnectWithUserSelection (Bridge bridge, UserSelection selection)

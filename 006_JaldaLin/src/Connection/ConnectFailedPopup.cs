@@ -57,13 +57,13 @@ namespace JaldaLin
 
         private void ConnectButtonClickedHandler(object sender, EventArgs e)
         {
-            AppControllerService.OnUserActionForPeripheral(AppControllerService.CurrentPeripheral);
+            BridgeConnector.ConnectFromUser(BridgeService.Current.GetLastConnectedBridge());
             Close();
         }
 
         private void RefreshButtonHandler(object sender, EventArgs e)
         {
-            App.Current.CorePage.StartBluetoothDiscovery();
+            BridgeService.Current.Reconnect();
             Close();
         }
 
@@ -71,7 +71,7 @@ namespace JaldaLin
         {
             PopupResult = PopupResult.OK;
 
-            PowerSchemeHelper.IsSeamlessModeEnabled = true;
+            PowerSchemePref.IsSeamlessModeEnabled = true;
             Close();
         }
 

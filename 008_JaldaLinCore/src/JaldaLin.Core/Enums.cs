@@ -552,7 +552,10 @@ namespace JaldaLin
         DEFAULT_255 = 255,
 
         [XmlIgnore]
-        NONE = DEFAULT_255
+        NONE = DEFAULT_255,
+
+        // Eco regions (talkback always on): their codes are not named in the tree.
+        [XmlIgnore] ECO1 = 16, [XmlIgnore] ECO2 = 17, [XmlIgnore] ECO3 = 18
     }
 
     /// <summary>

@@ -133,7 +133,7 @@ namespace JaldaLin
             Title = BridgeName.GetDisplayTitle(_bridge.Name);
 
             var bridgeViewModel = new BridgeViewModel(_bridge);
-            var bridgeView = new BridgeView(connectionManageView: true)
+            var bridgeView = new BridgeView(header: true)
             {
                 BindingContext = bridgeViewModel
             };

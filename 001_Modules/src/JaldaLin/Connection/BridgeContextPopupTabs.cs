@@ -33,7 +33,7 @@ namespace JaldaLin
         protected readonly bool Legacy;
 
 
-        protected BridgeContextTab(BridgeContextPopup2 popup, Bridge bridge, bool legacyCheck)
+        protected BridgeContextTab(BridgeContextPopup2 popup, Bridge bridge, bool legacyCheck = false)
         {
             Popup = popup;
             Bridge = bridge;

@@ -113,7 +113,9 @@ namespace JaldaLin
 
         public static string Esp32OrBox(this string input)
         {
-            return AppControllerService.Esp32OrBox(input);
+            var prodKey = BridgeData.Current.GetCurrentBridgeProdKey();
+            var product = ProductId.IsEsp32(prodKey) ? ProductRepository.GetProducts(prodKey.ProdId).FirstOrDefault() : null;
+            return product == null ? input : System.Text.RegularExpressions.Regex.Replace(input, "SelmerelBox", product.Name, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
     }
 }

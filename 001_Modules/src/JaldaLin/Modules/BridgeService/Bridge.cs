@@ -21,7 +21,7 @@ namespace JaldaLin
             Runtime.Rssi = rssi;
         }
 
-        public event Action<Bridge> Changed;
+        public event Action<BridgeChange> Changed;
 
         public string Identifier { get; set; }
 
@@ -87,7 +87,7 @@ namespace JaldaLin
         private void SetState(BridgeState add, BridgeState remove)
         {
             Runtime.State = (Runtime.State & ~remove) | add;
-            Changed?.Invoke(this);
+            Changed?.Invoke(BridgeChange.State);
         }
 
         public override string ToString()

@@ -8,6 +8,12 @@ namespace JaldaLin
             return name;
         }
 
+        /// <summary>The title a bridge is shown with: its name, or a placeholder while none is known.</summary>
+        public static string GetDisplayTitle(string name)
+        {
+            return string.IsNullOrEmpty(name) ? "?" : name;
+        }
+
         public static BridgeNameParsed ParseName(string name)
         {
             return new BridgeNameParsed(name);

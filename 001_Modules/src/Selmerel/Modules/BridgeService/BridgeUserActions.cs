@@ -42,7 +42,7 @@ namespace JaldaLin
             }
             if (SelmerelPref.sp_rf_region == RadioFreqRegion.NONE)
             {
-                if (await RadioFreqRegionTools.ShowPopup() != PopupResult.Positive)
+                if (await RadioFreqRegionTools.ShowPopup() != PopupResult.DONE)
                 {
                     return;
                 }

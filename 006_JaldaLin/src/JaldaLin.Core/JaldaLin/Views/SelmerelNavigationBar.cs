@@ -20,15 +20,15 @@ namespace JaldaLin
         public SelmerelNavigationBar()
         {
             Orientation = StackOrientation.Horizontal;
-            BackgroundColor = App.Colors.DefaultBackgroundColor;
+            BackgroundColor = SelmerelColors.DefaultBackgroundColor;
             Spacing = 1;
 
             _back = new SelmerelImageButton
             {
                 Source = ResourceHelper.GetImageSource("navigation_previous_item.png"),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                HeightRequest = App.Sizes.Header,
-                WidthRequest = App.Sizes.Header
+                HeightRequest = SelmerelSizes.Header,
+                WidthRequest = SelmerelSizes.Header
             };
 
             _back.Clicked += BackClickedHandler;
@@ -37,8 +37,8 @@ namespace JaldaLin
             {
                 Source = ResourceHelper.GetImageSource("toolbar_logo.png"),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                HeightRequest = App.Sizes.Header,
-                WidthRequest = App.Sizes.Header
+                HeightRequest = SelmerelSizes.Header,
+                WidthRequest = SelmerelSizes.Header
             };
 
             _title = new SelmerelLabel

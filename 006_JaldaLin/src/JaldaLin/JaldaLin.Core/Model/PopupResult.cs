@@ -19,5 +19,6 @@ namespace JaldaLin
         Third,
         DONE,
         CONFIRM,
+        Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }

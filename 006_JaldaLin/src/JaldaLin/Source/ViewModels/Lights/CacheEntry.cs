@@ -34,6 +34,8 @@ namespace JaldaLin
             }
         }
 
+        public static CacheEntry<T> Create(T value) => new CacheEntry<T>(value) { ReferenceValue = value };
+
         public static implicit operator CacheEntry<T>(T value)
         {
             return new CacheEntry<T>(value, alwaysValid: false);

@@ -89,7 +89,7 @@ namespace JaldaLin
 					CoreService.Current.SendRawString("s1100=REBOOT");
 					SelmerelNavigation.Current.DisplayAlert("Done");
 					await Task.Delay(500);
-					BridgeService.Current.Disconnect(userInduced: true, "ui.manage.reboot");
+					BridgeService.Current.Disconnect(true, "ui.manage.reboot");
 				};
 				elementGrid.AddElementControls(row++, new MyLabel(""), rebootButton);
 			}

@@ -1,0 +1,8 @@
+namespace JaldaLin
+{
+    /// <summary>What changed on a bridge (Bridge.Changed).</summary>
+    public enum BridgeChange
+    {
+        State,
+    }
+}
