@@ -432,6 +432,9 @@ namespace JaldaLin
 
     public enum ProgramFunction
     {
+        // Strobe flash programs; media tiles (a media player) are not a function the tree's programs have.
+        [XmlIgnore] Strobe = StrobeFlash, [XmlIgnore] Media = 6,
+
         [XmlEnum("0")]
         Program = 0,
 
@@ -512,6 +515,9 @@ namespace JaldaLin
     /// </summary>
     public enum RadioFreqRegion
     {
+        // Eco regions (talkback always on): their codes are not named in the tree.
+        [XmlIgnore] ECO1 = 16, [XmlIgnore] ECO2 = 17, [XmlIgnore] ECO3 = 18,
+
         [XmlEnum("0")]
         EU_0 = 0,
 
@@ -552,10 +558,7 @@ namespace JaldaLin
         DEFAULT_255 = 255,
 
         [XmlIgnore]
-        NONE = DEFAULT_255,
-
-        // Eco regions (talkback always on): their codes are not named in the tree.
-        [XmlIgnore] ECO1 = 16, [XmlIgnore] ECO2 = 17, [XmlIgnore] ECO3 = 18
+        NONE = DEFAULT_255
     }
 
     /// <summary>

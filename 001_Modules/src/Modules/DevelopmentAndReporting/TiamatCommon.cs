@@ -12,5 +12,10 @@ namespace JaldaLin
             var host = SelmerelPref.tiamat_host;
             return string.IsNullOrEmpty(host) ? null : "http://" + host;
         }
+
+        public static object GetInfo()
+        {
+            return new { host = SelmerelPref.tiamat_host, url = GetUrl() };
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace JaldaLin
         private const string TAG = "Wifi/WifiSender";
         private const int WIFI_STATUS = 2909;
         // Not named in the tree: the parameter that asks the bridge for the networks it sees.
-        private const int WIFI_NETWORK_LIST = 2910;
+        internal const int WIFI_NETWORK_LIST = 2910;
 
         public static async Task SendControlCommand(WifiMode mode)
         {
