@@ -20,5 +20,6 @@ namespace JaldaLin
         Third,
         DONE,
         CONFIRM,
+        Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }
