@@ -72,6 +72,9 @@ namespace JaldaLin
         [XmlEnum("107")]
         MultiSet8 = 107,
 
+        [XmlIgnore]
+        Effect = Set,
+
 
         [XmlEnum("200")]
         Uuid = 200,

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
-using static Xamarin.Forms.Expander;
+using static Xamarin.CommunityToolkit.UI.Views.Expander;
 
 namespace JaldaLin
 {

@@ -69,6 +69,15 @@ namespace JaldaLin
             IsLongPressable = isLongPressable;
         }
 
+        // Without the event bus the touch effect is off: no LongPress, Clicked comes from the button alone.
+        public SelmerelImageButton(String image, bool isLongPressable = false, bool useEventBus = true) : this(image, isLongPressable)
+        {
+            if (!useEventBus)
+            {
+                Effects.Remove(_touch);
+            }
+        }
+
         public void TestClick()
         {
             Logger.Info(TAG, "TestClick " + _imageName);

@@ -52,7 +52,7 @@ namespace JaldaLin
       {
         Text = Localization.Current.sidebar_standby_description,
         LineBreakMode = LineBreakMode.WordWrap,
-        TextColor = App.Colors.TextColor
+        TextColor = SelmerelColors.TextColor
       };
       layout.Children.Add(descriptionLabel, 0, 2);
       Grid.SetColumnSpan(descriptionLabel, 2);

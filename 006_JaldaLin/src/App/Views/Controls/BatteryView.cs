@@ -32,6 +32,8 @@ namespace JaldaLin
 
         private int _level;
 
+        public static readonly BindableProperty BatteryUpdateProperty = BindableProperty.Create("BatteryUpdate", typeof(BatteryUpdateData), typeof(BatteryView), null,
+            propertyChanged: (b, o, n) => { if (n is BatteryUpdateData d) ((BatteryView)b).Update(d.IsCharging, d.IsCharging, d.Invalid ? 255 : d.Level, false); });
 
         public BatteryView(Action serviceInfoAction = null)
         {

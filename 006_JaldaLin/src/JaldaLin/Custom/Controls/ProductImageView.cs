@@ -26,6 +26,11 @@ namespace JaldaLin
             }
         }
 
+        // Touches reach Clicked and LongPress through the view's touch effect (its event bus) unless it is input transparent.
+        public ProductImageView(bool useEventBus, bool inputTransparent = false) : this(inputTransparent || !useEventBus)
+        {
+        }
+
         void TouchEffectClickedHandler()
         {
             Clicked?.Invoke();
@@ -91,6 +96,13 @@ namespace JaldaLin
         }
 
         public bool CanBluetooth { get; set; }
+
+        public bool CanWifi { get; set; }
+
+        public BridgeConnectionMethod ConnectionMethod { get; set; }
+
+        public static readonly BindableProperty IsConnectedProperty = BindableProperty.Create(nameof(IsConnected), typeof(bool), typeof(ProductImageView), false,
+            propertyChanged: (b, o, n) => ((ProductImageView)b).IsConnected = (bool)n);
 
         public bool IsConnected
         {
