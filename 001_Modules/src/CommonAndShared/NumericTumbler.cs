@@ -35,10 +35,17 @@ namespace JaldaLin
     {
         public SelmerelEntry AddressEntry => _entry;
 
+        private int? _lastValue;
+
+        public new event Action<int?, int?> ValueChanged;
+
+        public new int? Value { get => base.Value; set => base.Value = value ?? MinimumValue; }
+
         public DmxAddressNumericEntryControl() : base()
         {
             MinimumValue = 1;
             MaximumValue = 512;
+            base.ValueChanged += v => { var old = _lastValue; _lastValue = v; ValueChanged?.Invoke(old, v); };
         }
 
         protected override void OnIncrement(bool increment)
@@ -56,8 +63,8 @@ namespace JaldaLin
 
         event Action<int?, int?> IDmxAddressControl.ValueChanged
         {
-            add => base.ValueChanged += value;
-            remove => base.ValueChanged -= value;
+            add => ValueChanged += value;
+            remove => ValueChanged -= value;
         }
 
         int? IDmxAddressControl.Value { get => Value; set => Value = value; }

@@ -100,7 +100,12 @@ namespace JaldaLin
 
         void PlusButtonClickedHandler(object sender, EventArgs e)
         {
-            Value += Step;
+            OnIncrement(true);
+        }
+
+        protected virtual void OnIncrement(bool increment)
+        {
+            Value += (increment ? 1 : -1) * (Step + IncrementOffset);
         }
 
         void EntryFocusedHandler(object sender, FocusEventArgs e)
@@ -122,11 +127,12 @@ namespace JaldaLin
 
         void MinusButtonClickedHandler(object sender, EventArgs e)
         {
-            Value -= Step;
+            OnIncrement(false);
         }
 
         private int _step;
         public int MinimumValue;
+        public int IncrementOffset;
         public int MaximumValue;
 
         private int _value;
