@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using JaldaLin;
+using Microsoft.Extensions.DependencyInjection;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -8,6 +11,13 @@ namespace JaldaLin.Tests
 {
     public class ControlsW3Tests
     {
+        // the entries read their font sizes from the preferences
+        public ControlsW3Tests()
+        {
+            if (SelmerelContainer.Current == null)
+                SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
+        }
+
         private static SKColor Pixel(SKCanvasView view, int x, int y)
         {
             using (var bitmap = SKBitmap.FromImage(view.LastImage))
@@ -36,6 +46,35 @@ namespace JaldaLin.Tests
             var skia = (SkiaEffectIcon)icon.Children[0];
             skia.Layout(new Rect(0, 0, 60, 60));
             Assert.Equal(Colors.Red.ToSKColor(), Pixel(skia, 30, 30));
+        }
+
+        [Fact]
+        public void DmxAddressTumbler_PlusStepsByStepAndOffsetAndReportsOldAndNew()
+        {
+            var control = new DmxAddressNumericEntryControl { Value = 1, Step = 10, IncrementOffset = 2 };
+            var steps = new List<string>();
+            var changes = new List<(int?, int?)>();
+            control.Incrementing += up => steps.Add("incrementing " + up);
+            control.Incremented += up => steps.Add("incremented " + up);
+            control.ValueChanged += (o, n) => changes.Add((o, n));
+
+            control.Children.OfType<TextButton>().Last().SendClicked();
+
+            Assert.Equal(13, control.Value);
+            Assert.Equal(new[] { "incrementing True", "incremented True" }, steps);
+            Assert.Equal(new[] { ((int?)1, (int?)13) }, changes);
+        }
+
+        [Fact]
+        public void MaskedEntry_LaysTypedKeyIntoTheMask()
+        {
+            var entry = new MaskedSelmerelEntry { MaxInputLength = 8, Mask = "**** ****", UnMaskedCharacter = '*', InputPlaceholder = '.' };
+            entry.SetInputValue("");
+            Assert.Equal(".... ....", entry.Text);
+            entry.Text = "123456";
+            Assert.Equal("1234 56..", entry.Text);
+            entry.Text = "1234 567890";
+            Assert.Equal("12345678", entry.InputValue);
         }
     }
 }
