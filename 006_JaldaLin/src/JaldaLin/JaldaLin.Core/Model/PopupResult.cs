@@ -20,5 +20,7 @@ namespace JaldaLin
         Third,
         DONE,
         CONFIRM,
+        DataChanged,
+        Closed,
     }
 }
