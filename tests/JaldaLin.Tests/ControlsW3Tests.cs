@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System;
+using System.IO;
 using JaldaLin;
 using Microsoft.Extensions.DependencyInjection;
 using SkiaSharp;
@@ -9,6 +11,7 @@ using Xunit;
 
 namespace JaldaLin.Tests
 {
+    [Collection("DataService")]
     public class ControlsW3Tests
     {
         // the entries read their font sizes from the preferences
@@ -75,6 +78,27 @@ namespace JaldaLin.Tests
             Assert.Equal("1234 56..", entry.Text);
             entry.Text = "1234 567890";
             Assert.Equal("12345678", entry.InputValue);
+        }
+
+        [Fact]
+        public void LightFilter_TappedProductFiltersAndNoFilterClears()
+        {
+            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            if (Localization.Current == null)
+                Localization.Init("en", "en");
+            var filter = new LightFilter();
+            var controller = new LightFilterController(filter);
+            var items = controller.Layout.Products.Items.ToList();
+            var product = items.OfType<FilterTargetItem>().First();
+
+            ((TapGestureRecognizer)product.GestureRecognizers[0]).SendTapped(product);
+            Assert.Equal(new[] { product.Value }, filter.Products);
+            Assert.True(product.Selected);
+            Assert.False(items[0].Selected);
+
+            ((ImageFilterItem)items[0]).TestClick();
+            Assert.Empty(filter.Products);
+            Assert.False(product.Selected);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace JaldaLin {
 			public const int Sets = 9;
 			public const int Runtime = 10;
 			public const int LedTemperature = 11;
+			public const int Firmware = 12;
 
 			public static string GetImageName(int value) {
 				switch (value) {
@@ -42,6 +43,8 @@ namespace JaldaLin {
 						return "icon_sort_runtime.png";
 					case SortTypes.LedTemperature:
 						return "icon_sort_led_temperature.png";
+					case SortTypes.Firmware:
+						return "icon_sort_firmware.png";
 					default:
 						throw new Exception($"Unknown sort type value:{value}");
 				}
