@@ -438,6 +438,9 @@ namespace JaldaLin
 
     public enum ProgramFunction
     {
+        // Strobe flash programs; media tiles (a media player) are not a function the tree's programs have.
+        [XmlIgnore] Strobe = StrobeFlash, [XmlIgnore] Media = 6,
+
         [XmlEnum("0")]
         Program = 0,
 
@@ -525,6 +528,9 @@ namespace JaldaLin
     /// </summary>
     public enum RadioFreqRegion
     {
+        // Eco regions (talkback always on): their codes are not named in the tree.
+        [XmlIgnore] ECO1 = 16, [XmlIgnore] ECO2 = 17, [XmlIgnore] ECO3 = 18,
+
         [XmlEnum("0")]
         EU_0 = 0,
 

@@ -22,5 +22,6 @@ namespace JaldaLin
         CONFIRM,
         DataChanged,
         Closed,
+        Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }
