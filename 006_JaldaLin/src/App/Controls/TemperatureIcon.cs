@@ -102,7 +102,7 @@ namespace JaldaLin
 			path.Close();
 
 			var scale = ((rect.Height - rect.Height * 0.05f) / path.Bounds.Height);
-			path.Transform(SKMatrix.CreateScale((float)scale, (float)scale));
+			path.Transform(SKMatrix.MakeScale((float)scale, (float)scale));
 			var pathHeight = path.Bounds.Height;
 			var pathWidth = path.Bounds.Width;
 
@@ -128,7 +128,7 @@ namespace JaldaLin
 			LayerIconHelper.CubicTo2(path, 126.59f, 169.04f, 144.03f, 181.66f, 136.7f, 172.22f);
 			path.Close();
 
-			path.Transform(SKMatrix.CreateScale((float)scale, (float)scale));
+			path.Transform(SKMatrix.MakeScale((float)scale, (float)scale));
 			path.Offset(temperaturePosition);
 			paint.Color = Color.ToSKColor();
 			canvas.DrawPath(path, paint);
