@@ -75,6 +75,9 @@ namespace JaldaLin
         [XmlEnum("107")]
         MultiSet8 = 107,
 
+        [XmlIgnore]
+        Effect = Set,
+
 
         [XmlEnum("200")]
         Uuid = 200,
