@@ -4,7 +4,7 @@ namespace JaldaLin
 {
     public class ReportSnapshotPage : SelmerelPage
     {
-        public ReportSnapshotPage(ReportItem reportItem) : base()
+        public ReportSnapshotPage(ReportItem reportItem) : base(false)
         {
             var image = new Image
             {
