@@ -36,5 +36,7 @@ namespace JaldaLin
         Off = OFF_2,
         [XmlIgnore]
         OFF = OFF_2,
+        [XmlIgnore]
+        Old = SINGLE_0,
     }
 }

@@ -50,5 +50,7 @@ namespace JaldaLin
         TABLE_0 = RGBSRGBS_0_0,
         [XmlIgnore]
         Table10 = DCCTGMCRORGB_10_8,
+        [XmlIgnore]
+        Unlimited = RGBSRGBS_0_0,
     }
 }

@@ -103,6 +103,9 @@ namespace JaldaLin
 
         [XmlIgnore]
         Node = -2,
+
+        [XmlIgnore]
+        TargetBroadcast = All,
     }
 
     public enum LayerFx
@@ -571,7 +574,9 @@ namespace JaldaLin
         DEFAULT_255 = 255,
 
         [XmlIgnore]
-        NONE = DEFAULT_255
+        NONE = DEFAULT_255,
+        [XmlIgnore]
+        NotSet = DEFAULT_255
     }
 
     /// <summary>

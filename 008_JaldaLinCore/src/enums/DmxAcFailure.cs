@@ -34,5 +34,7 @@ namespace JaldaLin
         Blackout = BLACKOUT_2,
         [XmlIgnore]
         ReturnToOutOfBox = POWER_OFF_3,
+        [XmlIgnore]
+        On = EMERGENCY_LIGHT_0,
     }
 }

@@ -38,5 +38,7 @@ namespace JaldaLin
         Theater = THEATER_3,
         [XmlIgnore]
         Tv = TV_4,
+        [XmlIgnore]
+        Gamma24 = STANDARD_1,
     }
 }

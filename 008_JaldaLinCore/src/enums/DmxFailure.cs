@@ -34,5 +34,7 @@ namespace JaldaLin
         Failure2 = BLACKOUT_2,
         [XmlIgnore]
         Standalone = STANDALONE_3,
+        [XmlIgnore]
+        Off = BLACKOUT_2,
     }
 }

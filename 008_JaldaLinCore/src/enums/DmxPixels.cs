@@ -40,5 +40,7 @@ namespace JaldaLin
         Full = ALL_2,
         [XmlIgnore]
         Half = HALF_3,
+        [XmlIgnore]
+        StraightLeft = ONE_0,
     }
 }

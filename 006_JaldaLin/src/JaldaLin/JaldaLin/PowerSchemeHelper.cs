@@ -97,8 +97,8 @@ namespace JaldaLin
             c.AddParam(2061, ((int) r*32768).ToString());
             c.AddParam(55, RuntimeToScheme(r));
 
-            App.Current.Service.StopTransmit(true, 0);
-            App.Current.Service.SendCommand(c, true, 0, false);
+            CoreService.Current.StopTransmit(true, 0);
+            CoreService.Current.SendCommand(c, true, 0, false);
         }
 
         private static void SetRuntime(float i, bool sendOut, bool toAllLights)
@@ -149,10 +149,10 @@ namespace JaldaLin
 
             var value = string.Format("{0:X16}{1:X4}", timestamp, (int) type);
 
-            App.Current.Service.StopTransmit(true, 0);
+            CoreService.Current.StopTransmit(true, 0);
             var c = new BoxCommand {IsNoTargetCommand = true};
             c.AddParam(5010, value);
-            App.Current.Service.SendCommand(c, true, 0, false);
+            CoreService.Current.SendCommand(c, true, 0, false);
 
             SaveStandby(type, schedule);
 
@@ -215,8 +215,8 @@ namespace JaldaLin
 
             c.AddParam(38, standby ? "1" : "0");
 
-            App.Current.Service.StopTransmit(true, 0);
-            App.Current.Service.SendCommand(c, true, 0, false);
+            CoreService.Current.StopTransmit(true, 0);
+            CoreService.Current.SendCommand(c, true, 0, false);
         }
 
         public static string GetFormattedTime(StandbySchedule s)
