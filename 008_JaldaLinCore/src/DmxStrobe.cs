@@ -36,5 +36,18 @@ namespace JaldaLin
         Off = OFF_2,
         [XmlIgnore]
         OFF = OFF_2,
+        Condition256slow,
+        INSTANT,
+        Continuous,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        NotAssigned = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        [XmlIgnore]
+        No = OFF_2,
+        [XmlIgnore]
+        Yes = SINGLE_0,
     }
 }

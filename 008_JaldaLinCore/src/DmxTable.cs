@@ -50,5 +50,18 @@ namespace JaldaLin
         TABLE_0 = RGBSRGBS_0_0,
         [XmlIgnore]
         Table10 = DCCTGMCRORGB_10_8,
+        [XmlIgnore]
+        Table01 = RGBRGBSS_1_1,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        NotAssigned = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        MultiModePerFixtureOnlyNoStrobe3 = 0x0F,
+        MultiModePerFixtureOnly3,
+        Mode1_6ch,
+        Mode3_7ch,
+        Mode3_9chWithLinkKey,
     }
 }

@@ -11,7 +11,7 @@ using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 #if !NANOFRAMEWORK_1_0
 using Color = Xamarin.Forms.Color;
-using DmxTable = Selmerel.Core.DmxTable;
+using DmxTable = JaldaLin.DmxTable;
 using SizeRequest = Xamarin.Forms.SizeRequest;
 #endif
 #if !NANOFRAMEWORK_1_0 && !NANOFRAMEWORK_1_0_SENSOR_CONNECT

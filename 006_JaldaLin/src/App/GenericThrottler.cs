@@ -44,5 +44,10 @@ namespace JaldaLin
             _timer?.Change((int)INTERVAL.TotalMilliseconds, Timeout.Infinite);
         }
 
+        public void Stop()
+        {
+            _timer?.Change(Timeout.Infinite, Timeout.Infinite);
+        }
+
     }
 }

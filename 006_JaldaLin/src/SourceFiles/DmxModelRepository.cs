@@ -12,6 +12,11 @@ namespace JaldaLin
                 .ToDictionary(v => v.Id, v => v);
         }
 
+        public static Dictionary<int, DmxModel> GetModelData(bool talkback)
+        {
+            return GetModels().FindAll(m => m.HasTalkback || !talkback).ToDictionary(v => v.Id, v => v);
+        }
+
         private static List<DmxModel> GetModels()
         {
             var models = new List<DmxModel>();

@@ -7,9 +7,10 @@ namespace JaldaLin
         /// <summary>
         /// Adds a view to the grid's children in the given column and row.
         /// </summary>
-        public static void Children_Add(this Grid grid, View view, int column, int row)
+        public static Grid Children_Add(this Grid grid, View view, int column, int row)
         {
             grid.Children.Add(view, column, row);
+            return grid;
         }
 
         /// <summary>

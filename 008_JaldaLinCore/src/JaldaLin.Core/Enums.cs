@@ -97,6 +97,8 @@ namespace JaldaLin
 
         [XmlIgnore]
         Node = -2,
+        Center = 202,
+        OnBoard = 203,
     }
 
     public enum LayerFx
@@ -552,7 +554,12 @@ namespace JaldaLin
         DEFAULT_255 = 255,
 
         [XmlIgnore]
-        NONE = DEFAULT_255
+        NONE = DEFAULT_255,
+        [XmlIgnore]
+        Auto = DEFAULT_255,
+        ECO1,
+        ECO2,
+        ECO3
     }
 
     /// <summary>

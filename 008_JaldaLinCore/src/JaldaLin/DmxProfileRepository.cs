@@ -24,6 +24,9 @@ namespace JaldaLin
             }
             return rv;
         }
+        // The fan channel comes after the profile's channels, so the tables on offer are the same with or without it.
+        public static Dictionary<DmxTable, string> GetOptions(bool ax, DmxFan fan, DmxStrobe strobe, DmxPixels pixels) => GetOptions(ax, strobe, pixels);
+
         private static DmxTableMap GetOptionsInternal(bool ax, DmxStrobe strobe, DmxPixels pixels)
         {
             DmxTableMap rv = null;

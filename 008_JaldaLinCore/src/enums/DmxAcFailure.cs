@@ -34,5 +34,11 @@ namespace JaldaLin
         Blackout = BLACKOUT_2,
         [XmlIgnore]
         ReturnToOutOfBox = POWER_OFF_3,
+        [XmlIgnore]
+        Off = POWER_OFF_3,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
     }
 }

@@ -36,5 +36,6 @@ namespace JaldaLin
         X_Lo,
         Y_Hi,
         Y_Lo,
+        Fan,
     }
 }

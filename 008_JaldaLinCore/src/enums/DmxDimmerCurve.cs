@@ -38,5 +38,12 @@ namespace JaldaLin
         Theater = THEATER_3,
         [XmlIgnore]
         Tv = TV_4,
+        Square,
+        [XmlIgnore]
+        Incandescent = HALOGEN_2,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
     }
 }

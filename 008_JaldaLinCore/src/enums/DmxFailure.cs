@@ -34,5 +34,10 @@ namespace JaldaLin
         Failure2 = BLACKOUT_2,
         [XmlIgnore]
         Standalone = STANDALONE_3,
+        OffAfter10Sec,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
     }
 }

@@ -40,5 +40,16 @@ namespace JaldaLin
         Full = ALL_2,
         [XmlIgnore]
         Half = HALF_3,
+        [XmlIgnore]
+        SingleColor = ONE_0,
+        [XmlIgnore]
+        Different = UNDEFINED,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        NotAssigned = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        NumberOfControllingChips = 4,
     }
 }

@@ -14,6 +14,7 @@ namespace JaldaLin
         public int PixelCountHalf { get; set; } = 0;
         public bool HasTalkback { get; set; } = false;
         public bool HasXLR { get; set; } = false;
+        public bool HasFan { get; set; } = false;
 
         public DmxModel(int id, string[] labels)
         {

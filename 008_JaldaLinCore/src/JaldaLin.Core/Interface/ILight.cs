@@ -356,5 +356,23 @@ namespace JaldaLin
         bool BluetoothPowered { get; set; }
 
         bool CheckFirmwareVersion(int v1, int v2, int v3);
+
+        string MainName { get; set; }
+
+        bool MainNameReceived { get; set; }
+
+        bool Rebooting { get; set; }
+
+        silent_state_t AlarmSilent { get; set; }
+
+        intext_batt_mode_e IntExtBattMode { get; set; }
+
+        intext_batt_type_e ExtBattStatus { get; set; }
+
+        fan_ctrl_mode_e FanMode { get; set; }
+
+        DmxFan FanByDmx { get; set; }
+
+        bool EnableBlueModeByIR { get; set; }
     }
 }

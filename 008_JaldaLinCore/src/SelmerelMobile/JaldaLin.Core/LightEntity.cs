@@ -276,6 +276,34 @@ namespace JaldaLin
         [Ignore, XmlIgnore]
         public bool HasTheftAlarm => IsArmed || Alarm;
 
+        // The name the light keeps while a temporary (locked) name shows: the locked name it reports.
+        [Ignore, XmlIgnore]
+        public string MainName { get => LockedName; set => LockedName = value; }
+
+        [Ignore, XmlIgnore]
+        public bool MainNameReceived { get => LockedNameReceived; set => LockedNameReceived = value; }
+
+        [Ignore, XmlIgnore]
+        public bool Rebooting { get; set; }
+
+        [Ignore, XmlIgnore]
+        public silent_state_t AlarmSilent { get; set; } = silent_state_t.ALARM_SIREN_OFF;
+
+        [Ignore, XmlIgnore]
+        public intext_batt_mode_e IntExtBattMode { get; set; }
+
+        [Ignore, XmlIgnore]
+        public intext_batt_type_e ExtBattStatus { get; set; }
+
+        [Ignore, XmlIgnore]
+        public fan_ctrl_mode_e FanMode { get; set; }
+
+        [Ignore, XmlIgnore]
+        public DmxFan FanByDmx { get; set; } = DmxFan.None;
+
+        [Ignore, XmlIgnore]
+        public bool EnableBlueModeByIR { get; set; }
+
         public bool SetIsLightIn(int address)
         {
             for (int i = 0; i < 4; i++)

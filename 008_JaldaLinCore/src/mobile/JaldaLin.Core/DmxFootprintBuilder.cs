@@ -10,6 +10,15 @@ namespace JaldaLin {
 			return PostProcess (channels, dmxAddress);
 		}
 
+		// With the fan run by DMX, the light takes one channel more, after the profile's channels.
+		public static List <string> Build (int dmxAddress, int pixelCount, DmxTable table, int strobeCount, bool hasFan) {
+			var channels = BuildChannels (table, pixelCount, strobeCount);
+			if (hasFan) {
+				channels.Add (DmxChannel.Fan);
+			}
+			return PostProcess (channels, dmxAddress);
+		}
+
 		private static List <DmxChannel> BuildChannels (DmxTable table, int pixelCount, int strobeCount) {
 			var chs = new List <DmxChannel> ();
 
@@ -192,6 +201,8 @@ namespace JaldaLin {
 				return "GREEN / MAGENTA POINT";
 			case DmxChannel.Crossfade:
 				return "CROSSFADE";
+			case DmxChannel.Fan:
+				return "FAN";
 			case DmxChannel.Hue:
 				return "HUE";
 			case DmxChannel.Saturation:

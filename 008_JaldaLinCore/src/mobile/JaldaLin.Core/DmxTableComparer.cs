@@ -32,6 +32,7 @@ namespace JaldaLin {
 		public DmxStrobe Strobe;
 		public DmxTable Table;
 		public DmxProfile Profile;
+		public DmxFan Fan;
 		public string Text {
 			get;
 			set;

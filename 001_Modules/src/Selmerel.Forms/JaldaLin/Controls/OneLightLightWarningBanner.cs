@@ -13,7 +13,7 @@ namespace JaldaLin
             set => _label.Text = value;
         }
 
-        public OneLightLightWarningBanner(Action clicked)
+        public OneLightLightWarningBanner(Action clicked = null)
         {
             BackgroundColor = SelmerelColors.DarkGrayColor;
             HeightRequest = SelmerelSizes.StandardHeight;

@@ -147,7 +147,7 @@ namespace JaldaLin
                 {
                     if (SelectedLights.Any(l => l.CheckFirmwareVersion_5_14_0()))
                     {
-                        if (SelectedLights.All(l => l.HasTheftAlarm() || l.IsNyxWithPowerStation()))
+                        if (SelectedLights.All(l => l.HasTheftAlarm || l.IsNyxWithPowerStation()))
                         {
                             _lockUIButton.IsEnabled = !_theftAlarmButton.IsSelected;
                             _lockUIButton.Text = AlarmLockedUpdate

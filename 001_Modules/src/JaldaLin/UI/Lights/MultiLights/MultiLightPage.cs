@@ -112,7 +112,7 @@ namespace JaldaLin
 
             _theftAlarmButton = new SelmerelImageButton("icon_alarm_disarmed.png");
             _theftAlarmButton.Clicked += TheftAlarmButtonClickedHandler;
-            _theftAlarmButton.IsVisible = SelectedLights.All(l=>l.HasTheftAlarm());
+            _theftAlarmButton.IsVisible = SelectedLights.All(l=>l.HasTheftAlarm);
             grid.Children.Add(_theftAlarmButton, 3, 1);
 
             _runtimeComboBox = new RuntimeComboBox();
@@ -200,7 +200,7 @@ namespace JaldaLin
             {
                 if (SelectedLights.Any(l=>l.CheckFirmwareVersion_5_14_0()))
                 {
-                    if (SelectedLights.All(l => l.HasTheftAlarm() || l.IsNyxWithPowerStation()))
+                    if (SelectedLights.All(l => l.HasTheftAlarm || l.IsNyxWithPowerStation()))
                     {
                         _lockUILabel = new SelmerelLabel
                         {
@@ -337,7 +337,7 @@ namespace JaldaLin
             _pwmLabel = CreateLabel(Localization.Current.lights_pwm_freq);
             _pwmButton = new LightPwmButton();
             _pwmButton.Clicked += ShowAntiFlickerPopupHandler;
-            _pwmButton.IsVisible = _pwmLabel.IsVisible = SelectedLights.All(l => l.HasPwm());
+            _pwmButton.IsVisible = _pwmLabel.IsVisible = SelectedLights.All(l => l.HasPwm);
             if (_pwmButton.IsVisible)
             {
                 _elementGrid.AddElementControls(row++, _pwmLabel, _pwmButton);
@@ -386,7 +386,7 @@ namespace JaldaLin
                 _dmxInputSelectComboBox,
                 failureControl,                
                 _acFailureControl,
-                acFailureRow: dimmerRow,
+                dimmerRow: dimmerRow,
                 dimmerControl: dimmerControl,
                 pixelsRow: pixelsRow,
                 pixelsControl: _dmxPixelsControl,

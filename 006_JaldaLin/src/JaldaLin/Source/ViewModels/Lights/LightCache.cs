@@ -20,6 +20,12 @@ namespace JaldaLin
         public CacheEntry<bool> IsStandby;
         public CacheEntry<bool> IsPoweredOn;
         public CacheEntry<bool> BluetoothBonded;
+        public CacheEntry<silent_state_t> AlarmSilent;
+        public CacheEntry<intext_batt_mode_e> IntExtBattMode;
+        public CacheEntry<intext_batt_type_e> ExtBattStatus;
+        public CacheEntry<fan_ctrl_mode_e> FanMode;
+        public CacheEntry<DmxFan> FanByDmx;
+        public CacheEntry<bool> EnableBlueModeByIR;
 
         public static LightCache CreateCache(ILight light)
         {
@@ -41,7 +47,13 @@ namespace JaldaLin
                 IsStandby = CreateEntry(light.IsStandby),
                 IsPoweredOn = CreateEntry(light.IsPoweredOn),
                 Runtime = CreateEntry(light.Runtime),
-                BluetoothBonded = CreateEntry(light.BluetoothBonded)
+                BluetoothBonded = CreateEntry(light.BluetoothBonded),
+                AlarmSilent = CreateEntry(light.AlarmSilent),
+                IntExtBattMode = CreateEntry(light.IntExtBattMode),
+                ExtBattStatus = CreateEntry(light.ExtBattStatus),
+                FanMode = CreateEntry(light.FanMode),
+                FanByDmx = CreateEntry(light.FanByDmx),
+                EnableBlueModeByIR = CreateEntry(light.EnableBlueModeByIR)
             };
         }
 
@@ -72,6 +84,12 @@ namespace JaldaLin
             IsPoweredOn.SetReferenceValue(light.IsPoweredOn);
             Runtime.SetReferenceValue(light.Runtime);
             BluetoothBonded.SetReferenceValue(light.BluetoothBonded);
+            AlarmSilent.SetReferenceValue(light.AlarmSilent);
+            IntExtBattMode.SetReferenceValue(light.IntExtBattMode);
+            ExtBattStatus.SetReferenceValue(light.ExtBattStatus);
+            FanMode.SetReferenceValue(light.FanMode);
+            FanByDmx.SetReferenceValue(light.FanByDmx);
+            EnableBlueModeByIR.SetReferenceValue(light.EnableBlueModeByIR);
         }
     }
 }

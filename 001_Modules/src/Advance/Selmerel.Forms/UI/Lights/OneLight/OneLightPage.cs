@@ -1228,7 +1228,7 @@ private void StartRefreshTimer()
             _turnBy180Row.IsVisible = isTurnBy180Visible && Light.CheckFirmwareVersion(5, 10, 16);
             _turnBy180Label.IsVisible = _turnBy180Control.IsVisible = _turnBy180Row.IsVisible;
 
-            _pwmRow.IsVisible = Light.HasPwm();
+            _pwmRow.IsVisible = Light.HasPwm;
 
             _enableBlueModeRow.IsVisible = BridgeData.Current.CheckFirmwareVersion_5_14_0() && Light.CheckFirmwareVersion_5_14_0();
             _enableBlueModeButton.IsToggled = CachedLight.EnableBlueModeByIR.Value;
@@ -1242,7 +1242,7 @@ private void StartRefreshTimer()
             _fresnelFanModeLabel.IsVisible = _fresnelFanModeComboBox.IsVisible = _fresnelFanModeRow.IsVisible;
 
             _fresnelExtBatteryStatus.SetImage(ExternalBatteryStateHelper.StateToImage(CachedLight.ExtBattStatus.Value));
-            _fresnelExtBatteryStatus.IsVisible = Light.IsLeoFresnel() && CachedLight.ExtBattStatus.Value != external_battery_state_e.NONE;
+            _fresnelExtBatteryStatus.IsVisible = Light.IsLeoFresnel() && CachedLight.ExtBattStatus.Value != intext_batt_type_e.INTEXT_BATT_TYPE_NONE;
 
             _unbondBluetoothButton.IsVisible = CachedLight.BluetoothBonded.Value;
 
@@ -1259,7 +1259,7 @@ private void StartRefreshTimer()
             _temperatureIcon.IsVisible = TemperatureIndicator.IsHot(Light.LedTemperature, Light.ProdId);
             
             var alarmIsArmed = CachedLight.AlarmSilent.Value == silent_state_t.SilentOn && CachedLight.IsArmed.Value;
-            bool hasAlarmDevice = Light.HasTheftAlarm() || Light.IsNyxWithPowerStation();
+            bool hasAlarmDevice = Light.HasTheftAlarm || Light.IsNyxWithPowerStation();
             _theftAlarmButton.IsVisible = hasAlarmDevice;
             if (hasAlarmDevice)
             {
@@ -1268,7 +1268,7 @@ private void StartRefreshTimer()
                 _theftAlarmButton.IsSelected = CachedLight.IsArmed.Value;
             }
 
-            _lockUIRow.IsVisible = BridgeData.Current.CheckFirmwareVersion_5_14_0() && Light.CheckFirmwareVersion_5_14_0() && (Light.HasTheftAlarm() || Light.IsNyxWithPowerStation());
+            _lockUIRow.IsVisible = BridgeData.Current.CheckFirmwareVersion_5_14_0() && Light.CheckFirmwareVersion_5_14_0() && (Light.HasTheftAlarm || Light.IsNyxWithPowerStation());
             _lockUIButton.IsEnabled = !_theftAlarmButton.IsSelected;
             _lockUIButton.Text = alarmIsArmed ? Localization.Current.todo_unlock_control_panel : Localization.Current.todo_lock_control_panel;
 
