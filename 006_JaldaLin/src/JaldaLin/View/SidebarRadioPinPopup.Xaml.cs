@@ -42,14 +42,14 @@ namespace JaldaLin
                     },
                     new RowDefinition
                     {
-                        Height = App.Sizes.RadioPinPickerHeight
+                        Height = SelmerelSizes.RadioPinPickerHeight
                     },
                 }
             };
 
             SelmerelLabel info = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
+                TextColor = SelmerelColors.TextColor,
                 Text = Localization.Current.sidebar_radio_pin_description
             };
 
@@ -59,7 +59,7 @@ namespace JaldaLin
             {
                 PickerView p = new PickerView
                 {
-                    FontSize = App.Sizes.Small,
+                    FontSize = SelmerelSizes.Small,
                     ItemsSource = _source,
                     SelectedIndex = digits[i],
                 };
@@ -75,7 +75,7 @@ namespace JaldaLin
             AddButton(Localization.Current.general_cancel, CancelHandler);
             AddButton(Localization.Current.general_ok, ConfirmHandler);
 
-            if (App.Current.Features.Dev.DeveloperPin9999)
+            if (AppFeatures.Dev.DeveloperPin9999)
             {
                 AddButton("9999", DeveloperPin9999Handler);
             }

@@ -8,7 +8,7 @@ namespace JaldaLin
         public static void SendChangeLightNameCommand(long uuid, string name, long masterPin, bool locked, bool isTemporaryName = false)
         {
             var command = GetChangeLightNamCommand(uuid, name, masterPin, locked, isTemporaryName);
-            App.Current.Service.SendCommandForOneLight(uuid, command);
+            CoreService.Current.SendCommandForLights(new[] { uuid }, command);
         }
 
         private static BoxCommand GetChangeLightNamCommand(long uuid, string name, long masterPin, bool locked, bool isTemporaryName)
@@ -50,7 +50,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(611, $"{oldPin:x8}{newPin:x8}");
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendUnpairCrmxLightsSettingsCommand(long uuid)
@@ -62,7 +62,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(811, null);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendTurnBy180LightCommand(long uuid, bool toggled)
@@ -74,7 +74,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(26, toggled ? 1 : 0);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendUnbondBluetoothLightCommand(long uuid)
@@ -86,7 +86,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(813, null);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendResetLightsCommand(long uuid)
@@ -98,7 +98,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(810, null);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
             LayersBroadcastStarter.StartAutomaticAfterOneMinute();
         }
 
@@ -111,7 +111,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(2061, runtime * 32768);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendTheftAlarmCommand(long uuid, bool isAlarmEnabled)
@@ -122,7 +122,7 @@ namespace JaldaLin
         public static void SendTheftAlarmCommand(IEnumerable<long> uuids, bool isAlarmEnabled)
         {
             var command = CreateTheftAlarmCommand(isAlarmEnabled ? 1 : 0);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendByLaterCommand(long uuid, int valueCode)
@@ -134,14 +134,14 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(38, valueCode);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendAlarmCommandToAll(int arm)
         {
             var command = CreateTheftAlarmCommand(arm);
-            App.Current.Service.StopTransmit(true);
-            App.Current.Service.SendCommand(command, true, 0, false);
+            CoreService.Current.StopTransmit(true);
+            CoreService.Current.SendCommand(command, true, 0, false);
         }
 
         private static BoxCommand CreateTheftAlarmCommand(int arm)
@@ -151,7 +151,7 @@ namespace JaldaLin
             if (arm != 0)
             {
                 var alarmEvent = BuildAlarmEvent();
-                var alarmSiren = SelmerelPref.AlarmSiren;
+                var alarmSiren = (int)SelmerelPref.alarm_siren_state;
                 var alarmSensitivity = BuildAlarmSensitivity();
 
                 command.AddParam(5001, alarmEvent);
@@ -165,8 +165,8 @@ namespace JaldaLin
 
         private static int BuildAlarmEvent()
         {
-            var permanent = SelmerelPref.AlarmPermanent;
-            var blink = SelmerelPref.AlarmBlink;
+            var permanent = SelmerelPref.alarm_permanent;
+            var blink = SelmerelPref.alarm_blink;
             var event1 = 0x2FFF;
 
             if (permanent)
@@ -185,7 +185,7 @@ namespace JaldaLin
 
         private static int BuildAlarmSensitivity()
         {
-            var alarmSensitivity = SelmerelPref.AlarmSensitivity;
+            var alarmSensitivity = SelmerelPref.alarm_sensitivity;
             alarmSensitivity = 1 - alarmSensitivity;
 
             if (alarmSensitivity == 4)
@@ -200,7 +200,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(705, 43638);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendPowerModeCommand(long uuid)

@@ -11,7 +11,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(39, mode);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxStrobeCommand(long uuid, DmxStrobe strobe)
@@ -23,7 +23,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(42, (int) strobe);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
             DataService.Instance.UpdateLightsDmxStrobe(uuids, strobe);
         }
 
@@ -36,7 +36,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(40, (int) tableValue);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxFailureCommand(long uuid, DmxFailure failureValue)
@@ -48,7 +48,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(46, (int) failureValue);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxDimmerCurveCommand(long uuid, DmxDimmerCurve dimmerCurveValue)
@@ -60,7 +60,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(24, (int) dimmerCurveValue);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxACFailureCommand(long uuid, DmxAcFailure value)
@@ -72,7 +72,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(45, (int) value);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxAddressCommand(long uuid, int addressValue)
@@ -84,7 +84,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(1, addressValue);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxPixelsCommand(long uuid, DmxPixels pixelsValue)
@@ -96,7 +96,7 @@ namespace JaldaLin
         {
             var command = new BoxCommand();
             command.AddParam(41, (int) pixelsValue);
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
 
         public static void SendDmxProfileCommand(long uuid, DmxPixels pixels, DmxStrobe strobe, DmxTable table)
@@ -129,7 +129,7 @@ namespace JaldaLin
                 System.Diagnostics.Debugger.Break();
             }
 
-            App.Current.Service.SendCommandForLights(uuids, command);
+            CoreService.Current.SendCommandForLights(uuids, command);
         }
     }
 }
