@@ -15,6 +15,9 @@ namespace JaldaLin
         [XmlEnum("2")]
         Product,
 
+        [XmlIgnore]
+        ProductType = Product,
+
         [XmlEnum("3")]
         __not__used__Groups,
 
@@ -464,6 +467,10 @@ namespace JaldaLin
         SCENE = Scene,
         [XmlIgnore]
         Toggle = Blackout, Advanced = TapSync, Effect = Scene,
+        [XmlIgnore]
+        None = Program, Tempo = Blackout, Crossfader = DirectControl, Flash = StrobeFlash, PresetScene = Scene, Auto = TapSync,
+        [XmlIgnore]
+        NONE = Program, TAP_SYNC = TapSync, BLACKOUT = Blackout, STROBE_FLASH = StrobeFlash,
     }
 
     public enum LogLevel
@@ -483,7 +490,8 @@ namespace JaldaLin
     public enum ProductType
     {
         Box = 0,
-        Light = 1
+        Light = 1,
+        Lights = Light
     }
 
     /// <summary>
@@ -492,7 +500,9 @@ namespace JaldaLin
     public enum ProductPlatform
     {
         Other = 0,
-        Esp32 = 1
+        Esp32 = 1,
+        FIXSW = 2,
+        T4Plus = FIXSW
     }
 
     /// <summary>
@@ -590,6 +600,12 @@ namespace JaldaLin
         ONEBUTTON_AX = OneButtonAX,
         [XmlIgnore]
         AL6 = A16,
+        [XmlIgnore]
+        OneButtonAx = OneButtonAX,
+        [XmlIgnore]
+        TwoButtonsAx = AX,
+        [XmlIgnore]
+        FourButtonsAl6 = A16,
         Old,
         Peripheral,
         LegacyConnection,
