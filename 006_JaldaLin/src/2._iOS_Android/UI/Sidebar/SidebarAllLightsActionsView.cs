@@ -6,38 +6,38 @@ namespace JaldaLin {
         private TextRadioButton _alarmOffButton;
 
         public bool IsArmed {
-            get => SelmerelPref.AlarmArmed;
+            get => SelmerelPref.alarm_armed;
             set {
-                SelmerelPref.AlarmArmed = value;
+                SelmerelPref.alarm_armed = value;
                 _alarmOnButton.IsSelected = value;
                 _alarmOffButton.IsSelected = !value;
             }
         }
 
         public SidebarAllLightsActionsView() {
-            Padding = new Thickness(0, App.Sizes.Spacing);
-            RowSpacing = App.Sizes.Spacing;
-            ColumnSpacing = App.Sizes.Spacing;
+            Padding = new Thickness(0, SelmerelSizes.Spacing);
+            RowSpacing = SelmerelSizes.Spacing;
+            ColumnSpacing = SelmerelSizes.Spacing;
 
             RowDefinitions = new RowDefinitionCollection {
-                new RowDefinition { Height = App.Sizes.StandardHeight },
-                new RowDefinition { Height = App.Sizes.StandardHeight },
-                new RowDefinition { Height = App.Sizes.StandardHeight },
-                new RowDefinition { Height = App.Sizes.StandardHeight },
+                new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                new RowDefinition { Height = SelmerelSizes.StandardHeight },
             };
 
             _alarmOnButton = new TextRadioButton {
                 Text = Localization.Current.sidebar_theft_alarm_on,
                 Command = new Command(AlarmOnCommandHandler),
                 IsSelected = IsArmed,
-                FontSize = App.Sizes.SidebarButtonFontSize
+                FontSize = SelmerelSizes.SidebarButtonFontSize
             };
 
             _alarmOffButton = new TextRadioButton {
                 Text = Localization.Current.sidebar_theft_alarm_off,
                 Command = new Command(OffAlarmCommandHandler),
                 IsSelected = !IsArmed,
-                FontSize = App.Sizes.SidebarButtonFontSize
+                FontSize = SelmerelSizes.SidebarButtonFontSize
             };
 
             TextButton allLightsDmxButton = GetTextButton(Localization.Current.sidebar_dmx_configuration, AllLightsDmxCommandHandler);
@@ -77,13 +77,13 @@ namespace JaldaLin {
         private async void AlarmOnCommandHandler() {
             if (AppModeHelper.CheckForOfflineMode()) return;
 
-            if (SelmerelPref.Radiopin == 0) {
-                await App.CurrentPage.DisplayAlert(Localization.Current.pref_alarm_pin_dialog_desc);
+            if (SelmerelPref.sp_radiopin == 0) {
+                await SelmerelNavigation.Current.DisplayAlert(Localization.Current.pref_alarm_pin_dialog_desc);
                 return;
             }
 
             TheftAlarmPopup popup = new TheftAlarmPopup();
-            PopupResult result = await popup.Show(App.CurrentPage);
+            PopupResult result = await SelmerelNavigation.Current.ShowPopup(popup);
 
             if (result != PopupResult.OK) {
                 return;
@@ -96,14 +96,14 @@ namespace JaldaLin {
         private void AllLightsDmxCommandHandler() {
             if (AppModeHelper.CheckForOfflineMode()) return;
 
-            SelmerelNavigation.PushAsync(new DmxConfiguratorPage());
+            SelmerelNavigation.Current.PushAsync(new DmxConfiguratorPage());
         }
 
         private void ResetLightsCommandHandler() {
             if (AppModeHelper.CheckForOfflineMode()) return;
 
             SidebarResetLightsPopup popup = new SidebarResetLightsPopup();
-            popup.Show(App.CurrentPage);
+            SelmerelNavigation.Current.ShowPopup(popup);
         }
     }
 }
