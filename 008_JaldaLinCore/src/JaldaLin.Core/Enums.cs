@@ -572,10 +572,7 @@ namespace JaldaLin
         [XmlIgnore]
         NONE = DEFAULT_255,
         [XmlIgnore]
-        Auto = DEFAULT_255,
-        ECO1,
-        ECO2,
-        ECO3
+        Auto = DEFAULT_255
     }
 
     /// <summary>
