@@ -49,5 +49,6 @@ namespace JaldaLin
         No = OFF_2,
         [XmlIgnore]
         Yes = SINGLE_0,
+        Old = 6,
     }
 }

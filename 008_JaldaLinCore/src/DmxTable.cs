@@ -63,5 +63,6 @@ namespace JaldaLin
         Mode1_6ch,
         Mode3_7ch,
         Mode3_9chWithLinkKey,
+        Unlimited,
     }
 }

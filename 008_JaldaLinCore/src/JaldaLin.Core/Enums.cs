@@ -572,7 +572,9 @@ namespace JaldaLin
         [XmlIgnore]
         NONE = DEFAULT_255,
         [XmlIgnore]
-        Auto = DEFAULT_255
+        Auto = DEFAULT_255,
+        [XmlIgnore]
+        NotSet = DEFAULT_255
     }
 
     /// <summary>

@@ -40,5 +40,6 @@ namespace JaldaLin
         Maintain = NOT_SET,
         [XmlIgnore]
         Updating = -3,
+        On = 4,
     }
 }

@@ -45,5 +45,6 @@ namespace JaldaLin
         Maintain = NOT_SET,
         [XmlIgnore]
         Updating = -3,
+        Gamma24 = 6,
     }
 }

@@ -39,5 +39,6 @@ namespace JaldaLin
         Maintain = NOT_SET,
         [XmlIgnore]
         Updating = -3,
+        Off = 5,
     }
 }

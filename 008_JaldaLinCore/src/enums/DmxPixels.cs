@@ -51,5 +51,6 @@ namespace JaldaLin
         [XmlIgnore]
         Updating = -3,
         NumberOfControllingChips = 4,
+        StraightLeft,
     }
 }

@@ -165,7 +165,7 @@ namespace JaldaLin
 
 		public static float Runtime
 		{
-			get => Preferences.Get(Keys.RUNTIME, PowerSchemeHelper.SchemeToRuntime(PowerScheme), FILE_NAME);
+			get => Preferences.Get(Keys.RUNTIME, PowerSchemeConvert.ToRuntime(PowerScheme), FILE_NAME);
 			set => Preferences.Set(Keys.RUNTIME, value, FILE_NAME);
 		}
 
@@ -531,7 +531,7 @@ namespace JaldaLin
 			ScreenKeepAlive = GetSharedPref(Keys.SCREEN_KEEPALIVE, false);
 
 			PowerScheme = GetSharedPref(Keys.POWER_SCHEME, 2);
-			Runtime = GetSharedPref(Keys.RUNTIME, PowerSchemeHelper.SchemeToRuntime(PowerScheme)); 
+			Runtime = GetSharedPref(Keys.RUNTIME, PowerSchemeConvert.ToRuntime(PowerScheme)); 
 			SeamlessRuntime = GetSharedPref(Keys.SEAMLESS_RUNTIME, false);
 			StandbyOnMode = GetSharedPref(Keys.STANDBY_ON_MODE, 0);
 			StandbyOnHour = GetSharedPref(Keys.STANDBY_ON_HOUR, 20);

@@ -24,16 +24,16 @@ namespace JaldaLin
             // From, increment
 
             _start = new SelmerelIntegerEntry(0, 100000, 0, 101); // 0 allow start from 00001
-            _start.ValueChanged += ReloadPreview;
+            _start.ValueChanged += (o, n) => ReloadPreview();
 
             _increment = new SelmerelIntegerEntry(1, 100000, 1, 1);
-            _increment.ValueChanged += ReloadPreview;
+            _increment.ValueChanged += (o, n) => ReloadPreview();
 
             ElementGrid parameters = new ElementGrid(10);
             int index = 0;
-            parameters.AddElementControls(index++, new DoubleLabel() {TextColor = App.Colors.WhiteTextColor, Text = LocalizationTodo.TODO("Start Name") }, _start);
-            parameters.AddElementControls(index++, new DoubleLabel() { TextColor = App.Colors.WhiteTextColor, Text = LocalizationTodo.TODO("Increment") }, _increment);
-            parameters.AddElementControls(index++, new SelmerelLabel() { TextColor = App.Colors.WhiteTextColor, Text = LocalizationTodo.TODO("Preview"), HeightRequest = App.Sizes.StandardHeight, VerticalTextAlignment = TextAlignment.End });
+            parameters.AddElementControls(index++, new DoubleLabel() {TextColor = SelmerelColors.WhiteTextColor, Text = LocalizationTodo.TODO("Start Name") }, _start);
+            parameters.AddElementControls(index++, new DoubleLabel() { TextColor = SelmerelColors.WhiteTextColor, Text = LocalizationTodo.TODO("Increment") }, _increment);
+            parameters.AddElementControls(index++, new SelmerelLabel() { TextColor = SelmerelColors.WhiteTextColor, Text = LocalizationTodo.TODO("Preview"), HeightRequest = SelmerelSizes.StandardHeight, VerticalTextAlignment = TextAlignment.End });
 
 
             // Preview
@@ -56,8 +56,8 @@ namespace JaldaLin
 
         private void ReloadPreview()
         {
-            int start = _start.Value;
-            int increment = _increment.Value;
+            int start = _start.Value ?? 0;
+            int increment = _increment.Value ?? 1;
 
             _items = LightChangeNameItem.CreateMacroChangeNameItems(_lights, start, increment);
             _preview.ItemsSource = _items;

@@ -24,6 +24,13 @@ namespace JaldaLin
 
         public static bool NoAutoBpm { get; set; }
 
+        public static void Reset()
+        {
+            TapSyncInterval = 500;
+            _lastTap = DateTime.MinValue;
+            SetManualBeat(false);
+        }
+
         public static int GetBPM()
         {
             return TapSyncInterval > 0 ? 60000 / TapSyncInterval : 0;

@@ -17,5 +17,10 @@ namespace JaldaLin
             }
             return 0;
         }
+
+        public static float ToRuntime(int scheme)
+        {
+            return scheme == 1 ? 8f : scheme == 2 ? 5f : 12f;
+        }
     }
 }

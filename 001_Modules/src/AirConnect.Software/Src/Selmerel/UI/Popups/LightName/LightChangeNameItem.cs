@@ -55,5 +55,18 @@ namespace JaldaLin
 
             return items;
         }
+
+        // Macro rename: each light gets the next number as its name and keeps its name lock.
+        public static IEnumerable<LightChangeNameItem> CreateMacroChangeNameItems(IEnumerable<ILight> lights, int start, int increment)
+        {
+            var items = new List<LightChangeNameItem>();
+            var name = start;
+            foreach (var light in lights)
+            {
+                items.Add(new LightChangeNameItem(light, $"{name}", light.NameIsLocked, false, 0));
+                name += increment;
+            }
+            return items;
+        }
     }
 }
