@@ -36,7 +36,19 @@ namespace JaldaLin
         Off = OFF_2,
         [XmlIgnore]
         OFF = OFF_2,
+        Condition256slow,
+        INSTANT,
+        Continuous,
         [XmlIgnore]
-        Old = SINGLE_0,
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        NotAssigned = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        [XmlIgnore]
+        No = OFF_2,
+        [XmlIgnore]
+        Yes = SINGLE_0,
+        Old = 6,
     }
 }

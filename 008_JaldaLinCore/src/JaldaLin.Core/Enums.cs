@@ -103,6 +103,8 @@ namespace JaldaLin
 
         [XmlIgnore]
         Node = -2,
+        Center = 202,
+        OnBoard = 203,
 
         [XmlIgnore]
         TargetBroadcast = All,
@@ -575,6 +577,8 @@ namespace JaldaLin
 
         [XmlIgnore]
         NONE = DEFAULT_255,
+        [XmlIgnore]
+        Auto = DEFAULT_255,
         [XmlIgnore]
         NotSet = DEFAULT_255
     }

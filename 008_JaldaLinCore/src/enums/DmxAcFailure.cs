@@ -35,6 +35,11 @@ namespace JaldaLin
         [XmlIgnore]
         ReturnToOutOfBox = POWER_OFF_3,
         [XmlIgnore]
-        On = EMERGENCY_LIGHT_0,
+        Off = POWER_OFF_3,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        On = 4,
     }
 }

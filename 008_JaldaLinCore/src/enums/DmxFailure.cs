@@ -34,7 +34,11 @@ namespace JaldaLin
         Failure2 = BLACKOUT_2,
         [XmlIgnore]
         Standalone = STANDALONE_3,
+        OffAfter10Sec,
         [XmlIgnore]
-        Off = BLACKOUT_2,
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        Off = 5,
     }
 }

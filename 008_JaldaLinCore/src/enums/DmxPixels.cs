@@ -41,6 +41,16 @@ namespace JaldaLin
         [XmlIgnore]
         Half = HALF_3,
         [XmlIgnore]
-        StraightLeft = ONE_0,
+        SingleColor = ONE_0,
+        [XmlIgnore]
+        Different = UNDEFINED,
+        [XmlIgnore]
+        Maintain = NOT_SET,
+        [XmlIgnore]
+        NotAssigned = NOT_SET,
+        [XmlIgnore]
+        Updating = -3,
+        NumberOfControllingChips = 4,
+        StraightLeft,
     }
 }
