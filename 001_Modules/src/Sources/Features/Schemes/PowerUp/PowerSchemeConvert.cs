@@ -1,7 +1,7 @@
 namespace JaldaLin
 {
     /// <summary>
-    /// The light's power scheme (param 55) for a runtime in hours: 0 up to 12 h, 1 up to 8 h, 2 up to 5 h.
+    /// The light's power scheme (param 55) for a runtime in hours: 2 up to 5 h, 1 up to 8 h, else 0.
     /// </summary>
     public static class PowerSchemeConvert
     {
@@ -16,11 +16,6 @@ namespace JaldaLin
                 return 1;
             }
             return 0;
-        }
-
-        public static float ToRuntime(int scheme)
-        {
-            return scheme == 1 ? 8f : scheme == 2 ? 5f : 12f;
         }
     }
 }
