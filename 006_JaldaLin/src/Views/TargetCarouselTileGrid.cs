@@ -5,14 +5,16 @@ using Xamarin.Forms;
 
 namespace JaldaLin
 {
-    public class TargetCarouselTileGrid : CarouselTileGrid<ITarget, TargetTileView, TileGridPage<ITarget, TargetTileView>>, ITargetsView
+    public class TargetCarouselTileGrid : CarouselTileGrid<ITarget, TargetTileView, TileGridPage<ITarget, TargetTileView>>, ITargetsView, ITargetsGridView, ITargetsAdminView
     {
         private ITarget _resoreTarget;
 
         public new IEnumerable<ITarget> Targets => Items;
         public IEnumerable<ITarget> SelectedTargets => SelectedItems;
         public override int LastPageIndex => base.LastPageIndex + VirtualPageCount;
-        public override GridConfiguration GridConfiguration => GridConfiguration.Targets;
+        protected override GridConfiguration GridConfiguration => GridConfiguration.Targets;
+        protected override void OnWaitNewItemsPositionChanged() { }
+        public TargetCarouselTileGrid(TargetsTab tab) { }
 
         protected override int CurrentPage
         {
@@ -175,7 +177,7 @@ namespace JaldaLin
 
             if (Items.Count(x => x.IsSelected) > 1)
             {
-                App.Current.CorePage.ShowHint(Hints.HINT_MULTI_TARGET, null);
+                SelmerelNavigation.Current.ShowHint(Hint.HINT_MULTY_TARGET);
             }
         }
 

@@ -89,6 +89,8 @@ namespace JaldaLin
         Single = SetWizard,
         [XmlIgnore]
         Target = Set, Titled = Set, Sync = Set,
+        [XmlIgnore]
+        Effect = Set, LFX = Set, Pairing = Tapping, TargetSpecial = Uuid,
 
         [XmlIgnore]
         Master = -1,
@@ -462,6 +464,8 @@ namespace JaldaLin
         SCENE = Scene,
         [XmlIgnore]
         Toggle = Blackout, Advanced = TapSync, Effect = Scene,
+        [XmlIgnore]
+        NONE = Program, TAP_SYNC = TapSync, Auto = TapSync, BLACKOUT = Blackout, STROBE_FLASH = StrobeFlash,
     }
 
     public enum LogLevel

@@ -229,7 +229,7 @@ namespace JaldaLin
 
 		async void AddSoloSet()
 		{
-			var lightSelectionPage = new LightSelectionPage2(showCheckBoxes: true);
+			var lightSelectionPage = new LightSelectionPage2(multiSelect: true);
 
 			lightSelectionPage.Finished += async (lights) =>
 			{

@@ -15,7 +15,7 @@ namespace JaldaLin
             IProgram program = newvalue as IProgram;
             if (program != null)
             {
-                view.RenderFromProgram(program, providesCache:false);
+                view.RenderFromProgram(program, false);
                 return;
             }
             view.ResetProgram();

@@ -12,7 +12,7 @@ namespace JaldaLin
 		private const int COLUMNS = 3;
 		private int _rows;
 
-		public void LoadData(IEnumerable<ITarget> targets)
+		public void LoadData(IEnumerable<ITarget> targets, bool flag = false) // flag: the second argument the live callers pass; the first commit has no use for it
 		{
 			Children.Clear();
 

@@ -9,13 +9,14 @@ namespace JaldaLin
 		private readonly ITarget _target;
 		private readonly TouchEffect _effect;
 		private readonly Action<ITarget> _callback;
+		private Color _backgroundColor;
 
 		public TargetGridTile(ITarget target, Action<ITarget> callback)
 		{
 			_target = target;
 			_callback = callback;
 
-			BorderSize = App.Sizes.EffectRendererBorder;
+			BorderSize = SelmerelSizes.EffectRendererBorder;
 
 			WithTitle = true;
 			TitleText = target.Name;
@@ -40,7 +41,7 @@ namespace JaldaLin
 			{
 				case TouchActionType.Pressed:
 					_backgroundColor = BackgroundColor;
-					BackgroundColor = App.Colors.AccentColor;
+					BackgroundColor = SelmerelColors.AccentColor;
 					break;
 
 				case TouchActionType.Released:

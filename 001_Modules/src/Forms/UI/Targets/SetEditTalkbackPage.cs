@@ -230,7 +230,7 @@ namespace JaldaLin
 			}
 
 			var command = new BoxCommand();
-			command = SetHelper.CreateSetupSetsCommand(lightToRemove, slot, 0, 0, setSetAddress: -1, createGeneralCommand: false);
+			command = SetHelper.CreateSetupSetsCommand(lightToRemove, slot, 0, 0, -1, false);
 			_commands.Add(command);
 
 			if (size > 2 && removePosition)

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.CommunityToolkit.Markup;
+using Xamarin.Forms;
 
 namespace JaldaLin
 {

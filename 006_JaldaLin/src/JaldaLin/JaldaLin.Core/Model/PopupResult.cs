@@ -6,7 +6,7 @@ namespace JaldaLin
         None,
         Cancel,
         OK,
-        Ok,
+        Ok = OK, DataChanged = OK,
         Okay,
         Accepted,
         Primary,

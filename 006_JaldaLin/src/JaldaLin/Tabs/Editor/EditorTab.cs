@@ -625,5 +625,7 @@ namespace JaldaLin
         }
 
         double IEditor.Height => Height;
+
+        public void GlobalTouchHandler(TouchActionType type, double x, double y) => Descendants().OfType<ColorWheelView>().ToList().ForEach(w => w.GlobalTouchHandler(type, x, y));
     }
 }

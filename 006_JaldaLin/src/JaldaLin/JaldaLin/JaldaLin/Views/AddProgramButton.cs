@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
-using static JaldaLin.App;
+using Sizes = JaldaLin.SelmerelSizes;
+using Colors = JaldaLin.SelmerelColors;
 
 namespace JaldaLin
 {

@@ -240,7 +240,7 @@ namespace JaldaLin
             }
             else
             {
-                TransmitProgramHelper.TransmitReleaseFlash();
+                TransmitProgramHelper.TransmitReleaseFlash(null, -1);
             }
             _lastTouchedFlashTile = tile;
         }

@@ -214,7 +214,7 @@ namespace JaldaLin
 
         #region INavigationDataElement
 
-        void INavigationDataElement.OnMessage()
+        public void OnMessage()
         {
             _programsView.ReloadData();
         }

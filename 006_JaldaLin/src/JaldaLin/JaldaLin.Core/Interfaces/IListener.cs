@@ -1,0 +1,6 @@
+namespace JaldaLin
+{
+	public interface IListener
+	{
+	}
+}
