@@ -465,7 +465,9 @@ namespace JaldaLin
         [XmlIgnore]
         Toggle = Blackout, Advanced = TapSync, Effect = Scene,
         [XmlIgnore]
-        NONE = Program, TAP_SYNC = TapSync, Auto = TapSync, BLACKOUT = Blackout, STROBE_FLASH = StrobeFlash,
+        None = Program, Tempo = Blackout, Crossfader = DirectControl, Flash = StrobeFlash, PresetScene = Scene, Auto = TapSync,
+        [XmlIgnore]
+        NONE = Program, TAP_SYNC = TapSync, BLACKOUT = Blackout, STROBE_FLASH = StrobeFlash,
     }
 
     public enum LogLevel

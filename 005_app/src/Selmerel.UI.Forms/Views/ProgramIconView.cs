@@ -15,7 +15,7 @@ namespace JaldaLin
             IProgram program = newvalue as IProgram;
             if (program != null)
             {
-                view.RenderFromProgram(program, false);
+                view.RenderFromProgram(program);
                 return;
             }
             view.ResetProgram();

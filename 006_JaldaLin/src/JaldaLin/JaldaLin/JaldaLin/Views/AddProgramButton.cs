@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
-using Sizes = JaldaLin.SelmerelSizes;
-using Colors = JaldaLin.SelmerelColors;
+using Sizes = JaldaLin.SelmerelSizes; using Colors = JaldaLin.SelmerelColors;
 
 namespace JaldaLin
 {
