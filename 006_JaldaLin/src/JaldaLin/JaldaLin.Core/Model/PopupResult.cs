@@ -14,10 +14,12 @@ namespace JaldaLin
         Negative,
         Delete,
         Canceled,
+        UserCanceled,
         LeftButton,
         Additional,
         Third,
         DONE,
         CONFIRM,
+        Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }
