@@ -75,6 +75,9 @@ namespace JaldaLin
         [XmlEnum("107")]
         MultiSet8 = 107,
 
+        [XmlIgnore]
+        Effect = Set,
+
 
         [XmlEnum("200")]
         Uuid = 200,
@@ -93,7 +96,7 @@ namespace JaldaLin
         [XmlIgnore]
         Target = Set, Titled = Set, Sync = Set,
         [XmlIgnore]
-        Effect = Set, LFX = Set, Pairing = Tapping, TargetSpecial = Uuid,
+        LFX = Set, Pairing = Tapping, TargetSpecial = Uuid,
 
         [XmlIgnore]
         Master = -1,

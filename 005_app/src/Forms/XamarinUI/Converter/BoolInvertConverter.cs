@@ -7,12 +7,12 @@ namespace JaldaLin
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return !(bool)value;
+            return !(value is bool b && b);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return !(bool)value;
+            return !(value is bool b && b);
         }
     }
 }
