@@ -20,7 +20,6 @@ namespace JaldaLin
         Third,
         DONE,
         CONFIRM,
-        DataChanged,
         Closed,
         Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
