@@ -9,6 +9,7 @@ namespace JaldaLin
 		private readonly ITarget _target;
 		private readonly TouchEffect _effect;
 		private readonly Action<ITarget> _callback;
+		private Color _backgroundColor;
 
 		public TargetGridTile(ITarget target, Action<ITarget> callback)
 		{
