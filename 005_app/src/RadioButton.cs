@@ -5,7 +5,8 @@ namespace JaldaLin
     public enum RadioButtonState
     {
         Selected,
-        Unselected
+        Unselected,
+        Normal
     }
 
     public interface IRadioButton

@@ -59,7 +59,7 @@ namespace JaldaLin
 
             var modeLabel = new SelmerelLabel { Text = "Mode:" };
             root.Children_Add(modeLabel, 0, 2);
-            _mode = new SwitchButton(left: "CRMX Classic", right: "CRMX²");
+            _mode = new SwitchButton(offText: "CRMX Classic", onText: "CRMX²");
             root.Children_Add(_mode, 0, 3);
 
             _universeButtons = new Dictionary<int, IRadioButton>();

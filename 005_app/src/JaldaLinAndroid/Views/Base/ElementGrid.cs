@@ -28,6 +28,8 @@ namespace JaldaLin {
             }
         }
 
+        public ElementGrid(int rowCount, int columnCount, double rowSpacing) : this(rowCount) { RowSpacing = rowSpacing; }
+
         public void AddElementControls(int rowIndex, double spacing, params View[] controls) {
             AddElementControls(rowIndex, spacing, null, controls);
         }

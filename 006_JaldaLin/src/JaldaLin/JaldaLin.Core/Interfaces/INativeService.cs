@@ -27,6 +27,8 @@ namespace JaldaLin
 
 		bool IsIOSApplicationOnMac();
 
+		string GetDeviceInternetAddress();
+
 		void OpenDeviceSettingsLocation();
 
 		bool IsBleSupported();

@@ -14,6 +14,8 @@ namespace JaldaLin
         Negative,
         Delete,
         Canceled,
+        Cancelled,
+        Closed,
         LeftButton,
         Additional,
         Third,

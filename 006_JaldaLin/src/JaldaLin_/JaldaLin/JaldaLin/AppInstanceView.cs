@@ -15,16 +15,16 @@ namespace JaldaLin
         {
             _cts = new CancellationTokenSource();
 
-            BackgroundColor = App.Colors.GrayColor;
+            BackgroundColor = SelmerelColors.GrayColor;
             _label = new DoubleLabel
             {
-                TextColor = App.Colors.WhiteTextColor,
-                DetailColor = App.Colors.WhiteTextColor,
-                Margin = App.Sizes.Spacing,
+                TextColor = SelmerelColors.WhiteTextColor,
+                DetailColor = SelmerelColors.WhiteTextColor,
+                Margin = SelmerelSizes.Spacing,
                 GroupFontSizeEnabled = false,
                 FitFontSize = false,
                 VerticalOptions = LayoutOptions.Center,
-                FontSize = App.Sizes.Small,
+                FontSize = SelmerelSizes.Small,
             };
 
             var effect = new TouchEffect();
@@ -42,11 +42,11 @@ namespace JaldaLin
             switch (args.Type)
             {
                 case TouchActionType.Pressed:
-                    BackgroundColor = App.Colors.AccentColor;
+                    BackgroundColor = SelmerelColors.AccentColor;
                     break;
                 case TouchActionType.Cancelled:
                 case TouchActionType.Released:
-                    BackgroundColor = App.Colors.GrayColor;
+                    BackgroundColor = SelmerelColors.GrayColor;
                     break;
             }
         }

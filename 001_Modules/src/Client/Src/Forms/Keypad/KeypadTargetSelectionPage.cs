@@ -88,7 +88,7 @@ namespace JaldaLin
         {
             _isIdentifyActive = !_isIdentifyActive;
             var items = _collection.ItemsSource as IEnumerable<KeypadTargetItemViewModel>;
-            var spots = items.Where(vm=>vm.Type==TargetTypes.Spot).Select(vm=>vm.Target.Address);
+            var spots = items.Where(vm=>vm.Type==TargetTypes.Set).Select(vm=>vm.Target.Address);
             
             foreach (var item in items)
             {

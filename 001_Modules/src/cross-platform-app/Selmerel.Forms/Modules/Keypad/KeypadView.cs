@@ -8,14 +8,14 @@ namespace JaldaLin
     public class KeypadView : Grid
     {
 
-        private readonly Keypad<KeypadButton> _pad;
+        private readonly Keypad.Keypad<KeypadButton> _pad;
 
         private readonly SelmerelLabel _inputLabel;
         private readonly Input _input;
 
         public KeypadView()
         {
-            _pad = new Keypad<KeypadButton>();
+            _pad = new Keypad.Keypad<KeypadButton>();
             Padding = new Thickness(0, 0, 0, SelmerelSizes.StandardHeight);
 
             ColumnDefinitions = new ColumnDefinitionCollection

@@ -1,0 +1,8 @@
+namespace JaldaLin.Keypad
+{
+    public enum State
+    {
+        NOT_SET,
+        SET,
+    }
+}
