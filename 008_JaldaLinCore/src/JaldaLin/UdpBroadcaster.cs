@@ -44,7 +44,7 @@ namespace JaldaLin
         {
             try
             {
-                var ip = string.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address);
+                var ip = string.IsNullOrEmpty(address) ? PeerNetwork.Address : IPAddress.Parse(address);
 
                 var json = JsonConvert.SerializeObject(payload);
                 var buffer = Encoding.UTF8.GetBytes(json);
