@@ -6,7 +6,7 @@ namespace JaldaLin
     {
         Selected,
         Unselected,
-        Normal
+        Normal = Unselected
     }
 
     public interface IRadioButton

@@ -15,6 +15,9 @@ namespace JaldaLin
         [XmlEnum("2")]
         Product,
 
+        [XmlIgnore]
+        ProductType = Product,
+
         [XmlEnum("3")]
         __not__used__Groups,
 
@@ -432,6 +435,9 @@ namespace JaldaLin
 
     public enum ProgramFunction
     {
+        // Strobe flash programs; media tiles (a media player) are not a function the tree's programs have.
+        [XmlIgnore] Strobe = StrobeFlash, [XmlIgnore] Media = 6,
+
         [XmlEnum("0")]
         Program = 0,
 
@@ -485,7 +491,8 @@ namespace JaldaLin
     public enum ProductType
     {
         Box = 0,
-        Light = 1
+        Light = 1,
+        Lights = Light
     }
 
     /// <summary>
@@ -494,7 +501,9 @@ namespace JaldaLin
     public enum ProductPlatform
     {
         Other = 0,
-        Esp32 = 1
+        Esp32 = 1,
+        FIXSW = 2,
+        T4Plus = FIXSW
     }
 
     /// <summary>
@@ -516,6 +525,9 @@ namespace JaldaLin
     /// </summary>
     public enum RadioFreqRegion
     {
+        // Eco regions (talkback always on): their codes are not named in the tree.
+        [XmlIgnore] ECO1 = 16, [XmlIgnore] ECO2 = 17, [XmlIgnore] ECO3 = 18,
+
         [XmlEnum("0")]
         EU_0 = 0,
 
@@ -587,6 +599,12 @@ namespace JaldaLin
         ONEBUTTON_AX = OneButtonAX,
         [XmlIgnore]
         AL6 = A16,
+        [XmlIgnore]
+        OneButtonAx = OneButtonAX,
+        [XmlIgnore]
+        TwoButtonsAx = AX,
+        [XmlIgnore]
+        FourButtonsAl6 = A16,
         Old,
         Peripheral,
         LegacyConnection,

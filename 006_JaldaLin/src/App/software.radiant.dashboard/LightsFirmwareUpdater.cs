@@ -48,9 +48,9 @@ namespace JaldaLin
 
         private static int GetChunkSize()
         {
-            var isMac = DependencyService.Get<INativeService>().IsiOSApplicationOnMac();
+            var isMac = SelmerelContainer.Current.Resolve<INativeService>().IsIOSApplicationOnMac();
             var isAndroid = Device.RuntimePlatform == Device.Android;
-            var isOne = AppControllerService.IsEsp32();
+            var isOne = BridgeData.Current.IsEsp32();
             
             var chunkSize = (isAndroid || isMac) && isOne ? 448 : 1024;
             

@@ -17,7 +17,7 @@ namespace JaldaLin
             {
                 SelmerelNavigation.PushAsync(CreateForProduct(product, version));
             });
-            builder.Show(App.CurrentPage);
+            builder.Show();
         }
 
         private static LightsFirmwareUpdateLegacyLoadPage CreateForProduct(Product product, FirmwareVersion version)
@@ -38,16 +38,16 @@ namespace JaldaLin
 
             var note = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Text = Localization.Current.lights_update_legacy_loaded,
             };
             var info = new SelmerelLabel
             {
-                TextColor = App.Colors.TextColor,
-                FontSize = App.Sizes.Small,
+                TextColor = SelmerelColors.TextColor,
+                FontSize = SelmerelSizes.Small,
                 HorizontalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.WordWrap,
             };
@@ -55,7 +55,7 @@ namespace JaldaLin
 
             var cancelButton = new TextButton
             {
-                TextColor = App.Colors.TextColor,
+                TextColor = SelmerelColors.TextColor,
                 Text = Localization.Current.general_cancel,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
@@ -63,7 +63,7 @@ namespace JaldaLin
 
             var nextButton = new TextButton
             {
-                TextColor = App.Colors.TextColor,
+                TextColor = SelmerelColors.TextColor,
                 Text = Localization.Current.general_next,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 IsEnabled = false,
@@ -73,12 +73,12 @@ namespace JaldaLin
 
             var grid = new Grid
             {
-                Padding = App.Sizes.EditorPadding,
+                Padding = SelmerelSizes.EditorPadding,
                 RowDefinitions = {
                     new RowDefinition { Height = GridLength.Auto },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
-                    new RowDefinition { Height = App.Sizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
+                    new RowDefinition { Height = SelmerelSizes.StandardHeight },
                     new RowDefinition { Height = GridLength.Star },
                 },
             };
@@ -89,7 +89,7 @@ namespace JaldaLin
             Grid.SetColumnSpan(note, 2);
             Grid.SetColumnSpan(info, 2);
 
-            Content = grid;
+            SetScrollContent(grid);
         }
 
         protected override void OnAppearing()
@@ -114,10 +114,10 @@ namespace JaldaLin
             {
                 _nextButton.IsEnabled = false;
 
-                var updater = App.Current.Service.LightsUpdaterLegacy;
+                var updater = CoreService.Current.LightsUpdaterLegacy;
                 updater.StopMagicPacket();
 
-                if (SelmerelPref.RfRegion == RadioFreqRegion.Unknown)
+                if (SelmerelPref.RfRegion == RadioFreqRegion.DEFAULT_255)
                 {
                     throw new Exception("RF Region unknown");
                 }
@@ -144,7 +144,7 @@ namespace JaldaLin
             }
             catch (Exception ex)
             {
-                await App.CurrentPage.DisplayAlert(ex.Message);
+                await SelmerelNavigation.Current.DisplayAlert(ex.Message);
                 SelmerelNavigation.PopToRootAsync();
             }
         }

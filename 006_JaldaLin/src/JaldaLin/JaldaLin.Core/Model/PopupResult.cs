@@ -14,12 +14,13 @@ namespace JaldaLin
         Negative,
         Delete,
         Canceled,
+        UserCanceled,
         Cancelled,
-        Closed,
         LeftButton,
         Additional,
         Third,
         DONE,
         CONFIRM,
+        Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }
