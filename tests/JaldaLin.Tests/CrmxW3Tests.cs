@@ -3,17 +3,21 @@ using System.Linq;
 using System.Threading.Tasks;
 using JaldaLin.Keypad;
 using Microsoft.Extensions.DependencyInjection;
+using Xamarin.Forms;
 using Xunit;
 
 namespace JaldaLin.Tests
 {
+    // the CRMX popups read the static current language
+    [Collection("Localization")]
     public class CrmxW3Tests
     {
-        // the keypad's buttons read their font sizes from the preferences
+        // the keypad's buttons read their font sizes from the preferences, the link-key popup the platform
         public CrmxW3Tests()
         {
-            if (SelmerelContainer.Current == null)
-                SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
+            Localization.Init("en", "en");
+            SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>()
+                .AddSingleton<ISystemInfo, SystemInfoImplementation>().BuildServiceProvider());
         }
 
         private class RecordingExecutor : ICommandExecutor
@@ -60,6 +64,18 @@ namespace JaldaLin.Tests
             KeypadInput.Validate(pad, Type(Token.D1, Token.Thru));
             Assert.False(pad.Tokens[Token.Exec].IsEnabled);
             Assert.True(pad.Tokens[Token.D5].IsEnabled);
+        }
+
+        [Fact]
+        public void CrmxLinkKey_OkSavesTheKeyAndClassicModeTakesNoOddUniverse()
+        {
+            var popup = new CrmxLinkKeyPopup("12345678", false, 3, false);
+            popup.Descendants().OfType<Button>().Single(b => b.Text == Localization.Current.general_ok).SendClicked();
+
+            Assert.Equal(PopupResult.OK, popup.PopupResult);
+            Assert.Equal("12345678", SelmerelPref.crmx_link_key);
+            Assert.False(SelmerelPref.crmx_link_key_mode);
+            Assert.Equal(0, SelmerelPref.crmx_link_key_universe);
         }
     }
 }
