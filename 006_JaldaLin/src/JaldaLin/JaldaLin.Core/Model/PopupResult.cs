@@ -15,6 +15,7 @@ namespace JaldaLin
         Delete,
         Canceled,
         UserCanceled,
+        Cancelled,
         LeftButton,
         Additional,
         Third,
