@@ -15,11 +15,11 @@ namespace JaldaLin
         readonly Timer _refreshTimer;
 
         public LightsFirmwareUpdatePage()
-            : base(initWithColumns: false)
+            : base(false)
         {
             Logger.Info(TAG);
             
-            _updater = App.Current.Service.LightsUpdater;
+            _updater = CoreService.Current.LightsUpdater;
             
             Title = Localization.Current.sidebar_update_lights;
 
@@ -55,7 +55,7 @@ namespace JaldaLin
                 },
                 ColumnDefinitions = new ColumnDefinitionCollection
                 {
-                    new ColumnDefinition {Width = App.Sizes.LightFirmwareCellIconWidth + App.Sizes.Spacing},
+                    new ColumnDefinition {Width = SelmerelSizes.LightFirmwareCellIconWidth + SelmerelSizes.Spacing},
                     new ColumnDefinition {Width = GridLength.Star}
                 }
             };
@@ -70,17 +70,17 @@ namespace JaldaLin
             topLayout.Children.Add(_list, 0, 3);
             Grid.SetColumnSpan(_list, 2);
 
-            Content = topLayout;
+            SetContent(topLayout);
 
             _checkForUpdatesButton = new ToolbarButton("ic_action_refresh.png")
             {
-                WidthRequest = App.Sizes.StandardHeight * 1.2f,
+                WidthRequest = SelmerelSizes.StandardHeight * 1.2f,
                 IsLongPressable = true
             };
             _checkForUpdatesButton.LongPress += ()=> DownloadManager.CheckForUpdatesHandler(_checkForUpdatesButton, newVersion: true);
             _checkForUpdatesButton.Clicked += ()=> DownloadManager.CheckForUpdatesHandler(_checkForUpdatesButton);
             
-            _navigationBar.Children.Add(_checkForUpdatesButton);
+            AddNavigationBarItem(_checkForUpdatesButton);
 
             _refreshTimer = new Timer(1000);
             _refreshTimer.Elapsed += RefreshTimerElapsedHandler;
@@ -104,7 +104,7 @@ namespace JaldaLin
                 RefreshList(); 
                 _refreshTimer.Start();
             });
-            App.Current.Service.LightsTimeoutObserver.SlowMode = true;
+            AckReceiver.Current.SetLightsObserverMode(LightsObserverMode.BatchUpdateInProgress);
         }
         
         protected override void OnDisappearing()
@@ -115,14 +115,14 @@ namespace JaldaLin
             
             DeviceDisplay.KeepScreenOn = SelmerelPref.ScreenKeepAlive;
             _refreshTimer.Stop();
-            App.Current.Service.LightsTimeoutObserver.SlowMode = false;
+            AckReceiver.Current.SetLightsObserverMode(LightsObserverMode.Idle);
         }
         
         void RefreshList()
         {
             bool connected = _autoSwitch.IsToggled
                 ? false // not detect devices in auto mode since we don't have reboot or firmware install option here
-                : AppControllerService.IsConnected;
+                : BridgeData.Current.IsConnected;
             _list.Refresh(connected);
         }
         
@@ -138,7 +138,7 @@ namespace JaldaLin
                 ? Localization.Current.lights_update_disable_autoupdate
                 : Localization.Current.lights_update_enable_autoupdate;
             
-            var confirmation = await DisplayConfirmationAlert(confirmationPromptTitle, confirmationPromptMessage);
+            var confirmation = await SelmerelNavigation.Current.DisplayConfirmationAlert(confirmationPromptTitle, confirmationPromptMessage);
            
             if (!confirmation) return;
             
