@@ -69,8 +69,8 @@ namespace JaldaLin
 
         private void OnChanged()
         {
-            SelmerelMainThread.EnsureInvokeOnMainThread(OnChanged);
-            SelmerelMessaging.Current.Send(new Messages.BridgeState());
+            SelmerelMainThread.EnsureInvokeOnMainThread(() =>
+            SelmerelMessaging.Current.Send(new Messages.BridgeState()));
         }
         public Bridge GetLastConnectedBridge()
         {
