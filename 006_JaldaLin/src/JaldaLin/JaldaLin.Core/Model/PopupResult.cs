@@ -20,6 +20,8 @@ namespace JaldaLin
         Third,
         DONE,
         CONFIRM,
+        DataChanged,
+        Closed,
         Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }
 }
