@@ -103,6 +103,11 @@ namespace JaldaLin
 
         [XmlIgnore]
         Node = -2,
+        Center = 202,
+        OnBoard = 203,
+
+        [XmlIgnore]
+        TargetBroadcast = All,
     }
 
     public enum LayerFx
@@ -571,7 +576,11 @@ namespace JaldaLin
         DEFAULT_255 = 255,
 
         [XmlIgnore]
-        NONE = DEFAULT_255
+        NONE = DEFAULT_255,
+        [XmlIgnore]
+        Auto = DEFAULT_255,
+        [XmlIgnore]
+        NotSet = DEFAULT_255
     }
 
     /// <summary>

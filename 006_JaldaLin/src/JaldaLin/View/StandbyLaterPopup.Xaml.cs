@@ -91,7 +91,7 @@ namespace JaldaLin
     /// </summary>
     private void InitTime()
     {
-      var schedule = _type == UTC_ALARM_STANDBY.OFF ? PowerSchemeHelper.GetPowerDownSchedule() : PowerSchemeHelper.GetPowerUpSchedule();
+      var schedule = SidebarEnterStandbyView.GetSchedule(_type);
       if (schedule.Active)
       {
         var hour = schedule.Hour;
@@ -124,7 +124,7 @@ namespace JaldaLin
         Hour = _picker.Hour,
         Minute = _picker.Minute,
       };
-      PowerSchemeHelper.SetStandbySchedule(_type, schedule);
+      SidebarEnterStandbyView.SetSchedule(_type, schedule);
 
       PopupResult = PopupResult.OK;
       Close();
