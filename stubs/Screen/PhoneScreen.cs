@@ -109,6 +109,7 @@ namespace Screen
             catch (Exception e)
             {
                 _output.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+                Console.Error.WriteLine(e);
             }
         }
 

@@ -17,7 +17,6 @@ namespace JaldaLin.Tests
         internal static void Init()
         {
             Environment.SetEnvironmentVariable("JALDALIN_DATA", Path.Combine(Path.GetTempPath(), "jaldalin-tests-" + Guid.NewGuid()));
-            JaldaLin.Logger.ActiveCategories ??= new System.Collections.Generic.List<string>();
         }
     }
 

@@ -22,7 +22,7 @@ namespace JaldaLin
         public const string SECTION_BEGIN = ">>>>>>>>>>>>>>>>>>>>>>>>>";
         public const string SECTION_END = "<<<<<<<<<<<<<<<<<<<<<<<<<";
 
-        public static List<string> ActiveCategories;
+        public static List<string> ActiveCategories = new List<string>();
         private static readonly int SEPARATOR_LENGTH = SEPARATOR.Length;
 
         private static DateTime _startTime = DateTime.MinValue;
