@@ -26,6 +26,8 @@ namespace JaldaLin
             var pages = Navigation.NavigationStack;
             foreach (var page in pages)
             {
+                if (page is T self)
+                    yield return self;
                 foreach (var e in page.Find<T>())
                     yield return e;
             }

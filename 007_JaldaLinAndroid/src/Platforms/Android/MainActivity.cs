@@ -10,6 +10,7 @@ public class MainActivity : Activity
 	protected override void OnCreate(Bundle savedInstanceState)
 	{
 		base.OnCreate(savedInstanceState);
+		Xamarin.Essentials.Platform.Init(this, savedInstanceState);
 
 		var services = new ServiceCollection();
 		SelmerelConnectionInitializer.Init(services);
