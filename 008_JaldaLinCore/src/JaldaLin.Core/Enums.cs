@@ -95,6 +95,8 @@ namespace JaldaLin
         Single = SetWizard,
         [XmlIgnore]
         Target = Set, Titled = Set, Sync = Set,
+        [XmlIgnore]
+        LFX = Set, Pairing = Tapping, TargetSpecial = Uuid,
 
         [XmlIgnore]
         Master = -1,

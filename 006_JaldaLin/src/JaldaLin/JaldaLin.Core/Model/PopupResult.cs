@@ -6,7 +6,7 @@ namespace JaldaLin
         None,
         Cancel,
         OK,
-        Ok,
+        Ok = OK, DataChanged = OK,
         Okay,
         Accepted,
         Primary,
@@ -15,12 +15,12 @@ namespace JaldaLin
         Delete,
         Canceled,
         UserCanceled,
+        Cancelled,
         LeftButton,
         Additional,
         Third,
         DONE,
         CONFIRM,
-        DataChanged,
         Closed,
         Custom = Positive, // BridgeContextPopup2's "legacy menu": BridgeUserActions then opens BridgeContextPopup
     }

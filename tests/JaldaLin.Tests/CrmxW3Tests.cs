@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using JaldaLin.Keypad;
+using Microsoft.Extensions.DependencyInjection;
+using Xamarin.Forms;
+using Xunit;
+
+namespace JaldaLin.Tests
+{
+    // the CRMX popups read the static current language
+    [Collection("Localization")]
+    public class CrmxW3Tests
+    {
+        // the keypad's buttons read their font sizes from the preferences, the link-key popup the platform
+        public CrmxW3Tests()
+        {
+            Localization.Init("en", "en");
+            SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>()
+                .AddSingleton<ISystemInfo, SystemInfoImplementation>().BuildServiceProvider());
+        }
+
+        private class RecordingExecutor : ICommandExecutor
+        {
+            public List<int> Fixtures = new List<int>();
+            public int Runtime;
+            public void ExecuteSelect(List<KeypadLight> selection) => Fixtures = selection.Select(l => l.FixtureNumber).ToList();
+            public void ExecuteClear() { }
+            public void ExecuteStore(List<KeypadLight> selection, string name) { }
+            public Task ExecuteLoad(string name) => null;
+            public void ExecuteRuntime(List<KeypadLight> selection, int runtimeValue)
+            {
+                ExecuteSelect(selection);
+                Runtime = runtimeValue;
+            }
+        }
+
+        private static Input Type(params Token[] tokens)
+        {
+            var input = new Input();
+            foreach (var token in tokens)
+                KeypadInput.HandleInput(input, token, null);
+            return input;
+        }
+
+        [Fact]
+        public async Task Keypad_RangeWithRuntimeReachesTheLightsOfThoseFixtures()
+        {
+            KeypadData.Lights = Enumerable.Range(1, 9)
+                .Select(n => new KeypadLight { SelmerelLightUuid = 100 + n, FixtureNumber = n, State = State.SET, SetAddr = new int[0] }).ToList();
+            var input = Type(Token.D2, Token.Thru, Token.D4, Token.Plus, Token.D9, Token.Runtime, Token.D3, Token.D0);
+            Assert.Equal("2 THRU 4 + 9 RUNTIME 30", input.Show());
+
+            var executor = new RecordingExecutor();
+            await CommandExecutorHelper.Execute(executor, InputCompiler.Compile(input));
+            Assert.Equal(new[] { 2, 3, 4, 9 }, executor.Fixtures);
+            Assert.Equal(30, executor.Runtime);
+        }
+
+        [Fact]
+        public void Keypad_OnlyTokensThatContinueTheCommandAreEnabled()
+        {
+            var pad = new Keypad<KeypadButton>();
+            KeypadInput.Validate(pad, Type(Token.D1, Token.Thru));
+            Assert.False(pad.Tokens[Token.Exec].IsEnabled);
+            Assert.True(pad.Tokens[Token.D5].IsEnabled);
+        }
+
+        [Fact]
+        public void CrmxLinkKey_OkSavesTheKeyAndClassicModeTakesNoOddUniverse()
+        {
+            var popup = new CrmxLinkKeyPopup("12345678", false, 3, false);
+            popup.Descendants().OfType<Button>().Single(b => b.Text == Localization.Current.general_ok).SendClicked();
+
+            Assert.Equal(PopupResult.OK, popup.PopupResult);
+            Assert.Equal("12345678", SelmerelPref.crmx_link_key);
+            Assert.False(SelmerelPref.crmx_link_key_mode);
+            Assert.Equal(0, SelmerelPref.crmx_link_key_universe);
+        }
+    }
+}
