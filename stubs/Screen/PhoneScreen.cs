@@ -344,7 +344,7 @@ namespace Screen
 
         // The Android view of a touch effect on the element (a platform effect listening to the native view's touches).
         private static Android.Views.View TouchView(Element e) =>
-            e.Effects.OfType<PlatformEffect<Android.Views.View, Android.Views.View>>().Select(fx => fx.Control ?? fx.Container).FirstOrDefault(v => v != null);
+            e.Effects.Select(fx => fx is RoutingEffect r ? r.Inner : fx).OfType<PlatformEffect<Android.Views.View, Android.Views.View>>().Select(fx => fx.Control ?? fx.Container).FirstOrDefault(v => v != null);
 
         private static bool IsPopup(Element e)
         {

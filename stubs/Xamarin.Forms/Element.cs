@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Reflection;
 using System.Linq;
 using Xamarin.Forms.Internals;
 
@@ -136,9 +137,46 @@ namespace Xamarin.Forms
         public TControl Control { get; set; }
     }
 
+    // An effect by name: attached to a view, it attaches the platform effect exported under that name
+    // ([assembly: ExportEffect] in a [assembly: ResolutionGroupName]) on a native view of its own, as a renderer does.
     public class RoutingEffect : Effect
     {
         protected RoutingEffect(string effectId) : base(effectId) { }
+
+        internal Effect Inner { get; private set; }
+
+        protected override void OnAttached()
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var group = assembly.GetCustomAttribute<ResolutionGroupNameAttribute>()?.ShortName;
+                var export = assembly.GetCustomAttributes<ExportEffectAttribute>().FirstOrDefault(a => group + "." + a.Id == ResolveId);
+                if (export == null)
+                    continue;
+                Inner = (Effect)Activator.CreateInstance(export.Type);
+                if (Inner is PlatformEffect<global::Android.Views.View, global::Android.Views.View> platform)
+                    platform.Container = new global::Android.Views.View();
+                Inner.Attach(Element);
+                return;
+            }
+        }
+
+        protected override void OnDetached() => Inner?.Detach();
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ResolutionGroupNameAttribute : Attribute
+    {
+        public string ShortName { get; }
+        public ResolutionGroupNameAttribute(string shortName) { ShortName = shortName; }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportEffectAttribute : Attribute
+    {
+        public Type Type { get; }
+        public string Id { get; }
+        public ExportEffectAttribute(Type effectType, string uniqueName) { Type = effectType; Id = uniqueName; }
     }
 
     public class FocusEventArgs : EventArgs
