@@ -79,3 +79,39 @@ namespace JaldaLin.Tests
         }
     }
 }
+
+namespace JaldaLin.Tests
+{
+    // CRMX on a simulated bridge, the core started as the splash starts it
+    [Collection("SimWorld")]
+    public class CrmxW3BridgeTests
+    {
+        [Fact]
+        public async Task CrmxOverridePower_ReachesTheConnectedBridge()
+        {
+            SimDevice.SimWorld.Current = new SimDevice.SimWorld("esp32:TITAN_4711:1");
+            var services = new ServiceCollection();
+            SelmerelConnectionInitializer.Init(services);
+            AppInit.InitServices(services);
+            DataService.Instance.Initialize(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaldalin-" + System.Guid.NewGuid() + ".db"), null);
+            AppFeatures.Init();
+            AppInit.InitLocalization();
+            SelmerelPref.sp_rf_region = RadioFreqRegion.EU_0;
+            SelmerelPref.sp_radiopin = 1234;
+            if (BridgeService.Current == null)
+            {
+                AppInit.InitCore();
+                AppInit.StartCore(false);
+            }
+            var sim = SimDevice.SimWorld.Current.Bridges[0];
+            new Application { MainPage = new NavigationPage(new ContentPage()) };
+            SystemInfo.Current.IsForeground = true;
+            BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
+            for (var i = 0; i < 200 && CoreService.Current.State != CoreServiceState.Online; i++)
+                await Task.Delay(100);
+
+            Assert.Equal("1", await CrmxCore.OverridePower_1500(true));
+            Assert.Equal("1", sim.Params[1500]);
+        }
+    }
+}
