@@ -86,10 +86,11 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class CrmxW3BridgeTests
     {
-        [Fact]
-        public async Task CrmxOverridePower_ReachesTheConnectedBridge()
+        private static async Task<SimDevice.SimBridge> Connect(string devices)
         {
-            SimDevice.SimWorld.Current = new SimDevice.SimWorld("esp32:TITAN_4711:1");
+            if (BridgeData.Current.IsConnected)
+                await BridgeService.Current.Disconnect(true);
+            SimDevice.SimWorld.Current = new SimDevice.SimWorld(devices);
             var services = new ServiceCollection();
             SelmerelConnectionInitializer.Init(services);
             AppInit.InitServices(services);
@@ -107,11 +108,48 @@ namespace JaldaLin.Tests
             new Application { MainPage = new NavigationPage(new ContentPage()) };
             SystemInfo.Current.IsForeground = true;
             BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
-            for (var i = 0; i < 200 && CoreService.Current.State != CoreServiceState.Online; i++)
+            await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
+            return sim;
+        }
+
+        private static async Task WaitFor(System.Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++)
                 await Task.Delay(100);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public async Task CrmxOverridePower_ReachesTheConnectedBridge()
+        {
+            var sim = await Connect("esp32:TITAN_4711:1");
 
             Assert.Equal("1", await CrmxCore.OverridePower_1500(true));
             Assert.Equal("1", sim.Params[1500]);
+        }
+
+        [Fact]
+        public async Task KeypadRuntime_ReachesTheLightWithThatFixtureNumber()
+        {
+            var sim = await Connect("esp32:TITAN_4711:2");
+            sim.Lights[1].Name = "7";
+            CoreService.Current.DiscoverLights();
+            await WaitFor(() => DataService.Instance.GetLights().Any(l => l.Name == "7"));
+
+            KeypadAdapter.FromApp();
+            var input = Type(Token.D7, Token.Runtime, Token.D2);
+            await CommandExecutorHelper.Execute(new CommandExecutorApp(), InputCompiler.Compile(input));
+
+            await WaitFor(() => sim.Lights[1].Params.TryGetValue(2061, out var v) && v == "65536");
+            Assert.False(sim.Lights[0].Params.ContainsKey(2061));
+        }
+
+        private static Input Type(params Token[] tokens)
+        {
+            var input = new Input();
+            foreach (var token in tokens)
+                KeypadInput.HandleInput(input, token, null);
+            return input;
         }
     }
 }
