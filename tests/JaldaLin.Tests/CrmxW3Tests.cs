@@ -129,6 +129,16 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public async Task CrmxDmxTester_SendsEqualNeighbouringChannelsAsOneRange()
+        {
+            var sim = await Connect("esp32:TITAN_4711:1");
+
+            CrmxDmxTester.SendSetChannel(new Dictionary<int, int> { [10] = 255, [11] = 255, [12] = 255 });
+
+            await WaitFor(() => sim.Params.TryGetValue(1515, out var v) && v == ((12 << 18) | (10 << 8) | 255).ToString());
+        }
+
+        [Fact]
         public async Task KeypadRuntime_ReachesTheLightWithThatFixtureNumber()
         {
             var sim = await Connect("esp32:TITAN_4711:2");
