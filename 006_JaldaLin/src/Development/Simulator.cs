@@ -35,7 +35,7 @@ namespace JaldaLin
             builder.AddCommand("Add N Lights", AddLights);
             builder.AddCommand("Run", Start);
             builder.AddCommand("Stop", Stop);
-            builder.Show(System.Linq.Enumerable.First(SelmerelNavigation.Current.FindTop<BasePage>()));
+            builder.Show();
         }
 
         private static void Start()
