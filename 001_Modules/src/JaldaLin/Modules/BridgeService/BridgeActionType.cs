@@ -4,7 +4,8 @@ namespace JaldaLin
     {
         BRIDGE_ACTION_NONE,
         BRIDGE_ACTION_CONTEXT,
-        EXPAND,
-        BLINK,
+        // BridgeView's names: the arrow expands the bridge's actions, a tap on the bridge ("Tap to connect") runs its default action
+        EXPAND = BRIDGE_ACTION_CONTEXT,
+        BLINK = BRIDGE_ACTION_NONE,
     }
 }
