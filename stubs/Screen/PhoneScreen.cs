@@ -43,6 +43,7 @@ namespace Screen
             public string Id;
             public Element Element;
             public object Item;
+            public View Owner;
         }
 
         private readonly TextReader _input;
@@ -191,6 +192,12 @@ namespace Screen
                 return;
             }
             var c = Find(what);
+            if (c.Owner != null)
+            {
+                var at = Offset((View)c.Element, c.Owner);
+                TouchAt(TouchView(c.Owner), at.X + ((View)c.Element).Width / 2, at.Y + ((View)c.Element).Height / 2);
+                return;
+            }
             switch (c.Element)
             {
                 case Button b: b.SendClicked(); return;
@@ -206,16 +213,55 @@ namespace Screen
                     var touch = TouchView(v);
                     if (touch != null)
                     {
-                        var display = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
-                        float x = (float)(Math.Max(v.Width, 0) / 2 * display.Density), y = (float)(Math.Max(v.Height, 0) / 2 * display.Density);
-                        touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, x, y));
-                        touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, x, y));
+                        TouchAt(touch, Math.Max(v.Width, 0) / 2, Math.Max(v.Height, 0) / 2);
                     }
                     else if (taps.Count == 0)
                         throw new ArgumentException("control " + what + " cannot be tapped");
                     foreach (var tap in taps)
                         tap.SendTapped(v);
                     return;
+            }
+        }
+
+        // A finger's Down and Up at a point of the view (device-independent units, converted to the native view's pixels).
+        private static void TouchAt(Android.Views.View touch, double x, double y)
+        {
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, (float)(x * density), (float)(y * density)));
+            touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, (float)(x * density), (float)(y * density)));
+        }
+
+        // Where a view sits inside an ancestor (its laid-out place plus translation).
+        private static Point Offset(View v, Element ancestor)
+        {
+            double x = 0, y = 0;
+            for (VisualElement e = v; e != null && e != ancestor; e = e.Parent as VisualElement)
+            {
+                x += e.X + e.TranslationX;
+                y += e.Y + e.TranslationY;
+            }
+            return new Point(x, y);
+        }
+
+        // Inside a view that takes touches itself (a tile grid), the innermost laid-out boxes that lie on it are what a
+        // finger aims at: each is listed with what it shows (its labels and the titles its canvas draws) and tapped at its centre.
+        private void AddAreas(System.Text.StringBuilder sb, View touch, int depth)
+        {
+            var areas = touch.Descendants().OfType<Layout>().Where(l => l.Width > 0 && l.Height > 0 && Visible(l)
+                && l.LogicalChildren.Any() && !l.LogicalChildren.OfType<Layout>().Any()
+                && !l.Descendants().Any(d => d is Button || d is ImageButton || d is View dv && dv.GestureRecognizers.Any()));
+            foreach (var area in areas)
+            {
+                var at = Offset(area, touch);
+                double cx = at.X + area.Width / 2, cy = at.Y + area.Height / 2;
+                if (cx < 0 || cy < 0 || cx > touch.Width || cy > touch.Height)
+                    continue;
+                var drawn = area.Descendants().OfType<SkiaSharp.Views.Forms.SKCanvasView>().Where(Visible).SelectMany(cv => cv.GetType().GetProperties()
+                    .Where(p => p.PropertyType == typeof(string) && p.DeclaringType != typeof(SkiaSharp.Views.Forms.SKCanvasView) && typeof(SkiaSharp.Views.Forms.SKCanvasView).IsAssignableFrom(p.DeclaringType))
+                    .Select(p => p.GetValue(cv) as string)).Where(t => !string.IsNullOrWhiteSpace(t));
+                var text = string.Join(" ", new[] { Texts(area) }.Concat(drawn).Where(t => t.Length > 0));
+                _controls.Add(new Control { Element = area, Text = text, Owner = touch });
+                sb.Append(' ', depth * 2).Append('[').Append(_controls.Count).Append("] tile: ").AppendLine(text.Length > 0 ? text : area.GetType().Name);
             }
         }
 
@@ -379,6 +425,7 @@ namespace Screen
                 var texts = view is Label tl ? tl.Text ?? tl.FormattedText?.ToString() ?? "" : Texts(view);
                 Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view is Image img ? "image " + img.Source : view.GetType().Name), view, null, texts);
                 WalkChildren(sb, e, depth + 1, skipLabels: true);
+                AddAreas(sb, view, depth + 1);
                 return;
             }
             string indent = new string(' ', depth * 2);
