@@ -36,6 +36,7 @@ namespace JaldaLin
         private readonly object _lock = new object();
         private List<ILight> _lights = new List<ILight>();
         private Dictionary<int, ILayer> _layers = new Dictionary<int, ILayer>();
+        private readonly Dictionary<int, IProgram> _programs = new Dictionary<int, IProgram>(); // one object per program row: the tile grids compare by reference
         private NewProgram _newProgram;
         private IProgram _programForEditor;
 
@@ -381,7 +382,7 @@ namespace JaldaLin
         public IEnumerable<IProgram> GetPrograms(bool all)
         {
             var programs = Connection.Table<ProgramEntity>().ToList().Where(p => all || p.IsTile);
-            return programs.OrderBy(p => p.Position).Select(Loaded).Cast<IProgram>().ToList();
+            return programs.Select(p => _programs.TryGetValue(p.Id, out var known) ? known : _programs[p.Id] = Loaded(p)).OrderBy(p => p.Position).ToList();
         }
 
         public IProgram GetProgram(Guid uniqueId)
@@ -403,6 +404,7 @@ namespace JaldaLin
                     if (program.UniqueId == Guid.Empty) program.UniqueId = Guid.NewGuid();
                     program.LoadColorToColorData();
                     Store(program, typeof(ProgramEntity), program.Id, asNew);
+                    if (program is ProgramEntity) _programs[program.Id] = program;
                 }
             });
         }
@@ -415,6 +417,7 @@ namespace JaldaLin
                 foreach (var id in list)
                 {
                     Connection.Delete<ProgramEntity>(id);
+                    _programs.Remove(id);
                     Connection.Execute("DELETE FROM scene_programs WHERE program_id = ?", id);
                 }
             });
@@ -425,6 +428,7 @@ namespace JaldaLin
         public void DeleteAllPrograms()
         {
             Connection.DeleteAll<ProgramEntity>();
+            _programs.Clear();
             SelectedProgram = null;
         }
 
