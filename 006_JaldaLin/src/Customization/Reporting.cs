@@ -154,7 +154,7 @@ namespace JaldaLin
             //> Create backup
             var backupXmlFilePath = GetReportFileName(DB_BACKUP_PREFIX, "xml");
             var backupDescription = Path.GetFileNameWithoutExtension(backupXmlFilePath);
-            BackupManager.CreateBackup(backupXmlFilePath, backupDescription, createData: true, createSettings: false);
+            BackupManager.CreateBackup(backupXmlFilePath, backupDescription, withRuntime: true);
 
             //> Create snapshot
             var snapshotFilePath = GetReportFileName(DB_SNAPSHOT_PREFIX, "db");
