@@ -19,6 +19,8 @@ namespace JaldaLin.Tests
 
             Assert.IsType<SelmerelCorePage>(Application.Current.MainPage.Navigation.NavigationStack.Last());
             Assert.NotNull(CoreService.Current);
+            // the first start left a database of the current version: the next splash keeps it instead of resetting
+            Assert.Equal(SelmerelConnection.DB_VERSION, DataService.Instance.Connection.GetDatabaseVersion());
         }
     }
 }
