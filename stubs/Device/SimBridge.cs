@@ -228,7 +228,9 @@ namespace SimDevice
                 case 505:
                 case 507:
                     var uuid = uint.Parse(value, NumberStyles.HexNumber);
-                    return Lights.Where(l => l.Uuid == uuid);
+                    var light = Lights.Where(l => l.Uuid == uuid).ToList();
+                    light.ForEach(l => l.Special = key == 507); // a light addressed by its special uuid flags its acks special
+                    return light;
                 default: // 620..627: bit n of the mask = set (key - 620) * 32 + n
                     var mask = uint.Parse(value);
                     return Lights.Where(l => l.SetAddress.Any(s => s != 0 && (s - 1) / 32 == key - 620 && (mask & (1u << ((s - 1) % 32))) != 0));
