@@ -37,6 +37,7 @@ namespace JaldaLin
         private List<ILight> _lights = new List<ILight>();
         private Dictionary<int, ILayer> _layers = new Dictionary<int, ILayer>();
         private readonly Dictionary<int, IProgram> _programs = new Dictionary<int, IProgram>(); // one object per program row: the tile grids compare by reference
+        private readonly Dictionary<int, ITarget> _targets = new Dictionary<int, ITarget>(); // and per target row
         private NewProgram _newProgram;
         private IProgram _programForEditor;
 
@@ -92,7 +93,7 @@ namespace JaldaLin
 
         public IEnumerable<ITarget> GetAllTargets()
         {
-            return Connection.Table<Target>().ToList().OrderBy(t => t.Position).Cast<ITarget>().ToList();
+            return Connection.Table<Target>().ToList().Select(t => _targets.TryGetValue(t.Id, out var known) ? known : _targets[t.Id] = t).OrderBy(t => t.Position).ToList();
         }
 
         public IEnumerable<ITarget> GetTargets()
@@ -221,6 +222,7 @@ namespace JaldaLin
         {
             if (target.UniqueId == Guid.Empty) target.UniqueId = Guid.NewGuid();
             Connection.Insert(target, typeof(Target));
+            _targets[target.Id] = target;
             if (!silent) RaiseTargetsUpdated(new List<ITarget> { target }, TargetUpdateType.Added);
         }
 
@@ -284,6 +286,7 @@ namespace JaldaLin
             Connection.RunInTransaction(() =>
             {
                 foreach (var target in list) Connection.Update(target, typeof(Target));
+                foreach (var target in list) _targets[target.Id] = target;
             });
             if (type.HasValue) RaiseTargetsUpdated(list, type.Value);
         }
@@ -303,6 +306,7 @@ namespace JaldaLin
         public void DeleteAllTargets()
         {
             Connection.DeleteAll<Target>();
+            _targets.Clear();
         }
 
         public void FinalizeDeletedTargetRestore(ITarget target, ITarget deletedTarget)
@@ -310,6 +314,7 @@ namespace JaldaLin
             if (deletedTarget == null) return;
             target.Position = deletedTarget.Position;
             Connection.Delete<Target>(deletedTarget.Id);
+            _targets.Remove(deletedTarget.Id);
             UpdateTarget(target, TargetUpdateType.Added);
         }
 
