@@ -34,5 +34,63 @@ namespace JaldaLin.Tests
             Assert.Equal(new[] { 1 }, DataService.Instance.TargetFilter.Types);
             DataService.Instance.TargetFilter.ResetFilter();
         }
+
+        // a finger taps the view (at a point of it)
+        private static void Tap(View view, Point at = default)
+        {
+            foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released })
+                foreach (var touch in view.Effects.OfType<TouchEffect>())
+                    touch.OnTouchAction(view, new TouchActionEventArgs(1, type, at, at, Point.Zero));
+        }
+
+        private static SelmerelCorePage StartApp()
+        {
+            var services = new ServiceCollection();
+            SelmerelConnectionInitializer.Init(services);
+            AppInit.InitServices(services);
+            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            EffectsRepository.Init(); // as the splash page does
+            if (CoreService.Current == null)
+                AppInit.InitCore();
+            var core = new SelmerelCorePage();
+            new Application { MainPage = new NavigationPage(core) };
+            return core;
+        }
+
+        // job 22: tapping a program tile on the programs tab sends the program through CoreService
+        [Fact]
+        public async System.Threading.Tasks.Task ProgramsTab_TappedTileIsSent()
+        {
+            var core = StartApp();
+            var program = ProgramEntity.Create();
+            program.SetDefaultValues();
+            program.Name = "Red";
+            program.EffectId = 7;
+            program.IsTile = true;
+            DataService.Instance.SavePrograms(new[] { program });
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+            tab.Layout(new Rect(0, 0, 400, 800));
+            tab.OnAppearing(); // the tiles are placed on a tab that has its size
+            var tile = tab.Find<ProgramTileView>().First(t => t.Program?.Name == "Red");
+
+            Tap(tab.Find<ProgramCarouselTileGrid>().Single(), new Point(tile.X + tile.Width / 2, tile.Y + tile.Height / 2));
+            await System.Threading.Tasks.Task.Delay(300);
+
+            Assert.Equal(7, CoreService.Current.GetCachedProgram().EffectId);
+        }
+
+        // job 20: the targets tab's "+" page; tapping "All lights" creates that target
+        [Fact]
+        public void AddTargetPage_AllLightsCreatesTheTarget()
+        {
+            StartApp();
+            var page = new AddTargetPage();
+
+            Tap(page.Find<TargetGoldButton>().First());
+
+            Assert.Contains(DataService.Instance.GetTargets(), t => t.Type == TargetTypes.AllLights);
+            Assert.Equal(page.Find<TargetGoldButton>().Count() - 1, new AddTargetPage().Find<TargetGoldButton>().Count()); // offered once
+        }
     }
 }
