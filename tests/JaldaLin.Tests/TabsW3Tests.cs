@@ -80,6 +80,23 @@ namespace JaldaLin.Tests
             Assert.Equal(7, CoreService.Current.GetCachedProgram().EffectId);
         }
 
+        // job 23: the programs tab's "+" page adds a blackout tile, placed as the core banner places it
+        [Fact]
+        public void AddProgramPage_BlackoutTileIsPlacedOnTheProgramsTab()
+        {
+            var core = StartApp();
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+
+            tab.GetToolbarButtons().First().SendClicked();
+            var page = (AddProgramPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            Tap(page.Find<AddProgramButton>().Single(b => b.Find<Label>().Any(l => l.Text == Localization.Current.programs_blackout)));
+            tab.SetAutoPositionForNewProgram();
+
+            Assert.Same(core, Application.Current.MainPage.Navigation.NavigationStack.Last());
+            Assert.Contains(DataService.Instance.GetPrograms(), p => p.FunctionType == ProgramFunction.Blackout && p.IsTile);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
