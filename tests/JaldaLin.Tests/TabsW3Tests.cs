@@ -97,6 +97,24 @@ namespace JaldaLin.Tests
             Assert.Contains(DataService.Instance.GetPrograms(), p => p.FunctionType == ProgramFunction.Blackout && p.IsTile);
         }
 
+        // job 26: the editor tab's brightness slider sends the edited program through CoreService
+        [Fact]
+        public async System.Threading.Tasks.Task EditorTab_BrightnessSliderSendsTheProgram()
+        {
+            var core = StartApp();
+            ((ISelmerelCorePage)core).ShowTab(3);
+            var editor = core.Find<EditorTab>().Single();
+            await System.Threading.Tasks.Task.Delay(500); // the editor takes its program once it appeared
+            var label = editor.Find<DoubleLabel>().Single(l => l.Title == Localization.Current.editor_brightness);
+            var slider = editor.Find<CustomSlider>().Single(s => s.Parent == label.Parent && Grid.GetRow(s) == Grid.GetRow(label));
+
+            ((Slider)slider).Value = 0.5; // a finger moves it
+            await System.Threading.Tasks.Task.Delay(1000);
+
+            Assert.Equal(BrightnessConvert.DoubleToInt100(0.5), editor.Program.Brightness);
+            Assert.Equal(editor.Program.Brightness, CoreService.Current.GetCachedProgram().Brightness);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
