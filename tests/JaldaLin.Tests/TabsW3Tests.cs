@@ -115,6 +115,26 @@ namespace JaldaLin.Tests
             Assert.Equal(editor.Program.Brightness, CoreService.Current.GetCachedProgram().Brightness);
         }
 
+        // job 21: tapping a target tile on the targets tab's grid selects the target (programs then go to it)
+        [Fact]
+        public void TargetsTab_TappedTileSelectsTheTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create();
+            target.Name = "Stage left";
+            DataService.Instance.AddSetTarget(target);
+            ((ISelmerelCorePage)core).ShowTab(1);
+            var tab = core.Find<TargetsTab>().Single();
+            tab.Layout(new Rect(0, 0, 400, 800));
+            tab.OnAppearing();
+            var tile = tab.Find<TargetTileView>().First(t => t.Target?.Name == "Stage left");
+            var wasSelected = tile.Target.IsSelected;
+
+            Tap(tab.Find<TargetCarouselTileGrid>().Single(), new Point(tile.X + tile.Width / 2, tile.Y + tile.Height / 2));
+
+            Assert.NotEqual(wasSelected, DataService.Instance.GetTargets().Single(t => t.Name == "Stage left").IsSelected);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
