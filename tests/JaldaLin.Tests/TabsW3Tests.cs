@@ -135,6 +135,29 @@ namespace JaldaLin.Tests
             Assert.NotEqual(wasSelected, DataService.Instance.GetTargets().Single(t => t.Name == "Stage left").IsSelected);
         }
 
+        // job 21: renaming the selected target from the targets tab's edit sheet
+        [Fact]
+        public async System.Threading.Tasks.Task TargetsTab_EditSheetRenamesTheSelectedTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create(TargetTypes.All);
+            target.Name = "Everything";
+            DataService.Instance.AddAllLightsTarget(target);
+            DataService.Instance.SelectTarget(DataService.Instance.GetTargets().Single());
+            ((ISelmerelCorePage)core).ShowTab(1);
+
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(Localization.Current.grid_edit_tile); // the finger's answer
+            core.Find<TargetsTab>().Single().GetToolbarButtons().ElementAt(3).SendClicked(); // edit
+            await System.Threading.Tasks.Task.Delay(100);
+            Dialogs.Handler = null;
+            var popup = core.Find<TextEntryPopup>().Single();
+            popup.Text = "Stage";
+            popup.Find<Button>().Last().SendClicked();
+            await System.Threading.Tasks.Task.Delay(100);
+
+            Assert.Equal("Stage", DataService.Instance.GetTargets().Single().Name);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
