@@ -79,3 +79,87 @@ namespace JaldaLin.Tests
         }
     }
 }
+
+namespace JaldaLin.Tests
+{
+    // CRMX on a simulated bridge, the core started as the splash starts it
+    [Collection("SimWorld")]
+    public class CrmxW3BridgeTests
+    {
+        private static async Task<SimDevice.SimBridge> Connect(string devices)
+        {
+            if (BridgeData.Current.IsConnected)
+                await BridgeService.Current.Disconnect(true);
+            SimDevice.SimWorld.Current = new SimDevice.SimWorld(devices);
+            var services = new ServiceCollection();
+            SelmerelConnectionInitializer.Init(services);
+            AppInit.InitServices(services);
+            DataService.Instance.Initialize(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaldalin-" + System.Guid.NewGuid() + ".db"), null);
+            AppFeatures.Init();
+            AppInit.InitLocalization();
+            SelmerelPref.sp_rf_region = RadioFreqRegion.EU_0;
+            SelmerelPref.sp_radiopin = 1234;
+            if (BridgeService.Current == null)
+            {
+                AppInit.InitCore();
+                AppInit.StartCore(false);
+            }
+            var sim = SimDevice.SimWorld.Current.Bridges[0];
+            new Application { MainPage = new NavigationPage(new ContentPage()) };
+            SystemInfo.Current.IsForeground = true;
+            BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
+            await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
+            return sim;
+        }
+
+        private static async Task WaitFor(System.Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++)
+                await Task.Delay(100);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public async Task CrmxOverridePower_ReachesTheConnectedBridge()
+        {
+            var sim = await Connect("esp32:TITAN_4711:1");
+
+            Assert.Equal("1", await CrmxCore.OverridePower_1500(true));
+            Assert.Equal("1", sim.Params[1500]);
+        }
+
+        [Fact]
+        public async Task CrmxDmxTester_SendsEqualNeighbouringChannelsAsOneRange()
+        {
+            var sim = await Connect("esp32:TITAN_4711:1");
+
+            CrmxDmxTester.SendSetChannel(new Dictionary<int, int> { [10] = 255, [11] = 255, [12] = 255 });
+
+            await WaitFor(() => sim.Params.TryGetValue(1515, out var v) && v == ((12 << 18) | (10 << 8) | 255).ToString());
+        }
+
+        [Fact]
+        public async Task KeypadRuntime_ReachesTheLightWithThatFixtureNumber()
+        {
+            var sim = await Connect("esp32:TITAN_4711:2");
+            sim.Lights[1].Name = "7";
+            CoreService.Current.DiscoverLights();
+            await WaitFor(() => DataService.Instance.GetLights().Any(l => l.Name == "7"));
+
+            KeypadAdapter.FromApp();
+            var input = Type(Token.D7, Token.Runtime, Token.D2);
+            await CommandExecutorHelper.Execute(new CommandExecutorApp(), InputCompiler.Compile(input));
+
+            await WaitFor(() => sim.Lights[1].Params.TryGetValue(2061, out var v) && v == "65536");
+            Assert.False(sim.Lights[0].Params.ContainsKey(2061));
+        }
+
+        private static Input Type(params Token[] tokens)
+        {
+            var input = new Input();
+            foreach (var token in tokens)
+                KeypadInput.HandleInput(input, token, null);
+            return input;
+        }
+    }
+}
