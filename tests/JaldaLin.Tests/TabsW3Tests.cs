@@ -158,6 +158,31 @@ namespace JaldaLin.Tests
             Assert.Equal("Stage", DataService.Instance.GetTargets().Single().Name);
         }
 
+        // job 24: a scene from the programs tab's + page takes the selected target with its last program
+        [Fact]
+        public void ScenePage_NewSceneTakesTheSelectedTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create();
+            DataService.Instance.AddSetTarget(target);
+            target = DataService.Instance.GetTargets().Single();
+            target.LastProgram = 1;
+            DataService.Instance.UpdateTarget(target);
+            DataService.Instance.SelectTarget(target);
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+            tab.GetToolbarButtons().First().SendClicked();
+
+            Tap(((AddProgramPage)Application.Current.MainPage.Navigation.NavigationStack.Last()).Find<AddProgramButton>().Single(b => b.Find<Label>().Any(l => l.Text == "Scene")));
+            var page = (ScenePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            page.SendAppearing();
+            page.Find<ToolbarButton>().Single().SendClicked(); // accept
+            tab.SetAutoPositionForNewProgram(); // as the core banner places it
+
+            var scene = DataService.Instance.GetPrograms(true).Single(p => p.FunctionType == ProgramFunction.Scene);
+            Assert.Equal(target.Id, DataService.Instance.GetScenePrograms(scene).Single().SetId);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
