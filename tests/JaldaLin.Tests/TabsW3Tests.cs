@@ -183,6 +183,24 @@ namespace JaldaLin.Tests
             Assert.Equal(target.Id, DataService.Instance.GetScenePrograms(scene).Single().SetId);
         }
 
+        // job 10: the lights tab's edit sheet selects all listed lights
+        [Fact]
+        public async System.Threading.Tasks.Task LightsTab_EditSheetSelectsAllLights()
+        {
+            var core = StartApp();
+            DataService.Instance.AddLights(new ILight[] { LightsTests.Light(1, "Spot 1", 10, 5), LightsTests.Light(2, "Spot 2", 10, 9) });
+            DataService.Instance.SortLightsVmCollection();
+            ((ISelmerelCorePage)core).ShowTab(0);
+
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(Localization.Current.todo_select_all); // the finger's answer
+            core.Find<LightsTab>().Single().GetToolbarButtons().Single(b => b.AutomationId == "edit_button").SendClicked();
+            await System.Threading.Tasks.Task.Delay(100);
+            Dialogs.Handler = null;
+
+            Assert.All(DataService.Instance.LightsVmCollection, vm => Assert.True(vm.IsSelected));
+            Assert.Equal(2, DataService.Instance.LightsVmCollection.Count);
+        }
+
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public void AddTargetPage_AllLightsCreatesTheTarget()
