@@ -35,6 +35,12 @@ namespace JaldaLin.Tests
             DataService.Instance.TargetFilter.ResetFilter();
         }
 
+        private static async System.Threading.Tasks.Task WaitFor(Func<bool> done)
+        {
+            for (var i = 0; i < 100 && !done(); i++)
+                await System.Threading.Tasks.Task.Delay(100);
+        }
+
         // a finger taps the view (at a point of it)
         private static void Tap(View view, Point at = default)
         {
@@ -75,7 +81,7 @@ namespace JaldaLin.Tests
             var tile = tab.Find<ProgramTileView>().First(t => t.Program?.Name == "Red");
 
             Tap(tab.Find<ProgramCarouselTileGrid>().Single(), new Point(tile.X + tile.Width / 2, tile.Y + tile.Height / 2));
-            await System.Threading.Tasks.Task.Delay(300);
+            await WaitFor(() => CoreService.Current.GetCachedProgram().EffectId == 7);
 
             Assert.Equal(7, CoreService.Current.GetCachedProgram().EffectId);
         }
@@ -90,7 +96,7 @@ namespace JaldaLin.Tests
 
             tab.GetToolbarButtons().First().SendClicked();
             var page = (AddProgramPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
-            Tap(page.Find<AddProgramButton>().Single(b => b.Find<Label>().Any(l => l.Text == Localization.Current.programs_blackout)));
+            Tap(page.Find<AddProgramButton>().Reverse().ElementAt(1)); // the function tiles end with tap sync, blackout, strobe flash
             tab.SetAutoPositionForNewProgram();
 
             Assert.Same(core, Application.Current.MainPage.Navigation.NavigationStack.Last());
@@ -104,12 +110,13 @@ namespace JaldaLin.Tests
             var core = StartApp();
             ((ISelmerelCorePage)core).ShowTab(3);
             var editor = core.Find<EditorTab>().Single();
-            await System.Threading.Tasks.Task.Delay(500); // the editor takes its program once it appeared
-            var label = editor.Find<DoubleLabel>().Single(l => l.Title == Localization.Current.editor_brightness);
+            Func<DoubleLabel> brightness = () => editor.Find<DoubleLabel>().SingleOrDefault(l => Grid.GetRow(l) == 44); // its brightness element's row
+            await WaitFor(() => brightness() != null); // the editor takes its program once it appeared
+            var label = brightness();
             var slider = editor.Find<CustomSlider>().Single(s => s.Parent == label.Parent && Grid.GetRow(s) == Grid.GetRow(label));
 
             ((Slider)slider).Value = 0.5; // a finger moves it
-            await System.Threading.Tasks.Task.Delay(1000);
+            await WaitFor(() => CoreService.Current.GetCachedProgram().Brightness == 50);
 
             Assert.Equal(BrightnessConvert.DoubleToInt100(0.5), editor.Program.Brightness);
             Assert.Equal(editor.Program.Brightness, CoreService.Current.GetCachedProgram().Brightness);
@@ -146,14 +153,14 @@ namespace JaldaLin.Tests
             DataService.Instance.SelectTarget(DataService.Instance.GetTargets().Single());
             ((ISelmerelCorePage)core).ShowTab(1);
 
-            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(Localization.Current.grid_edit_tile); // the finger's answer
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(sheet.Buttons[0]); // the finger's answer: "Edit tile"
             core.Find<TargetsTab>().Single().GetToolbarButtons().ElementAt(3).SendClicked(); // edit
-            await System.Threading.Tasks.Task.Delay(100);
+            await WaitFor(() => core.Find<TextEntryPopup>().Any());
             Dialogs.Handler = null;
             var popup = core.Find<TextEntryPopup>().Single();
             popup.Text = "Stage";
             popup.Find<Button>().Last().SendClicked();
-            await System.Threading.Tasks.Task.Delay(100);
+            await WaitFor(() => DataService.Instance.GetTargets().Single().Name == "Stage");
 
             Assert.Equal("Stage", DataService.Instance.GetTargets().Single().Name);
         }
@@ -192,9 +199,9 @@ namespace JaldaLin.Tests
             DataService.Instance.SortLightsVmCollection();
             ((ISelmerelCorePage)core).ShowTab(0);
 
-            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(Localization.Current.todo_select_all); // the finger's answer
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(sheet.Buttons[0]); // the finger's answer: "Select all"
             core.Find<LightsTab>().Single().GetToolbarButtons().Single(b => b.AutomationId == "edit_button").SendClicked();
-            await System.Threading.Tasks.Task.Delay(100);
+            await WaitFor(() => DataService.Instance.LightsVmCollection.All(vm => vm.IsSelected));
             Dialogs.Handler = null;
 
             Assert.All(DataService.Instance.LightsVmCollection, vm => Assert.True(vm.IsSelected));
