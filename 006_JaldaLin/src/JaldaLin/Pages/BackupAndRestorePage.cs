@@ -51,7 +51,7 @@ namespace JaldaLin
             };
 
             _listView.ItemTapped += ListViewItemTappedHandler;
-            Content = _listView;
+            SetContent(_listView);
         }
 
         protected override void OnAppearing()

@@ -30,7 +30,7 @@ namespace JaldaLin
                 string dir = AppDataDirectory;
                 if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android)
                 {
-                    dir = DependencyService.Get<INativeService>().GetExternalStorage();
+                    dir = SelmerelContainer.Current.Resolve<INativeService>().GetExternalStorage();
                 }
 
                 var path = Path.Combine(dir, "jaldalin10");
