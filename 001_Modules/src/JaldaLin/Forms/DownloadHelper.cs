@@ -57,6 +57,7 @@ namespace JaldaLin
                 case FirmwareType.Last:
                     return SelmerelFileTools.FirmwaresLastDirectory;
                 case FirmwareType.Custom:
+                case FirmwareType.ImportFile: // an imported file goes to the custom folder (Importer.AddFirmware)
                     return SelmerelFileTools.FirmwaresCustomDirectory;
                 default:
                     System.Diagnostics.Debugger.Break();
