@@ -24,7 +24,7 @@ namespace SimDevice
         private static readonly HashSet<int> Echoed = new HashSet<int>(new[]
         {
             0, 1, 54, 60, 63, 79, 81, 86, 137, 138, 139, 140, 145, 163, 181, 805, 1500, 2000, 2003, 2004, 2006, 2015,
-            2021, 2030, 2031, 2060, 2061, 2062, 2063, 2903, 4005, 4006, 4008
+            2021, 2030, 2031, 2060, 2061, 2062, 2063, 2903, 4005, 4006, 4008, 1501, 1502, 1503, 1508
         }.Concat(Enumerable.Range(129, 8)).Concat(Enumerable.Range(146, 17)));
 
         private static readonly HashSet<int> TargetParams = new HashSet<int>(new[] { 99, 88, 84, 505, 507 }.Concat(Enumerable.Range(620, 8)));
@@ -35,6 +35,7 @@ namespace SimDevice
         private readonly long _start = Environment.TickCount64;
         private readonly Dictionary<int, string> _alarms = new Dictionary<int, string>();
         private ISimLink _link;
+        private bool _crmxChanged;
 
         private MemoryStream _update;
         private int _updateSize;
@@ -246,7 +247,8 @@ namespace SimDevice
                 case 1004:
                     return new[] { BatteryPercent.ToString(CultureInfo.InvariantCulture) };
                 case 127:
-                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0);
+                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0) | (_crmxChanged ? 1u << 11 : 0);
+                    _crmxChanged = false;
                     return new[] { info.ToString(CultureInfo.InvariantCulture) };
                 case 500:
                     foreach (var light in Lights)
@@ -311,6 +313,31 @@ namespace SimDevice
                     return new[] { BroadcastStatus() };
                 case 702:
                     return new[] { BroadcastChunk(HexToBytes(value)) };
+                case 1501 when value == null || value.Trim('\0', ' ').Length == 0: // CRMX universe name read
+                    return new[] { Params.TryGetValue(1501, out var universe) ? universe : "" };
+                case 1508 when value == "FFFFFFFFFFFFFFFFFFFFFF": // CRMX blacklist read
+                    return new[] { Params.TryGetValue(1508, out var blacklist) ? blacklist : new string('0', 22) };
+                case 1504 when targets == null && Crmx(1503) == "1": // TX: link (1) or unlink (2) the lights in range
+                    Lights.ForEach(l => l.Params[1504] = value);
+                    _crmxChanged = true;
+                    return Array.Empty<string>();
+                case 1509: // CRMX reset
+                    foreach (var k in Params.Keys.Where(k => k >= 1501 && k <= 1517).ToList())
+                    {
+                        Params.Remove(k);
+                    }
+                    _crmxChanged = true;
+                    return Array.Empty<string>();
+                case 1511: // CRMX status: installed, powered, paired, radio link, dmx present
+                    var rxLinked = Crmx(1503) != "1" && (Crmx(1504) == "1" || Params.ContainsKey(1517));
+                    var dmx = Crmx(1503) == "1" ? Crmx(1515) != null || Crmx(1516) != null : rxLinked;
+                    return new[] { (1 | (Crmx(1500) == "1" ? 2 : 0) | (rxLinked ? 12 : 0) | (dmx ? 16 : 0)).ToString("X2") };
+                case 1512:
+                    return new[] { "200" };
+                case 1514: // DMX tester closed
+                    Params.Remove(1515);
+                    Params.Remove(1516);
+                    return Array.Empty<string>();
                 case 703:
                     _broadcastId = 0;
                     _broadcastData = null;
@@ -320,6 +347,7 @@ namespace SimDevice
             {
                 return new[] { Params.TryGetValue(key, out var stored) ? stored : "0" };
             }
+            _crmxChanged |= key >= 1500 && key <= 1517;
             if (targets != null)
             {
                 foreach (var light in targets)
@@ -333,6 +361,8 @@ namespace SimDevice
             }
             return Echoed.Contains(key) ? new[] { value } : Array.Empty<string>();
         }
+
+        private string Crmx(int key) => Params.TryGetValue(key, out var v) ? v : null;
 
         private void QueueAck(SimLight light, byte type)
         {

@@ -39,6 +39,9 @@ namespace SimDevice
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
 
+        // Linked to a CRMX transmitter: by the bridge's TX linking (1504 = 1) or by a link key (1510).
+        public bool CrmxLinked => Params.TryGetValue(1504, out var link) ? link == "1" : Params.ContainsKey(1510);
+
         public bool InSet(int set)
         {
             return Array.IndexOf(SetAddress, (byte)set) >= 0;
@@ -66,7 +69,7 @@ namespace SimDevice
                 case 0x01: // ack_001_general_info_t
                     w.Write(0u);                         // flags
                     w.Write((byte)0);                    // runtime_h
-                    w.Write((byte)0);                    // crmx_signal_level
+                    w.Write((byte)(CrmxLinked ? 100 : 0)); // crmx_signal_level
                     w.Write((byte)ProdId);
                     w.Write(Uuid);                       // serial_number
                     w.Write((byte)HwRev);

@@ -6,9 +6,8 @@ namespace JaldaLin
         None,
         Cancel,
         OK,
-        Ok = OK, DataChanged = OK,
+        Ok = OK, DataChanged = OK, Accepted = OK, // CRMX popups answer OK/Accepted, CrmxNavigation checks Accepted
         Okay,
-        Accepted,
         Primary,
         Positive,
         Negative,

@@ -16,6 +16,9 @@ namespace JaldaLin
             return builder.ToString();
         }
 
+        /// <summary>The first size bytes of hex (CoreCrmxStatus reads its flags byte so).</summary>
+        public static byte[] GetBytes(string hex, int size) => GetBytes(hex, 0, size);
+
         /// <summary>The bytes of hex from byte index start; size 0 = all of them, else exactly size bytes (zero padded).</summary>
         public static byte[] GetBytes(string hex, int start = 0, int size = 0)
         {
