@@ -200,7 +200,12 @@ namespace Screen
                 case Cell cell: cell.SendTapped(); return;
                 case MenuItem item: item.Activate(); return;
                 case ListView list: list.SendItemTapped(c.Item); return;
-                case SelectableItemsView items: items.SelectedItem = c.Item; return;
+                case SelectableItemsView items:
+                    items.SelectedItem = c.Item;
+                    foreach (var row in items.ItemViews.OfType<View>().Where(r => r.BindingContext == c.Item)) // a finger on the row's own tap gesture
+                        foreach (var tap in row.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                            tap.SendTapped(row);
+                    return;
                 case View v:
                     var taps = v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                     var touch = TouchView(v);
