@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Essentials.MainThread. The main thread is the process's first thread (the one that
-// runs Main, managed id 1); an action handed to it runs at once on the calling thread, which counts as the
-// main thread while the action runs.
+// runs Main, managed id 1); an action handed to it goes through Forms' Device dispatch (queued to the screen's
+// main thread when one runs, else at once on the calling thread, which counts as the main thread while it runs).
 using System;
 using System.Threading;
 
@@ -15,15 +15,18 @@ namespace Xamarin.Essentials
 
         public static void BeginInvokeOnMainThread(Action action)
         {
-            _dispatchDepth++;
-            try
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                action();
-            }
-            finally
-            {
-                _dispatchDepth--;
-            }
+                _dispatchDepth++;
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    _dispatchDepth--;
+                }
+            });
         }
     }
 }

@@ -239,8 +239,8 @@ namespace JaldaLin
             var lights = GetFilteredAndSortedLights().ToList();
             var vms = lights.Select(l => LightsVmCollection.FirstOrDefault(vm => vm.Light == l) ?? new LightVM(l)).ToList();
             foreach (var vm in vms) vm.Refresh();
-            LightsVmCollection = new ObservableCollection<LightVM>(vms);
-            OnPropertyChanged(nameof(LightsVmCollection));
+            LightsVmCollection.Clear();
+            vms.ForEach(LightsVmCollection.Add);
         }
 
         public void SortLightsVmCollection()
