@@ -24,7 +24,6 @@ namespace JaldaLin
 
         public CustomSlider()
         {
-            Maximum = 255;
             MinimumTrackColor = SelmerelColors.AccentColor;
             MaximumTrackColor = SelmerelColors.GrayColor;
             ThumbColor = SelmerelColors.White;
