@@ -92,7 +92,7 @@ namespace JaldaLin.Tests
         [Fact]
         public void CustomSlider_ReportsUserMovesOnlyAndCanCancel()
         {
-            var slider = new CustomSlider();
+            var slider = new CustomSlider { Maximum = 255 };
             var reported = new List<double>();
             slider.ValueChanged += (s, v) => reported.Add(v);
 
