@@ -68,6 +68,8 @@ namespace JaldaLin
             Logger.Info(TAG, dbPath);
             Connection?.Close();
             Connection = SelmerelConnection.Create(dbPath);
+            _programs.Clear();
+            _targets.Clear();
             Connection.CreateDatabaseTables();
             IndexedColors = indexedColors ?? new List<IndexedColorList>();
             LoadLights();
