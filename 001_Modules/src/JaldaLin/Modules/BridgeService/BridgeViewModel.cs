@@ -1,14 +1,22 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace JaldaLin
 {
     // A bridge as the bridge lists show it.
-    public class BridgeViewModel
+    public class BridgeViewModel : INotifyPropertyChanged
     {
         public BridgeViewModel(Bridge bridge)
         {
             Bridge = bridge;
+            Runtime.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ChangedAt)));
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        // BridgeView binds it: a change of the bridge's state redraws the view.
+        public DateTime ChangedAt => Runtime.ChangedAt;
 
         public Bridge Bridge { get; }
         public BridgeRuntime Runtime => Bridge.Runtime;
