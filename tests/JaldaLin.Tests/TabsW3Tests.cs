@@ -34,5 +34,191 @@ namespace JaldaLin.Tests
             Assert.Equal(new[] { 1 }, DataService.Instance.TargetFilter.Types);
             DataService.Instance.TargetFilter.ResetFilter();
         }
+
+        private static async System.Threading.Tasks.Task WaitFor(Func<bool> done)
+        {
+            for (var i = 0; i < 100 && !done(); i++)
+                await System.Threading.Tasks.Task.Delay(100);
+        }
+
+        // a finger taps the view (at a point of it)
+        private static void Tap(View view, Point at = default)
+        {
+            foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released })
+                foreach (var touch in view.Effects.OfType<TouchEffect>())
+                    touch.OnTouchAction(view, new TouchActionEventArgs(1, type, at, at, Point.Zero));
+        }
+
+        private static SelmerelCorePage StartApp()
+        {
+            var services = new ServiceCollection();
+            SelmerelConnectionInitializer.Init(services);
+            AppInit.InitServices(services);
+            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            EffectsRepository.Init(); // as the splash page does
+            if (CoreService.Current == null)
+                AppInit.InitCore();
+            var core = new SelmerelCorePage();
+            new Application { MainPage = new NavigationPage(core) };
+            return core;
+        }
+
+        // job 22: tapping a program tile on the programs tab sends the program through CoreService
+        [Fact]
+        public async System.Threading.Tasks.Task ProgramsTab_TappedTileIsSent()
+        {
+            var core = StartApp();
+            var program = ProgramEntity.Create();
+            program.SetDefaultValues();
+            program.Name = "Red";
+            program.EffectId = 7;
+            program.IsTile = true;
+            DataService.Instance.SavePrograms(new[] { program });
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+            tab.Layout(new Rect(0, 0, 400, 800));
+            tab.OnAppearing(); // the tiles are placed on a tab that has its size
+            var tile = tab.Find<ProgramTileView>().First(t => t.Program?.Name == "Red");
+
+            Tap(tab.Find<ProgramCarouselTileGrid>().Single(), new Point(tile.X + tile.Width / 2, tile.Y + tile.Height / 2));
+            await WaitFor(() => CoreService.Current.GetCachedProgram().EffectId == 7);
+
+            Assert.Equal(7, CoreService.Current.GetCachedProgram().EffectId);
+        }
+
+        // job 23: the programs tab's "+" page adds a blackout tile, placed as the core banner places it
+        [Fact]
+        public void AddProgramPage_BlackoutTileIsPlacedOnTheProgramsTab()
+        {
+            var core = StartApp();
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+
+            tab.GetToolbarButtons().First().SendClicked();
+            var page = (AddProgramPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            Tap(page.Find<AddProgramButton>().Reverse().ElementAt(1)); // the function tiles end with tap sync, blackout, strobe flash
+            tab.SetAutoPositionForNewProgram();
+
+            Assert.Same(core, Application.Current.MainPage.Navigation.NavigationStack.Last());
+            Assert.Contains(DataService.Instance.GetPrograms(), p => p.FunctionType == ProgramFunction.Blackout && p.IsTile);
+        }
+
+        // job 26: the editor tab's brightness slider sends the edited program through CoreService
+        [Fact]
+        public async System.Threading.Tasks.Task EditorTab_BrightnessSliderSendsTheProgram()
+        {
+            var core = StartApp();
+            ((ISelmerelCorePage)core).ShowTab(3);
+            var editor = core.Find<EditorTab>().Single();
+            Func<DoubleLabel> brightness = () => editor.Find<DoubleLabel>().SingleOrDefault(l => Grid.GetRow(l) == 44); // its brightness element's row
+            await WaitFor(() => brightness() != null); // the editor takes its program once it appeared
+            var label = brightness();
+            var slider = editor.Find<CustomSlider>().Single(s => s.Parent == label.Parent && Grid.GetRow(s) == Grid.GetRow(label));
+
+            ((Slider)slider).Value = 0.5; // a finger moves it
+            await WaitFor(() => CoreService.Current.GetCachedProgram().Brightness == 50);
+
+            Assert.Equal(BrightnessConvert.DoubleToInt100(0.5), editor.Program.Brightness);
+            Assert.Equal(editor.Program.Brightness, CoreService.Current.GetCachedProgram().Brightness);
+        }
+
+        // job 21: tapping a target tile on the targets tab's grid selects the target (programs then go to it)
+        [Fact]
+        public void TargetsTab_TappedTileSelectsTheTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create();
+            target.Name = "Stage left";
+            DataService.Instance.AddSetTarget(target);
+            ((ISelmerelCorePage)core).ShowTab(1);
+            var tab = core.Find<TargetsTab>().Single();
+            tab.Layout(new Rect(0, 0, 400, 800));
+            tab.OnAppearing();
+            var tile = tab.Find<TargetTileView>().First(t => t.Target?.Name == "Stage left");
+            var wasSelected = tile.Target.IsSelected;
+
+            Tap(tab.Find<TargetCarouselTileGrid>().Single(), new Point(tile.X + tile.Width / 2, tile.Y + tile.Height / 2));
+
+            Assert.NotEqual(wasSelected, DataService.Instance.GetTargets().Single(t => t.Name == "Stage left").IsSelected);
+        }
+
+        // job 21: renaming the selected target from the targets tab's edit sheet
+        [Fact]
+        public async System.Threading.Tasks.Task TargetsTab_EditSheetRenamesTheSelectedTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create(TargetTypes.All);
+            target.Name = "Everything";
+            DataService.Instance.AddAllLightsTarget(target);
+            DataService.Instance.SelectTarget(DataService.Instance.GetTargets().Single());
+            ((ISelmerelCorePage)core).ShowTab(1);
+
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(sheet.Buttons[0]); // the finger's answer: "Edit tile"
+            core.Find<TargetsTab>().Single().GetToolbarButtons().ElementAt(3).SendClicked(); // edit
+            await WaitFor(() => core.Find<TextEntryPopup>().Any());
+            Dialogs.Handler = null;
+            var popup = core.Find<TextEntryPopup>().Single();
+            popup.Text = "Stage";
+            popup.Find<Button>().Last().SendClicked();
+            await WaitFor(() => DataService.Instance.GetTargets().Single().Name == "Stage");
+
+            Assert.Equal("Stage", DataService.Instance.GetTargets().Single().Name);
+        }
+
+        // job 24: a scene from the programs tab's + page takes the selected target with its last program
+        [Fact]
+        public void ScenePage_NewSceneTakesTheSelectedTarget()
+        {
+            var core = StartApp();
+            var target = TargetFactory.Create();
+            DataService.Instance.AddSetTarget(target);
+            target = DataService.Instance.GetTargets().Single();
+            target.LastProgram = 1;
+            DataService.Instance.UpdateTarget(target);
+            DataService.Instance.SelectTarget(target);
+            ((ISelmerelCorePage)core).ShowTab(2);
+            var tab = core.Find<ProgramsTab>().Single();
+            tab.GetToolbarButtons().First().SendClicked();
+
+            Tap(((AddProgramPage)Application.Current.MainPage.Navigation.NavigationStack.Last()).Find<AddProgramButton>().Single(b => b.Find<Label>().Any(l => l.Text == "Scene")));
+            var page = (ScenePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            page.SendAppearing();
+            page.Find<ToolbarButton>().Single().SendClicked(); // accept
+            tab.SetAutoPositionForNewProgram(); // as the core banner places it
+
+            var scene = DataService.Instance.GetPrograms(true).Single(p => p.FunctionType == ProgramFunction.Scene);
+            Assert.Equal(target.Id, DataService.Instance.GetScenePrograms(scene).Single().SetId);
+        }
+
+        // job 10: the lights tab's edit sheet selects all listed lights
+        [Fact]
+        public async System.Threading.Tasks.Task LightsTab_EditSheetSelectsAllLights()
+        {
+            var core = StartApp();
+            DataService.Instance.AddLights(new ILight[] { LightsTests.Light(1, "Spot 1", 10, 5), LightsTests.Light(2, "Spot 2", 10, 9) });
+            DataService.Instance.SortLightsVmCollection();
+            ((ISelmerelCorePage)core).ShowTab(0);
+
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult(sheet.Buttons[0]); // the finger's answer: "Select all"
+            core.Find<LightsTab>().Single().GetToolbarButtons().Single(b => b.AutomationId == "edit_button").SendClicked();
+            await WaitFor(() => DataService.Instance.LightsVmCollection.All(vm => vm.IsSelected));
+            Dialogs.Handler = null;
+
+            Assert.All(DataService.Instance.LightsVmCollection, vm => Assert.True(vm.IsSelected));
+            Assert.Equal(2, DataService.Instance.LightsVmCollection.Count);
+        }
+
+        // job 20: the targets tab's "+" page; tapping "All lights" creates that target
+        [Fact]
+        public void AddTargetPage_AllLightsCreatesTheTarget()
+        {
+            StartApp();
+            var page = new AddTargetPage();
+
+            Tap(page.Find<TargetGoldButton>().First());
+
+            Assert.Contains(DataService.Instance.GetTargets(), t => t.Type == TargetTypes.AllLights);
+            Assert.Equal(page.Find<TargetGoldButton>().Count() - 1, new AddTargetPage().Find<TargetGoldButton>().Count()); // offered once
+        }
     }
 }
