@@ -23,7 +23,6 @@ using File = System.IO.File;
 using Path = System.IO.Path;
 using Uri = Android.Net.Uri;
 
-[assembly: Xamarin.Forms.Dependency(typeof(JaldaLin.NativeService))] // as an Android head registers it: SelmerelFileTools and others fetch it through DependencyService
 namespace JaldaLin
 {
 	public class NativeService : INativeService
