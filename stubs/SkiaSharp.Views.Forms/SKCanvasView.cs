@@ -36,21 +36,32 @@ namespace SkiaSharp.Views.Forms
         // The last painted picture, for the screen or a test to look at.
         public SKImage LastImage { get; private set; }
 
-        // Paints now into a fresh surface of CanvasSize; nothing happens while the view has no size.
+        private bool _painting;
+
+        // Paints now into a fresh surface of CanvasSize; nothing happens while the view has no size. An invalidation
+        // from inside the paint handler is the next frame's business (the platform draws it later), not a nested paint.
         public void InvalidateSurface()
         {
             var size = CanvasSize;
-            if (size.Width < 1 || size.Height < 1)
+            if (size.Width < 1 || size.Height < 1 || _painting)
                 return;
-            var info = new SKImageInfo((int)size.Width, (int)size.Height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
-            using (var surface = SKSurface.Create(info))
+            _painting = true;
+            try
             {
-                if (surface == null)
-                    return;
-                OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
-                surface.Canvas.Flush();
-                LastImage?.Dispose();
-                LastImage = surface.Snapshot();
+                var info = new SKImageInfo((int)size.Width, (int)size.Height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
+                using (var surface = SKSurface.Create(info))
+                {
+                    if (surface == null)
+                        return;
+                    OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
+                    surface.Canvas.Flush();
+                    LastImage?.Dispose();
+                    LastImage = surface.Snapshot();
+                }
+            }
+            finally
+            {
+                _painting = false;
             }
         }
 
