@@ -1,26 +1,51 @@
-using System.Linq;
-using System.Threading;
-using Xamarin.Forms;
+using System;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace JaldaLin.Tests
 {
-    [Collection("DataService")]
+    // The start runs as `dotnet run --project host` runs it, in a process of its own: the app's singletons and
+    // background work (downloads, reconnects) stay out of the other tests.
     public class StartTests
     {
-        [Fact]
-        public void LauncherActivityStartsTheAppThroughTheSplashOnTheCorePage()
+        private static string RunHost(string data, string commands)
         {
-            Assert.NotNull(Android.App.Activity.Launch(typeof(App).Assembly, null));
-            Application.Current.SendStart();
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "JaldaLin.sln")))
+                dir = dir.Parent;
+            var config = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+            var start = new ProcessStartInfo("dotnet", Path.Combine(dir.FullName, "host", "bin", config, "net10.0", "JaldaLin.Host.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.Environment["JALDALIN_DATA"] = data;
+            using var host = Process.Start(start);
+            host.StandardInput.Write(commands);
+            host.StandardInput.Close();
+            host.ErrorDataReceived += (s, e) => { };
+            host.BeginErrorReadLine();
+            var output = host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(60000));
+            return output;
+        }
 
-            for (int i = 0; i < 100 && !(Application.Current.MainPage?.Navigation.NavigationStack.LastOrDefault() is SelmerelCorePage); i++)
-                Thread.Sleep(100);
+        [Fact]
+        public void HostStartsTheAppOnTheCorePageTabsChangeAndTheNextStartOpensItsDatabase()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "jaldalin-start-" + Guid.NewGuid());
+            var first = RunHost(data, "wait 2\ntap #targetstab_button\nquit\n");
+            Assert.Contains("page: SelmerelCorePage", first);
+            Assert.Contains("#navbar_mode", first); // the targets tab's toolbar
+            var database = Assert.Single(Directory.GetFiles(Path.Combine(data, "databases")));
+            var size = new FileInfo(database).Length;
 
-            Assert.IsType<SelmerelCorePage>(Application.Current.MainPage.Navigation.NavigationStack.Last());
-            Assert.NotNull(CoreService.Current);
-            // the first start left a database of the current version: the next splash keeps it instead of resetting
-            Assert.Equal(SelmerelConnection.DB_VERSION, DataService.Instance.Connection.GetDatabaseVersion());
+            var second = RunHost(data, "wait 2\nquit\n");
+            Assert.Contains("page: SelmerelCorePage", second);
+            Assert.DoesNotContain("! ", second);
+            Assert.True(new FileInfo(database).Length >= size);
         }
     }
 }
