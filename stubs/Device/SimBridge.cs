@@ -139,6 +139,11 @@ namespace SimDevice
             ISimLink link;
             lock (_locker)
             {
+                if (UpdateFile != null) // a restart boots the received firmware: <v1><v2><v3><prod><hw>...
+                {
+                    Version = $"V{UpdateFile[0]}.{UpdateFile[1]}.{UpdateFile[2]}.U";
+                    UpdateFile = null;
+                }
                 link = _link;
                 _link = null;
             }
@@ -429,6 +434,8 @@ namespace SimDevice
             if (_update.Length == _updateSize)
             {
                 UpdateFile = _update.ToArray();
+                if (Kind == SimBridgeKind.Esp32) // the ESP32 restarts by itself once the file is complete
+                    Task.Delay(4000).ContinueWith(t => DropLink());
             }
             return Crc16(data).ToString(CultureInfo.InvariantCulture);
         }
