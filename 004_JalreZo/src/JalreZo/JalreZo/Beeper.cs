@@ -6,7 +6,7 @@ namespace JalreZo
         {
             using (var stream = ResourceHelper.GetSoundStream(name))
             {
-                if (stream != null) JaldaLin.SelmerelContainer.Current.Resolve<JaldaLin.INativeService>().PlaySound(stream); // the sounds are not in the sources
+                JaldaLin.SelmerelContainer.Current.Resolve<JaldaLin.INativeService>().PlaySound(stream);
             }
         }
 
