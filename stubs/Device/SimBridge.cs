@@ -31,7 +31,8 @@ namespace SimDevice
 
         private readonly object _locker = new object();
         private readonly StringBuilder _rx = new StringBuilder();
-        private readonly List<(SimLight Light, byte Type)> _acks = new List<(SimLight, byte)>();
+        private readonly List<(SimLight Light, byte Type, bool Special)> _acks = new List<(SimLight, byte, bool)>();
+        private bool _special; // the lights of this command were named by s507: their acks to it are flagged special
         private readonly long _start = Environment.TickCount64;
         private readonly Dictionary<int, string> _alarms = new Dictionary<int, string>();
         private ISimLink _link;
@@ -197,7 +198,9 @@ namespace SimDevice
                     if (!lastWasTarget)
                     {
                         targets = new List<SimLight>();
+                        _special = false;
                     }
+                    _special |= key == 507;
                     targets.AddRange(Select(key, value));
                     lastWasTarget = true;
                     continue;
@@ -264,7 +267,7 @@ namespace SimDevice
                 case 603:
                     foreach (var light in targets ?? new List<SimLight>())
                     {
-                        QueueAck(light, byte.Parse(value, NumberStyles.HexNumber));
+                        QueueAck(light, byte.Parse(value, NumberStyles.HexNumber), _special);
                     }
                     return Array.Empty<string>();
                 case 606:
@@ -334,11 +337,11 @@ namespace SimDevice
             return Echoed.Contains(key) ? new[] { value } : Array.Empty<string>();
         }
 
-        private void QueueAck(SimLight light, byte type)
+        private void QueueAck(SimLight light, byte type, bool special = false)
         {
-            if (!_acks.Contains((light, type)))
+            if (!_acks.Contains((light, type, special)))
             {
-                _acks.Add((light, type));
+                _acks.Add((light, type, special));
             }
         }
 
@@ -348,7 +351,7 @@ namespace SimDevice
         {
             var taken = _acks.Take(MaxAcksPerReply).ToList();
             _acks.RemoveRange(0, taken.Count);
-            var records = taken.Select(a => Convert.ToHexString(a.Light.BuildRecord(a.Type, Timestamp))).ToList();
+            var records = taken.Select(a => Convert.ToHexString(a.Light.BuildRecord(a.Type, Timestamp, a.Special))).ToList();
             if (_acks.Count > 0)
             {
                 var more = new byte[SimLight.RecordSize];
@@ -370,7 +373,7 @@ namespace SimDevice
             var block = new List<byte> { (byte)taken.Count, (byte)(_acks.Count == 0 ? 1 : 0) };
             foreach (var ack in taken)
             {
-                block.AddRange(ack.Light.BuildRecord(ack.Type, Timestamp));
+                block.AddRange(ack.Light.BuildRecord(ack.Type, Timestamp, ack.Special));
             }
             var output = new MemoryStream();
             using (var zlib = new ZLibStream(output, CompressionLevel.Optimal, true))

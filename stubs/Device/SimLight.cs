@@ -3,7 +3,7 @@
 //
 // Ack record (65 bytes, little-endian), as s501 hex and inside the s525 block:
 //   [0..3] light uuid  [4..7] timestamp (ms since bridge start + 2; 0 = no ack, 1 = more acks follow)
-//   [8] rssi (signed, 127 = invalid)  [9] flags (bit0 = special light)  [10..64] payload, payload[0] = ack type;
+//   [8] rssi (signed, 127 = invalid)  [9] flags (bit0 = special: a special light, or the answer to a light named by s507)  [10..64] payload, payload[0] = ack type;
 //   the payload is the packed ack_0xx struct of BleDataModel.cs.
 using System;
 using System.Collections.Generic;
@@ -44,13 +44,13 @@ namespace SimDevice
             return Array.IndexOf(SetAddress, (byte)set) >= 0;
         }
 
-        public byte[] BuildRecord(byte ackType, uint timestamp)
+        public byte[] BuildRecord(byte ackType, uint timestamp, bool special = false)
         {
             var record = new byte[RecordSize];
             BitConverter.TryWriteBytes(new Span<byte>(record, 0, 4), Uuid);
             BitConverter.TryWriteBytes(new Span<byte>(record, 4, 4), timestamp);
             record[8] = (byte)Rssi;
-            record[9] = (byte)(Special ? 1 : 0);
+            record[9] = (byte)(Special || special ? 1 : 0);
             var payload = BuildPayload(ackType);
             Array.Copy(payload, 0, record, PayloadOffset, Math.Min(payload.Length, RecordSize - PayloadOffset));
             return record;

@@ -289,6 +289,7 @@ namespace Xamarin.Forms
         public Application()
         {
             Current = this;
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // the phone's runtime has the DOS code pages (850)
         }
 
         public static Application Current

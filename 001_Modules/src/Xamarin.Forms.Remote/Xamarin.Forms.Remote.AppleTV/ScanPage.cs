@@ -358,10 +358,10 @@ namespace JaldaLin
                 int numPixels;
                 switch (iLight.DmxPixels)
                 {
-                    case DmxPixels.All: numPixels = 1; break;
+                    case DmxPixels.One: numPixels = 1; break;
                     case DmxPixels.Quarter: numPixels = product.PixelCountQuarter; break;
                     case DmxPixels.Half: numPixels = product.PixelCountHalf; break;
-                    case DmxPixels.NumberOfControllingChips: numPixels = product.PixelCountAll; break;
+                    case DmxPixels.All: numPixels = product.PixelCountAll; break;
                     default:
                         System.Diagnostics.Debugger.Break();
                         throw new Exception($"Unknown pixels {iLight.DmxPixels}");
