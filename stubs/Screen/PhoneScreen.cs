@@ -291,7 +291,7 @@ namespace Screen
             s.Value = double.Parse(value, CultureInfo.InvariantCulture);
         }
 
-        // A list: the row with that text is tapped; a picker-like view (ItemsSource and SelectedItem): the item is selected.
+        // A list: the row with that text is tapped; a picker-like view (ItemsSource and SelectedItem or SelectedIndex): the item is selected.
         private void Pick(Control c, string item)
         {
             var source = ItemsOf(c.Element);
@@ -302,9 +302,15 @@ namespace Screen
                 case ListView list: list.SendItemTapped(chosen); return;
                 default:
                     var selected = c.Element.GetType().GetProperty("SelectedItem");
-                    if (selected == null)
-                        throw new ArgumentException("cannot pick in this control");
-                    selected.SetValue(c.Element, chosen);
+                    if (selected != null)
+                    {
+                        selected.SetValue(c.Element, chosen);
+                        return;
+                    }
+                    // a custom picker (SelectedIndex, and an IndexChanged action its platform view calls when the wheel stops)
+                    var index = c.Element.GetType().GetProperty("SelectedIndex") ?? throw new ArgumentException("cannot pick in this control");
+                    index.SetValue(c.Element, source.Cast<object>().ToList().IndexOf(chosen));
+                    (c.Element.GetType().GetField("IndexChanged")?.GetValue(c.Element) as Action)?.Invoke();
                     return;
             }
         }
@@ -484,9 +490,10 @@ namespace Screen
                         AddRow(sb, depth + 1, iv, its[i], views[i] as Element);
                     return;
             }
-            if (e is Element picker && !(e is Layout) && ItemsOf(e) != null && e.GetType().GetProperty("SelectedItem") != null)
+            if (e is Element picker && !(e is Layout) && ItemsOf(e) != null && (e.GetType().GetProperty("SelectedItem") ?? e.GetType().GetProperty("SelectedIndex")) != null)
             {
-                var sel = e.GetType().GetProperty("SelectedItem").GetValue(e);
+                var index = e.GetType().GetProperty("SelectedIndex")?.GetValue(e) as int? ?? -1;
+                var sel = e.GetType().GetProperty("SelectedItem")?.GetValue(e) ?? ItemsOf(e).Cast<object>().ElementAtOrDefault(index);
                 Add(sb, depth, "picker \"" + TextOf(sel) + "\" of " + string.Join(", ", ItemsOf(e).Cast<object>().Select(TextOf)), picker);
                 return;
             }
