@@ -23,7 +23,10 @@ namespace JaldaLin.Tests
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
             EffectsRepository.Init();
             if (CoreService.Current == null)
-                AppInit.InitCore();
+            {
+                AppInit.InitCore(); // then the core starts, as the splash starts it
+                AppInit.StartCore(false);
+            }
             var red = ProgramEntity.Create();
             red.Name = "Red";
             red.IsTile = true;

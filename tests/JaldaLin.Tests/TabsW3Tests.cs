@@ -57,7 +57,10 @@ namespace JaldaLin.Tests
             DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
             EffectsRepository.Init(); // as the splash page does
             if (CoreService.Current == null)
-                AppInit.InitCore();
+            {
+                AppInit.InitCore(); // then the core starts, as the splash starts it
+                AppInit.StartCore(false);
+            }
             var core = new SelmerelCorePage();
             new Application { MainPage = new NavigationPage(core) };
             return core;
