@@ -10,38 +10,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class CrmxRunTests
     {
-        private static async Task<SimDevice.SimBridge> ConnectBox()
-        {
-            if (BridgeData.Current.IsConnected)
-                await BridgeService.Current.Disconnect(true);
-            SimDevice.SimWorld.Current = new SimDevice.SimWorld("box:AsteraBox 0815:2");
-            var services = new ServiceCollection();
-            SelmerelConnectionInitializer.Init(services);
-            AppInit.InitServices(services);
-            DataService.Instance.Initialize(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaldalin-" + System.Guid.NewGuid() + ".db"), null);
-            AppFeatures.Init();
-            AppInit.InitLocalization();
-            SelmerelPref.sp_rf_region = RadioFreqRegion.EU_0;
-            SelmerelPref.sp_radiopin = 1234;
-            if (BridgeService.Current == null)
-            {
-                AppInit.InitCore();
-                AppInit.StartCore(false);
-            }
-            var sim = SimDevice.SimWorld.Current.Bridges[0];
-            new Application { MainPage = new NavigationPage(new ContentPage()) };
-            SystemInfo.Current.IsForeground = true;
-            BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
-            await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
-            return sim;
-        }
+        private static Task<SimDevice.SimBridge> ConnectBox() => CrmxW3BridgeTests.Connect("box:AsteraBox 0815:2");
 
-        private static async Task WaitFor(System.Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++)
-                await Task.Delay(100);
-            Assert.True(done());
-        }
+        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
 
         [Fact]
         public async Task CrmxTxMode_IsReadBackAndLinkingLinksTheLights()

@@ -86,7 +86,7 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class CrmxW3BridgeTests
     {
-        private static async Task<SimDevice.SimBridge> Connect(string devices)
+        internal static async Task<SimDevice.SimBridge> Connect(string devices)
         {
             if (BridgeData.Current.IsConnected)
                 await BridgeService.Current.Disconnect(true);
@@ -112,7 +112,7 @@ namespace JaldaLin.Tests
             return sim;
         }
 
-        private static async Task WaitFor(System.Func<bool> done)
+        internal static async Task WaitFor(System.Func<bool> done)
         {
             for (var i = 0; i < 200 && !done(); i++)
                 await Task.Delay(100);
