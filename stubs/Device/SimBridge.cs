@@ -186,6 +186,8 @@ namespace SimDevice
 
         public string Execute(string line)
         {
+            if (Environment.GetEnvironmentVariable("JALDALIN_DEVICE_LOG") != null) // what the bridge receives, on standard error
+                Console.Error.WriteLine("[" + Name + "] " + line);
             var reply = new StringBuilder("<?xml version=\"1.0\" ?>\n<reply>\n");
             List<SimLight> targets = null;
             var lastWasTarget = false;

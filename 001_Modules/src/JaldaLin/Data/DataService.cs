@@ -604,6 +604,8 @@ namespace JaldaLin
 
         public void SaveLastProgram(IProgram program)
         {
+            if (program.IsFlash) // a flash tile's program only overlays: its release sends the targets' last program back
+                return;
             SaveLastProgram(program, null);
         }
 

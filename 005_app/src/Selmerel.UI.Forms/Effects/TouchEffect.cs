@@ -14,6 +14,8 @@ namespace JaldaLin
 
         private DateTime _pressedAt;
         private bool _pressed;
+        private bool _longPressed;
+        private Point _lastMove;
 
         public bool Capture { get; set; }
         public bool IsLongPressable { get; set; }
@@ -41,16 +43,28 @@ namespace JaldaLin
             {
                 case TouchActionType.Pressed:
                     _pressed = true;
-                    _pressedAt = DateTime.Now;
+                    var pressedAt = _pressedAt = DateTime.Now;
+                    _longPressed = false;
+                    if (IsLongPressable && LongPress != null) // a finger held still is a long press while it is held
+                        Device.StartTimer(TimeSpan.FromMilliseconds(LongPressMilliseconds), () =>
+                        {
+                            if (!_pressed || _pressedAt != pressedAt || _lastMove.Distance(args.Location) > TapDistance)
+                                return false;
+                            _longPressed = true;
+                            LongPress?.Invoke(args.Location);
+                            return false;
+                        });
+                    _lastMove = args.Location;
+                    break;
+                case TouchActionType.Moved:
+                    _lastMove = args.Location;
                     break;
                 case TouchActionType.Released:
                     if (!_pressed)
                         break;
                     _pressed = false;
-                    if (args.StartPoint.Distance(args.Location) > TapDistance)
+                    if (args.StartPoint.Distance(args.Location) > TapDistance || _longPressed)
                         break;
-                    if (IsLongPressable && LongPress != null && (DateTime.Now - _pressedAt).TotalMilliseconds >= LongPressMilliseconds)
-                        LongPress.Invoke(args.Location);
                     else
                     {
                         Tapped?.Invoke(args.Location);
