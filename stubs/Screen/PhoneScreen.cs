@@ -209,7 +209,12 @@ namespace Screen
                 case InputView input: input.Focus(); return;
                 case Cell cell: cell.SendTapped(); return;
                 case MenuItem item: item.Activate(); return;
-                case ListView list: list.SendItemTapped(c.Item); return;
+                case ListView list:
+                    list.SendItemTapped(c.Item);
+                    foreach (var row in list.TemplatedItems.OfType<ViewCell>().Select(cell => cell.View).Where(r => r?.BindingContext == c.Item)) // the row's own tap gesture
+                        foreach (var tap in row.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                            tap.SendTapped(row);
+                    return;
                 case SelectableItemsView items:
                     items.SelectedItem = c.Item;
                     foreach (var row in items.ItemViews.OfType<View>().Where(r => r.BindingContext == c.Item)) // a finger on the row's own tap gesture

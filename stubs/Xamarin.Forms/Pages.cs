@@ -224,6 +224,7 @@ namespace Xamarin.Forms
             _stack.Remove(page);
             page.SendDisappearing();
             RemoveLogicalChild(page);
+            ArrangeChildren(); // the page now on top fills the navigation page
             if (IsAppeared)
                 CurrentPage.SendAppearing();
             Popped?.Invoke(this, new NavigationEventArgs(page));
