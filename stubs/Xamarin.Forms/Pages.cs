@@ -318,7 +318,9 @@ namespace Xamarin.Forms
                     AddLogicalChild(value);
                     if (old != null && old.Width > 0)
                         value.Layout(old.Bounds);
-                    if (Modals.Count == 0)
+                    if (Modals.Count == 0 && Device.MainThread != null)
+                        Device.MainThread.Post(_ => value.SendAppearing(), null); // on the phone a page appears once its view is attached, after the activity has started the app
+                    else if (Modals.Count == 0)
                         value.SendAppearing();
                 }
             }

@@ -9,13 +9,13 @@ namespace JaldaLin.Tests
     // background work (downloads, reconnects) stay out of the other tests.
     public class StartTests
     {
-        private static string RunHost(string data, string commands)
+        private static string RunHost(string data, string commands, string link = "")
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "JaldaLin.sln")))
                 dir = dir.Parent;
             var config = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
-            var start = new ProcessStartInfo("dotnet", Path.Combine(dir.FullName, "host", "bin", config, "net10.0", "JaldaLin.Host.dll"))
+            var start = new ProcessStartInfo("dotnet", Path.Combine(dir.FullName, "host", "bin", config, "net10.0", "JaldaLin.Host.dll") + " " + link)
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -46,6 +46,16 @@ namespace JaldaLin.Tests
             Assert.Contains("page: SelmerelCorePage", second);
             Assert.DoesNotContain("! ", second);
             Assert.True(new FileInfo(database).Length >= size);
+        }
+
+        // a link that starts the app is kept until the core page is up, which then shows the lights to configure
+        [Fact]
+        public void BlackoutLinkThatStartsTheAppShowsTheBlackoutBanner()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "jaldalin-start-" + Guid.NewGuid());
+            var output = RunHost(data, "wait 2\nquit\n", "\"asteranext://blackout?addr=1,10&name=A,B\"");
+            Assert.Contains("Please, select 2 lights", output);
+            Assert.DoesNotContain("unable to recognize", output);
         }
     }
 }

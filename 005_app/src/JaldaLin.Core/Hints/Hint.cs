@@ -16,17 +16,18 @@ namespace JaldaLin {
 		HINT_LAYERS_ONLY_TALKBACK,
 		HINT_LAYERS_DISALLOW_MIXED_3_1020_3_1040,
 		HINT_ADD_BTBRIDGE,
-		Announce,
-		BrightnessTab,
-		ChangeTapSyncSpeed,
 		ChaseModeNotSupported,
 		ChaseModeSound,
-		Connect,
-		CustomColor,
-		EditorButton,
-		EffectEditor,
-		InfoMessage,
-		NewTarget,
-		Offline
+		// the names the live callers use, for the hints that HintView has a text for
+		Announce = HINT_PROGRAMS,
+		BrightnessTab = HINT_DOUBLETAP_SLIDER,
+		ChangeTapSyncSpeed = HINT_TAPSYNC,
+		Connect = HINT_CONNECT_BTB,
+		CustomColor = HINT_CLOSE_COLORPICKER,
+		EditorButton = HINT_USE_EDITOR,
+		EffectEditor = HINT_EDITOR,
+		InfoMessage = HINT_PROGRAMS,
+		NewTarget = HINT_TARGETS,
+		Offline = HINT_CONNECT_BTB
 	}
 }

@@ -155,7 +155,7 @@ namespace JaldaLin
         public void ShowTab(int index)
         {
             var page = this.FindFirst<ISelmerelCorePage>();
-            page.ShowTab(index);
+            page?.ShowTab(index);
         }
     }
 }
