@@ -42,6 +42,9 @@ namespace SimDevice
         private int _updateSize;
         private int _updateChunk;
 
+        private byte[] _transferFile;
+        private ushort _transferId;
+
         private uint _broadcastId;
         private byte[] _broadcastData;
         private byte[] _broadcastHeader;
@@ -299,6 +302,17 @@ namespace SimDevice
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
+                case 611: // <old pin x8><new pin x8>, each targeted light answers with ack 200
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        light.ChangeMasterPin(uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber), uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber));
+                        QueueAck(light, 200);
+                    }
+                    return Array.Empty<string>();
+                case 613:
+                    return new[] { StartFileTransfer(value) };
+                case 614:
+                    return new[] { FileTransferChunk(value) };
                 case 1100:
                     Task.Delay(200).ContinueWith(t => DropLink());
                     return Array.Empty<string>();
@@ -428,9 +442,50 @@ namespace SimDevice
             var lights = uuid == 0 ? targets ?? new List<SimLight>() : Lights.Where(l => l.Uuid == uuid).ToList();
             foreach (var light in lights)
             {
-                light.Name = name;
+                light.Rename(name, uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber), int.Parse(value.Substring(16, 2), NumberStyles.HexNumber));
                 QueueAck(light, 0x02);
             }
+        }
+
+        // 613 = <uuid x8><control x8><file name hex>: control 1 opens the light's file ("log.z": its service log, zlib),
+        // the answer's first two bytes (little-endian) are the transfer id (0: no such light); control 0 closes it.
+        private string StartFileTransfer(string value)
+        {
+            var light = Lights.FirstOrDefault(l => l.Uuid == uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber));
+            _transferFile = null;
+            if (light == null || int.Parse(value.Substring(8, 8), NumberStyles.HexNumber) == 0)
+            {
+                return "0000";
+            }
+            var output = new MemoryStream();
+            using (var zlib = new ZLibStream(output, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(light.ServiceLog());
+            }
+            _transferFile = output.ToArray();
+            _transferId = (ushort)(_transferId % 0xFFFF + 1);
+            return Convert.ToHexString(BitConverter.GetBytes(_transferId));
+        }
+
+        // 614 = <transfer id x4><chunk x4> -> 14-byte header, little-endian (transfer id, chunk size, flags bit0 = data
+        // bit1 = socket open, chunk number or error 0xFFF1 not open / 0xFFF2 wrong id / 0xFFF3 wrong chunk, chunk count,
+        // file size), then the chunk's bytes, 110 per chunk.
+        private string FileTransferChunk(string value)
+        {
+            var id = ushort.Parse(value.Substring(0, 4), NumberStyles.HexNumber);
+            var index = int.Parse(value.Substring(4, 4), NumberStyles.HexNumber);
+            var count = _transferFile == null ? 0 : (_transferFile.Length + 109) / 110;
+            var error = _transferFile == null ? 0xFFF1 : id != _transferId ? 0xFFF2 : index >= count ? 0xFFF3 : 0;
+            var data = error != 0 ? Array.Empty<byte>() : _transferFile.Skip(index * 110).Take(110).ToArray();
+            var header = new MemoryStream();
+            var w = new BinaryWriter(header);
+            w.Write(id);
+            w.Write((ushort)data.Length);
+            w.Write((ushort)(error != 0 ? 0 : 3));
+            w.Write((ushort)(error != 0 ? error : index));
+            w.Write((ushort)count);
+            w.Write((uint)(_transferFile?.Length ?? 0));
+            return Convert.ToHexString(header.ToArray().Concat(data).ToArray());
         }
 
         // 4009 = <index x4><size x4><data><crc16 x4>; 4007 = <data>. The answer is the decimal CRC-16 of the data.

@@ -5,9 +5,12 @@
 //   [0..3] light uuid  [4..7] timestamp (ms since bridge start + 2; 0 = no ack, 1 = more acks follow)
 //   [8] rssi (signed, 127 = invalid)  [9] flags (bit0 = special: a special light, or the answer to a light named by s507)  [10..64] payload, payload[0] = ack type;
 //   the payload is the packed ack_0xx struct of BleDataModel.cs.
+// A light keeps a main name (lockable with its master PIN) and may show a fixture number in its place: ack 02 carries
+// the shown name with flags bit0 = locked, bit1 = fixture number (the bits of 600); ack 11 carries the main name.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace SimDevice
@@ -35,6 +38,10 @@ namespace SimDevice
         public bool Special { get; set; }
         public byte[] SetAddress { get; } = { 1, 0, 0, 0 };
         public ushort HourCounter { get; set; } = 12;
+        public string FixtureNumber { get; set; }
+        public bool NameLocked { get; set; }
+        public uint MasterPin { get; set; } = 1234;
+        public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
 
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
@@ -45,6 +52,27 @@ namespace SimDevice
         public bool InSet(int set)
         {
             return Array.IndexOf(SetAddress, (byte)set) >= 0;
+        }
+
+        // 600: a fixture number (flags bit1; empty deletes it), or the main name; a locked name, and locking, need the master PIN.
+        public void Rename(string name, uint pin, int flags)
+        {
+            if ((flags & 2) != 0)
+                FixtureNumber = name.Length > 0 ? name : null;
+            else if ((!NameLocked && (flags & 1) == 0) || pin == MasterPin)
+                (Name, NameLocked) = (name, (flags & 1) != 0);
+        }
+
+        public void ChangeMasterPin(uint oldPin, uint newPin)
+        {
+            CommandResult = oldPin == MasterPin ? 1u : 0u;
+            MasterPin = CommandResult == 1 ? newPin : MasterPin;
+        }
+
+        // The service log the light hands out as file "log.z": what it is and what it was last sent.
+        public byte[] ServiceLog()
+        {
+            return Encoding.ASCII.GetBytes($"{Name} fw {Firmware[0]}.{Firmware[1]}.{Firmware[2]} hours {HourCounter}\n" + string.Concat(Params.Select(p => $"s{p.Key}={p.Value}\n")));
         }
 
         public byte[] BuildRecord(byte ackType, uint timestamp, bool special = false)
@@ -86,11 +114,17 @@ namespace SimDevice
                     w.Write(0u);
                     break;
                 case 0x02: // ack_002_light_name_t
+                case 0x11: // ack_017_locked_light_name_t
                     var name = new byte[45];
-                    var bytes = Encoding.Latin1.GetBytes(Name ?? "");
+                    var bytes = Encoding.Latin1.GetBytes((ackType == 0x02 ? FixtureNumber ?? Name : Name) ?? "");
                     Array.Copy(bytes, name, Math.Min(bytes.Length, 44));
                     w.Write(name);
-                    w.Write((byte)0);
+                    w.Write((byte)(ackType == 0x11 ? 0 : (NameLocked ? 1 : 0) | (FixtureNumber != null ? 2 : 0)));
+                    break;
+                case 200: // ack_200_cmd_result_t: command (the low byte of 611), result[4]
+                    w.Write((byte)(611 & 0xFF));
+                    w.Write(CommandResult);
+                    w.Write(new byte[12]);
                     break;
                 case 0x0D: // ack_013_set_info_t: 4 x {size, pos, num, flags}
                     foreach (var set in SetAddress)

@@ -17,6 +17,8 @@ namespace JaldaLin
                     return new ACK_LIGHT_NAME_002(SequentialStructParser.GetStruct<ack_002_light_name_t>(bytes));
                 case 0x0D:
                     return new ACK_SET_INFO_013(SequentialStructParser.GetStruct<ack_013_set_info_t>(bytes));
+                case 0x11:
+                    return new ACK_LOCKED_LIGHT_NAME_017(SequentialStructParser.GetStruct<ack_017_locked_light_name_t>(bytes));
                 case 0x0E:
                     return new ACK_MORE_INFO_014(SequentialStructParser.GetStruct<ack_014_more_info_t>(bytes));
                 case 200:

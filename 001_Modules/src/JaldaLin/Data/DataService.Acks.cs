@@ -64,8 +64,12 @@ namespace JaldaLin
                 case ACK_LIGHT_NAME_002 name:
                     light.Name = name.Name;
                     light.NameIsLocked = name.NameIsLocked;
-                    light.IsTemporaryName = false;
+                    light.IsTemporaryName = name.IsTemporaryName;
                     light.NameReceived = true;
+                    break;
+                case ACK_LOCKED_LIGHT_NAME_017 main:
+                    light.MainName = main.Name;
+                    light.MainNameReceived = true;
                     break;
                 case ACK_SET_INFO_013 sets:
                     light.Set0Addr = sets.Sets[0].num;
