@@ -140,8 +140,8 @@ namespace SimDevice
                     w.Write((short)(35 * 128));          // mainboard temperature q7
                     w.Write((byte)0);                    // rf_deviation
                     w.Write((short)Rssi);
-                    w.Write(1000);                       // pwm_freq
-                    w.Write(60);                         // pwm_fps
+                    w.Write(int.Parse(Params.GetValueOrDefault(2060, "19641139"))); // pwm_freq x 32768 as sent (2060), 599.4 Hz
+                    w.Write(int.Parse(Params.GetValueOrDefault(2063, "0")));        // pwm_fps x 32768 as sent (2063)
                     w.Write((ushort)3);                  // battery cycles
                     w.Write((byte)100);                  // battery quality
                     w.Write((byte)0);                    // dimmer curve

@@ -12,10 +12,14 @@ namespace JaldaLin
             LedTemperature = ack.LED_temperature_q7 / 128.0;
             MainboardTemperature = ack.mainboard_temperature_q7 / 128.0;
             TurnBy180 = (ack.flags & 1) != 0;
+            PwmFreq = ack.pwm_freq / 32768f; // zoom factor of 2060/2063 (AntiFlickerSender)
+            PwmFps = ack.pwm_fps / 32768f;
         }
 
         public double LedTemperature { get; set; }
         public double MainboardTemperature { get; set; }
         public bool TurnBy180 { get; set; }
+        public float PwmFreq { get; set; }
+        public float PwmFps { get; set; }
     }
 }

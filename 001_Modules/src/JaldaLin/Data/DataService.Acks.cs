@@ -90,6 +90,8 @@ namespace JaldaLin
                     light.LedTemperature = more.LedTemperature;
                     light.MainboardTemperature = more.MainboardTemperature;
                     light.TurnBy180 = more.TurnBy180;
+                    light.PwmFreq = more.PwmFreq;
+                    light.PwmFps = more.PwmFps;
                     light.MoreInfoReceived = true;
                     break;
             }

@@ -11,6 +11,7 @@ namespace JaldaLin
         public LightVM(ILight light)
         {
             Light = light;
+            _isIdentifyActive = light.IsIdentifyActive;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -27,12 +28,15 @@ namespace JaldaLin
             }
         }
 
+        // The row's own flag: the list flips it after LightIdentifyHelper has set the light's (LightsTab).
+        private bool _isIdentifyActive;
+
         public bool IsIdentifyActive
         {
-            get => Light.IsIdentifyActive;
+            get => _isIdentifyActive;
             set
             {
-                Light.IsIdentifyActive = value;
+                _isIdentifyActive = Light.IsIdentifyActive = value;
                 OnPropertyChanged();
             }
         }

@@ -88,7 +88,7 @@ namespace JaldaLin
                 HasUnderline = true,
                 VerticalOptions = LayoutOptions.Center,
                 Data = _fpsMap.Keys.ToArray(),
-                VisibleItemsCount = 3,
+                VisibleItemsCount = 3, TapEnabled = true, // the live Scroller selects by taps only
                 SelectedValue = data.Fps
             };
             _fps.SelectionChanged += FpsChangedHandler;
@@ -99,7 +99,7 @@ namespace JaldaLin
                 IsEntryVisible = true,
                 VerticalOptions = LayoutOptions.Center,
                 EntryBackgroundColor = Color.FromUint(0xff333333),
-                VisibleItemsCount = 3
+                VisibleItemsCount = 3, TapEnabled = true
             };
             _freq.EntryFocused += EntryFocusedHandler;
             _freq.EntryUnfocused += EntryUnfocusedHandler;
