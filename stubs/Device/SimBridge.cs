@@ -299,6 +299,23 @@ namespace SimDevice
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
+                case 601: // <slot X2><set X2><size X8><pos X8><primary X2>: the targeted lights take that set in that slot (set 0 = none)
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        var slot = int.Parse(value.Substring(0, 2), NumberStyles.HexNumber);
+                        light.SetAddress[slot] = byte.Parse(value.Substring(2, 2), NumberStyles.HexNumber);
+                        light.SetSize[slot] = uint.Parse(value.Substring(4, 8), NumberStyles.HexNumber);
+                        light.SetPos[slot] = uint.Parse(value.Substring(12, 8), NumberStyles.HexNumber);
+                    }
+                    return Array.Empty<string>();
+                case 607 when value.StartsWith("0001"): // <detach one set X4><set X2>: the targeted lights leave that set
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        var slot = Array.IndexOf(light.SetAddress, byte.Parse(value.Substring(4, 2), NumberStyles.HexNumber));
+                        if (slot >= 0)
+                            light.SetAddress[slot] = 0;
+                    }
+                    return Array.Empty<string>();
                 case 1100:
                     Task.Delay(200).ContinueWith(t => DropLink());
                     return Array.Empty<string>();

@@ -34,6 +34,8 @@ namespace SimDevice
         public sbyte Rssi { get; set; } = -58;
         public bool Special { get; set; }
         public byte[] SetAddress { get; } = { 1, 0, 0, 0 };
+        public uint[] SetSize { get; } = { 1, 0, 0, 0 }; // lights in the set of each slot, and this light's place (from 1) in it
+        public uint[] SetPos { get; } = { 1, 0, 0, 0 };
         public ushort HourCounter { get; set; } = 12;
 
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
@@ -93,11 +95,11 @@ namespace SimDevice
                     w.Write((byte)0);
                     break;
                 case 0x0D: // ack_013_set_info_t: 4 x {size, pos, num, flags}
-                    foreach (var set in SetAddress)
+                    for (var i = 0; i < 4; i++)
                     {
-                        w.Write(set != 0 ? 1u : 0u);         // size: the app counts a set only with size > 0
-                        w.Write(0u);
-                        w.Write(set);
+                        w.Write(SetAddress[i] != 0 ? Math.Max(1u, SetSize[i]) : 0u); // size: the app counts a set only with size > 0
+                        w.Write(SetPos[i] > 0 ? SetPos[i] - 1 : 0u);
+                        w.Write(SetAddress[i]);
                         w.Write((byte)0);
                     }
                     break;

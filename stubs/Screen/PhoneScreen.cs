@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and finger, as text. It prints the page on top (Application.Current.MainPage, its
 // navigation and modal stacks, an open alert/action sheet/prompt, an open popup of the page) as an indented list of
 // what a person sees, each control numbered, and reads commands from standard input (or a file):
-// tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit.
+// tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights (what the simulated lights keep), quit.
 // It is the phone's main thread: what the app hands to Device.BeginInvokeOnMainThread runs here, between commands.
 // A control is named by its number, its text or its AutomationId (#id); a view with a tap gesture or an Android touch
 // effect is tapped through it (the touch effect gets Down and Up on its native view).
@@ -158,7 +158,11 @@ namespace Screen
                 case "back": Back(); break;
                 case "wait": Pump(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); break;
                 case "show": break;
-                default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit");
+                case "lights": // the room: what each simulated light behind a connected bridge keeps (its sets and the parameters it received)
+                    foreach (var light in SimDevice.SimWorld.Current.Bridges.Where(b => b.IsConnected).SelectMany(b => b.Lights))
+                        _output.WriteLine($"  light {light.Uuid:X8} sets {string.Join(",", light.SetAddress)}: " + string.Join(" ", light.Params.OrderBy(p => p.Key).Select(p => $"s{p.Key}={p.Value}")));
+                    return;
+                default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights, quit");
             }
             Pump(TimeSpan.FromMilliseconds(100));
             _output.Write(Render());

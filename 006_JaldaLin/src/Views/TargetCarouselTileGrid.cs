@@ -13,8 +13,9 @@ namespace JaldaLin
         public IEnumerable<ITarget> SelectedTargets => SelectedItems;
         public override int LastPageIndex => base.LastPageIndex + VirtualPageCount;
         protected override GridConfiguration GridConfiguration => GridConfiguration.Targets;
-        protected override void OnWaitNewItemsPositionChanged() { }
-        public TargetCarouselTileGrid(TargetsTab tab) { }
+        private readonly TargetsTab _tab;
+        protected override void OnWaitNewItemsPositionChanged() { _tab.UpdateToolbarButtons(); CoreBanner.Update(); }
+        public TargetCarouselTileGrid(TargetsTab tab) { _tab = tab; }
 
         protected override int CurrentPage
         {
