@@ -44,6 +44,7 @@ namespace SimDevice
 
         private uint _broadcastId;
         private byte[] _broadcastData;
+        private bool _layersBroadcast; // s696-699: the layers file, which every light keeps once it is whole
         private byte[] _broadcastHeader;
         private int _broadcastSent;
 
@@ -319,8 +320,13 @@ namespace SimDevice
                 case 700:
                     StartBroadcast(HexToBytes(value));
                     return Array.Empty<string>();
+                case 696: // <total bytes x8><crc32 x8>: the header of 700 without version and product
+                    StartBroadcast(new byte[5].Concat(HexToBytes(value)).ToArray(), true);
+                    return Array.Empty<string>();
+                case 697:
                 case 701:
                     return new[] { BroadcastStatus() };
+                case 698:
                 case 702:
                     return new[] { BroadcastChunk(HexToBytes(value)) };
                 case 1501 when value == null || value.Trim('\0', ' ').Length == 0: // CRMX universe name read
@@ -348,10 +354,11 @@ namespace SimDevice
                     Params.Remove(1515);
                     Params.Remove(1516);
                     return Array.Empty<string>();
+                case 699:
                 case 703:
                     _broadcastId = 0;
                     _broadcastData = null;
-                    return new[] { value };
+                    return value == null ? Array.Empty<string>() : new[] { value }; // 699 comes without a value
             }
             if (value == null)
             {
@@ -477,8 +484,9 @@ namespace SimDevice
 
         // 700 = <v1><v2><v3><prod><hw> <total bytes x8><crc32 x8><minor>: the bridge takes the file, then radios it to
         // the lights of that product; each 701 poll moves the radio part on.
-        private void StartBroadcast(byte[] header)
+        private void StartBroadcast(byte[] header, bool layers = false)
         {
+            _layersBroadcast = layers;
             _broadcastHeader = header;
             var total = (header[5] << 24) | (header[6] << 16) | (header[7] << 8) | header[8];
             _broadcastData = new byte[total];
@@ -529,6 +537,8 @@ namespace SimDevice
             {
                 light.Firmware = _broadcastHeader.Take(3).ToArray();
             }
+            if (_layersBroadcast)
+                Lights.ForEach(l => l.Layers = _broadcastData);
             _broadcastId = 0;
             _broadcastData = null;
             return id + "POST DELIVERY ";

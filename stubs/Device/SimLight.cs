@@ -30,6 +30,7 @@ namespace SimDevice
         public int HwRev { get; }
         public string Name { get; set; }
         public byte[] Firmware { get; set; } = { 5, 15, 42 };
+        public byte[] Layers { get; set; } // the layers file of the last layer broadcast
         public int BatteryPercent { get; set; } = 87;
         public sbyte Rssi { get; set; } = -58;
         public bool Special { get; set; }

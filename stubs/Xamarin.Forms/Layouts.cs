@@ -238,6 +238,8 @@ namespace Xamarin.Forms
 
         public Task ScrollToAsync(double x, double y, bool animated)
         {
+            if (x == ScrollX && y == ScrollY) // the platform reports no scroll when the position stays
+                return Task.CompletedTask;
             ScrollX = x;
             ScrollY = y;
             Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
@@ -252,6 +254,11 @@ namespace Xamarin.Forms
             {
                 x += e.X;
                 y += e.Y;
+            }
+            if (v != null && position != ScrollToPosition.Start && position != ScrollToPosition.MakeVisible) // Center or End of the viewport
+            {
+                x -= (Width - v.Width) / (position == ScrollToPosition.Center ? 2 : 1);
+                y -= (Height - v.Height) / (position == ScrollToPosition.Center ? 2 : 1);
             }
             return ScrollToAsync(Orientation == ScrollOrientation.Horizontal ? x : ScrollX, Orientation == ScrollOrientation.Horizontal ? ScrollY : y, animated);
         }

@@ -3,7 +3,8 @@ using Xamarin.Forms;
 namespace JaldaLin
 {
     /// <summary>
-    /// A colour swatch button of a radio group: its Color fills it, the border shows SelectedColor when selected.
+    /// A colour swatch button of a radio group: its Color fills it, the border shows SelectedColor when selected
+    /// (a TrueColor: the layer colour bar edits the selected colour in place).
     /// </summary>
     public class ColorRadioButton : Button, IRadioButton
     {
@@ -11,7 +12,7 @@ namespace JaldaLin
             propertyChanged: (b, o, n) => ((ColorRadioButton)b).UpdateColors());
 
         private Color _color = SelmerelColors.GrayColor;
-        private Color _selectedColor = SelmerelColors.AccentColor;
+        private TrueColor _selectedColor = SelmerelColors.AccentColor;
 
         public bool IsSelected
         {
@@ -25,7 +26,7 @@ namespace JaldaLin
             set { _color = value; UpdateColors(); }
         }
 
-        public Color SelectedColor
+        public TrueColor SelectedColor
         {
             get => _selectedColor;
             set { _selectedColor = value; UpdateColors(); }
