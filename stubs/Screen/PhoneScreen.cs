@@ -158,6 +158,9 @@ namespace Screen
                 case "back": Back(); break;
                 case "wait": Pump(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); break;
                 case "show": break;
+                case "press": Press(Find(rest)); break;
+                case "drag": Drag(rest); break;
+                case "release": Held(Android.Views.MotionEventActions.Up); _held = null; break;
                 default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit");
             }
             Pump(TimeSpan.FromMilliseconds(100));
@@ -234,6 +237,37 @@ namespace Screen
             var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
             touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, (float)(x * density), (float)(y * density)));
             touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, (float)(x * density), (float)(y * density)));
+        }
+
+        // A finger held down on a control that takes touches (press N), moved by DX DY units in steps of 10 (drag DX DY), lifted (release).
+        private Android.Views.View _held;
+        private Point _heldAt;
+
+        private void Press(Control c)
+        {
+            var v = (View)c.Element;
+            var at = c.Owner != null ? Offset(v, c.Owner) : Point.Zero;
+            _held = TouchView(c.Owner ?? v) ?? throw new ArgumentException("this control takes no touches");
+            _heldAt = new Point(at.X + v.Width / 2, at.Y + v.Height / 2);
+            Held(Android.Views.MotionEventActions.Down);
+        }
+
+        private void Drag(string rest)
+        {
+            var d = rest.Split(' ').Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            var steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(d[0]), Math.Abs(d[1])) / 10));
+            for (int i = 0; i < steps; i++)
+            {
+                _heldAt = new Point(_heldAt.X + d[0] / steps, _heldAt.Y + d[1] / steps);
+                Held(Android.Views.MotionEventActions.Move);
+                Pump(TimeSpan.FromMilliseconds(20));
+            }
+        }
+
+        private void Held(Android.Views.MotionEventActions action)
+        {
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            (_held ?? throw new ArgumentException("no finger is down (press N first)")).DispatchTouchEvent(new Android.Views.MotionEvent(action, (float)(_heldAt.X * density), (float)(_heldAt.Y * density)));
         }
 
         // Where a view sits inside an ancestor (its laid-out place plus translation).

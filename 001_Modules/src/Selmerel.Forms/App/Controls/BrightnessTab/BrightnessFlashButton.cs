@@ -14,7 +14,7 @@ namespace JaldaLin
 
         public event Action<bool> Touched;
 
-        public BrightnessFlashButton() : base("flash.png")
+        public BrightnessFlashButton() : base("flash.png", false, false) // its own touch effect only: the platform side reports to the first one
         {
             HeightRequest = SelmerelSizes.StandardHeight;
             _flashTouch.TouchAction += FlashTouchActionHandler;
