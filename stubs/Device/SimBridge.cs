@@ -47,6 +47,7 @@ namespace SimDevice
 
         private uint _broadcastId;
         private byte[] _broadcastData;
+        private bool _layersBroadcast; // s696-699: the layers file, which every light keeps once it is whole
         private byte[] _broadcastHeader;
         private int _broadcastSent;
 
@@ -301,6 +302,13 @@ namespace SimDevice
                 case 5011:
                     var type = int.Parse(value);
                     return new[] { (_alarms.TryGetValue(type, out var alarm) ? alarm : "0000000000000000") + type.ToString("X4") };
+                case 601: // setup sets: <slot x2><set address x2><size x8><position x8><primary x2>
+                    (targets ?? new List<SimLight>()).ForEach(l => l.SetAddress[int.Parse(value.Substring(0, 2), NumberStyles.HexNumber)] = byte.Parse(value.Substring(2, 2), NumberStyles.HexNumber));
+                    return Array.Empty<string>();
+                case 804: // brightness of sets: <set x2><255 - level x2>, repeated; the lights of the set keep it as their master (7)
+                    for (var i = 0; i + 4 <= value.Length; i += 4)
+                        Lights.Where(l => l.InSet(Convert.ToInt32(value.Substring(i, 2), 16))).ToList().ForEach(l => l.Params[7] = (255 - Convert.ToInt32(value.Substring(i + 2, 2), 16)).ToString(CultureInfo.InvariantCulture));
+                    return Array.Empty<string>();
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
@@ -352,8 +360,13 @@ namespace SimDevice
                 case 700:
                     StartBroadcast(HexToBytes(value));
                     return Array.Empty<string>();
+                case 696: // <total bytes x8><crc32 x8>: the header of 700 without version and product
+                    StartBroadcast(new byte[5].Concat(HexToBytes(value)).ToArray(), true);
+                    return Array.Empty<string>();
+                case 697:
                 case 701:
                     return new[] { BroadcastStatus() };
+                case 698:
                 case 702:
                     return new[] { BroadcastChunk(HexToBytes(value)) };
                 case 1501 when value == null || value.Trim('\0', ' ').Length == 0: // CRMX universe name read
@@ -381,10 +394,11 @@ namespace SimDevice
                     Params.Remove(1515);
                     Params.Remove(1516);
                     return Array.Empty<string>();
+                case 699:
                 case 703:
                     _broadcastId = 0;
                     _broadcastData = null;
-                    return new[] { value };
+                    return value == null ? Array.Empty<string>() : new[] { value }; // 699 comes without a value
             }
             if (value == null)
             {
@@ -551,8 +565,9 @@ namespace SimDevice
 
         // 700 = <v1><v2><v3><prod><hw> <total bytes x8><crc32 x8><minor>: the bridge takes the file, then radios it to
         // the lights of that product; each 701 poll moves the radio part on.
-        private void StartBroadcast(byte[] header)
+        private void StartBroadcast(byte[] header, bool layers = false)
         {
+            _layersBroadcast = layers;
             _broadcastHeader = header;
             var total = (header[5] << 24) | (header[6] << 16) | (header[7] << 8) | header[8];
             _broadcastData = new byte[total];
@@ -603,6 +618,8 @@ namespace SimDevice
             {
                 light.Firmware = _broadcastHeader.Take(3).ToArray();
             }
+            if (_layersBroadcast)
+                Lights.ForEach(l => l.Layers = _broadcastData);
             _broadcastId = 0;
             _broadcastData = null;
             return id + "POST DELIVERY ";
