@@ -207,7 +207,7 @@ namespace SimDevice
                         _special = false;
                     }
                     _special |= key == 507;
-                    targets.AddRange(Select(key, value));
+                    targets.AddRange(Select(key, value).Where(Hears));
                     lastWasTarget = true;
                     continue;
                 }
@@ -257,7 +257,7 @@ namespace SimDevice
                 case 1004:
                     return new[] { BatteryPercent.ToString(CultureInfo.InvariantCulture) };
                 case 127:
-                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0) | (_crmxChanged ? 1u << 11 : 0);
+                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0) | (_crmxChanged ? 1u << 11 : 0) | (PinTaken ? 1u << 12 : 0);
                     _crmxChanged = false;
                     return new[] { info.ToString(CultureInfo.InvariantCulture) };
                 case 500:
@@ -289,6 +289,13 @@ namespace SimDevice
                             QueueAck(light, byte.Parse(value.Substring(i + 8, 2), NumberStyles.HexNumber));
                         }
                     }
+                    return Array.Empty<string>();
+                case 63 when value != null: // the bridge's own radio pin, whatever the targets
+                    Params[63] = value;
+                    return new[] { value };
+                case 2009: // move: the lights on the bridge's pin go over to the new pin
+                case 2002: // pair: the lights in range take the bridge's pin
+                    Lights.Where(l => key == 2002 || Hears(l)).ToList().ForEach(l => l.RadioPin = value);
                     return Array.Empty<string>();
                 case 5010: // <utc seconds x16><alarm type x4>
                     _alarms[int.Parse(value.Substring(16, 4), NumberStyles.HexNumber)] = value.Substring(0, 16);
@@ -374,9 +381,16 @@ namespace SimDevice
 
         private string Crmx(int key) => Params.TryGetValue(key, out var v) ? v : null;
 
+        // A light hears the bridge on its own radio pin (a light never given one hears any).
+        private bool Hears(SimLight light) => light.RadioPin == null || Params.TryGetValue(63, out var pin) && pin == light.RadioPin;
+
+        // Another powered bridge around transmits on this bridge's radio pin (info bit 12).
+        private bool PinTaken => Params.TryGetValue(63, out var pin)
+            && SimWorld.Current.Bridges.Any(b => b != this && b.PoweredOn && b.Params.TryGetValue(63, out var other) && other == pin);
+
         private void QueueAck(SimLight light, byte type, bool special = false)
         {
-            if (!_acks.Contains((light, type, special)))
+            if (Hears(light) && !_acks.Contains((light, type, special)))
             {
                 _acks.Add((light, type, special));
             }

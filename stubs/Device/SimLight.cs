@@ -35,6 +35,7 @@ namespace SimDevice
         public bool Special { get; set; }
         public byte[] SetAddress { get; } = { 1, 0, 0, 0 };
         public ushort HourCounter { get; set; } = 12;
+        public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
 
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();

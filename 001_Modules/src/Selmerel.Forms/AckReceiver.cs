@@ -83,6 +83,7 @@ namespace JaldaLin
         {
             Logger.Info(TAG, "");
             _cts?.Cancel();
+            _cts = null; // as the worker's finally did at once on Mono; .NET posts it, and JustReadAcks would spin on the cancelled token
         }
 
         void IAckReceiver.FastMode()
@@ -226,6 +227,7 @@ namespace JaldaLin
 
                 while (true)
                 {
+                    cts.Token.ThrowIfCancellationRequested(); // a cancelled token gives null at once: no endless retry
                     var response = await CoreService.Current.Async_SendCommand(501, command, cts, 1500);
                     if (response != null)
                     {

@@ -147,7 +147,7 @@ namespace JaldaLin
 
         public IEnumerable<ILight> GetLightsWithoutCurrentBridge()
         {
-            return FindLights(l => l.UpdatedAt == 0);
+            return FindLights(l => true); // every paired light, whichever bridge they were seen through
         }
 
         public void IncreaseLightsRetries()
