@@ -54,7 +54,7 @@ namespace JaldaLin {
             Grid.SetColumnSpan(_sirenDelayButton, 4);
 
             _sirenGroup = new RadioGroup<int, TextRadioButton> {
-                Buttons = {
+                Buttons = new System.Collections.Generic.Dictionary<int, TextRadioButton> { // the live group loads its buttons in the setter
                     { 2, _sirenOffButton },
                     { 0, _sirenOnButton },
                     { 1, _sirenDelayButton }
