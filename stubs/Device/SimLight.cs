@@ -45,6 +45,7 @@ namespace SimDevice
         public bool NameLocked { get; set; }
         public uint MasterPin { get; set; } = 1234;
         public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
+        public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
 
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
