@@ -42,6 +42,9 @@ namespace SimDevice
         private int _updateSize;
         private int _updateChunk;
 
+        private string _legacyStatus;
+        private int _legacyChunks;
+
         private uint _broadcastId;
         private byte[] _broadcastData;
         private byte[] _broadcastHeader;
@@ -189,7 +192,7 @@ namespace SimDevice
             var reply = new StringBuilder("<?xml version=\"1.0\" ?>\n<reply>\n");
             List<SimLight> targets = null;
             var lastWasTarget = false;
-            foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries).OrderBy(i => i == "s3001")) // a legacy chunk (s3000, sent last) before its status
             {
                 var eq = item.IndexOf('=');
                 var keyText = eq < 0 ? item : item.Substring(0, eq);
@@ -348,6 +351,14 @@ namespace SimDevice
                     Params.Remove(1515);
                     Params.Remove(1516);
                     return Array.Empty<string>();
+                case 3000 when value.StartsWith("MAGIC"): // the lights of that product (power-cycled by the user) stay in their loader
+                    Lights.Where(l => l.Loader == null && value == $"MAGIC{l.ProdId:X2}{l.HwRev:X2}").ToList().ForEach(l => l.Loader = new List<byte>());
+                    return Array.Empty<string>();
+                case 3000:
+                    _legacyStatus = LegacyChunk(value);
+                    return Array.Empty<string>();
+                case 3001 when value == null:
+                    return new[] { _legacyStatus ?? "ERROR: NO DATA" };
                 case 703:
                     _broadcastId = 0;
                     _broadcastData = null;
@@ -370,6 +381,33 @@ namespace SimDevice
                 Params[key] = value;
             }
             return Echoed.Contains(key) ? new[] { value } : Array.Empty<string>();
+        }
+
+        // s3000=<offset x8><data hex>: radioed to the lights in their loader; the answer is the decimal CRC-16 of the data.
+        // A loader that hears no chunk for 2 s boots its image (<v1><v2><v3><prod><hw>...) if it is for its product.
+        private string LegacyChunk(string value)
+        {
+            var offset = int.Parse(value.Substring(0, 8), NumberStyles.HexNumber);
+            var data = HexToBytes(value.Substring(8));
+            foreach (var light in Lights.Where(l => l.Loader != null && offset <= l.Loader.Count))
+            {
+                light.Loader.RemoveRange(offset, light.Loader.Count - offset);
+                light.Loader.AddRange(data);
+            }
+            var chunks = ++_legacyChunks;
+            Task.Delay(2000).ContinueWith(t =>
+            {
+                lock (_locker)
+                {
+                    foreach (var light in Lights.Where(l => l.Loader != null && chunks == _legacyChunks))
+                    {
+                        if (light.Loader.Count > 4 && light.Loader[3] == light.ProdId && light.Loader[4] == light.HwRev)
+                            light.Firmware = light.Loader.Take(3).ToArray();
+                        light.Loader = null;
+                    }
+                }
+            });
+            return Crc16(data).ToString(CultureInfo.InvariantCulture);
         }
 
         private string Crmx(int key) => Params.TryGetValue(key, out var v) ? v : null;

@@ -36,6 +36,9 @@ namespace SimDevice
         public byte[] SetAddress { get; } = { 1, 0, 0, 0 };
         public ushort HourCounter { get; set; } = 12;
 
+        // In its loader (the legacy update's magic packet s3000=MAGIC<prod><hw>): the image received so far; null when running.
+        public List<byte> Loader { get; set; }
+
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
 

@@ -1,7 +1,9 @@
 // Stand-in for the physical world around the phone: the bridges in radio range and the lights behind them.
 // The Android Bluetooth stand-in (stubs/Android) finds the devices here.
 //
-// JALDALIN_DEVICES sets the devices: entries "kind:name:lights[:version]" separated by ';', kind esp32 or box.
+// JALDALIN_DEVICES sets the devices: entries "kind:name:lights[:version[:prodId/hwRev]]" separated by ';', kind esp32
+// or box; the last part makes the lights of that product instead of the bridge's own, e.g. 35/1 (AX1, not ESP32: it
+// takes the legacy update).
 // Default: "esp32:TITAN_4711:3;box:AsteraBox 0815:3".
 using System;
 using System.Collections.Generic;
@@ -54,6 +56,14 @@ namespace SimDevice
                 if (parts.Length > 3)
                 {
                     bridge.Version = parts[3];
+                }
+                if (parts.Length > 4)
+                {
+                    var product = parts[4].Split('/').Select(int.Parse).ToArray();
+                    for (var i = 0; i < bridge.Lights.Count; i++)
+                    {
+                        bridge.Lights[i] = new SimLight(bridge.Lights[i].Uuid, product[0], product[1], bridge.Lights[i].Name);
+                    }
                 }
             }
         }
