@@ -47,6 +47,9 @@ namespace SimDevice
         public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
         public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
 
+        // In its loader (the legacy update's magic packet s3000=MAGIC<prod><hw>): the image received so far; null when running.
+        public List<byte> Loader { get; set; }
+
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
 
