@@ -311,9 +311,6 @@ namespace SimDevice
                 case 5011:
                     var type = int.Parse(value);
                     return new[] { (_alarms.TryGetValue(type, out var alarm) ? alarm : "0000000000000000") + type.ToString("X4") };
-                case 601: // setup sets: <slot x2><set address x2><size x8><position x8><primary x2>
-                    (targets ?? new List<SimLight>()).ForEach(l => l.SetAddress[int.Parse(value.Substring(0, 2), NumberStyles.HexNumber)] = byte.Parse(value.Substring(2, 2), NumberStyles.HexNumber));
-                    return Array.Empty<string>();
                 case 804: // brightness of sets: <set x2><255 - level x2>, repeated; the lights of the set keep it as their master (7)
                     for (var i = 0; i + 4 <= value.Length; i += 4)
                         Lights.Where(l => l.InSet(Convert.ToInt32(value.Substring(i, 2), 16))).ToList().ForEach(l => l.Params[7] = (255 - Convert.ToInt32(value.Substring(i + 2, 2), 16)).ToString(CultureInfo.InvariantCulture));
