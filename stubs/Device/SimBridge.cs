@@ -42,8 +42,14 @@ namespace SimDevice
         private int _updateSize;
         private int _updateChunk;
 
+        private byte[] _transferFile;
+        private ushort _transferId;
+        private string _legacyStatus;
+        private int _legacyChunks;
+
         private uint _broadcastId;
         private byte[] _broadcastData;
+        private bool _layersBroadcast; // s696-699: the layers file, which every light keeps once it is whole
         private byte[] _broadcastHeader;
         private int _broadcastSent;
 
@@ -191,7 +197,7 @@ namespace SimDevice
             var reply = new StringBuilder("<?xml version=\"1.0\" ?>\n<reply>\n");
             List<SimLight> targets = null;
             var lastWasTarget = false;
-            foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries).OrderBy(i => i == "s3001")) // a legacy chunk (s3000, sent last) before its status
             {
                 var eq = item.IndexOf('=');
                 var keyText = eq < 0 ? item : item.Substring(0, eq);
@@ -209,7 +215,7 @@ namespace SimDevice
                         _special = false;
                     }
                     _special |= key == 507;
-                    targets.AddRange(Select(key, value));
+                    targets.AddRange(Select(key, value).Where(Hears));
                     lastWasTarget = true;
                     continue;
                 }
@@ -259,7 +265,7 @@ namespace SimDevice
                 case 1004:
                     return new[] { BatteryPercent.ToString(CultureInfo.InvariantCulture) };
                 case 127:
-                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0) | (_crmxChanged ? 1u << 11 : 0);
+                    var info = (uint)BatteryPercent | (1u << 8) | (_acks.Count > 0 ? 1u << 10 : 0) | (_crmxChanged ? 1u << 11 : 0) | (PinTaken ? 1u << 12 : 0);
                     _crmxChanged = false;
                     return new[] { info.ToString(CultureInfo.InvariantCulture) };
                 case 500:
@@ -292,14 +298,53 @@ namespace SimDevice
                         }
                     }
                     return Array.Empty<string>();
+                case 63 when value != null: // the bridge's own radio pin, whatever the targets
+                    Params[63] = value;
+                    return new[] { value };
+                case 2009: // move: the lights on the bridge's pin go over to the new pin
+                case 2002: // pair: the lights in range take the bridge's pin
+                    Lights.Where(l => key == 2002 || Hears(l)).ToList().ForEach(l => l.RadioPin = value);
+                    return Array.Empty<string>();
                 case 5010: // <utc seconds x16><alarm type x4>
                     _alarms[int.Parse(value.Substring(16, 4), NumberStyles.HexNumber)] = value.Substring(0, 16);
                     return Array.Empty<string>();
                 case 5011:
                     var type = int.Parse(value);
                     return new[] { (_alarms.TryGetValue(type, out var alarm) ? alarm : "0000000000000000") + type.ToString("X4") };
+                case 804: // brightness of sets: <set x2><255 - level x2>, repeated; the lights of the set keep it as their master (7)
+                    for (var i = 0; i + 4 <= value.Length; i += 4)
+                        Lights.Where(l => l.InSet(Convert.ToInt32(value.Substring(i, 2), 16))).ToList().ForEach(l => l.Params[7] = (255 - Convert.ToInt32(value.Substring(i + 2, 2), 16)).ToString(CultureInfo.InvariantCulture));
+                    return Array.Empty<string>();
                 case 600:
                     Rename(value, targets);
+                    return Array.Empty<string>();
+                case 611: // <old pin x8><new pin x8>, each targeted light answers with ack 200
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        light.ChangeMasterPin(uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber), uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber));
+                        QueueAck(light, 200);
+                    }
+                    return Array.Empty<string>();
+                case 613:
+                    return new[] { StartFileTransfer(value) };
+                case 614:
+                    return new[] { FileTransferChunk(value) };
+                case 601: // <slot X2><set X2><size X8><pos X8><primary X2>: the targeted lights take that set in that slot (set 0 = none)
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        var slot = int.Parse(value.Substring(0, 2), NumberStyles.HexNumber);
+                        light.SetAddress[slot] = byte.Parse(value.Substring(2, 2), NumberStyles.HexNumber);
+                        light.SetSize[slot] = uint.Parse(value.Substring(4, 8), NumberStyles.HexNumber);
+                        light.SetPos[slot] = uint.Parse(value.Substring(12, 8), NumberStyles.HexNumber);
+                    }
+                    return Array.Empty<string>();
+                case 607 when value.StartsWith("0001"): // <detach one set X4><set X2>: the targeted lights leave that set
+                    foreach (var light in targets ?? new List<SimLight>())
+                    {
+                        var slot = Array.IndexOf(light.SetAddress, byte.Parse(value.Substring(4, 2), NumberStyles.HexNumber));
+                        if (slot >= 0)
+                            light.SetAddress[slot] = 0;
+                    }
                     return Array.Empty<string>();
                 case 1100:
                     Task.Delay(200).ContinueWith(t => DropLink());
@@ -321,8 +366,13 @@ namespace SimDevice
                 case 700:
                     StartBroadcast(HexToBytes(value));
                     return Array.Empty<string>();
+                case 696: // <total bytes x8><crc32 x8>: the header of 700 without version and product
+                    StartBroadcast(new byte[5].Concat(HexToBytes(value)).ToArray(), true);
+                    return Array.Empty<string>();
+                case 697:
                 case 701:
                     return new[] { BroadcastStatus() };
+                case 698:
                 case 702:
                     return new[] { BroadcastChunk(HexToBytes(value)) };
                 case 1501 when value == null || value.Trim('\0', ' ').Length == 0: // CRMX universe name read
@@ -350,10 +400,19 @@ namespace SimDevice
                     Params.Remove(1515);
                     Params.Remove(1516);
                     return Array.Empty<string>();
+                case 3000 when value.StartsWith("MAGIC"): // the lights of that product (power-cycled by the user) stay in their loader
+                    Lights.Where(l => l.Loader == null && value == $"MAGIC{l.ProdId:X2}{l.HwRev:X2}").ToList().ForEach(l => l.Loader = new List<byte>());
+                    return Array.Empty<string>();
+                case 3000:
+                    _legacyStatus = LegacyChunk(value);
+                    return Array.Empty<string>();
+                case 3001 when value == null:
+                    return new[] { _legacyStatus ?? "ERROR: NO DATA" };
+                case 699:
                 case 703:
                     _broadcastId = 0;
                     _broadcastData = null;
-                    return new[] { value };
+                    return value == null ? Array.Empty<string>() : new[] { value }; // 699 comes without a value
             }
             if (value == null)
             {
@@ -374,11 +433,45 @@ namespace SimDevice
             return Echoed.Contains(key) ? new[] { value } : Array.Empty<string>();
         }
 
+        // s3000=<offset x8><data hex>: radioed to the lights in their loader; the answer is the decimal CRC-16 of the data.
+        // A loader that hears no chunk for 2 s boots its image (<v1><v2><v3><prod><hw>...) if it is for its product.
+        private string LegacyChunk(string value)
+        {
+            var offset = int.Parse(value.Substring(0, 8), NumberStyles.HexNumber);
+            var data = HexToBytes(value.Substring(8));
+            foreach (var light in Lights.Where(l => l.Loader != null && offset <= l.Loader.Count))
+            {
+                light.Loader.RemoveRange(offset, light.Loader.Count - offset);
+                light.Loader.AddRange(data);
+            }
+            var chunks = ++_legacyChunks;
+            Task.Delay(2000).ContinueWith(t =>
+            {
+                lock (_locker)
+                {
+                    foreach (var light in Lights.Where(l => l.Loader != null && chunks == _legacyChunks))
+                    {
+                        if (light.Loader.Count > 4 && light.Loader[3] == light.ProdId && light.Loader[4] == light.HwRev)
+                            light.Firmware = light.Loader.Take(3).ToArray();
+                        light.Loader = null;
+                    }
+                }
+            });
+            return Crc16(data).ToString(CultureInfo.InvariantCulture);
+        }
+
         private string Crmx(int key) => Params.TryGetValue(key, out var v) ? v : null;
+
+        // A light hears the bridge on its own radio pin (a light never given one hears any).
+        private bool Hears(SimLight light) => light.RadioPin == null || Params.TryGetValue(63, out var pin) && pin == light.RadioPin;
+
+        // Another powered bridge around transmits on this bridge's radio pin (info bit 12).
+        private bool PinTaken => Params.TryGetValue(63, out var pin)
+            && SimWorld.Current.Bridges.Any(b => b != this && b.PoweredOn && b.Params.TryGetValue(63, out var other) && other == pin);
 
         private void QueueAck(SimLight light, byte type, bool special = false)
         {
-            if (!_acks.Contains((light, type, special)))
+            if (Hears(light) && !_acks.Contains((light, type, special)))
             {
                 _acks.Add((light, type, special));
             }
@@ -430,9 +523,50 @@ namespace SimDevice
             var lights = uuid == 0 ? targets ?? new List<SimLight>() : Lights.Where(l => l.Uuid == uuid).ToList();
             foreach (var light in lights)
             {
-                light.Name = name;
+                light.Rename(name, uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber), int.Parse(value.Substring(16, 2), NumberStyles.HexNumber));
                 QueueAck(light, 0x02);
             }
+        }
+
+        // 613 = <uuid x8><control x8><file name hex>: control 1 opens the light's file ("log.z": its service log, zlib),
+        // the answer's first two bytes (little-endian) are the transfer id (0: no such light); control 0 closes it.
+        private string StartFileTransfer(string value)
+        {
+            var light = Lights.FirstOrDefault(l => l.Uuid == uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber));
+            _transferFile = null;
+            if (light == null || int.Parse(value.Substring(8, 8), NumberStyles.HexNumber) == 0)
+            {
+                return "0000";
+            }
+            var output = new MemoryStream();
+            using (var zlib = new ZLibStream(output, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(light.ServiceLog());
+            }
+            _transferFile = output.ToArray();
+            _transferId = (ushort)(_transferId % 0xFFFF + 1);
+            return Convert.ToHexString(BitConverter.GetBytes(_transferId));
+        }
+
+        // 614 = <transfer id x4><chunk x4> -> 14-byte header, little-endian (transfer id, chunk size, flags bit0 = data
+        // bit1 = socket open, chunk number or error 0xFFF1 not open / 0xFFF2 wrong id / 0xFFF3 wrong chunk, chunk count,
+        // file size), then the chunk's bytes, 110 per chunk.
+        private string FileTransferChunk(string value)
+        {
+            var id = ushort.Parse(value.Substring(0, 4), NumberStyles.HexNumber);
+            var index = int.Parse(value.Substring(4, 4), NumberStyles.HexNumber);
+            var count = _transferFile == null ? 0 : (_transferFile.Length + 109) / 110;
+            var error = _transferFile == null ? 0xFFF1 : id != _transferId ? 0xFFF2 : index >= count ? 0xFFF3 : 0;
+            var data = error != 0 ? Array.Empty<byte>() : _transferFile.Skip(index * 110).Take(110).ToArray();
+            var header = new MemoryStream();
+            var w = new BinaryWriter(header);
+            w.Write(id);
+            w.Write((ushort)data.Length);
+            w.Write((ushort)(error != 0 ? 0 : 3));
+            w.Write((ushort)(error != 0 ? error : index));
+            w.Write((ushort)count);
+            w.Write((uint)(_transferFile?.Length ?? 0));
+            return Convert.ToHexString(header.ToArray().Concat(data).ToArray());
         }
 
         // 4009 = <index x4><size x4><data><crc16 x4>; 4007 = <data>. The answer is the decimal CRC-16 of the data.
@@ -479,8 +613,9 @@ namespace SimDevice
 
         // 700 = <v1><v2><v3><prod><hw> <total bytes x8><crc32 x8><minor>: the bridge takes the file, then radios it to
         // the lights of that product; each 701 poll moves the radio part on.
-        private void StartBroadcast(byte[] header)
+        private void StartBroadcast(byte[] header, bool layers = false)
         {
+            _layersBroadcast = layers;
             _broadcastHeader = header;
             var total = (header[5] << 24) | (header[6] << 16) | (header[7] << 8) | header[8];
             _broadcastData = new byte[total];
@@ -531,6 +666,8 @@ namespace SimDevice
             {
                 light.Firmware = _broadcastHeader.Take(3).ToArray();
             }
+            if (_layersBroadcast)
+                Lights.ForEach(l => l.Layers = _broadcastData);
             _broadcastId = 0;
             _broadcastData = null;
             return id + "POST DELIVERY ";
