@@ -160,5 +160,21 @@ namespace JaldaLin.Tests
                 SelmerelPref.name_pages = false;
             }
         }
+
+        // job 23: the edit sheet's Remove Tile removes the tile that a tap selected
+        [Fact]
+        public async Task EditSheet_RemoveTileRemovesTheSelectedTile()
+        {
+            var (_, grid) = await Start(Tile("Red", 0, 100), Tile("Green", 1, 50));
+            await Tap(grid, "Green");
+            await WaitFor(() => grid.SelectedItems.Any());
+
+            Dialogs.Handler = sheet => Task.FromResult(Localization.Current.grid_remove_tile);
+            Application.Current.MainPage.Find<ProgramsTab>().Single().GetToolbarButtons().ElementAt(1).SendClicked(); // edit
+            Dialogs.Handler = null;
+
+            await WaitFor(() => DataService.Instance.GetPrograms().Count() == 1);
+            Assert.Equal("Red", DataService.Instance.GetPrograms().Single().Name);
+        }
     }
 }
