@@ -92,19 +92,26 @@ namespace JaldaLin.Tests
             Touch(grid, "Strobe", TouchActionType.Released, 10);
         }
 
-        // job 24: a scene tile sends each of its programs to its own target
+        // job 24: a new scene, placed by auto place, is a tile that sends each of its programs to its own target
         [Fact]
         public async Task SceneTile_SendsEachProgramToItsOwnTarget()
         {
-            var (sim, grid) = await Start(Tile("Scene", 0, 100, ProgramFunction.SCENE));
-            var scene = DataService.Instance.GetPrograms().Single();
+            var (sim, grid) = await Start();
             var targets = new[] { 2, 3 }.Select(set => TargetFactory.Create(TargetTypes.Set, set)).ToList();
             targets.ForEach(DataService.Instance.AddSetTarget);
             sim.Lights[0].SetAddress[0] = 2;
             sim.Lights[1].SetAddress[0] = 3;
             DataService.Instance.SaveLastProgram(Tile("Red", 1, 50), new[] { targets[0] });
             DataService.Instance.SaveLastProgram(Tile("Green", 2, 75), new[] { targets[1] });
-            DataService.Instance.SaveScene(scene, targets.Select(t => new SceneTarget { Target = t, LinkedTile = true }));
+            var tab = Application.Current.MainPage.Find<ProgramsTab>().Single();
+            tab.GetToolbarButtons().First().SendClicked(); // +
+            var scene = ProgramEntity.Create();
+            scene.FunctionType = ProgramFunction.SCENE;
+            scene.Name = "Scene";
+            DataService.Instance.SetNewProgram(scene, targets.Select(t => new SceneTarget { Target = t, LinkedTile = true })); // the scene page's OK
+            tab.OnAppearing();
+            tab.SetAutoPositionForNewProgram();
+            tab.OnMessage(); // the tiles again from the database
 
             await Tap(grid, "Scene");
 

@@ -473,6 +473,7 @@ namespace JaldaLin
 
         public void SaveNewProgram(NewProgram newProgram)
         {
+            newProgram.Program.IsTile = true; // placed on the grid: a tile (the scene page hands its new scene without the flag)
             SavePrograms(new[] { newProgram.Program });
             if (newProgram.SceneTargets != null) SaveScene(newProgram.Program, newProgram.SceneTargets);
         }
