@@ -437,7 +437,7 @@ namespace Screen
             if (e is View view && !(e is Button || e is ImageButton || e is InputView || e is Switch || e is Slider)
                 && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || TouchView(view) != null))
             {
-                var texts = view is Label tl ? tl.Text ?? tl.FormattedText?.ToString() ?? "" : Texts(view);
+                var texts = view is Label tl ? tl.Text ?? tl.FormattedText?.ToString() ?? "" : string.Join(" ", new[] { Texts(view) }.Concat(DrawnTitles(view)).Where(t => t.Length > 0));
                 Add(sb, depth, "tap: " + (texts.Length > 0 ? texts : view is Image img ? "image " + img.Source : view.GetType().Name), view, null, texts);
                 WalkChildren(sb, e, depth + 1, skipLabels: true);
                 AddAreas(sb, view, depth + 1);
@@ -525,6 +525,11 @@ namespace Screen
 
         private static string Texts(Element e) => string.Join(" ", e.Descendants().Where(Visible).OfType<Label>()
             .Select(l => l.Text ?? l.FormattedText?.ToString()).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Replace("\n", " ")));
+
+        // The titles a tappable canvas (a tile) draws itself.
+        private static IEnumerable<string> DrawnTitles(View v) => !(v is SkiaSharp.Views.Forms.SKCanvasView) ? Enumerable.Empty<string>() : v.GetType().GetProperties()
+            .Where(p => p.PropertyType == typeof(string) && p.DeclaringType != typeof(SkiaSharp.Views.Forms.SKCanvasView) && typeof(SkiaSharp.Views.Forms.SKCanvasView).IsAssignableFrom(p.DeclaringType))
+            .Select(p => p.GetValue(v) as string).Where(t => !string.IsNullOrWhiteSpace(t));
 
         private static IEnumerable ItemsOf(Element e)
         {
