@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace JaldaLin.Tests
+{
+    // The legacy light update, as its pages run it, on a simulated SelmerelBox whose light is an AX1 (not ESP32): the
+    // magic packet holds the light in its loader, the chunks reach it, and after its restart it reports the new version.
+    [Collection("SimWorld")]
+    public class FirmwareRunTests
+    {
+        private static async Task UpdateAndSeeReported(ProductFirmware firmware, int buildNumber)
+        {
+            var sim = await CrmxW3BridgeTests.Connect("box:AsteraBox 0815:1:V5.15.42.U:35/1");
+            using (var stream = firmware.GetValueStream())
+                LegacyUpdater.Current.LoadUpdate(LegacyLoader.LoadUpdate(stream));
+            LegacyUpdater.Current.StartMagicPacket();
+            await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Loader != null);
+            LegacyProgress progress = null;
+            Action<LegacyProgress> changed = p => progress = p;
+            LegacyUpdater.Current.ProgressChanged += changed;
+            LegacyUpdater.Current.StartUpload();
+            await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Loader == null);
+            LegacyUpdater.Current.ProgressChanged -= changed;
+            Assert.True(progress.Success); // the page shows "The update is now finished"
+
+            CoreService.Current.DiscoverLights();
+            await CrmxW3BridgeTests.WaitFor(() => DataService.Instance.GetLights().Any(l => l.FirmwareVersionBuildNumber == buildNumber));
+        }
+
+        private static string WriteFirmware(string folder, string name, byte v3)
+        {
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, name);
+            File.WriteAllBytes(path, new byte[] { 5, 16, v3, ProductId.AX1_35, 1 }.Concat(Enumerable.Range(0, 1000).Select(i => (byte)i)).ToArray());
+            return path;
+        }
+
+        // Sidebar › Update Lights without talkback+: the product's latest firmware from the library
+        [Fact]
+        public async Task LegacyUpdate_TheLightReportsTheLatestVersion()
+        {
+            var path = WriteFirmware(SelmerelFileTools.FirmwaresCurrentDirectory, "AX1_LPC4330_5.16.1.U_SELMEREL_2026-01-01_10-00.FR2", 1);
+            try
+            {
+                ProductRepositoryHelper.Init();
+                var product = ProductRepository.GetProduct(ProductId.AX1_35, 1);
+                await UpdateAndSeeReported(product.Firmwares.GetFirmware(product.Firmwares.GetLatest()), 0x051001);
+            }
+            finally
+            {
+                File.Delete(path);
+                ProductRepositoryHelper.Init();
+            }
+        }
+
+        // An opened firmware file, "Direct Update" (Importer.ManualFirmwareUpdate): the light gets that file
+        [Fact]
+        public async Task ImportedFileDirectUpdate_TheLightReportsTheFilesVersion()
+        {
+            var source = ImportDetector.Detect(WriteFirmware(Path.GetTempPath(), Guid.NewGuid() + ".FR2", 2)).Source;
+            var firmware = new ProductFirmware(ProductRepository.GetProduct(source.Key.ProdId, source.Key.HwRev), source) { Value = source.Value };
+
+            await UpdateAndSeeReported(firmware, 0x051002);
+        }
+    }
+}
