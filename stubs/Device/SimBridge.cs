@@ -302,7 +302,7 @@ namespace SimDevice
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
-                case 611: // <old pin x8><new pin x8>, each targeted light answers with ack 200
+                case 611 when value?.Length >= 16: // <old pin x8><new pin x8>, each targeted light answers with ack 200
                     foreach (var light in targets ?? new List<SimLight>())
                     {
                         light.ChangeMasterPin(uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber), uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber));

@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xunit;
+
+namespace JaldaLin.Tests
+{
+    // The lights tab's jobs on the core page, with simulated lights that keep what they are sent
+    [Collection("SimWorld")]
+    public class LightsRunTests
+    {
+        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+
+        private static async Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights)
+        {
+            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:" + lights);
+            var core = new SelmerelCorePage();
+            new Application { MainPage = new NavigationPage(core) };
+            CoreService.Current.DiscoverLights();
+            await WaitFor(() => DataService.Instance.GetLights().Count(l => l.NameReceived) == lights);
+            return (sim, core);
+        }
+
+        private static ILight Light(SimDevice.SimLight sim) => DataService.Instance.GetLights().Single(l => l.Uuid == sim.Uuid);
+
+        // job 15: a fixture number stands in for the name; the main name behind it (ack 17) is still renamed
+        [Fact]
+        public async Task FixtureNumber_StandsInForTheNameAndTheMainNameBehindItIsRenamed()
+        {
+            var (sim, _) = await Start(1);
+            var light = Light(sim.Lights[0]);
+
+            Assert.True(await new LightChangeNameWorker().Start(new LightChangeNameItem(light, "12", true, true, 0)));
+            Assert.True(await new LightChangeNameWorker().Start(new LightChangeNameItem(light, "Stage left", false, false, 0)));
+
+            Assert.Equal(("12", "Stage left"), (sim.Lights[0].FixtureNumber, sim.Lights[0].Name));
+            Assert.Equal(("12", "Stage left", true), (light.Name, light.MainName, light.IsTemporaryName));
+        }
+
+        // job 16: the master PIN popup's OK changes the light's PIN (the light answers with ack 200)
+        [Fact]
+        public async Task MasterPin_PopupChangesTheLightsPin()
+        {
+            var (sim, _) = await Start(1);
+            var popup = new LightMasterPinPopup(sim.Lights[0].Uuid);
+            var shown = SelmerelNavigation.Current.ShowPopup(popup); // as the one-light page shows it
+            var pins = popup.Find<MasterPinEntry>().ToList();
+            foreach (var (entry, pin) in pins.Zip(new[] { $"{sim.Lights[0].MasterPin}", "4321", "4321" }))
+            {
+                entry.Text = pin; // typed
+                entry.SendCompleted();
+            }
+
+            popup.Descendants().OfType<Button>().Single(b => b.Text == Localization.Current.general_ok).SendClicked();
+
+            Assert.Equal(PopupResult.Ok, await shown);
+            Assert.Equal(4321u, sim.Lights[0].MasterPin);
+        }
+
+        // job 18: the service log comes in chunks (613/614), is unpacked and handed to Share
+        [Fact]
+        public async Task ServiceLog_IsDownloadedInChunksAndUnpacked()
+        {
+            var (sim, _) = await Start(1);
+            foreach (var i in Enumerable.Range(1, 30))
+                sim.Lights[0].Params[3000 + i] = System.Guid.NewGuid().ToString(); // a log of several 110-byte chunks
+            var light = Light(sim.Lights[0]);
+
+            await FileTransferHelper.Run(light);
+
+            var log = File.ReadAllText(SelmerelFileTools.GetLightLogPathDecompressed($"{light.ProdId}-{light.SerialNumber}.txt"));
+            Assert.Contains($"s3030={sim.Lights[0].Params[3030]}", log);
+        }
+
+        // job 19, all lights: a frame rate tapped in the sidebar's anti-flicker popup (selected, then confirmed)
+        [Fact]
+        public async Task AntiFlicker_FrameRateTappedInTheSidebarReachesAllLights()
+        {
+            var (sim, core) = await Start(2);
+            DataService.Instance.AddAllLightsTarget(TargetFactory.Create(TargetTypes.All)); // the selected target, as the default show has it
+            DataService.Instance.SelectTarget(DataService.Instance.GetTargets().Single());
+            core.Find<SidebarButton>().Single(b => b.Text == Localization.Current.antiflicker_title).SendClicked();
+            var fps = core.Find<AntiFlickerPopup>().Single().Find<CollectionView>().First();
+            var row = fps.ItemViews.OfType<ScrollerLabel<float>>().Single(l => l.Value == 25f);
+
+            foreach (var tap in new[] { 1, 2 })
+            {
+                row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row);
+                await Task.Delay(300);
+            }
+
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(2063) == $"{25 * 32768}"));
+        }
+
+        // job 19, one light: the PWM the light reports back (ack 14) is what the page shows
+        [Fact]
+        public async Task AntiFlicker_OneLightReportsThePwmItWasSent()
+        {
+            var (sim, _) = await Start(1);
+
+            LightCommandSender.Pwm((long)sim.Lights[0].Uuid, new PwmData(false, false, 25, 1200));
+
+            await WaitFor(() => Light(sim.Lights[0]).PwmFreq == 1200f && Light(sim.Lights[0]).PwmFps == 25f);
+        }
+
+        // job 14: the highlighting options' mode and colour go with the list's identify button, which switches on, then off
+        [Fact]
+        public async Task IdentifyOptions_GoWithTheListsIdentifyButtonOnThenOff()
+        {
+            var (sim, core) = await Start(1);
+            ((ISelmerelCorePage)core).ShowTab(0);
+            var options = new IdentifyOptionsPopup();
+            options.Find<Button>().Single(b => b.Text == Localization.Current.todo_highlight).SendClicked();
+            options.Find<ColorRadioButton>().ElementAt(3).SendClicked(); // blue
+            var row = core.Find<LightsTab>().Single().Find<CollectionView>().Single().ItemViews.OfType<LightItemTemplate>().Single();
+            var identify = row.Children.OfType<SelmerelImageButton>().Last();
+
+            identify.SendClicked();
+            await WaitFor(() => sim.Params.GetValueOrDefault(602) == $"03{sim.Lights[0].Uuid:X8}02");
+            identify.SendClicked();
+            await WaitFor(() => sim.Params.GetValueOrDefault(602) == $"03{sim.Lights[0].Uuid:X8}00");
+        }
+    }
+}
