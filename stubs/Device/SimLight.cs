@@ -33,15 +33,22 @@ namespace SimDevice
         public int HwRev { get; }
         public string Name { get; set; }
         public byte[] Firmware { get; set; } = { 5, 15, 42 };
+        public byte[] Layers { get; set; } // the layers file of the last layer broadcast
         public int BatteryPercent { get; set; } = 87;
         public sbyte Rssi { get; set; } = -58;
         public bool Special { get; set; }
         public byte[] SetAddress { get; } = { 1, 0, 0, 0 };
+        public uint[] SetSize { get; } = { 1, 0, 0, 0 }; // lights in the set of each slot, and this light's place (from 1) in it
+        public uint[] SetPos { get; } = { 1, 0, 0, 0 };
         public ushort HourCounter { get; set; } = 12;
         public string FixtureNumber { get; set; }
         public bool NameLocked { get; set; }
         public uint MasterPin { get; set; } = 1234;
         public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
+        public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
+
+        // In its loader (the legacy update's magic packet s3000=MAGIC<prod><hw>): the image received so far; null when running.
+        public List<byte> Loader { get; set; }
 
         // Parameters last sent to this light (brightness 5, effect 6, master 7, ...), value as sent.
         public Dictionary<int, string> Params { get; } = new Dictionary<int, string>();
@@ -127,11 +134,11 @@ namespace SimDevice
                     w.Write(new byte[12]);
                     break;
                 case 0x0D: // ack_013_set_info_t: 4 x {size, pos, num, flags}
-                    foreach (var set in SetAddress)
+                    for (var i = 0; i < 4; i++)
                     {
-                        w.Write(set != 0 ? 1u : 0u);         // size: the app counts a set only with size > 0
-                        w.Write(0u);
-                        w.Write(set);
+                        w.Write(SetAddress[i] != 0 ? Math.Max(1u, SetSize[i]) : 0u); // size: the app counts a set only with size > 0
+                        w.Write(SetPos[i] > 0 ? SetPos[i] - 1 : 0u);
+                        w.Write(SetAddress[i]);
                         w.Write((byte)0);
                     }
                     break;
