@@ -37,7 +37,7 @@ namespace JaldaLin
         public byte Brightness { get => Get(LayerParam.Brightness); set => Set(LayerParam.Brightness, value); }
 
         [Ignore, XmlIgnore]
-        public byte BrightnessIO => (byte)Math.Round(Brightness * 255 / 100.0);
+        public byte BrightnessIO => Brightness; // the editor's slider keeps it 0..255 (shown as percent)
 
         [XmlAttribute("sync_segments")]
         public byte SyncSegments { get; set; }
@@ -214,7 +214,7 @@ namespace JaldaLin
         public void Reset()
         {
             Array.Clear(_values, 0, _values.Length);
-            Brightness = 100;
+            Brightness = 255;
             Length = 255;
             Blackout = false;
             Speed16Bit = 0;
