@@ -306,6 +306,14 @@ namespace SimDevice
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
+                case 619: // on-board lights: <old master pin x8><new master pin x8><name hex>; the lights in range keep the pins and take the name
+                    foreach (var light in Lights.Where(Hears))
+                    {
+                        light.Params[619] = value;
+                        light.Name = Encoding.Latin1.GetString(HexToBytes(value.Substring(16)));
+                        QueueAck(light, 0x02);
+                    }
+                    return Array.Empty<string>();
                 case 1100:
                     Task.Delay(200).ContinueWith(t => DropLink());
                     return Array.Empty<string>();
