@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and finger, as text. It prints the page on top (Application.Current.MainPage, its
 // navigation and modal stacks, an open alert/action sheet/prompt, an open popup of the page) as an indented list of
 // what a person sees, each control numbered, and reads commands from standard input (or a file):
-// tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit.
+// tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights (what the simulated lights keep), quit.
 // It is the phone's main thread: what the app hands to Device.BeginInvokeOnMainThread runs here, between commands.
 // A control is named by its number, its text or its AutomationId (#id); a view with a tap gesture or an Android touch
 // effect is tapped through it (the touch effect gets Down and Up on its native view).
@@ -158,7 +158,14 @@ namespace Screen
                 case "back": Back(); break;
                 case "wait": Pump(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture))); break;
                 case "show": break;
-                default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, quit");
+                case "press": Press(Find(rest)); break;
+                case "drag": Drag(rest); break;
+                case "release": Held(Android.Views.MotionEventActions.Up); _held = null; break;
+                case "lights": // the room: what each simulated light behind a connected bridge keeps (its sets and the parameters it received)
+                    foreach (var light in SimDevice.SimWorld.Current.Bridges.Where(b => b.IsConnected).SelectMany(b => b.Lights))
+                        _output.WriteLine($"  light {light.Uuid:X8} sets {string.Join(",", light.SetAddress)}: " + string.Join(" ", light.Params.OrderBy(p => p.Key).Select(p => $"s{p.Key}={p.Value}")));
+                    return;
+                default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights, press N, drag DX DY, release, quit");
             }
             Pump(TimeSpan.FromMilliseconds(100));
             _output.Write(Render());
@@ -206,7 +213,12 @@ namespace Screen
                 case InputView input: input.Focus(); return;
                 case Cell cell: cell.SendTapped(); return;
                 case MenuItem item: item.Activate(); return;
-                case ListView list: list.SendItemTapped(c.Item); return;
+                case ListView list:
+                    list.SendItemTapped(c.Item);
+                    foreach (var row in list.TemplatedItems.OfType<ViewCell>().Select(cell => cell.View).Where(r => r?.BindingContext == c.Item)) // the row's own tap gesture
+                        foreach (var tap in row.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                            tap.SendTapped(row);
+                    return;
                 case SelectableItemsView items:
                     items.SelectedItem = c.Item;
                     foreach (var row in items.ItemViews.OfType<View>().Where(r => r.BindingContext == c.Item)) // a finger on the row's own tap gesture
@@ -234,6 +246,37 @@ namespace Screen
             var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
             touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, (float)(x * density), (float)(y * density)));
             touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, (float)(x * density), (float)(y * density)));
+        }
+
+        // A finger held down on a control that takes touches (press N), moved by DX DY units in steps of 10 (drag DX DY), lifted (release).
+        private Android.Views.View _held;
+        private Point _heldAt;
+
+        private void Press(Control c)
+        {
+            var v = (View)c.Element;
+            var at = c.Owner != null ? Offset(v, c.Owner) : Point.Zero;
+            _held = TouchView(c.Owner ?? v) ?? throw new ArgumentException("this control takes no touches");
+            _heldAt = new Point(at.X + v.Width / 2, at.Y + v.Height / 2);
+            Held(Android.Views.MotionEventActions.Down);
+        }
+
+        private void Drag(string rest)
+        {
+            var d = rest.Split(' ').Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            var steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(d[0]), Math.Abs(d[1])) / 10));
+            for (int i = 0; i < steps; i++)
+            {
+                _heldAt = new Point(_heldAt.X + d[0] / steps, _heldAt.Y + d[1] / steps);
+                Held(Android.Views.MotionEventActions.Move);
+                Pump(TimeSpan.FromMilliseconds(20));
+            }
+        }
+
+        private void Held(Android.Views.MotionEventActions action)
+        {
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            (_held ?? throw new ArgumentException("no finger is down (press N first)")).DispatchTouchEvent(new Android.Views.MotionEvent(action, (float)(_heldAt.X * density), (float)(_heldAt.Y * density)));
         }
 
         // Where a view sits inside an ancestor (its laid-out place plus translation).

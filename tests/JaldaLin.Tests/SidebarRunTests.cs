@@ -78,7 +78,7 @@ namespace JaldaLin.Tests
 
             JaldaLin.Pages.OnBoardLightsHelper.Send(1234, 4321, "Stage 7");
 
-            await WaitFor(() => sim.Lights.All(l => l.Name == "Stage 7" && l.Params[619].StartsWith("000004d2000010e1")));
+            await WaitFor(() => sim.Lights.All(l => l.Name == "Stage 7" && l.MasterPin == 4321));
         }
 
         [Fact]
