@@ -88,6 +88,7 @@ namespace JaldaLin.Tests
     {
         internal static async Task<SimDevice.SimBridge> Connect(string devices)
         {
+            await WaitFor(() => !MultiUuidSenderAsync.IsBusy); // a set upload of the test before ends on its own bridge
             if (BridgeData.Current.IsConnected)
                 await BridgeService.Current.Disconnect(true);
             SimDevice.SimWorld.Current = new SimDevice.SimWorld(devices);
