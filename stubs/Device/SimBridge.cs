@@ -298,6 +298,15 @@ namespace SimDevice
                         }
                     }
                     return Array.Empty<string>();
+                case 57 when targets == null && value != null: // set wizard (target type 5 has no target): position, size, address;
+                case 58 when targets == null && value != null: // the lights in range flash for that set until pressed or the bridge stops (2000)
+                case 59 when targets == null && value != null:
+                    Params[key] = value;
+                    Lights.Where(Hears).ToList().ForEach(l => l.Waiting = new[] { 59, 58, 57 }.Select(k => uint.Parse(Params.GetValueOrDefault(k, "1"))).ToArray());
+                    return Array.Empty<string>();
+                case 2000:
+                    Lights.ForEach(l => l.Waiting = null);
+                    break;
                 case 63 when value != null: // the bridge's own radio pin, whatever the targets
                     Params[63] = value;
                     return new[] { value };

@@ -46,6 +46,16 @@ namespace SimDevice
         public uint MasterPin { get; set; } = 1234;
         public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
         public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
+        public uint[] Waiting { get; set; } // the set {address, size, position} it flashes for until its ON/OFF button is pressed (set wizard 57-59)
+
+        // The user presses the light's ON/OFF (or ENTER) button: a waiting light takes that set in its first slot.
+        public bool Press()
+        {
+            if (Waiting == null)
+                return false;
+            (SetAddress[0], SetSize[0], SetPos[0], Waiting) = ((byte)Waiting[0], Waiting[1], Waiting[2], null);
+            return true;
+        }
 
         // In its loader (the legacy update's magic packet s3000=MAGIC<prod><hw>): the image received so far; null when running.
         public List<byte> Loader { get; set; }
