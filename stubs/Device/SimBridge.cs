@@ -115,6 +115,20 @@ namespace SimDevice
             return Paired ? new byte[] { 1 } : Array.Empty<byte>();
         }
 
+        // The user presses a light's ON/OFF button: a light waiting for it takes the set; with talkback+ on (2006) it answers
+        // with its set info (0D), which the app reads with s501 (SetEditTalkbackPage pauses the lights observer meanwhile).
+        public bool Press(SimLight light)
+        {
+            lock (_locker)
+            {
+                if (!light.Press())
+                    return false;
+                if (Params.GetValueOrDefault(2006) == "1")
+                    QueueAck(light, 0x0D);
+                return true;
+            }
+        }
+
         public bool Connect(ISimLink link)
         {
             lock (_locker)
@@ -304,6 +318,10 @@ namespace SimDevice
                     Params[key] = value;
                     Lights.Where(Hears).ToList().ForEach(l => l.Waiting = new[] { 59, 58, 57 }.Select(k => uint.Parse(Params.GetValueOrDefault(k, "1"))).ToArray());
                     return Array.Empty<string>();
+                case 608: // add to set <address X2><size X8><position X8><index X2><sign X2> for the tapping target (612): the lights in range show the info and wait for the press
+                    Lights.Where(Hears).ToList().ForEach(l => l.Waiting = new[] { value.Substring(0, 2), value.Substring(2, 8), value.Substring(10, 8) }.Select(v => uint.Parse(v, NumberStyles.HexNumber)).ToArray());
+                    return Array.Empty<string>();
+                case 604 when value?.StartsWith("00") == true: // tapping info, action 0: stop
                 case 2000:
                     Lights.ForEach(l => l.Waiting = null);
                     break;

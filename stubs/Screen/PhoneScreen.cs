@@ -166,8 +166,8 @@ namespace Screen
                         _output.WriteLine($"  light {light.Uuid:X8} sets {string.Join(",", light.SetAddress)}: " + string.Join(" ", light.Params.OrderBy(p => p.Key).Select(p => $"s{p.Key}={p.Value}")));
                     return;
                 case "button": // the user's hand in the room: presses the ON/OFF button of a simulated light (uuid in hex or name)
-                    var pressed = SimDevice.SimWorld.Current.Bridges.SelectMany(b => b.Lights).First(l => $"{l.Uuid:X8}".Equals(rest.PadLeft(8, '0'), StringComparison.OrdinalIgnoreCase) || l.Name == rest);
-                    _output.WriteLine($"  light {pressed.Uuid:X8} " + (pressed.Press() ? $"joins set {pressed.SetAddress[0]} at {pressed.SetPos[0]} of {pressed.SetSize[0]}" : "is not waiting for a press"));
+                    var (bridge, pressed) = SimDevice.SimWorld.Current.Bridges.SelectMany(b => b.Lights.Select(l => (b, l))).First(p => $"{p.l.Uuid:X8}".Equals(rest.PadLeft(8, '0'), StringComparison.OrdinalIgnoreCase) || p.l.Name == rest);
+                    _output.WriteLine($"  light {pressed.Uuid:X8} " + (bridge.Press(pressed) ? $"joins set {pressed.SetAddress[0]} at {pressed.SetPos[0]} of {pressed.SetSize[0]}" : "is not waiting for a press"));
                     return;
                 default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights, press N, drag DX DY, release, quit");
             }
