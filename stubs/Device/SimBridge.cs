@@ -115,17 +115,20 @@ namespace SimDevice
             return Paired ? new byte[] { 1 } : Array.Empty<byte>();
         }
 
-        // The user presses a light's ON/OFF button: a light waiting for it takes the set; with talkback+ on (2006) it answers
-        // with its set info (0D), which the app reads with s501 (SetEditTalkbackPage pauses the lights observer meanwhile).
+        // The user presses a light's ON/OFF button: a light waiting for it takes the set (set wizard) or the command of the
+        // tapping target (612, 2001=4); with talkback+ on (2006) a light that took a set (wizard, 608) answers with its set info
+        // (0D), which the app reads with s501 (SetEditTalkbackPage pauses the lights observer meanwhile).
         public bool Press(SimLight light)
         {
             lock (_locker)
             {
-                if (!light.Press())
-                    return false;
-                if (Params.GetValueOrDefault(2006) == "1")
+                var pending = light.Pending;
+                light.Pending = null;
+                pending?.ForEach(p => Run(p.Key, p.Value, new List<SimLight> { light }));
+                var joined = light.Press() | pending?.Any(p => p.Key == 608) == true;
+                if (joined && Params.GetValueOrDefault(2006) == "1")
                     QueueAck(light, 0x0D);
-                return true;
+                return joined || pending != null;
             }
         }
 
@@ -211,6 +214,7 @@ namespace SimDevice
             var reply = new StringBuilder("<?xml version=\"1.0\" ?>\n<reply>\n");
             List<SimLight> targets = null;
             var lastWasTarget = false;
+            var said = new List<(int Key, string Value)>(); // the command's values, kept by the lights in range for a tapping target (612, 2001=4) until pressed
             foreach (var item in line.Split('&', StringSplitOptions.RemoveEmptyEntries).OrderBy(i => i == "s3001")) // a legacy chunk (s3000, sent last) before its status
             {
                 var eq = item.IndexOf('=');
@@ -234,6 +238,8 @@ namespace SimDevice
                     continue;
                 }
                 lastWasTarget = false;
+                if (key != 612 && key != 2001 && key != 2011 && key != 2012 && key != 2003 && key != 7007)
+                    said.Add((key, value));
                 if (key == 2012)
                 {
                     targets = null;
@@ -243,6 +249,8 @@ namespace SimDevice
                     reply.Append($"<{prefix}{key}>{Escape(answer)}</{prefix}{key}>\n");
                 }
             }
+            if (line.Contains("s612=") || line.Contains("s2001=4&"))
+                Lights.Where(Hears).ToList().ForEach(l => l.Pending = said);
             return reply.Append("</reply>\n").ToString();
         }
 
@@ -318,12 +326,13 @@ namespace SimDevice
                     Params[key] = value;
                     Lights.Where(Hears).ToList().ForEach(l => l.Waiting = new[] { 59, 58, 57 }.Select(k => uint.Parse(Params.GetValueOrDefault(k, "1"))).ToArray());
                     return Array.Empty<string>();
-                case 608: // add to set <address X2><size X8><position X8><index X2><sign X2> for the tapping target (612): the lights in range show the info and wait for the press
-                    Lights.Where(Hears).ToList().ForEach(l => l.Waiting = new[] { value.Substring(0, 2), value.Substring(2, 8), value.Substring(10, 8) }.Select(v => uint.Parse(v, NumberStyles.HexNumber)).ToArray());
+                case 608: // add to set <address X2><size X8><position X8><index X2><sign X2>: the targeted (pressed) lights take it in their first slot
+                    foreach (var light in targets ?? new List<SimLight>())
+                        (light.SetAddress[0], light.SetSize[0], light.SetPos[0]) = (byte.Parse(value.Substring(0, 2), NumberStyles.HexNumber), uint.Parse(value.Substring(2, 8), NumberStyles.HexNumber), uint.Parse(value.Substring(10, 8), NumberStyles.HexNumber));
                     return Array.Empty<string>();
                 case 604 when value?.StartsWith("00") == true: // tapping info, action 0: stop
                 case 2000:
-                    Lights.ForEach(l => l.Waiting = null);
+                    Lights.ForEach(l => (l.Waiting, l.Pending) = (null, null));
                     break;
                 case 63 when value != null: // the bridge's own radio pin, whatever the targets
                     Params[63] = value;

@@ -46,7 +46,8 @@ namespace SimDevice
         public uint MasterPin { get; set; } = 1234;
         public uint CommandResult { get; set; } // of the last command answered by ack 200 (611: 1 = PIN changed)
         public string RadioPin { get; set; } // as moved (2009) or paired (2002); null: never given one
-        public uint[] Waiting { get; set; } // the set {address, size, position} it flashes for until its ON/OFF button is pressed (set wizard 57-59, add to set 608)
+        public uint[] Waiting { get; set; } // the set {address, size, position} it flashes for until its ON/OFF button is pressed (set wizard 57-59)
+        public List<(int Key, string Value)> Pending { get; set; } // the command of a tapping target (612, 2001=4) it shows until pressed
 
         // The user presses the light's ON/OFF (or ENTER) button: a waiting light takes that set in its first slot.
         public bool Press()

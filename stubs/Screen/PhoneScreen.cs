@@ -167,7 +167,7 @@ namespace Screen
                     return;
                 case "button": // the user's hand in the room: presses the ON/OFF button of a simulated light (uuid in hex or name)
                     var (bridge, pressed) = SimDevice.SimWorld.Current.Bridges.SelectMany(b => b.Lights.Select(l => (b, l))).First(p => $"{p.l.Uuid:X8}".Equals(rest.PadLeft(8, '0'), StringComparison.OrdinalIgnoreCase) || p.l.Name == rest);
-                    _output.WriteLine($"  light {pressed.Uuid:X8} " + (bridge.Press(pressed) ? $"joins set {pressed.SetAddress[0]} at {pressed.SetPos[0]} of {pressed.SetSize[0]}" : "is not waiting for a press"));
+                    _output.WriteLine($"  light {pressed.Uuid:X8} " + (bridge.Press(pressed) ? $"pressed: set {pressed.SetAddress[0]} at {pressed.SetPos[0]} of {pressed.SetSize[0]}" : "is not waiting for a press"));
                     return;
                 default: throw new ArgumentException("commands: tap N|TEXT, type N TEXT, toggle N, slide N VALUE, pick N ITEM, answer TEXT, back, wait SECONDS, show, lights, press N, drag DX DY, release, quit");
             }
