@@ -251,5 +251,9 @@ namespace Android.App
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
         {
         }
+
+        // The window hands each touch of the screen to the activity first; the base passes it on to the views
+        // (false: the screen then gives it to the touched view).
+        public virtual bool DispatchTouchEvent(Android.Views.MotionEvent ev) => false;
     }
 }

@@ -199,6 +199,9 @@ namespace Screen
                 return;
             }
             var c = Find(what);
+            var centre = c.Element is View tv ? Offset(tv, null) + new Size(tv.Width / 2, tv.Height / 2) : (Point?)null; // on the screen
+            if (centre != null && (ToActivity(Android.Views.MotionEventActions.Down, centre.Value) | ToActivity(Android.Views.MotionEventActions.Up, centre.Value)))
+                return; // the activity kept the touch from the views
             if (c.Owner != null)
             {
                 var at = Offset((View)c.Element, c.Owner);
@@ -248,16 +251,26 @@ namespace Screen
             touch.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, (float)(x * density), (float)(y * density)));
         }
 
-        // A finger held down on a control that takes touches (press N), moved by DX DY units in steps of 10 (drag DX DY), lifted (release).
+        // The phone's window hands each touch to the current activity first (Activity.DispatchTouchEvent, at the touch's
+        // screen position in pixels); true when the activity kept it from the views.
+        private static bool ToActivity(Android.Views.MotionEventActions action, Point at)
+        {
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            return Xamarin.Essentials.Platform.CurrentActivity?.DispatchTouchEvent(new Android.Views.MotionEvent(action, (float)(at.X * density), (float)(at.Y * density))) == true;
+        }
+
+        // A finger held down on a control (press N), moved by DX DY units in steps of 10 (drag DX DY), lifted (release).
         private Android.Views.View _held;
         private Point _heldAt;
+        private Point? _heldOrigin; // where the touched view sits on the screen, while a finger is down
 
         private void Press(Control c)
         {
             var v = (View)c.Element;
             var at = c.Owner != null ? Offset(v, c.Owner) : Point.Zero;
-            _held = TouchView(c.Owner ?? v) ?? throw new ArgumentException("this control takes no touches");
+            _held = TouchView(c.Owner ?? v);
             _heldAt = new Point(at.X + v.Width / 2, at.Y + v.Height / 2);
+            _heldOrigin = Offset(c.Owner ?? v, null);
             Held(Android.Views.MotionEventActions.Down);
         }
 
@@ -276,7 +289,10 @@ namespace Screen
         private void Held(Android.Views.MotionEventActions action)
         {
             var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
-            (_held ?? throw new ArgumentException("no finger is down (press N first)")).DispatchTouchEvent(new Android.Views.MotionEvent(action, (float)(_heldAt.X * density), (float)(_heldAt.Y * density)));
+            var origin = _heldOrigin ?? throw new ArgumentException("no finger is down (press N first)");
+            _heldOrigin = action == Android.Views.MotionEventActions.Up ? null : origin;
+            if (!ToActivity(action, origin + new Size(_heldAt.X, _heldAt.Y)))
+                _held?.DispatchTouchEvent(new Android.Views.MotionEvent(action, (float)(_heldAt.X * density), (float)(_heldAt.Y * density)));
         }
 
         // Where a view sits inside an ancestor (its laid-out place plus translation).

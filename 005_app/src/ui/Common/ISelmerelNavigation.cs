@@ -37,7 +37,7 @@ namespace JaldaLin
             if (typeof(T) == typeof(SelmerelAlert) && SelmerelAlert.CurrentAlert != null)
                 yield return SelmerelAlert.CurrentAlert as T;
             else
-                foreach (var e in TopPage.Find<T>())
+                foreach (var e in new[] { TopPage as T }.Where(self => self != null).Concat(TopPage.Find<T>())) // the top page itself too, as Find
                     yield return e;
         }
 
