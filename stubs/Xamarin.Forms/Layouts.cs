@@ -51,6 +51,8 @@ namespace Xamarin.Forms
                 region = new Rect(region.X + m.Left, region.Y + m.Top, Math.Max(0, region.Width - m.HorizontalThickness), Math.Max(0, region.Height - m.VerticalThickness));
                 double w = v.HorizontalOptions.Alignment == LayoutAlignment.Fill || v.WidthRequest < 0 ? region.Width : Math.Min(region.Width, v.WidthRequest);
                 double h = v.VerticalOptions.Alignment == LayoutAlignment.Fill || v.HeightRequest < 0 ? region.Height : Math.Min(region.Height, v.HeightRequest);
+                if (v.VerticalOptions.Alignment != LayoutAlignment.Fill && v.HeightRequest < 0 && v is Layout && v.Measure(region.Width, region.Height).Request.Height > 0)
+                    h = Math.Min(region.Height, v.Measure(region.Width, region.Height).Request.Height); // a layout that is not stretched takes the height it measures
                 double x = region.X + Offset(v.HorizontalOptions.Alignment, region.Width - w);
                 double y = region.Y + Offset(v.VerticalOptions.Alignment, region.Height - h);
                 region = new Rect(x, y, w, h);
