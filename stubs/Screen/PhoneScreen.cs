@@ -51,6 +51,7 @@ namespace Screen
         private readonly BlockingCollection<Action> _callbacks = new BlockingCollection<Action>();
         private readonly List<Dialog> _dialogs = new List<Dialog>();
         private List<Control> _controls = new List<Control>();
+        private Page _page; // the page shown
 
         public PhoneScreen(TextReader input, TextWriter output)
         {
@@ -187,6 +188,8 @@ namespace Screen
             }
             return _controls.FirstOrDefault(c => string.Equals(c.Text, what, StringComparison.OrdinalIgnoreCase) || c.Id == what.TrimStart('#'))
                 ?? _controls.FirstOrDefault(c => c.Text != null && c.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? _page?.Descendants().OfType<Label>().Where(l => Visible(l) && string.Equals(l.Text, what, StringComparison.OrdinalIgnoreCase)) // a text shown: a finger on its box
+                    .Select(l => new Control { Element = l.Parent as Layout ?? (Element)l, Text = l.Text }).FirstOrDefault()
                 ?? throw new ArgumentException("nothing named '" + what + "' on the screen");
         }
 
@@ -417,6 +420,7 @@ namespace Screen
             Page page = app?.ModalStack.LastOrDefault() ?? app?.MainPage;
             while (page is NavigationPage nav && nav.CurrentPage != null)
                 page = nav.CurrentPage;
+            _page = page;
             sb.AppendLine("==== screen ====");
             if (page == null)
                 sb.AppendLine("(no page)");
