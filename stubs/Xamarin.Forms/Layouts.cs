@@ -227,6 +227,10 @@ namespace Xamarin.Forms
 
         public event EventHandler<ScrolledEventArgs> Scrolled;
 
+        // It asks for the size its content asks for (the platform scrolls what does not fit).
+        protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint) => Content == null ? base.OnMeasure(widthConstraint, heightConstraint)
+            : new SizeRequest(new Size(WidthRequest >= 0 ? WidthRequest : RequestOf(Content, true) + Padding.HorizontalThickness, HeightRequest >= 0 ? HeightRequest : RequestOf(Content, false) + Padding.VerticalThickness));
+
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             if (Content == null)
