@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using Xamarin.Forms;
+using Xunit;
+
+namespace JaldaLin.Tests
+{
+    // Touches of the screen pass the main activity before the views, to the core page's global touch handler
+    [Collection("DataService")]
+    public class TouchRunTests
+    {
+        // the core page's hints hand it to the activity when it appears; a touch away from an open hint closes the hint
+        [Fact]
+        public async Task TouchAwayFromAHint_ClosesIt()
+        {
+            if (Localization.Current == null)
+                Localization.Init("en", "en");
+            var services = new ServiceCollection();
+            SelmerelConnectionInitializer.Init(services);
+            AppInit.InitServices(services);
+            if (CoreService.Current == null)
+            {
+                AppInit.InitCore();
+                AppInit.StartCore(false);
+            }
+            var activity = new MainActivity();
+            Xamarin.Essentials.Platform.Init(activity, null);
+            var core = new SelmerelCorePage();
+            new Application { MainPage = new NavigationPage(core) };
+            core.Layout(new Rect(0, 0, 400, 800));
+            ((ISelmerelCorePage)core).ShowHint(Hint.Connect, null);
+            for (var i = 0; i < 50 && !core.Find<HintView>().Any(); i++)
+                await Task.Delay(100);
+            Assert.Single(core.Find<HintView>());
+
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            activity.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, (float)(200 * density), (float)(780 * density)));
+
+            Assert.Empty(core.Find<HintView>());
+        }
+    }
+}
