@@ -318,6 +318,15 @@ namespace SimDevice
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();
+                case 619: // on-board lights: <old master pin x8><new master pin x8><name hex>; the lights in range on that master pin take the new one and the locked name
+                    foreach (var light in Lights.Where(Hears))
+                    {
+                        light.ChangeMasterPin(uint.Parse(value.Substring(0, 8), NumberStyles.HexNumber), uint.Parse(value.Substring(8, 8), NumberStyles.HexNumber));
+                        if (light.CommandResult == 1)
+                            light.Rename(Encoding.Latin1.GetString(HexToBytes(value.Substring(16))), light.MasterPin, 1);
+                        QueueAck(light, 0x02);
+                    }
+                    return Array.Empty<string>();
                 case 611 when value?.Length >= 16: // <old pin x8><new pin x8>, each targeted light answers with ack 200
                     foreach (var light in targets ?? new List<SimLight>())
                     {
