@@ -14,6 +14,7 @@ namespace JaldaLin
 
         public List<TargetMapItem> Items { get; set; } = new List<TargetMapItem>();
 
+        [Newtonsoft.Json.JsonProperty(ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace)] // the saved list, not the defaults plus the saved
         public List<TargetMapModuleType> Modules { get; set; } = new List<TargetMapModuleType>
         {
             TargetMapModuleType.Target, TargetMapModuleType.Program, TargetMapModuleType.Brightness, TargetMapModuleType.Identify
