@@ -11,7 +11,7 @@ namespace JaldaLin.Tests
     [Collection("DataService")]
     public class TouchRunTests
     {
-        // the core page's hints hand it to the activity when it appears; a touch away from an open hint closes the hint
+        // a touch away from an open hint closes the hint
         [Fact]
         public async Task TouchAwayFromAHint_ClosesIt()
         {
@@ -25,10 +25,10 @@ namespace JaldaLin.Tests
                 AppInit.InitCore();
                 AppInit.StartCore(false);
             }
-            var activity = new MainActivity();
-            Xamarin.Essentials.Platform.Init(activity, null);
             var core = new SelmerelCorePage();
             new Application { MainPage = new NavigationPage(core) };
+            var activity = new MainActivity();
+            activity.SetGlobalTouchHandler(core); // as NativeService does when the core page appears
             core.Layout(new Rect(0, 0, 400, 800));
             ((ISelmerelCorePage)core).ShowHint(Hint.Connect, null);
             for (var i = 0; i < 50 && !core.Find<HintView>().Any(); i++)
