@@ -16,25 +16,7 @@ namespace JaldaLin.Tests
     {
         private static async Task<Bridge> Start(string devices)
         {
-            if (BridgeData.Current.IsConnected)
-            {
-                await BridgeService.Current.Disconnect(true);
-            }
-            SimWorld.Current = new SimWorld(devices);
-            var services = new ServiceCollection();
-            SelmerelConnectionInitializer.Init(services);
-            AppInit.InitServices(services);
-            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
-            AppFeatures.Init();
-            AppInit.InitLocalization();
-            SelmerelPref.sp_rf_region = RadioFreqRegion.EU_0;
-            SelmerelPref.sp_radiopin = 1234;
-            if (BridgeService.Current == null)
-            {
-                AppInit.InitCore();
-                AppInit.StartCore(false);
-            }
-            var sim = SimWorld.Current.Bridges[0];
+            var sim = await CrmxW3BridgeTests.Start(devices);
             return new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address };
         }
 

@@ -86,7 +86,8 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class CrmxW3BridgeTests
     {
-        internal static async Task<SimDevice.SimBridge> Connect(string devices)
+        // the core started as the splash starts it, on a new simulated world and database
+        internal static async Task<SimDevice.SimBridge> Start(string devices)
         {
             await WaitFor(() => !MultiUuidSenderAsync.IsBusy); // a set upload of the test before ends on its own bridge
             if (BridgeData.Current.IsConnected)
@@ -105,7 +106,12 @@ namespace JaldaLin.Tests
                 AppInit.InitCore();
                 AppInit.StartCore(false);
             }
-            var sim = SimDevice.SimWorld.Current.Bridges[0];
+            return SimDevice.SimWorld.Current.Bridges[0];
+        }
+
+        internal static async Task<SimDevice.SimBridge> Connect(string devices)
+        {
+            var sim = await Start(devices);
             new Application { MainPage = new NavigationPage(new ContentPage()) };
             SystemInfo.Current.IsForeground = true;
             BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
