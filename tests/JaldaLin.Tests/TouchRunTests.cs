@@ -20,6 +20,7 @@ namespace JaldaLin.Tests
             var services = new ServiceCollection();
             SelmerelConnectionInitializer.Init(services);
             AppInit.InitServices(services);
+            DataService.Instance.Initialize(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaldalin-" + System.Guid.NewGuid() + ".db"), null); // the programs tab that the core page shows reads it
             if (CoreService.Current == null)
             {
                 AppInit.InitCore();
