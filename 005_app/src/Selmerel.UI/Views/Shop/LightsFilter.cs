@@ -5,19 +5,6 @@ using Xamarin.Forms;
 
 namespace JaldaLin
 {
-    internal class AppFeatures
-    {
-        public AppFeatures() {  }
-        internal class Reporting
-        {
-            public Reporting() { }
-            internal class Downloads
-            {
-                public Downloads() { }
-            }
-        }
-    }
-
 	/// <summary>
 	/// Base layout class for filter bar.
 	/// </summary>
@@ -51,8 +38,8 @@ namespace JaldaLin
 			var button = new SelmerelImageButton("icon_no_filter.png", false);
 			button.Clicked += new Action(ResetButtonClickedHandler);
 
-			Children_Add(Row, 0, 0);
-			Children_Add(button, 1, 0);
+			this.Children_Add(Row, 0, 0);
+			this.Children_Add(button, 1, 0);
 		}
 
 		private void ResetButtonClickedHandler()
@@ -80,7 +67,7 @@ namespace JaldaLin
 	/// </summary>
 	public class FilterRow : CustomScrollView, ISizeAllocatedMixinClient
 	{
-		public static float ItemSize => SelmerelSizes.FilterTileSize;
+		public static float ItemSize => (float)SelmerelSizes.FilterTileSize;
 		public IEnumerable<IFilterItem> Items => _items;
 		private readonly List<IFilterItem> _items;
 		private readonly StackLayout _stack;
@@ -131,7 +118,7 @@ namespace JaldaLin
 		protected override void OnSizeAllocated(double width, double height)
 		{
 			base.OnSizeAllocated(width, height);
-			_sizer.OnSizeAllocatedMixin(width, height);
+			_sizer.OnSizeAllocated();
 		}
 
 		#region ISizeAllocatedMixinClient implementation

@@ -143,19 +143,6 @@ namespace JaldaLin
         public uint[] result;
     }
 
-    public enum filetransfer_socket_error_e : ushort
-    {
-        FILETRANSFER_ERROR_NOT_DEFINED = 0xFFF0,
-        FILETRANSFER_ERROR_SOCKET_NOT_INITIALIZED,
-        FILETRANSFER_ERROR_WRONG_TRANSFER_ID,
-        FILETRANSFER_ERROR_WRONG_CHUNK_NUMBER,
-        FILETRANSFER_ERROR_CHUNK_NOT_AVAILABLE,
-        FILETRANSFER_ERROR_FILE_SIZE_ZERO,
-        FILETRANSFER_ERROR_CODE_1,
-        FILETRANSFER_ERROR_CODE_2,
-        FILETRANSFER_ERROR_CODE_3
-    }
-
     public enum ble_bin_parameter_type_t
     { /** No Parameter */
         BLE_BIN_TYPE_NO_PARAMETER = 0,

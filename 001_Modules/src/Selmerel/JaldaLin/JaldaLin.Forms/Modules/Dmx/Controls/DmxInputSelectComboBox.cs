@@ -4,13 +4,6 @@ using Xamarin.Forms;
 
 namespace JaldaLin
 {
-    public interface IDmxInputSelectComboBox {
-        int Value { get; set; }
-        int AlwaysSelectableValue { get; set; }
-        event Action ValueChanged;
-        void UpdateItems(Dictionary<int, string> values);
-    }
-
     public abstract class DmxInputSelectComboBoxBase<TView> : ComboBox<int, string, TView>, IDmxInputSelectComboBox where TView: View
     {
         public void UpdateItems(Dictionary<int, string> values)
