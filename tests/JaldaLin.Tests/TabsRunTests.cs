@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using JaldaLin;
-using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xunit;
 
@@ -17,22 +15,11 @@ namespace JaldaLin.Tests
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");
-            var services = new ServiceCollection();
-            SelmerelConnectionInitializer.Init(services);
-            AppInit.InitServices(services);
-            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
-            EffectsRepository.Init();
-            if (CoreService.Current == null)
-            {
-                AppInit.InitCore(); // then the core starts, as the splash starts it
-                AppInit.StartCore(false);
-            }
+            var core = TabsW3Tests.StartApp();
             var red = ProgramEntity.Create();
             red.Name = "Red";
             red.IsTile = true;
             DataService.Instance.SavePrograms(new[] { red });
-            var core = new SelmerelCorePage();
-            new Application { MainPage = new NavigationPage(core) };
             ((ISelmerelCorePage)core).ShowTab(2);
             var tab = core.Find<ProgramsTab>().Single();
             tab.OnAppearing();

@@ -49,7 +49,7 @@ namespace JaldaLin.Tests
                     touch.OnTouchAction(view, new TouchActionEventArgs(1, type, at, at, Point.Zero));
         }
 
-        private static SelmerelCorePage StartApp()
+        internal static SelmerelCorePage StartApp()
         {
             var services = new ServiceCollection();
             SelmerelConnectionInitializer.Init(services);

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xunit;
 
@@ -17,17 +16,7 @@ namespace JaldaLin.Tests
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");
-            var services = new ServiceCollection();
-            SelmerelConnectionInitializer.Init(services);
-            AppInit.InitServices(services);
-            DataService.Instance.Initialize(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jaldalin-" + System.Guid.NewGuid() + ".db"), null); // the programs tab that the core page shows reads it
-            if (CoreService.Current == null)
-            {
-                AppInit.InitCore();
-                AppInit.StartCore(false);
-            }
-            var core = new SelmerelCorePage();
-            new Application { MainPage = new NavigationPage(core) };
+            var core = TabsW3Tests.StartApp();
             var activity = new MainActivity();
             activity.SetGlobalTouchHandler(core); // as NativeService does when the core page appears
             core.Layout(new Rect(0, 0, 400, 800));
