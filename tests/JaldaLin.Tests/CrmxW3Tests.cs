@@ -87,7 +87,9 @@ namespace JaldaLin.Tests
     public class CrmxW3BridgeTests
     {
         // the core started as the splash starts it, on a new simulated world and database
-        internal static async Task<SimDevice.SimBridge> Start(string devices)
+        internal static Task<SimDevice.SimBridge> Start(string devices) => MainThread.Run(() => Started(devices));
+
+        private static async Task<SimDevice.SimBridge> Started(string devices)
         {
             await WaitFor(() => !MultiUuidSenderAsync.IsBusy); // a set upload of the test before ends on its own bridge
             if (BridgeData.Current.IsConnected)

@@ -10,16 +10,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class EditorRunTests
     {
-        // the tabs schedule their continuations on the main thread's context: one that stays current in what it runs
-        private class MainThread : System.Threading.SynchronizationContext
-        {
-            public override void Post(System.Threading.SendOrPostCallback d, object state) => base.Post(_ => { SetSynchronizationContext(this); d(state); }, null);
-        }
-
         private static Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int tab)
         {
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new MainThread()); // outside an async method: it stays for the test's awaits
-            return Open();
+            return MainThread.Run(Open); // outside an async method: the test's awaits come back to the main thread
 
             async Task<(SimDevice.SimBridge, SelmerelCorePage)> Open()
             {

@@ -11,11 +11,11 @@ namespace JaldaLin.Tests
     {
         // job 23 from the start: beside the tiles already there, "+" → Static Red Program → Auto place saves the new tile
         [Fact]
-        public void AddedProgramIsPlacedBesideTheSavedOnes()
+        public async System.Threading.Tasks.Task AddedProgramIsPlacedBesideTheSavedOnes()
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");
-            var core = TabsW3Tests.StartApp();
+            var core = await TabsW3Tests.StartApp();
             var red = ProgramEntity.Create();
             red.Name = "Red";
             red.IsTile = true;

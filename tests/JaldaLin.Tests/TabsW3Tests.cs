@@ -49,7 +49,9 @@ namespace JaldaLin.Tests
                     touch.OnTouchAction(view, new TouchActionEventArgs(1, type, at, at, Point.Zero));
         }
 
-        internal static SelmerelCorePage StartApp()
+        internal static System.Threading.Tasks.Task<SelmerelCorePage> StartApp() => MainThread.Run(() => System.Threading.Tasks.Task.FromResult(Started()));
+
+        private static SelmerelCorePage Started()
         {
             var services = new ServiceCollection();
             SelmerelConnectionInitializer.Init(services);
@@ -70,7 +72,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task ProgramsTab_TappedTileIsSent()
         {
-            var core = StartApp();
+            var core = await StartApp();
             var program = ProgramEntity.Create();
             program.SetDefaultValues();
             program.Name = "Red";
@@ -91,9 +93,9 @@ namespace JaldaLin.Tests
 
         // job 23: the programs tab's "+" page adds a blackout tile, placed as the core banner places it
         [Fact]
-        public void AddProgramPage_BlackoutTileIsPlacedOnTheProgramsTab()
+        public async System.Threading.Tasks.Task AddProgramPage_BlackoutTileIsPlacedOnTheProgramsTab()
         {
-            var core = StartApp();
+            var core = await StartApp();
             ((ISelmerelCorePage)core).ShowTab(2);
             var tab = core.Find<ProgramsTab>().Single();
 
@@ -110,7 +112,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task EditorTab_BrightnessSliderSendsTheProgram()
         {
-            var core = StartApp();
+            var core = await StartApp();
             ((ISelmerelCorePage)core).ShowTab(3);
             var editor = core.Find<EditorTab>().Single();
             Func<DoubleLabel> brightness = () => editor.Find<DoubleLabel>().SingleOrDefault(l => Grid.GetRow(l) == 44); // its brightness element's row
@@ -127,9 +129,9 @@ namespace JaldaLin.Tests
 
         // job 21: tapping a target tile on the targets tab's grid selects the target (programs then go to it)
         [Fact]
-        public void TargetsTab_TappedTileSelectsTheTarget()
+        public async System.Threading.Tasks.Task TargetsTab_TappedTileSelectsTheTarget()
         {
-            var core = StartApp();
+            var core = await StartApp();
             var target = TargetFactory.Create();
             target.Name = "Stage left";
             DataService.Instance.AddSetTarget(target);
@@ -149,7 +151,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task TargetsTab_EditSheetRenamesTheSelectedTarget()
         {
-            var core = StartApp();
+            var core = await StartApp();
             var target = TargetFactory.Create(TargetTypes.All);
             target.Name = "Everything";
             DataService.Instance.AddAllLightsTarget(target);
@@ -170,9 +172,9 @@ namespace JaldaLin.Tests
 
         // job 24: a scene from the programs tab's + page takes the selected target with its last program
         [Fact]
-        public void ScenePage_NewSceneTakesTheSelectedTarget()
+        public async System.Threading.Tasks.Task ScenePage_NewSceneTakesTheSelectedTarget()
         {
-            var core = StartApp();
+            var core = await StartApp();
             var target = TargetFactory.Create();
             DataService.Instance.AddSetTarget(target);
             target = DataService.Instance.GetTargets().Single();
@@ -197,7 +199,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task LightsTab_EditSheetSelectsAllLights()
         {
-            var core = StartApp();
+            var core = await StartApp();
             DataService.Instance.AddLights(new ILight[] { LightsTests.Light(1, "Spot 1", 10, 5), LightsTests.Light(2, "Spot 2", 10, 9) });
             DataService.Instance.SortLightsVmCollection();
             ((ISelmerelCorePage)core).ShowTab(0);
@@ -213,9 +215,9 @@ namespace JaldaLin.Tests
 
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
-        public void AddTargetPage_AllLightsCreatesTheTarget()
+        public async System.Threading.Tasks.Task AddTargetPage_AllLightsCreatesTheTarget()
         {
-            StartApp();
+            await StartApp();
             var page = new AddTargetPage();
 
             Tap(page.Find<TargetGoldButton>().First());

@@ -76,6 +76,7 @@ namespace JaldaLin.Tests
             TransmitTo(target);
 
             await WaitFor(() => Received(sim.Lights[1]) && Received(sim.Lights[2]));
+            await WaitFor(() => Application.Current.MainPage.Navigation.NavigationStack.Count == 1); // the job ends: its set's test program is sent, back at the tab
             Assert.False(Received(sim.Lights[0]));
         }
 

@@ -577,8 +577,8 @@ namespace JaldaLin
 					{
 						num = 0;
 					}
-					_autoResetEvent.WaitOne(num);
 				}
+				_autoResetEvent.WaitOne(num);
 			}
 		}
 
