@@ -44,6 +44,7 @@ namespace JaldaLin
                         var oldPage = CurrentApplication.MainPage.Navigation.NavigationStack.FirstOrDefault();
                         CurrentApplication.MainPage.Navigation.InsertPageBefore(splashPage, oldPage);
                         CurrentApplication.MainPage.Navigation.RemovePage(oldPage);
+                        CurrentApplication.MainPage.Navigation.PopToRootAsync(false);
                     }
                     break;
             }

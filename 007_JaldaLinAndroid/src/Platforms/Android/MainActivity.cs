@@ -39,8 +39,12 @@ public class MainActivity : Activity, IGlobalTouchSource
 		SelmerelConnectionInitializer.Init(services);
 		Xamarin.Forms.Application.Current = new App(services);
 
+		// the link or file of the launch is handed on once the splash has started the app (its page goes)
 		var data = Intent?.Data;
-		if (data != null)
+		var splash = (Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.NavigationPage)?.RootPage as SelmerelSplashPage;
+		if (data != null && splash != null)
+			splash.Disappearing += (s, e) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => DeepLinkParser.OpenUrl(data.ToString(), data.Path));
+		else if (data != null)
 			DeepLinkParser.OpenUrl(data.ToString(), data.Path);
 	}
 }
