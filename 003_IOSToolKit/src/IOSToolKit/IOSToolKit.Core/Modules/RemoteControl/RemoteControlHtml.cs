@@ -12,7 +12,7 @@ namespace JaldaLin
     {
         public IEnumerable<TargetDto> GetTargets()
         {
-            return DataService.Instance.GetTargets().Select(target => TargetDto.FromTarget(target, target.Type.ToString().ToLowerInvariant() + ".png")).ToList();
+            return DataService.Instance.GetTargets().Select(target => TargetDto.FromTarget(target, SkiaTargetIcon.GetTargetImageName(target))).ToList();
         }
 
         public String ApiInfoButton(String api, String name, int id)
