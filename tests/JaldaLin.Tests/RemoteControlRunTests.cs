@@ -79,7 +79,7 @@ namespace JaldaLin.Tests
         public async Task TestTap_PressesTheControlOfTheTopPage()
         {
             await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
-            var core = TabsW3Tests.StartApp();
+            var core = await TabsW3Tests.StartApp();
             ((ISelmerelCorePage)core).ShowTab(1); // the targets tab
             var remote = Serve();
             try
