@@ -631,6 +631,7 @@ namespace Android.Bluetooth
                 throw new IOException("read failed, socket might closed or timeout, read ret: -1");
             }
             _device = device;
+            new BluetoothDevice(_address).CreateBond(); // a secure socket (ToServiceRecord) bonds the device it connects, as Android pairs it
         }
 
         public void Close()

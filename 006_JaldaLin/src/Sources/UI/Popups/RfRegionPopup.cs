@@ -20,7 +20,7 @@ namespace JaldaLin
             _ok.IsEnabled = false;
 
             FirmwareVersion version = BridgeData.Current.FirmwareVersion;
-            bool esp32 = BridgeData.Current.IsEsp32();
+            bool esp32 = (version != null && version.Type == VersionType.RU);
 
             Grid part2 = new Grid();
 

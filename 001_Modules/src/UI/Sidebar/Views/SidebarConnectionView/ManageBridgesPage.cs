@@ -99,7 +99,10 @@ namespace JaldaLin
             else
             {
                 await Task.Delay(300);
-                AddClickedHandler(null, EventArgs.Empty);
+                if (Navigation.NavigationStack.LastOrDefault() == this) // not when + or back was pressed meanwhile
+                {
+                    AddClickedHandler(null, EventArgs.Empty);
+                }
             }
         }
 

@@ -709,7 +709,7 @@ namespace JaldaLin {
             todo_search_new_lights                         = "Search New Lights";
             todo_select_all                                = "Select All";
             todo_selmerel_recommendation_box               = "We recommend connecting through a SelmerelBox. Continue?";
-            todo_selmerel_recommendation_connection        = "This bridge needs a firmware update before it can connect. Continue?";
+            todo_selmerel_recommendation_connection        = "The light connects directly as your Bluetooth Bridge. Continue?";
             todo_selmerel_recommendation_pin               = "Onboard lights keep the name and Master PIN set here. We recommend setting a Radio PIN first. Continue?";
             todo_set_and_lock_name                         = "Set and lock name";
             todo_setting_up_security                       = "Setting up security...";
