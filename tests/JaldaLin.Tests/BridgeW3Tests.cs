@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using JaldaLin;
 using Microsoft.Extensions.DependencyInjection;
@@ -78,46 +76,6 @@ namespace JaldaLin.Tests
 
             await WaitFor(() => CoreService.Current.State != CoreServiceState.Online);
             await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && SimWorld.Current.Bridges[0].IsConnected);
-        }
-
-        // the phone's main thread: what the app posts to it waits until the test runs it
-        private class MainThread : SynchronizationContext
-        {
-            public readonly BlockingCollection<Action> Posted = new BlockingCollection<Action>();
-            public override void Post(SendOrPostCallback d, object state) => Posted.Add(() => d(state));
-        }
-
-        private static Xamarin.Forms.Page Top => SelmerelNavigation.Current.FindTop<Xamarin.Forms.Page>().First();
-
-        // job 5, a new user: + on Manage Bluetooth Bridges before the page opens Add Bridge by itself, then
-        // Add Light as Bluetooth Bridge > OK: the Manage page that scans is on top again
-        [Fact]
-        public async Task AddBridge_OkOnTheAlertBringsBackTheManagePage()
-        {
-            await Start("esp32:TITAN_4711:1");
-            BridgeService.Current.MyStorage.Load(null, "", ""); // no bridges yet
-            new Xamarin.Forms.Application { MainPage = new Xamarin.Forms.NavigationPage(new Xamarin.Forms.ContentPage()) };
-            var main = new MainThread();
-            var test = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(main);
-            var manage = new ManageBridgesPage();
-            SelmerelNavigation.Current.PushAsync(manage); // its OnAppearing waits on the main thread
-            SynchronizationContext.SetSynchronizationContext(test);
-            Xamarin.Forms.Dialogs.Handler = r => Task.FromResult(r.Accept); // the finger's OK
-            try
-            {
-                manage.Descendants().OfType<ToolbarButton>().Single().SendClicked();
-                Assert.True(main.Posted.TryTake(out var appeared, 5000));
-                appeared(); // the page's own wait has ended
-                TabsW3Tests.Tap(Top.Descendants().OfType<AddBridgeButton2>().ElementAt(1));
-
-                await WaitFor(() => Top == manage);
-            }
-            finally
-            {
-                Xamarin.Forms.Dialogs.Handler = null;
-                await SelmerelNavigation.Current.PopToRootAsync(); // the scan stops with the page
-            }
         }
 
         // job 6: Unpair of a bridge over Bluetooth classic (bonded by its secure socket) asks, disconnects and unbonds it

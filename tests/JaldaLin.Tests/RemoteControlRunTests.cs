@@ -48,7 +48,7 @@ namespace JaldaLin.Tests
 
                 Assert.Contains("\"Name\":\"Blue\"", await answer.Content.ReadAsStringAsync());
                 await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Params.ContainsKey(802));
-                var tile = await Get(remote, $"api/programs/tile?uuid={DataService.Instance.GetPrograms().Single().UniqueId}");
+                var tile = await Get(remote, $"api/programs/tile?uuid={DataService.Instance.GetPrograms().Single().UniqueId}&size=64");
                 Assert.Equal("image/png", tile.Content.Headers.ContentType?.MediaType);
             }
             finally
@@ -105,6 +105,7 @@ namespace JaldaLin.Tests
             {
                 Assert.Equal(HttpStatusCode.NotFound, (await Get(remote, "api/programs/delete")).StatusCode);
                 Assert.Equal(HttpStatusCode.InternalServerError, (await Get(remote, "api/programs/launch?uuid=blue")).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, (await Get(remote, "api/power/set")).StatusCode); // no value: nothing is powered down
             }
             finally
             {

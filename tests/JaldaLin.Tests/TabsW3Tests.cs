@@ -42,7 +42,7 @@ namespace JaldaLin.Tests
         }
 
         // a finger taps the view (at a point of it)
-        internal static void Tap(View view, Point at = default)
+        private static void Tap(View view, Point at = default)
         {
             foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released })
                 foreach (var touch in view.Effects.OfType<TouchEffect>())

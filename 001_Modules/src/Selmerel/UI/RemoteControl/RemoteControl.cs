@@ -51,6 +51,8 @@ namespace JaldaLin
             ["/api/test/dismissalert"] = (typeof(IUserActions_Test), nameof(IUserActions_Test.DismissAlert)),
         };
 
+        private static readonly String[] Lookups = { "id", "uuid", "name", "page", "tile" };
+
         private HttpListener _listener;
 
         public bool IsStarted => _listener != null;
@@ -126,6 +128,16 @@ namespace JaldaLin
                         // the method of that name whose parameters a request can give (the PNG's stream is the response)
                         var method = route.Api.GetMethods().First(m => m.Name == route.Method && m.GetParameters().All(p => p.ParameterType == typeof(Stream) || TypeDescriptor.GetConverter(p.ParameterType).CanConvertFrom(typeof(String))));
                         var query = context.Request.QueryString;
+                        // an argument is missing when the request doesn't give it and the method has no default for it; the
+                        // names of a target or program (id, uuid, name, page, tile) stand for each other: one is enough
+                        var missing = method.GetParameters().FirstOrDefault(p => p.ParameterType != typeof(Stream) && query[p.Name] == null && !p.HasDefaultValue
+                            && !(Lookups.Contains(p.Name) && Lookups.Any(l => query[l] != null)));
+                        if (missing != null)
+                        {
+                            response.StatusCode = 400;
+                            body = "missing argument: " + missing.Name;
+                            break;
+                        }
                         var args = method.GetParameters().Select(p => p.ParameterType == typeof(Stream) ? response.OutputStream
                             : query[p.Name] != null ? TypeDescriptor.GetConverter(p.ParameterType).ConvertFromInvariantString(query[p.Name])
                             : p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();

@@ -99,10 +99,7 @@ namespace JaldaLin
             else
             {
                 await Task.Delay(300);
-                if (Navigation.NavigationStack.LastOrDefault() == this) // not when + or back was pressed meanwhile
-                {
-                    AddClickedHandler(null, EventArgs.Empty);
-                }
+                AddClickedHandler(null, EventArgs.Empty);
             }
         }
 
