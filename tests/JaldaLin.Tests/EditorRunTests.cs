@@ -113,6 +113,30 @@ namespace JaldaLin.Tests
             await Task.Delay(1500); // the flasher sends the release five ticks long
         }
 
+        // job 28: a value typed for a set's fader (after a double tap) reaches the lights of that set
+        [Fact]
+        public async Task BrightnessTab_TypedSubmasterReachesTheSetsLights()
+        {
+            var (sim, core) = await Start(2);
+            var set = TargetFactory.Create(TargetTypes.Set, 1); // the simulated lights are in set 1
+            DataService.Instance.AddTarget(set, true);
+            DataService.Instance.SelectTarget(set);
+            ((ISelmerelCorePage)core).ShowTab(4);
+            var slider = core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last().Slider;
+            foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released, TouchActionType.Pressed, TouchActionType.Released })
+                slider.Effects.OfType<TouchEffect>().Single().OnTouchAction(slider, new TouchActionEventArgs(1, type, Point.Zero, Point.Zero, Point.Zero));
+            await WaitFor(() => core.Find<PercentageValueEntryPopup>().Any());
+            var popup = core.Find<PercentageValueEntryPopup>().Single();
+
+            var entry = popup.Find<SelmerelIntegerEntry>().Single();
+            entry.Text = "30"; // typed
+            entry.SendCompleted();
+            popup.Find<Button>().Last().SendClicked();
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(7) == "77"));
+
+            Assert.All(sim.Lights, l => Assert.Equal("77", l.Params[7]));
+        }
+
         // job 28: the blackout function turns the selected lights' master off, and on again
         [Fact]
         public async Task MasterBlackout_TogglesTheLightsMaster()

@@ -35,6 +35,23 @@ namespace JaldaLin.Tests
             DataService.Instance.TargetFilter.ResetFilter();
         }
 
+        // job 21: the targets filter keeps the sets of the chosen type (a sync set is of size 1, a flow set larger)
+        [Fact]
+        public void TargetsFilter_KeepsTheSetsOfTheChosenType()
+        {
+            DataService.Instance.Initialize(Path.Combine(Path.GetTempPath(), "jaldalin-" + Guid.NewGuid() + ".db"), null);
+            foreach (var (name, size) in new[] { ("Sync", 1), ("Flow", 5) })
+            {
+                var set = TargetFactory.Create();
+                (set.Name, set.SetSize) = (name, size);
+                DataService.Instance.AddSetTarget(set);
+            }
+            DataService.Instance.TargetFilter.Types.Add(TargetFilter.FilterTargetTypes.SyncSet);
+
+            Assert.Equal(new[] { "Sync" }, DataService.Instance.GetFilteredAndSortedTargets().Select(t => t.Name));
+            DataService.Instance.TargetFilter.ResetFilter();
+        }
+
         private static async System.Threading.Tasks.Task WaitFor(Func<bool> done)
         {
             for (var i = 0; i < 100 && !done(); i++)
@@ -209,6 +226,49 @@ namespace JaldaLin.Tests
 
             Assert.All(DataService.Instance.LightsVmCollection, vm => Assert.True(vm.IsSelected));
             Assert.Equal(2, DataService.Instance.LightsVmCollection.Count);
+        }
+
+        // job 11: the lights tab's filter popup; its OK shows only the chosen product's lights, under the filter bar
+        [Fact]
+        public async System.Threading.Tasks.Task LightsTab_FilterOkShowsTheChosenProduct()
+        {
+            var core = StartApp();
+            DataService.Instance.LightFilter.ResetFilter();
+            ((ISelmerelCorePage)core).ShowTab(0);
+            core.Find<LightsTab>().Single().GetToolbarButtons().Single(b => b.AutomationId == "filter_button").SendClicked();
+            var popup = core.Find<LightsFilterPopup>().Single();
+            var product = popup.Find<FilterTargetItem>().First();
+            DataService.Instance.AddLights(new ILight[] { LightsTests.Light(1, "Spot 1", product.Value, 5), LightsTests.Light(2, "Spot 2", 0, 9) });
+            DataService.Instance.SortLightsVmCollection();
+
+            ((TapGestureRecognizer)product.GestureRecognizers[0]).SendTapped(product);
+            popup.Find<Button>().Single(b => b.AutomationId == "popup_ok").SendClicked();
+            await WaitFor(() => core.Find<FilterBarLayout>().Any());
+
+            Assert.Single(core.Find<FilterBarLayout>());
+            Assert.Equal(new[] { "Spot 1" }, DataService.Instance.LightsVmCollection.Select(vm => vm.Light.Name));
+            DataService.Instance.LightFilter.ResetFilter();
+        }
+
+        // job 21: a map renamed from map mode's edit sheet takes the typed name
+        [Fact]
+        public async System.Threading.Tasks.Task MapView_RenameTakesTheTypedName()
+        {
+            var core = StartApp();
+            var map = MapService.Instance.AddMap("Map 1", null);
+            MapService.Instance.SelectMap(map); // map mode shows it
+
+            Dialogs.Handler = sheet => System.Threading.Tasks.Task.FromResult("Rename map"); // the finger's answer
+            new MapView(map).TabEditHandler();
+            await WaitFor(() => core.Find<TextEntryPopup>().Any());
+            Dialogs.Handler = null;
+            var popup = core.Find<TextEntryPopup>().Single();
+            popup.Text = "Stage";
+            popup.Find<Button>().Last().SendClicked();
+            await WaitFor(() => map.Name == "Stage");
+
+            Assert.Equal("Stage", map.Name);
+            MapService.Instance.DeleteAllMaps();
         }
 
         // job 20: the targets tab's "+" page; tapping "All lights" creates that target

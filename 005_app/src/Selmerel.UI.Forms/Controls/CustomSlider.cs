@@ -5,7 +5,8 @@ namespace JaldaLin
 {
     /// <summary>
     /// The app's slider. ValueChanged reports only the user's moves (after ValueChanging, which may cancel them);
-    /// Value set by code is not reported and waits while a finger is on the slider; ValueFromUser always applies.
+    /// Value set by code is not reported and waits while a finger is on the slider; ValueFromUser (a value the user
+    /// typed) always applies and is reported as a move.
     /// Touches give ToucheBegan/ToucheEnded, two quick taps DoubleTapped.
     /// </summary>
     public class CustomSlider : Slider
@@ -46,7 +47,7 @@ namespace JaldaLin
 
         public double ValueFromUser
         {
-            set => SetFromCode(value);
+            set => base.Value = value;
         }
 
         private void SetFromCode(double value)

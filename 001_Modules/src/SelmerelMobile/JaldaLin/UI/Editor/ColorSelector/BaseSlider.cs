@@ -32,7 +32,7 @@ namespace JaldaLin
             get => _slider.Value;
             set
             {
-                _slider.ValueFromUser = value;
+                _slider.Value = value;
                 UpdateControls();
             }
         }
