@@ -234,7 +234,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task LightsTab_FilterOkShowsTheChosenProduct()
         {
-            var core = StartApp();
+            var core = await StartApp();
             DataService.Instance.LightFilter.ResetFilter();
             ((ISelmerelCorePage)core).ShowTab(0);
             core.Find<LightsTab>().Single().GetToolbarButtons().Single(b => b.AutomationId == "filter_button").SendClicked();
@@ -256,7 +256,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async System.Threading.Tasks.Task MapView_RenameTakesTheTypedName()
         {
-            var core = StartApp();
+            var core = await StartApp();
             var map = MapService.Instance.AddMap("Map 1", null);
             MapService.Instance.SelectMap(map); // map mode shows it
 
