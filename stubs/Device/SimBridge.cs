@@ -351,6 +351,9 @@ namespace SimDevice
                     for (var i = 0; i + 4 <= value.Length; i += 4)
                         Lights.Where(l => l.InSet(Convert.ToInt32(value.Substring(i, 2), 16))).ToList().ForEach(l => l.Params[7] = (255 - Convert.ToInt32(value.Substring(i + 2, 2), 16)).ToString(CultureInfo.InvariantCulture));
                     return Array.Empty<string>();
+                case 694 when targets != null: // layer edits: the targeted lights change the layers they keep
+                    targets.ForEach(l => l.EditLayer(value));
+                    return Array.Empty<string>();
                 case 600:
                     Rename(value, targets);
                     return Array.Empty<string>();

@@ -33,7 +33,41 @@ namespace SimDevice
         public int HwRev { get; }
         public string Name { get; set; }
         public byte[] Firmware { get; set; } = { 5, 15, 42 };
-        public byte[] Layers { get; set; } // the layers file of the last layer broadcast
+        // The layers it keeps, by layer id: 17 parameters (brightness ... colour count at 16) and 8 colours (RGB).
+        public OrderedDictionary<int, byte[]> LayerTable { get; } = new OrderedDictionary<int, byte[]>();
+
+        // Its layers as a layers file (the layer broadcast's): per layer the id (big-endian), the 17 parameters and the counted colours.
+        public byte[] Layers
+        {
+            get => LayerTable.SelectMany(l => new[] { (byte)(l.Key >> 8), (byte)l.Key }.Concat(l.Value.Take(17 + l.Value[16] * 3))).ToArray();
+            set
+            {
+                LayerTable.Clear();
+                for (var i = 0; i + 19 <= value.Length; i += 19 + value[i + 18] * 3)
+                    LayerTable[(value[i] << 8) | value[i + 1]] = value.Skip(i + 2).Take(17 + value[i + 18] * 3).Concat(new byte[41]).Take(41).ToArray();
+            }
+        }
+
+        // 694 = <layer id x4><parameter x2><value>: a parameter (0-16 one byte, colours 17-24 RRGGBB); parameter FE with
+        // <id x4> twice resets (drops) that layer, FF with <id x4> twice copies the first layer to it.
+        public void EditLayer(string edit)
+        {
+            var id = Convert.ToInt32(edit.Substring(0, 4), 16);
+            var param = Convert.ToInt32(edit.Substring(4, 2), 16);
+            var value = Convert.FromHexString(edit.Substring(6));
+            var target = param >= 0xFE ? (value[0] << 8) | value[1] : id;
+            if (param == 0xFE)
+                LayerTable.Remove(target);
+            else if (param == 0xFF && LayerTable.TryGetValue(id, out var from))
+                LayerTable[target] = (byte[])from.Clone();
+            else if (param < 17 + 8)
+            {
+                if (!LayerTable.TryGetValue(id, out var layer))
+                    LayerTable[id] = layer = new byte[41];
+                Array.Copy(value, 0, layer, param < 17 ? param : 17 + (param - 17) * 3, Math.Min(value.Length, param < 17 ? 1 : 3));
+            }
+        }
+
         public int BatteryPercent { get; set; } = 87;
         public sbyte Rssi { get; set; } = -58;
         public bool Special { get; set; }
@@ -113,8 +147,9 @@ namespace SimDevice
             switch (ackType)
             {
                 case 0x01: // ack_001_general_info_t
-                    w.Write(0u);                         // flags
-                    w.Write((byte)0);                    // runtime_h
+                    var address = int.Parse(Params.GetValueOrDefault(1, "1"));
+                    w.Write((uint)((Params.GetValueOrDefault(38) == "1" ? 2 : 0) | 4 | (address & 256) >> 5)); // flags: bit0 powered off, bit1 standby (38), bit2 on AC (healthy), bit3 DMX address bit 8
+                    w.Write((byte)(int.Parse(Params.GetValueOrDefault(2061, "32768")) / 32768)); // runtime_h as sent (2061 = hours x 32768; 1 = max)
                     w.Write((byte)(CrmxLinked ? 100 : 0)); // crmx_signal_level
                     w.Write((byte)ProdId);
                     w.Write(Uuid);                       // serial_number
@@ -124,7 +159,9 @@ namespace SimDevice
                     w.Write((byte)Rssi);
                     w.Write((byte)0);                    // current_input_source
                     w.Write(SetAddress, 0, 4);
-                    w.Write(new byte[6]);                // dmx address/pixels/table/strobe/fail, ac_fail
+                    w.Write((byte)address);              // dmx_address (bits 0-7)
+                    foreach (var key in new[] { 41, 40, 42, 46, 45 }) // dmx_pixels, dmx_table, dmx_strobe, dmx_fail, ac_fail as sent
+                        w.Write((byte)int.Parse(Params.GetValueOrDefault(key, "0")));
                     w.Write(HourCounter);
                     w.Write(Uuid);                       // cpu_sn[0..3]
                     w.Write(0u);
@@ -162,8 +199,8 @@ namespace SimDevice
                     w.Write(int.Parse(Params.GetValueOrDefault(2063, "0")));        // pwm_fps x 32768 as sent (2063)
                     w.Write((ushort)3);                  // battery cycles
                     w.Write((byte)100);                  // battery quality
-                    w.Write((byte)0);                    // dimmer curve
-                    w.Write(0u);                         // flags
+                    w.Write((byte)int.Parse(Params.GetValueOrDefault(24, "0"))); // dimmer curve as sent (24)
+                    w.Write(Params.GetValueOrDefault(26) == "1" ? 1u : 0u); // flags: bit0 turned by 180 (26)
                     break;
             }
             return ms.ToArray();

@@ -164,7 +164,11 @@ namespace Screen
                 case "release": Held(Android.Views.MotionEventActions.Up); _held = null; break;
                 case "lights": // the room: what each simulated light behind a connected bridge keeps (its sets and the parameters it received)
                     foreach (var light in SimDevice.SimWorld.Current.Bridges.Where(b => b.IsConnected).SelectMany(b => b.Lights))
+                    {
                         _output.WriteLine($"  light {light.Uuid:X8} sets {string.Join(",", light.SetAddress)}: " + string.Join(" ", light.Params.OrderBy(p => p.Key).Select(p => $"s{p.Key}={p.Value}")));
+                        foreach (var (id, l) in light.LayerTable) // its layers: brightness, start, length, speed, direction, loop, edge, edge fade, repeat, pre/post delay, fx and its 4 parameters; colours
+                            _output.WriteLine($"    layer {id}: " + string.Join(" ", l.Take(16)) + " colours " + string.Join(" ", Enumerable.Range(0, Math.Min((int)l[16], 8)).Select(i => Convert.ToHexString(l, 17 + 3 * i, 3))));
+                    }
                     return;
                 case "button": // the user's hand in the room: presses the ON/OFF button of a simulated light (uuid in hex or name)
                     var (bridge, pressed) = SimDevice.SimWorld.Current.Bridges.SelectMany(b => b.Lights.Select(l => (b, l))).First(p => $"{p.l.Uuid:X8}".Equals(rest.PadLeft(8, '0'), StringComparison.OrdinalIgnoreCase) || p.l.Name == rest);
@@ -348,12 +352,16 @@ namespace Screen
         private static void Toggle(Control c)
         {
             var s = c.Element as Switch ?? throw new ArgumentException("not a switch");
+            if (!s.IsEnabled)
+                throw new ArgumentException("the switch is disabled"); // a phone refuses a touch on a disabled view
             s.IsToggled = !s.IsToggled;
         }
 
         private static void Slide(Control c, string value)
         {
             var s = c.Element as Slider ?? throw new ArgumentException("not a slider");
+            if (!s.IsEnabled)
+                throw new ArgumentException("the slider is disabled");
             s.Value = double.Parse(value, CultureInfo.InvariantCulture);
         }
 
@@ -481,9 +489,21 @@ namespace Screen
         private static bool Visible(Element e)
         {
             for (; e != null; e = e.Parent)
-                if (e is VisualElement v && !v.IsVisible)
+                if (e is VisualElement v && (!v.IsVisible || Clipped(v)))
                     return false;
             return true;
+        }
+
+        // A view wholly outside an ancestor that clips to its bounds is not seen (a carousel's pages beside the one shown).
+        private static bool Clipped(VisualElement v)
+        {
+            for (var a = v.Parent as VisualElement; a != null && v is View view && v.Width > 0 && v.Height > 0; a = a.Parent as VisualElement)
+            {
+                var at = Offset(view, a);
+                if (a is Layout l && l.IsClippedToBounds && a.Width > 0 && a.Height > 0 && (at.X >= a.Width || at.Y >= a.Height || at.X + v.Width <= 0 || at.Y + v.Height <= 0))
+                    return true;
+            }
+            return false;
         }
 
         private void Add(System.Text.StringBuilder sb, int depth, string line, Element element, object item = null, string text = null)
@@ -495,7 +515,7 @@ namespace Screen
 
         private void Walk(System.Text.StringBuilder sb, Element e, int depth)
         {
-            if (e is VisualElement ve && !ve.IsVisible)
+            if (e is VisualElement ve && (!ve.IsVisible || Clipped(ve)))
                 return;
             if (e is View view && !(e is Button || e is ImageButton || e is InputView || e is Switch || e is Slider)
                 && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || TouchView(view) != null))

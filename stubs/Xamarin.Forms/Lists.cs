@@ -300,6 +300,8 @@ namespace Xamarin.Forms
             get => _root;
             set
             {
+                foreach (var cell in _root?.SelectMany(s => s) ?? Enumerable.Empty<Cell>())
+                    RemoveLogicalChild(cell);
                 _root = value;
                 foreach (var cell in value?.SelectMany(s => s) ?? Enumerable.Empty<Cell>())
                     AddLogicalChild(cell);

@@ -105,6 +105,23 @@ namespace JaldaLin.Tests
             await WaitFor(() => Light(sim.Lights[0]).PwmFreq == 1200f && Light(sim.Lights[0]).PwmFps == 25f);
         }
 
+        // job 12: the DMX address typed on the one-light page reaches the light, whose ack 01 reports it back (bit 8 in its flags)
+        [Fact]
+        public async Task OneLightPage_ReadsBackTheDmxAddressItWasSent()
+        {
+            var (sim, _) = await Start(1);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext()); // the page's throttles post to the main thread
+            var address = new OneLightPage(Light(sim.Lights[0])).Find<DmxAddressEntry>().Single();
+
+            address.Focus();
+            address.Text = "300"; // typed
+            address.SendCompleted();
+            address.Unfocus();
+
+            await WaitFor(() => Light(sim.Lights[0]).DmxAddress == 300);
+            Assert.Equal("300", sim.Lights[0].Params[1]);
+        }
+
         // job 14: the highlighting options' mode and colour go with the list's identify button, which switches on, then off
         [Fact]
         public async Task IdentifyOptions_GoWithTheListsIdentifyButtonOnThenOff()

@@ -20,6 +20,15 @@ namespace JaldaLin
             Rssi = (sbyte)ack.rf_rssi;
             SetAddress = ack.set_address ?? new byte[4];
             Hours = ack.hour_counter;
+            IsStandby = (ack.flags & 2) != 0;
+            IsOnAC = (ack.flags & 4) != 0;
+            Runtime = ack.runtime_h;
+            DmxAddress = ack.dmx_address | (int)(ack.flags & 8) << 5; // flags bit3 = address bit 8
+            DmxPixels = (DmxPixels)ack.dmx_pixels;
+            DmxTable = (DmxTable)ack.dmx_table;
+            DmxStrobe = (DmxStrobe)ack.dmx_strobe;
+            DmxFail = (DmxFailure)ack.dmx_fail;
+            AcFailure = (DmxAcFailure)ack.ac_fail;
         }
 
         public int ProdId { get; set; }
@@ -32,5 +41,14 @@ namespace JaldaLin
         public int Rssi { get; set; }
         public byte[] SetAddress { get; set; } = new byte[4];
         public int Hours { get; set; }
+        public bool IsStandby { get; set; }
+        public bool IsOnAC { get; set; }
+        public int Runtime { get; set; }
+        public int DmxAddress { get; set; }
+        public DmxPixels DmxPixels { get; set; }
+        public DmxTable DmxTable { get; set; }
+        public DmxStrobe DmxStrobe { get; set; }
+        public DmxFailure DmxFail { get; set; }
+        public DmxAcFailure AcFailure { get; set; }
     }
 }

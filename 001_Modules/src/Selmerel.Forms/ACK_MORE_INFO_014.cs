@@ -14,6 +14,8 @@ namespace JaldaLin
             TurnBy180 = (ack.flags & 1) != 0;
             PwmFreq = ack.pwm_freq / 32768f; // zoom factor of 2060/2063 (AntiFlickerSender)
             PwmFps = ack.pwm_fps / 32768f;
+            BatteryCycles = ack.battery_cycles;
+            DimmerCurve = (DmxDimmerCurve)ack.dimmer_curve;
         }
 
         public double LedTemperature { get; set; }
@@ -21,5 +23,7 @@ namespace JaldaLin
         public bool TurnBy180 { get; set; }
         public float PwmFreq { get; set; }
         public float PwmFps { get; set; }
+        public int BatteryCycles { get; set; }
+        public DmxDimmerCurve DimmerCurve { get; set; }
     }
 }

@@ -59,6 +59,15 @@ namespace JaldaLin
                     light.IsCharging = info.IsCharging;
                     light.IsPoweredOn = info.IsPoweredOn;
                     light.Hours = info.Hours;
+                    light.IsStandby = info.IsStandby;
+                    light.IsOnAC = info.IsOnAC;
+                    light.Runtime = info.Runtime;
+                    light.DmxAddress = info.DmxAddress;
+                    light.DmxPixels = info.DmxPixels;
+                    light.DmxTable = info.DmxTable;
+                    light.DmxStrobe = info.DmxStrobe;
+                    light.DmxFail = info.DmxFail;
+                    light.AcFailure = info.AcFailure;
                     light.InfoReceived = true;
                     break;
                 case ACK_LIGHT_NAME_002 name:
@@ -92,6 +101,8 @@ namespace JaldaLin
                     light.TurnBy180 = more.TurnBy180;
                     light.PwmFreq = more.PwmFreq;
                     light.PwmFps = more.PwmFps;
+                    light.BatteryWear = more.BatteryCycles;
+                    light.DmxDimmerCurve = more.DimmerCurve;
                     light.MoreInfoReceived = true;
                     break;
             }
