@@ -14,7 +14,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class BridgeW3Tests
     {
-        private static async Task<Bridge> Start(string devices)
+        private static Task<Bridge> Start(string devices) => MainThread.Run(() => Started(devices));
+
+        private static async Task<Bridge> Started(string devices)
         {
             var sim = await CrmxW3BridgeTests.Start(devices);
             return new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address };

@@ -111,7 +111,9 @@ namespace JaldaLin.Tests
             return SimDevice.SimWorld.Current.Bridges[0];
         }
 
-        internal static async Task<SimDevice.SimBridge> Connect(string devices)
+        internal static Task<SimDevice.SimBridge> Connect(string devices) => MainThread.Run(() => Connected(devices));
+
+        private static async Task<SimDevice.SimBridge> Connected(string devices)
         {
             var sim = await Start(devices);
             new Application { MainPage = new NavigationPage(new ContentPage()) };

@@ -13,7 +13,9 @@ namespace JaldaLin.Tests
     {
         private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
 
-        private static async Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights)
+        private static Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights) => MainThread.Run(() => Started(lights));
+
+        private static async Task<(SimDevice.SimBridge, SelmerelCorePage)> Started(int lights)
         {
             var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:" + lights);
             var core = new SelmerelCorePage();
@@ -110,7 +112,6 @@ namespace JaldaLin.Tests
         public async Task OneLightPage_ReadsBackTheDmxAddressItWasSent()
         {
             var (sim, _) = await Start(1);
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext()); // the page's throttles post to the main thread
             var address = new OneLightPage(Light(sim.Lights[0])).Find<DmxAddressEntry>().Single();
 
             address.Focus();

@@ -24,7 +24,9 @@ namespace JaldaLin.Tests
         }
 
         // the bridge connected (two lights), the tiles saved, the programs tab of the core page laid out
-        private static async Task<(SimDevice.SimBridge Sim, ProgramCarouselTileGrid Grid)> Start(params IProgram[] tiles)
+        private static Task<(SimDevice.SimBridge Sim, ProgramCarouselTileGrid Grid)> Start(params IProgram[] tiles) => MainThread.Run(() => Started(tiles));
+
+        private static async Task<(SimDevice.SimBridge Sim, ProgramCarouselTileGrid Grid)> Started(IProgram[] tiles)
         {
             var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:2");
             EffectsRepository.Init();

@@ -11,7 +11,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class TargetsRunTests
     {
-        private static async Task<SimDevice.SimBridge> ConnectWithLights(int lights)
+        private static Task<SimDevice.SimBridge> ConnectWithLights(int lights) => MainThread.Run(() => ConnectedWithLights(lights));
+
+        private static async Task<SimDevice.SimBridge> ConnectedWithLights(int lights)
         {
             var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:" + lights);
             Dialogs.Handler = r => Task.FromResult(r.Accept ?? r.Buttons.FirstOrDefault()); // the finger says yes / takes the first item
