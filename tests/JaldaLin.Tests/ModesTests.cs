@@ -148,6 +148,8 @@ namespace JaldaLin.Tests
                 Assert.Contains("bg-primary text-white", page);
                 Assert.Contains("<h4>Stage left</h4>", page);
                 Assert.Contains($"api_targets_select('{target.Id}')", page);
+                var picture = await new HttpClient().GetAsync(remote.GetUrl() + page.Split("src=\"/")[1].Split('"')[0]);
+                Assert.Equal(HttpStatusCode.OK, picture.StatusCode); // the target's picture
             }
             finally
             {
