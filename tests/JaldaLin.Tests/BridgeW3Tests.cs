@@ -80,6 +80,39 @@ namespace JaldaLin.Tests
             await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && SimWorld.Current.Bridges[0].IsConnected);
         }
 
+        // job 9: a newer firmware in the firmware folder goes to the bridge once it connects; the bridge restarts with
+        // it, and the restart popup closes on the reconnect, well before its 120 s timeout
+        [Fact]
+        public async Task BridgeUpdate_RestartedBridgeIsBackWithTheNewFirmwareBeforeTheTimeout()
+        {
+            var file = Path.Combine(SelmerelFileTools.FirmwaresCurrentDirectory, "TITAN_BTB_ESP32_5.16.0.U_SELMEREL_2026-01-01_10-00.FR2");
+            var sim = await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            Directory.CreateDirectory(SelmerelFileTools.FirmwaresCurrentDirectory);
+            File.WriteAllBytes(file, new byte[] { 5, 16, 0, 38, 2 }.Concat(Enumerable.Range(0, 59).Select(i => (byte)i)).ToArray());
+            ProductRepositoryHelper.Init();
+            SelmerelPref.remind_box_update_timestamp = 0;
+            await TabsW3Tests.StartApp(); // its page shows the popups
+            try
+            {
+                await MainThread.Run(async () =>
+                {
+                    SystemInfo.Current.IsForeground = true;
+                    BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
+                    await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() != null);
+
+                    await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() == null, 90);
+                    await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
+                    Assert.Equal("V5.16.0.U", sim.Version);
+                    return 0;
+                });
+            }
+            finally
+            {
+                File.Delete(file);
+                ProductRepositoryHelper.Init();
+            }
+        }
+
         // job 6: Unpair of a bridge over Bluetooth classic (bonded by its secure socket) asks, disconnects and unbonds it
         [Fact]
         public async Task Unpair_ClassicBridgeIsConfirmedDisconnectedAndUnbonded()
