@@ -94,17 +94,13 @@ namespace JaldaLin.Tests
             await TabsW3Tests.StartApp(); // its page shows the popups
             try
             {
-                await MainThread.Run(async () =>
-                {
-                    SystemInfo.Current.IsForeground = true;
-                    BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
-                    await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() != null);
+                SystemInfo.Current.IsForeground = true;
+                BridgeConnector.ConnectWithUserSelection(new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address }, BridgeConnector.UserSelection.Bluetooth);
+                await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() != null);
 
-                    await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() == null, 90);
-                    await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
-                    Assert.Equal("V5.16.0.U", sim.Version);
-                    return 0;
-                });
+                await WaitFor(() => SelmerelNavigation.Current.FindFirst<BridgeUpdateRebootPopup>() == null, 90);
+                await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
+                Assert.Equal("V5.16.0.U", sim.Version);
             }
             finally
             {

@@ -12,7 +12,7 @@ namespace JaldaLin.Tests
     internal sealed class MainThread : SynchronizationContext
     {
         private static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
-        private static readonly MainThread Current = new MainThread();
+        private static readonly new MainThread Current = new MainThread();
 
         static MainThread() => new Thread(() =>
         {
