@@ -106,6 +106,22 @@ namespace JaldaLin.Tests
             await Task.Delay(1500); // the flasher sends the release five ticks long
         }
 
+        // job 28: the master set for all lights is what the brightness tab shows again after another tab
+        [Fact]
+        public async Task BrightnessTab_MasterOfAllLightsStaysAfterAnotherTab()
+        {
+            var (sim, core) = await Start(2);
+            SelectAllLights();
+            ((ISelmerelCorePage)core).ShowTab(4);
+            ((Slider)core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().First().Slider).Value = 0.4;
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(7) == "102"));
+
+            ((ISelmerelCorePage)core).ShowTab(2);
+            ((ISelmerelCorePage)core).ShowTab(4);
+
+            Assert.Equal(0.4, ((Slider)core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().First().Slider).Value, 3);
+        }
+
         // job 28: a value typed for a set's fader (after a double tap) reaches the lights of that set
         [Fact]
         public async Task BrightnessTab_TypedSubmasterReachesTheSetsLights()

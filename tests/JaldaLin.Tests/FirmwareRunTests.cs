@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 using Xunit;
 
 namespace JaldaLin.Tests
@@ -51,6 +52,39 @@ namespace JaldaLin.Tests
             }
             finally
             {
+                File.Delete(path);
+                ProductRepositoryHelper.Init();
+            }
+        }
+
+        // The update page's Latest for a product whose light is newer (TalkBack+): Cancel on the warning schedules
+        // nothing, Downgrade schedules the overwrite
+        [Fact]
+        public async Task LatestBelowTheLights_CancelSchedulesNothingAndDowngradeOverwrites()
+        {
+            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            new Application { MainPage = new NavigationPage(new ContentPage()) };
+            var path = WriteFirmware(SelmerelFileTools.FirmwaresCurrentDirectory, "AX1_LPC4330_5.16.1.U_SELMEREL_2026-01-01_10-00.FR2", 1);
+            var scheduler = FirmwareBroadcastScheduler.Current;
+            scheduler.Deactivate(); // no bridge: a scheduled task waits in the queue
+            try
+            {
+                ProductRepositoryHelper.Init();
+                DataService.Instance.AddLights(new ILight[] { new LightEntity { Uuid = 1, Name = "A", ProdId = ProductId.AX1_35, HwRev = 1, FirmwareVersionBuildNumber = 0x051100 } });
+                DataService.Instance.RefreshProductInfos();
+                var info = DataService.Instance.ProductsInfos.Single(p => p.Key.Equals(new ProductKey(ProductId.AX1_35, 1)));
+                foreach (var answer in new[] { "Cancel", "Downgrade" })
+                {
+                    Dialogs.Handler = r => Task.FromResult(answer);
+                    ProductActions.DoStartAction(info, 1);
+                }
+
+                Assert.True(scheduler.Queue.Single().Overwrite);
+            }
+            finally
+            {
+                Dialogs.Handler = null;
+                scheduler.DeleteAll();
                 File.Delete(path);
                 ProductRepositoryHelper.Init();
             }

@@ -53,6 +53,19 @@ namespace JaldaLin.Tests
             Assert.Equal("Evening show", name.Text);
         }
 
+        // job 38, an opened settings file: the check that it is one applies nothing, so Cancel on its restore popup keeps the app's settings
+        [Fact]
+        public void OpenedSettingsFile_IsRecognisedWithoutApplyingIt()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".jaldalin");
+            SelmerelPref.runtime = 10;
+            BackupManager.CreateBackup(path, "Show", false);
+            SelmerelPref.runtime = 2;
+
+            Assert.True(ImportDetector.Detect(path).IsSettings);
+            Assert.Equal(2, SelmerelPref.runtime);
+        }
+
         // the sidebar's manuals and the about page's release notes (Next build) open shipped resources
         [Fact]
         public void ManualsAndNextReleaseNotesAreShipped()

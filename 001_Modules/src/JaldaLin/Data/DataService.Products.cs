@@ -19,6 +19,7 @@ namespace JaldaLin
                 products.FirstOrDefault(p => p.Id == light.ProdId && p.HwRev == light.HwRev)?.Devices.RefreshLightProduct(light);
             }
             ProductsInfos = products.Select(p => new ProductInfo(p)).ToList();
+            OnPropertyChanged(nameof(ProductsInfos));
         }
 
         public IEnumerable<Product> ExcludeWithExistingTargets(IEnumerable<Product> products)

@@ -364,9 +364,10 @@ namespace JaldaLin
         public void RefreshTargetObserver()
         {
             var master = (double)SelmerelPref.sp_master_brightness;
+            var selected = IsOnlySetTargetsSelected() ? null : GetSelectedTargets().FirstOrDefault();
             TargetsObserver.Refresh(new TargetsObserver.Configuration
             {
-                CurrentMaster = master,
+                CurrentMaster = selected?.Brightness ?? master,
                 MasterForSubmasters = master,
                 MaxProgramBrightness = GetTargetsMaxProgramBrightness()
             });

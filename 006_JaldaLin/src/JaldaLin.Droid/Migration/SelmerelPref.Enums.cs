@@ -15,7 +15,7 @@ namespace JaldaLin
 
         public static standalone_identify_mode_e identify_mode
         {
-            get => (standalone_identify_mode_e)Pref.Get("identify_mode", (int)default(standalone_identify_mode_e));
+            get => (standalone_identify_mode_e)Pref.Get("identify_mode", (int)standalone_identify_mode_e.Hologram);
             set => Pref.Set("identify_mode", (int)value);
         }
 

@@ -14,10 +14,10 @@ namespace JaldaLin
 
         public enum Result
         {
-            Cancel = 0,
-            Accept = 1,
-            Destruction = 2,
-            Item = 3
+            Cancel = -3,
+            Destruction = -2,
+            Accept = -1,
+            Item = 0
         }
 
         protected class AlertButton

@@ -59,8 +59,8 @@ namespace JaldaLin
                 if (onlySetTargets)
                 {
                     SelmerelPref.sp_master_brightness = brightness;
-                    DataService.Instance.RefreshTargetObserver();
                 }
+                DataService.Instance.RefreshTargetObserver();
             }
 
             return targets;

@@ -29,7 +29,10 @@ namespace JaldaLin
                 };
                 return cell;
             });
-            ItemsSource = DataService.Instance.ProductsInfos.Where(p => !queue || !p.IsBridge).ToList();
+            if (queue)
+                ItemsSource = DataService.Instance.ProductsInfos.Where(p => !p.IsBridge).ToList();
+            else
+                SetBinding(ItemsSourceProperty, new Binding(nameof(DataService.ProductsInfos), source: DataService.Instance));
             ItemTapped += ItemTappedHandler;
         }
 

@@ -14,7 +14,7 @@ namespace JaldaLin
         LIGHTS = 8,
         Range = 16,
         BackupSettings = 32,
-        LightDMX = 64,
+        LightDMX = 256, // a bit BackupReader never applies: ImportDetector only test-reads with it
         MaskDMX = LightDMX,
         BackupMaps = 128,
         ALL = 0xFF,
