@@ -1,49 +1,48 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
+using Android.App;
+using Android.Content;
 
 namespace JaldaLin
 {
 	/// <summary>
-	/// The Android alert dialog of a SelmerelAlert: an alert with its buttons, or a list of items for an action sheet,
-	/// shown over the page on top through Xamarin.Forms.
+	/// The Android alert dialog of a SelmerelAlert: Accept its positive button, Destruction its negative one, Cancel its
+	/// neutral one and the items its list, so the dialog's Which is the Result; a dismissed alert closes its dialog.
 	/// </summary>
 	public class SelmerelAlert_android : SelmerelAlert
 	{
+		private AlertDialog _dialog;
+
 		public SelmerelAlert_android(SelmerelAlertStyle style, string caller) : base(style, caller)
 		{
 		}
 
-		protected override async Task<int> Show()
+		protected override Task<int> Show()
 		{
-			var page = Xamarin.Forms.Application.Current.MainPage;
-			while (page is NavigationPage navigation && navigation.CurrentPage != null)
-				page = navigation.CurrentPage;
-			page = Xamarin.Forms.Application.Current.ModalStack.LastOrDefault() ?? page;
+			var result = new TaskCompletionSource<int>();
+			EventHandler<DialogClickEventArgs> clicked = (s, e) => result.TrySetResult(e.Which);
+			var builder = new AlertDialog.Builder(Xamarin.Essentials.Platform.CurrentActivity);
+			if (Items.Count == 0)
+				builder.SetTitle(Title).SetMessage(Message);
+			else
+				builder.SetTitle(Message == null ? Title : Title == null ? Message : Title + "\n" + Message)
+					.SetItems(Items.Select(i => i.Text).ToArray(), clicked);
+			if (Accept != null || (Cancel == null && Destruction == null && Items.Count == 0))
+				builder.SetPositiveButton(Accept?.Text ?? Localization.Current.general_ok, clicked);
+			if (Destruction != null)
+				builder.SetNegativeButton(Destruction.Text, clicked);
+			if (Cancel != null)
+				builder.SetNeutralButton(Cancel.Text, clicked);
+			_dialog = builder.Create();
+			_dialog.CancelEvent += (s, e) => result.TrySetResult((int)Result.Cancel);
+			_dialog.Show();
+			return result.Task;
+		}
 
-			if (Style == SelmerelAlertStyle.Alert && Items.Count == 0 && Destruction == null)
-			{
-				if (Cancel == null)
-				{
-					await page.DisplayAlert(Title, Message, Accept?.Text ?? Localization.Current.general_ok);
-					return (int)Result.Accept;
-				}
-				bool accepted = await page.DisplayAlert(Title, Message, Accept?.Text, Cancel.Text);
-				return (int)(accepted ? Result.Accept : Result.Cancel);
-			}
-
-			var buttons = Items.Select(i => i.Text).ToList();
-			if (Accept != null)
-				buttons.Insert(0, Accept.Text);
-			string title = Message == null ? Title : Title == null ? Message : Title + "\n" + Message;
-			string chosen = await page.DisplayActionSheet(title, Cancel?.Text, Destruction?.Text, buttons.ToArray());
-			if (chosen == null || chosen == Cancel?.Text)
-				return (int)Result.Cancel;
-			if (chosen == Accept?.Text)
-				return (int)Result.Accept;
-			if (chosen == Destruction?.Text)
-				return (int)Result.Destruction;
-			return (int)Result.Item + Items.FindIndex(i => i.Text == chosen);
+		protected override void Close()
+		{
+			_dialog?.Dismiss();
 		}
 	}
 }

@@ -712,7 +712,7 @@ namespace SimDevice
             }
             foreach (var light in Lights.Where(l => l.ProdId == _broadcastHeader[3] && l.HwRev == _broadcastHeader[4]))
             {
-                light.Firmware = _broadcastHeader.Take(3).ToArray();
+                light.Firmware = _broadcastData.Take(3).ToArray(); // a light runs the image it received
             }
             if (_layersBroadcast)
                 Lights.ForEach(l => l.Layers = _broadcastData);

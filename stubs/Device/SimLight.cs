@@ -148,7 +148,7 @@ namespace SimDevice
             {
                 case 0x01: // ack_001_general_info_t
                     var address = int.Parse(Params.GetValueOrDefault(1, "1"));
-                    w.Write((uint)((Params.GetValueOrDefault(38) == "1" ? 2 : 0) | 4 | (address & 256) >> 5)); // flags: bit0 powered off, bit1 standby (38), bit2 on AC (healthy), bit3 DMX address bit 8
+                    w.Write((uint)((Params.GetValueOrDefault(38) == "1" ? 2 : 0) | 4 | (address & 0x300) >> 5)); // flags: bit0 powered off, bit1 standby (38), bit2 on AC (healthy), bits 3-4 DMX address bits 8-9
                     w.Write((byte)(int.Parse(Params.GetValueOrDefault(2061, "32768")) / 32768)); // runtime_h as sent (2061 = hours x 32768; 1 = max)
                     w.Write((byte)(CrmxLinked ? 100 : 0)); // crmx_signal_level
                     w.Write((byte)ProdId);

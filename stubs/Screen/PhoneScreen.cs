@@ -66,6 +66,7 @@ namespace Screen
             SynchronizationContext.SetSynchronizationContext(context);
             Device.MainThread = context;
             Dialogs.Handler = Ask;
+            Dialogs.Closer = request => { lock (_dialogs) _dialogs.RemoveAll(d => d.Request == request); };
             var reader = new Thread(ReadCommands) { IsBackground = true, Name = "stdin" };
             reader.Start();
             Execute(start);
@@ -213,6 +214,9 @@ namespace Screen
             var centre = c.Element is View tv ? Offset(tv, null) + new Size(tv.Width / 2, tv.Height / 2) : (Point?)null; // on the screen
             if (centre != null && (ToActivity(Android.Views.MotionEventActions.Down, centre.Value) | ToActivity(Android.Views.MotionEventActions.Up, centre.Value)))
                 return; // the activity kept the touch from the views
+            for (var e = c.Element; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsEnabled)
+                    throw new ArgumentException("the view is disabled"); // a phone gives no touch to a disabled view, or one in a disabled parent
             if (c.Owner != null)
             {
                 var at = Offset((View)c.Element, c.Owner);

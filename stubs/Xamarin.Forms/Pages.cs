@@ -51,6 +51,11 @@ namespace Xamarin.Forms
         // Set by the screen; without it every dialog is answered with cancel (the cancel button of an action sheet).
         public static Func<DialogRequest, Task<string>> Handler { get; set; }
 
+        // Set by the screen: takes a dialog off it (a native dialog that the app dismissed).
+        public static Action<DialogRequest> Closer { get; set; }
+
+        internal static void Close(DialogRequest request) => Closer?.Invoke(request);
+
         internal static Task<string> Ask(DialogRequest request) =>
             Handler != null ? Handler(request) : Task.FromResult(request.Kind == DialogKind.ActionSheet ? request.Cancel : null);
     }

@@ -146,6 +146,35 @@ namespace JaldaLin.Tests
             Assert.All(sim.Lights, l => Assert.Equal("77", l.Params[7]));
         }
 
+        // job 28: a locked fader is disabled, so the phone's finger reaches it no more: a double tap opens no value popup and sends nothing
+        [Fact]
+        public async Task BrightnessTab_LockedFaderTakesNoDoubleTap()
+        {
+            var (sim, core) = await Start(2);
+            var set = TargetFactory.Create(TargetTypes.Set, 1); // the simulated lights are in set 1
+            DataService.Instance.AddTarget(set, true);
+            DataService.Instance.SelectTarget(set);
+            ((ISelmerelCorePage)core).ShowTab(4);
+            core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last().LockButton.SendClicked();
+            var screen = new Screen.PhoneScreen(new System.IO.StringReader(""), System.IO.TextWriter.Null);
+            var fader = screen.Render().Split('\n').Last(l => l.Contains("] slider")).Trim().Split(']')[0].TrimStart('[');
+            var context = System.Threading.SynchronizationContext.Current;
+            try
+            {
+                new Screen.PhoneScreen(new System.IO.StringReader($"tap {fader}\ntap {fader}\nwait 1\n"), System.IO.TextWriter.Null).Run(() => { });
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+                Device.MainThread = null;
+                Dialogs.Handler = null;
+                Dialogs.Closer = null;
+            }
+
+            Assert.Empty(core.Find<PercentageValueEntryPopup>());
+            Assert.All(sim.Lights, l => Assert.False(l.Params.ContainsKey(7)));
+        }
+
         // job 28: the blackout function turns the selected lights' master off, and on again
         [Fact]
         public async Task MasterBlackout_TogglesTheLightsMaster()

@@ -107,7 +107,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => Light(sim.Lights[0]).PwmFreq == 1200f && Light(sim.Lights[0]).PwmFps == 25f);
         }
 
-        // job 12: the DMX address typed on the one-light page reaches the light, whose ack 01 reports it back (bit 8 in its flags)
+        // job 12: the DMX address typed on the one-light page reaches the light, clamped, whose ack 01 reports it back (bits 8-9 in its flags)
         [Fact]
         public async Task OneLightPage_ReadsBackTheDmxAddressItWasSent()
         {
@@ -115,12 +115,12 @@ namespace JaldaLin.Tests
             var address = new OneLightPage(Light(sim.Lights[0])).Find<DmxAddressEntry>().Single();
 
             address.Focus();
-            address.Text = "300"; // typed
+            address.Text = "600"; // typed, above the last address
             address.SendCompleted();
             address.Unfocus();
 
-            await WaitFor(() => Light(sim.Lights[0]).DmxAddress == 300);
-            Assert.Equal("300", sim.Lights[0].Params[1]);
+            await WaitFor(() => Light(sim.Lights[0]).DmxAddress == 512);
+            Assert.Equal("512", sim.Lights[0].Params[1]);
         }
 
         // job 14: the highlighting options' mode and colour go with the list's identify button, which switches on, then off

@@ -23,7 +23,7 @@ namespace JaldaLin
             IsStandby = (ack.flags & 2) != 0;
             IsOnAC = (ack.flags & 4) != 0;
             Runtime = ack.runtime_h;
-            DmxAddress = ack.dmx_address | (int)(ack.flags & 8) << 5; // flags bit3 = address bit 8
+            DmxAddress = ack.dmx_address | (int)(ack.flags & 0x18) << 5; // flags bits 3-4 = address bits 8-9
             DmxPixels = (DmxPixels)ack.dmx_pixels;
             DmxTable = (DmxTable)ack.dmx_table;
             DmxStrobe = (DmxStrobe)ack.dmx_strobe;

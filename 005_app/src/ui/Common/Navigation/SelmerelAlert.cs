@@ -125,6 +125,10 @@ namespace JaldaLin
         public void Dismiss(int result)
         {
             _dismissed?.TrySetResult(result);
+            Close();
         }
+
+        /// <summary>The platform closes the alert it shows.</summary>
+        protected abstract void Close();
     }
 }
