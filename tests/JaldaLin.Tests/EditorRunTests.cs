@@ -32,6 +32,17 @@ namespace JaldaLin.Tests
             DataService.Instance.SelectTarget(all);
         }
 
+        // set 1 (the simulated lights' set) selected, on the brightness tab: its fader row
+        private static BrightnessTabControl ShowSetFader(SelmerelCorePage core)
+        {
+            var set = TargetFactory.Create(TargetTypes.Set, 1);
+            set.Name = "Set 1";
+            DataService.Instance.AddTarget(set, true);
+            DataService.Instance.SelectTarget(set);
+            ((ISelmerelCorePage)core).ShowTab(4);
+            return core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last();
+        }
+
         private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
 
         private static string Rgb(SimDevice.SimLight light) =>
@@ -88,12 +99,7 @@ namespace JaldaLin.Tests
         public async Task BrightnessTab_SubmasterAndFlashReachTheSetsLights()
         {
             var (sim, core) = await Start(2);
-            var set = TargetFactory.Create(TargetTypes.Set, 1); // the simulated lights are in set 1
-            set.Name = "Set 1";
-            DataService.Instance.AddTarget(set, true);
-            DataService.Instance.SelectTarget(set);
-            ((ISelmerelCorePage)core).ShowTab(4);
-            var row = core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last();
+            var row = ShowSetFader(core);
 
             ((Slider)row.Slider).Value = 0.4;
             await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(7) == "102"));
@@ -127,11 +133,7 @@ namespace JaldaLin.Tests
         public async Task BrightnessTab_TypedSubmasterReachesTheSetsLights()
         {
             var (sim, core) = await Start(2);
-            var set = TargetFactory.Create(TargetTypes.Set, 1); // the simulated lights are in set 1
-            DataService.Instance.AddTarget(set, true);
-            DataService.Instance.SelectTarget(set);
-            ((ISelmerelCorePage)core).ShowTab(4);
-            var slider = core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last().Slider;
+            var slider = ShowSetFader(core).Slider;
             foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released, TouchActionType.Pressed, TouchActionType.Released })
                 slider.Effects.OfType<TouchEffect>().Single().OnTouchAction(slider, new TouchActionEventArgs(1, type, Point.Zero, Point.Zero, Point.Zero));
             await WaitFor(() => core.Find<PercentageValueEntryPopup>().Any());
@@ -151,14 +153,11 @@ namespace JaldaLin.Tests
         public async Task BrightnessTab_LockedFaderTakesNoDoubleTap()
         {
             var (sim, core) = await Start(2);
-            var set = TargetFactory.Create(TargetTypes.Set, 1); // the simulated lights are in set 1
-            DataService.Instance.AddTarget(set, true);
-            DataService.Instance.SelectTarget(set);
-            ((ISelmerelCorePage)core).ShowTab(4);
-            core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last().LockButton.SendClicked();
+            ShowSetFader(core).LockButton.SendClicked();
             var screen = new Screen.PhoneScreen(new System.IO.StringReader(""), System.IO.TextWriter.Null);
             var fader = screen.Render().Split('\n').Last(l => l.Contains("] slider")).Trim().Split(']')[0].TrimStart('[');
             var context = System.Threading.SynchronizationContext.Current;
+            var mainThread = Device.MainThread;
             try
             {
                 new Screen.PhoneScreen(new System.IO.StringReader($"tap {fader}\ntap {fader}\nwait 1\n"), System.IO.TextWriter.Null).Run(() => { });
@@ -166,7 +165,7 @@ namespace JaldaLin.Tests
             finally
             {
                 System.Threading.SynchronizationContext.SetSynchronizationContext(context);
-                Device.MainThread = null;
+                Device.MainThread = mainThread;
                 Dialogs.Handler = null;
                 Dialogs.Closer = null;
             }
