@@ -8,7 +8,7 @@ namespace JaldaLin
         Updating = -3,
         NOT_SET = -2,
         NoChange = NOT_SET,
-        None = NoChange,
+        None = -1,
         Off = 0,
         On = 1,
         Yes = On,

@@ -140,5 +140,43 @@ namespace JaldaLin.Tests
             await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1:V5.15.42.RU");
             Assert.Equal(new[] { RadioFreqRegion.RU_13 }, Regions());
         }
+
+        // job 50: Dev Features with COMMAND DEBUGGER on; the Command Debugger opens after a connect, and s2909 typed there and sent shows the bridge's reply
+        [Fact]
+        public async Task CommandDebugger_ShowsTheBridgesReply()
+        {
+            var bridge = await Start("esp32:TITAN_4711:1");
+            var core = await TabsW3Tests.StartApp(); // its page shows the popup
+            var navigation = Xamarin.Forms.Application.Current.MainPage.Navigation;
+            var features = SelmerelPref.dev_features;
+            try
+            {
+                AppFeatures.ConfigureDevFeatures();
+                var popup = core.Find<FeaturesPopup>().Single();
+                popup.Find<SwitchWithLabel>().Single(s => s.Label.Text == "8 COMMAND DEBUGGER").Switch.IsToggled = true;
+                popup.Find<Xamarin.Forms.Button>().Single(b => b.Text == Localization.Current.general_ok).SendClicked();
+                await WaitFor(() => navigation.NavigationStack.Last() is SelmerelCorePage page && page != core); // the splash restarted the app
+                SystemInfo.Current.IsForeground = true;
+                BridgeConnector.ConnectWithUserSelection(bridge, BridgeConnector.UserSelection.Bluetooth);
+                await WaitFor(() => navigation.NavigationStack.Last() is CommandDebuggerPage);
+                var debugger = (CommandDebuggerPage)navigation.NavigationStack.Last();
+
+                Xamarin.Forms.Dialogs.Handler = r => Task.FromResult(r.Kind == Xamarin.Forms.DialogKind.Prompt ? "s2909" : "Edit Command1"); // Actions › Edit Command1, s2909 typed
+                debugger.ToolbarItems.Single().Activate();
+                debugger.Find<ActionCell>().Single(c => c.Text == "s2909").SendTapped();
+                await WaitFor(() => debugger.Find<Xamarin.Forms.Label>().Single().Text?.Contains("<s2909>0</s2909>") == true);
+
+                Xamarin.Forms.Dialogs.Handler = r => Task.FromResult("STOP s127 timer"); // the page's s127 timer stopped before its EXIT
+                debugger.ToolbarItems.Single().Activate();
+                debugger.Find<ActionCell>().Single(c => c.Text == "EXIT").SendTapped();
+                await WaitFor(() => CoreService.Current.State == CoreServiceState.Online);
+            }
+            finally
+            {
+                Xamarin.Forms.Dialogs.Handler = null;
+                SelmerelPref.dev_features = features; // switched off, as the popup would
+                AppFeatures.Init();
+            }
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace JaldaLin.Tests
     {
         private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
 
-        private static Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights) => MainThread.Run(() => Started(lights));
+        internal static Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights) => MainThread.Run(() => Started(lights));
 
         private static async Task<(SimDevice.SimBridge, SelmerelCorePage)> Started(int lights)
         {
@@ -139,6 +139,49 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Params.GetValueOrDefault(602) == $"03{sim.Lights[0].Uuid:X8}02");
             identify.SendClicked();
             await WaitFor(() => sim.Params.GetValueOrDefault(602) == $"03{sim.Lights[0].Uuid:X8}00");
+        }
+
+        // job 13: the DMX address and "turn by 180°" set on the several-lights page reach the selected lights only
+        [Fact]
+        public async Task SeveralLightsPage_AddressAndTurnReachOnlyTheSelectedLights()
+        {
+            var (sim, _) = await Start(3);
+            var page = new MultiLightPage(new[] { sim.Lights[0], sim.Lights[2] }.Select(Light).ToList()); // as the magic wand opens it with lights 1 and 3 selected
+            var address = page.Find<DmxAddressEntry>().Single();
+            var turn = page.Find<Label>().Single(l => l.Text == Localization.Current.todo_turn_by + " 180°");
+
+            address.Focus();
+            address.Text = "300"; // typed
+            address.Unfocus();
+            page.Find<SwitchButton>().Single(s => Grid.GetRow(s) == Grid.GetRow(turn)).Find<Button>().Single(b => b.Text == Localization.Current.general_on).SendClicked();
+
+            await WaitFor(() => new[] { sim.Lights[0], sim.Lights[2] }.All(l => l.Params.GetValueOrDefault(1) == "300" && l.Params.GetValueOrDefault(26) == "1"));
+            Assert.False(sim.Lights[1].Params.ContainsKey(1) || sim.Lights[1].Params.ContainsKey(26));
+        }
+
+        // job 17: the auto-address page (from the several-lights page) gives consecutive addresses (footprint + offset) and fixture numbers
+        [Fact]
+        public async Task AutoAddress_GivesConsecutiveAddressesAndFixtureNumbers()
+        {
+            var (sim, _) = await Start(3);
+            new MultiLightPage(sim.Lights.Select(Light).ToList()).Find<Button>().Single(b => b.Text == Localization.Current.lights_autoaddress).SendClicked();
+            var page = (MultiLightAutoAddressPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            foreach (var (entry, text) in page.Find<SelmerelIntegerEntry>().Zip(new[] { "10", "101" })) // the start address, the first fixture number
+            {
+                entry.Focus();
+                entry.Text = text; // typed
+                entry.Unfocus();
+            }
+            page.Find<SelmerelSwitch>().Single().IsToggled = true; // fixture numbers on
+            foreach (var tap in new[] { 1, 2 })
+                page.Find<Button>().Single(b => b.Text == "+1").SendClicked(); // address offset 2
+
+            var send = page.Find<Button>().Single(b => b.Text == Localization.Current.general_send);
+
+            send.SendClicked();
+            await WaitFor(() => !send.IsVisible); // the report takes its place when the numbers and addresses are sent
+            Assert.Equal(new[] { "10", "16", "22" }, sim.Lights.Select(l => l.Params.GetValueOrDefault(1)));
+            Assert.Equal(new[] { "101", "102", "103" }, sim.Lights.Select(l => l.FixtureNumber));
         }
     }
 }

@@ -105,5 +105,70 @@ namespace JaldaLin.Tests
             await WaitFor(() => !sim.Execute("s5011=" + type).Contains("<s5011>0000000000000000"));
             Assert.Equal(30, SidebarEnterStandbyView.GetSchedule(UTC_ALARM_STANDBY.OFF).Minute);
         }
+
+        // job 30: the sidebar's FAN MODE → FAST reaches every light (param 27)
+        [Fact]
+        public async Task FanMode_FastReachesEveryLight()
+        {
+            var sim = await Connect();
+
+            Click(new SidebarContainer(), "FAST");
+
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(27) == "5"));
+        }
+
+        // job 32: Actions for all lights → DMX configuration, address 20 sent: light 3, whose button accepts it, takes it and its fan is not switched off
+        [Fact]
+        public async Task DmxConfiguration_TappedLightTakesTheAddressAndKeepsItsFan()
+        {
+            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:3");
+            Click(new SidebarContainer(), Localization.Current.sidebar_dmx_configuration);
+            var page = SelmerelNavigation.Current.FindFirst<DmxConfiguratorPage>();
+            var address = page.Find<DmxAddressNumericEntryControl>().First().AddressEntry; // "Start from", above the address offset
+            address.Focus();
+            address.Text = "20"; // typed
+            address.Unfocus();
+
+            Click(page, Localization.Current.general_send);
+            await WaitFor(() => sim.Lights[2].Pending != null);
+            Assert.True(sim.Press(sim.Lights[2]));
+            Click(page, Localization.Current.general_done);
+            await WaitFor(() => page.Find<Button>().Any(b => b.Text == Localization.Current.general_send)); // the send has stopped
+
+            Assert.Equal("20", sim.Lights[2].Params.GetValueOrDefault(1));
+            Assert.NotEqual("0", sim.Lights[2].Params.GetValueOrDefault(28));
+        }
+
+        // job 33: the sidebar's Reset Lights / Unpair CRMX popup sends the reset target of its switches: CRMX only (9), then CRMX and Bluetooth (11)
+        [Fact]
+        public async Task ResetLights_EachSwitchCombinationSendsItsOwnTarget()
+        {
+            var (sim, core) = await LightsRunTests.Start(2);
+            SelmerelPref.reset_lights = false; // the settings switch off: on, the popup would start a layers broadcast a minute later
+            Click(core.Find<SidebarActionsForAllLightsView>().Single(), Localization.Current.sidebar_reset_lights_unpair_crmx);
+            var popup = core.Find<SidebarResetLightsPopup>().Single();
+            var switches = popup.Find<SwitchButton>().ToList(); // lights' settings, CRMX, Bluetooth
+
+            Click(switches[1], Localization.Current.general_yes);
+            await WaitFor(() => sim.Params.GetValueOrDefault(2001) == "9");
+            Click(switches[2], Localization.Current.general_yes);
+            await WaitFor(() => sim.Params.GetValueOrDefault(2001) == "11");
+            Click(popup, Localization.Current.general_done); // ends the popup's one-minute stop timer
+        }
+
+        // job 35: the sidebar's Lock Control Panel locks the lights' panel (5002=3, 5000=1), Unlock frees it (5000=0); each alert comes after its send
+        [Fact]
+        public async Task ControlPanel_LockThenUnlockReachesTheLights()
+        {
+            var (sim, core) = await LightsRunTests.Start(2);
+            DataService.Instance.AddAllLightsTarget(TargetFactory.Create()); // the target the user has selected
+            DataService.Instance.EnsureAllTargetsSelected();
+            var actions = core.Find<SidebarActionsForAllLightsView>().Single();
+
+            Click(actions, Localization.Current.todo_lock_control_panel);
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(5002) == "3" && l.Params.GetValueOrDefault(5000) == "1"));
+            Click(actions, Localization.Current.todo_unlock_control_panel);
+            await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(5000) == "0"));
+        }
     }
 }

@@ -35,5 +35,37 @@ namespace JaldaLin.Tests
 
             Assert.Equal(2, DataService.Instance.GetPrograms().Count());
         }
+
+        // job 42: APP SETTINGS' factory reset; Cancel on its alert keeps an added tile, OK restarts the splash with the default show's tiles
+        [Fact]
+        public async System.Threading.Tasks.Task FactoryReset_CancelKeepsTheTileAndOkBringsBackTheDefaultShow()
+        {
+            if (Localization.Current == null)
+                Localization.Init("en", "en");
+            var core = await TabsW3Tests.StartApp();
+            var evening = ProgramEntity.Create();
+            evening.Name = "Evening";
+            evening.IsTile = true;
+            DataService.Instance.SavePrograms(new[] { evening });
+            var reset = core.Find<SidebarSettingsView>().Single().Find<SidebarButton>().Single(b => b.Text == AppInfo.ToNext(Localization.Current.sidebar_factory_reset));
+            try
+            {
+                Dialogs.Handler = alert => System.Threading.Tasks.Task.FromResult(alert.Cancel);
+                reset.SendClicked();
+                await System.Threading.Tasks.Task.Delay(1000); // an OK would restart the splash 300 ms later
+                Assert.Same(core, Application.Current.MainPage.Navigation.NavigationStack.Last());
+                Assert.Contains(DataService.Instance.GetPrograms(), p => p.Name == "Evening" && p.IsTile);
+
+                Dialogs.Handler = alert => System.Threading.Tasks.Task.FromResult(alert.Accept);
+                reset.SendClicked();
+                await CrmxW3BridgeTests.WaitFor(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is SelmerelCorePage page && page != core);
+            }
+            finally
+            {
+                Dialogs.Handler = null;
+            }
+
+            Assert.Equal(new[] { "Red", "Green", "Blue", "White" }, DataService.Instance.GetPrograms().Where(p => p.IsTile).Select(p => p.Name));
+        }
     }
 }
