@@ -145,6 +145,7 @@ namespace JaldaLin.Tests
         {
             var (sim, core) = await LightsRunTests.Start(2);
             SelmerelPref.reset_lights = false; // the settings switch off: on, the popup would start a layers broadcast a minute later
+            SelmerelPref.reset_crmx = SelmerelPref.reset_bluetooth = false; // CRMX and Bluetooth off, which a factory reset (ResetTodo) turns on
             Click(core.Find<SidebarActionsForAllLightsView>().Single(), Localization.Current.sidebar_reset_lights_unpair_crmx);
             var popup = core.Find<SidebarResetLightsPopup>().Single();
             var switches = popup.Find<SwitchButton>().ToList(); // lights' settings, CRMX, Bluetooth
