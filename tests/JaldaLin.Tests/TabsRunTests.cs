@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using JaldaLin;
 using Xamarin.Forms;
 using Xunit;
@@ -9,12 +10,16 @@ namespace JaldaLin.Tests
     [Collection("DataService")]
     public class TabsRunTests
     {
-        // job 23 from the start: beside the tiles already there, "+" → Static Red Program → Auto place saves the new tile
-        [Fact]
-        public async System.Threading.Tasks.Task AddedProgramIsPlacedBesideTheSavedOnes()
+        public TabsRunTests()
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");
+        }
+
+        // job 23 from the start: beside the tiles already there, "+" → Static Red Program → Auto place saves the new tile
+        [Fact]
+        public async Task AddedProgramIsPlacedBesideTheSavedOnes()
+        {
             var core = await TabsW3Tests.StartApp();
             var red = ProgramEntity.Create();
             red.Name = "Red";
@@ -38,10 +43,8 @@ namespace JaldaLin.Tests
 
         // job 42: APP SETTINGS' factory reset; Cancel on its alert keeps an added tile, OK restarts the splash with the default show's tiles
         [Fact]
-        public async System.Threading.Tasks.Task FactoryReset_CancelKeepsTheTileAndOkBringsBackTheDefaultShow()
+        public async Task FactoryReset_CancelKeepsTheTileAndOkBringsBackTheDefaultShow()
         {
-            if (Localization.Current == null)
-                Localization.Init("en", "en");
             var core = await TabsW3Tests.StartApp();
             var evening = ProgramEntity.Create();
             evening.Name = "Evening";
@@ -50,13 +53,13 @@ namespace JaldaLin.Tests
             var reset = core.Find<SidebarSettingsView>().Single().Find<SidebarButton>().Single(b => b.Text == AppInfo.ToNext(Localization.Current.sidebar_factory_reset));
             try
             {
-                Dialogs.Handler = alert => System.Threading.Tasks.Task.FromResult(alert.Cancel);
+                Dialogs.Handler = alert => Task.FromResult(alert.Cancel);
                 reset.SendClicked();
-                await System.Threading.Tasks.Task.Delay(1000); // an OK would restart the splash 300 ms later
+                await Task.Delay(1000); // an OK would restart the splash 300 ms later
                 Assert.Same(core, Application.Current.MainPage.Navigation.NavigationStack.Last());
                 Assert.Contains(DataService.Instance.GetPrograms(), p => p.Name == "Evening" && p.IsTile);
 
-                Dialogs.Handler = alert => System.Threading.Tasks.Task.FromResult(alert.Accept);
+                Dialogs.Handler = alert => Task.FromResult(alert.Accept);
                 reset.SendClicked();
                 await CrmxW3BridgeTests.WaitFor(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is SelmerelCorePage page && page != core);
             }
