@@ -31,12 +31,12 @@ namespace JaldaLin
             };
             stopButton.Clicked += (a,b)=>
             {
-                progress.CancelAnimations();
+                this.AbortAnimation(PROGRESS_ANIMATION_KEY);
             };
             stopButton.SetRow(1);
             Children.Add(progress);
             Children.Add(stopButton);
-            this.Animate(PROGRESS_ANIMATION_KEY, t=>progress.Progress=t, 16, 6000, finished: (a,b)=>ProgressFinished());
+            this.Animate(PROGRESS_ANIMATION_KEY, t=>progress.Progress=t, 16, 6000, finished: (a,b)=>{ if (!b) ProgressFinished(); });
         }
 
         private void ProgressFinished()
