@@ -39,7 +39,7 @@ namespace JaldaLin
             };
             doneButton.Clicked += DoneClickedHandler;
             restartButton.Clicked += RestartClickedHandler;
-            _list.SetRow(1).SetColumnSpan(2);
+            _list.SetRow(0).SetColumnSpan(2);
             restartButton.SetRow(1).SetColumn(0);
             doneButton.SetRow(1).SetColumn(1);
             Children.Add(_list);
