@@ -30,7 +30,7 @@ namespace JaldaLin
                 _elementGrid.AddElementControls(index++, new CrmxDoubleLabel { Title = Localization.Current.todo_crmx_universe_name }, _universeNameEntry = new SelmerelEntry());
                 _universeNameEntry.Unfocused += (a, b) =>
                 {
-                    if (!_universeNameEntry.Text.Equals(_universeName))
+                    if (!string.Equals(_universeNameEntry.Text, _universeName))
                     {
                         UniverseName(_universeNameEntry.Text);
                     }
