@@ -93,6 +93,7 @@ namespace JaldaLin.Pages
             base.OnAppearing();
             
             UpdateView();
+            Resend();
         }
 
         protected override void OnDisappearing() {
