@@ -39,14 +39,17 @@ namespace JaldaLin
                 else
                 {
                     Logger.Error("PassControlLogging/BlePeerSender", "Can't establish connection to " + address, "Send", 49);
+                    this._controller.Close();
                 }
             }
             catch (System.Exception e)
             {
                 Logger.Error("PassControlLogging/BlePeerSender", e, "", "Send", 68);
+                this._controller.Close();
             }
             finally
             {
+                this._cts?.Dispose();
                 this._cts = null;
             }
         }
