@@ -23,6 +23,7 @@ namespace JaldaLin
 
         private bool _isSending;
         private object _multicastLock;
+        private bool _isAppeared;
         private readonly INativeService _nativeService;
 
         private readonly SelmerelLabel _status;
@@ -116,10 +117,16 @@ namespace JaldaLin
         protected override async void OnAppearing ()
         {
             base.OnAppearing();
+            _isAppeared = true;
 
             await CreateBackup();
 
             await Task.Delay(1000);
+
+            if (!_isAppeared)
+            {
+                return;
+            }
 
             if (SystemInfo.Current.IsAndroid)
             {
@@ -134,6 +141,7 @@ namespace JaldaLin
         protected override void OnDisappearing ()
         {
             base.OnDisappearing();
+            _isAppeared = false;
 
             Logger.Info(TAG);
 
