@@ -56,7 +56,7 @@ namespace JaldaLin {
                 if (!raw.EndsWith ("\n"))
                     throw new Exception ("command string must end in '\\n'");
 
-                var parts = raw.Split ('&').Select (x => {
+                var parts = raw.Substring (0, raw.Length - 1).Split ('&').Select (x => {
                     return x.Split ('=');
                 });
 
