@@ -212,7 +212,9 @@ namespace JaldaLin {
             // reset last connection method so we can try a different one later
             BridgeService.Current.ResetLastConnectionMethod ();
 
-            string address = await GetBridgeNetworkAddress (bridge, true, true, CancellationToken.None);
+            string address = await GetBridgeNetworkAddress (bridge, true, true, _networkCts.Token);
+            if (address == null)
+                return;
 
             ConnectBridge (bridge, BridgeConnectionMethod.Wifi, address, source);
         }
@@ -288,6 +290,7 @@ namespace JaldaLin {
                         }
                     }
                 } else if (!String.IsNullOrEmpty (bridge.BluetoothAddress)) {
+                    method = BridgeConnectionMethod.Ble;
                     address = bridge.BluetoothAddress;
                 } else {
                     throw new Exception ("Unknown connection method");
