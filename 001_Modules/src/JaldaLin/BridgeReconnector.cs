@@ -20,6 +20,7 @@ namespace JaldaLin {
         public async void Start ()
         {
             Logger.Info (TAG);
+            CancellationTokenSource cts = null;
 
             try {
                 var offline = SelmerelPref.offline_mode;
@@ -35,7 +36,8 @@ namespace JaldaLin {
                 if (_cts != null)
                     return;
 
-                _cts = new CancellationTokenSource ();
+                cts = new CancellationTokenSource ();
+                _cts = cts;
 
                 int d = GetReconnectDelay ();
                 Logger.Info (TAG, $"_reconnectTryCount:{_reconnectTryCount} delay:{d}");
@@ -53,7 +55,8 @@ namespace JaldaLin {
                 Logger.Error (TAG, e);
                 return;
             } finally {
-                _cts = null;
+                if (_cts == cts)
+                    _cts = null;
             }
         }
 
