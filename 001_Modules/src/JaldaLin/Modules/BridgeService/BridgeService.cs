@@ -417,6 +417,7 @@ namespace JaldaLin
                     var pin = await BridgeTools.DisplaySelmerelBoxAppPairingPinPrompt();
                     if (string.IsNullOrEmpty(pin))
                     {
+                        result = false;
                         break;
                     }
                     loginRequest = "PIN=" + pin;
@@ -428,6 +429,7 @@ namespace JaldaLin
         private async Task Disconnect2(bool offline)
         {
             Logger.Info(TAG, $"offline:{offline}");
+            System.Threading.CancellationTokenSource cts = null;
             try
             {
                 SetOffline(offline);
@@ -446,7 +448,7 @@ namespace JaldaLin
                     {
                         FirmwareBroadcaster.Current.Stop();
                     }
-                    _disconnectCts = new System.Threading.CancellationTokenSource();
+                    _disconnectCts = cts = new System.Threading.CancellationTokenSource();
                     if (BridgeData.Current.CurrentBridge == null)
                     {
                         _reconnector?.Stop();
@@ -472,20 +474,23 @@ namespace JaldaLin
             }
             finally
             {
-                _disconnectCts = null;
+                if (cts != null)
+                {
+                    _disconnectCts = null;
+                }
             }
         }
 
         private async Task UnpairImpl(Bridge bridge)
         {
             Logger.Info(TAG, $"bridge:{bridge}");
+            if (_connectCts != null || _disconnectCts != null || _unpairCts != null)
+            {
+                Logger.Warn(TAG, "busy");
+                return;
+            }
             try
             {
-                if (_connectCts != null || _disconnectCts != null || _unpairCts != null)
-                {
-                    Logger.Warn(TAG, "busy");
-                    return;
-                }
                 _unpairCts = new System.Threading.CancellationTokenSource();
                 if (!bridge.Runtime.State.HasFlag(BridgeState.Paired))
                 {
@@ -745,10 +750,14 @@ namespace JaldaLin
 
         public void OnControllerAdapterStateChanged(bool on)
         {
-            SelmerelMainThread.EnsureInvokeOnMainThread(() =>
+            if (!SelmerelMainThread.IsMainThread)
             {
-                OnControllerAdapterStateChanged(on);
-            });
+                SelmerelMainThread.EnsureInvokeOnMainThread(() =>
+                {
+                    OnControllerAdapterStateChanged(on);
+                });
+                return;
+            }
             Logger.Info(TAG, $"on:{on}");
             if (_enableBluetoothTcs != null)
             {
