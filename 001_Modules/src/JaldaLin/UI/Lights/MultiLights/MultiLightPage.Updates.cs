@@ -173,7 +173,7 @@ namespace JaldaLin
                 _identifyButton.IsSelected = _data.IsIdentified.Get();
 
                 var crmxPaired = _data.CrmxPaired.Get() || !_data.CrmxPaired.Same;
-                var crmx = _data.IsCrmxInstalled.Get() || _data.IsCrmxInstalled.Same;
+                var crmx = _data.IsCrmxInstalled.Get() || !_data.IsCrmxInstalled.Same;
                 _crmxUnpairButton.Text = crmxPaired ? Localization.Current.reset_lights_crmx_unpair : Localization.Current.lights_crmx_not_paired;
                 _crmxUnpairButton.IsEnabled = crmxPaired;
                 _crmxUnpairButton.IsVisible = crmx;
