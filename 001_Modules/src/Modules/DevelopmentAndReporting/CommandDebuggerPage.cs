@@ -55,6 +55,8 @@ namespace JaldaLin
             base.OnDisappearing();
             CoreService.Current.CommandDebuggerActive = false;
             CoreService.Current.DebugResponse -= CoreServiceResponseHandler;
+            if (IsTimerStarted())
+                StartStopTimerHandler();
         }
 
         bool IsTimerStarted() => _timer != null;
