@@ -142,7 +142,7 @@ namespace JaldaLin
                         break;
                     }
 
-                    var mode = File.Exists(destination) ? FileMode.Append : FileMode.Create;
+                    var mode = receivedBytes == 0 ? FileMode.Create : FileMode.Append;
                     using (var fs = new FileStream(destination, mode, FileAccess.Write))
                     {
                         await fs.WriteAsync(buffer, 0, bytesRead, token);
