@@ -101,7 +101,7 @@ namespace JaldaLin
 				AckReceiver.Current.RemoveObserver(this);
 				_cts = null;
 
-				var failed = cancelled ? -1 : _queue.GetFailed();
+				var failed = cancelled || _queue == null ? -1 : _queue.GetFailed();
 				_sender.OnFinished(failed);
 			}
 		}
