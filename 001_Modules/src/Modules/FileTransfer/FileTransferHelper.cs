@@ -63,6 +63,7 @@ namespace JaldaLin
             catch (Exception e)
             {
                 Logger.Error(TAG, e);
+                throw;
             }
         }
 
