@@ -23,6 +23,7 @@ namespace JaldaLin
         private object _multicastLock;
         private readonly INativeService _nativeService;
         private int _length;
+        private int _appearGeneration;
 
         public PassControlTakerPage()
         {
@@ -75,7 +76,10 @@ namespace JaldaLin
             base.OnAppearing();
             Logger.Info(TAG);
 
+            var generation = ++_appearGeneration;
             await Task.Delay(1000);
+            if (generation != _appearGeneration)
+                return;
 
             _bleAdvertiser.Start();
             if (SystemInfo.Current.IsAndroid)
@@ -90,6 +94,7 @@ namespace JaldaLin
         {
             base.OnDisappearing();
             Logger.Info(TAG);
+            _appearGeneration++;
 
             _bleAdvertiser.Stop();
 
