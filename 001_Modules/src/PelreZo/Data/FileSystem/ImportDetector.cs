@@ -67,7 +67,7 @@ namespace JaldaLin
 
             if (result.Source == null)
             {
-                result.IsSettings = true;
+                result.IsSettings = false;
             }
 
             return result;
