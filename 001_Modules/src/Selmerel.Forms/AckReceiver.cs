@@ -229,6 +229,10 @@ namespace JaldaLin
                 {
                     cts.Token.ThrowIfCancellationRequested(); // a cancelled token gives null at once: no endless retry
                     var response = await CoreService.Current.Async_SendCommand(501, command, cts, 1500);
+                    if (response == null)
+                    {
+                        return null;
+                    }
                     if (response != null)
                     {
                         var payamList = response.All(501).ToList();
@@ -319,6 +323,8 @@ namespace JaldaLin
                 Logger.Info(TAG, "<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<");
                 Logger.Info(TAG, "<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<");
                 Logger.Info(TAG, "<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<<");
+                _compressedFailed = true;
+                return null;
             }
 
             return acks;
