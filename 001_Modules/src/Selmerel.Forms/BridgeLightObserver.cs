@@ -51,6 +51,7 @@ namespace JaldaLin
 
         async void Worker()
         {
+            var cts = _cts;
             try
             {
                 while (true)
@@ -58,7 +59,7 @@ namespace JaldaLin
                     Logger.Info(TAG, ">>>>>>>>>>>>>>>>>>>>>>>>>>>>>>");
                     _cts2 = new CancellationTokenSource();
                     var delay = GetDelay();
-                    var task1 = Task.Delay(delay, _cts.Token);
+                    var task1 = Task.Delay(delay, cts.Token);
                     var task2 = Task.Delay(delay * 2, _cts2.Token);
                     try
                     {
@@ -67,7 +68,7 @@ namespace JaldaLin
                     catch
                     {
                     }
-                    if (_cts.IsCancellationRequested)
+                    if (cts.IsCancellationRequested)
                     {
                         throw new TaskCanceledException();
                     }
@@ -86,8 +87,14 @@ namespace JaldaLin
             }
             finally
             {
-                _cts = null;
-                _cts2 = null;
+                if (_cts == cts)
+                {
+                    _cts = null;
+                }
+                if (_cts == null)
+                {
+                    _cts2 = null;
+                }
             }
         }
 
