@@ -93,7 +93,7 @@ namespace JaldaLin
                 return;
 
             var seconds = popup.GetSeconds();
-            var finalValue = ((seconds / _max) * 100d) * Max;
+            var finalValue = ((seconds * 100d - _min) / (_max - _min)) * Max;
             callback.Invoke(finalValue);
         }
     }
