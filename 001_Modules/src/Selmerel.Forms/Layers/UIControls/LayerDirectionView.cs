@@ -56,7 +56,7 @@ namespace JaldaLin
             //Knight rider button on the left
             if (withKnightRider)
             {
-                _knightriderButton = new SelmerelImageButton("ic_action_ knightrider.png");
+                _knightriderButton = new SelmerelImageButton("ic_action_knightrider.png");
                 _knightriderButton.Clicked += KnightRiderButtonClickedHandler;
                 this.Children.Add(_knightriderButton, 0, 0);
             }
