@@ -251,7 +251,6 @@ namespace JaldaLin
             _acFailureControl.ValueChanged += AcFailureChangedHandler;
             _dimmerControl.ValueChanged += DimmerChangedHandler;
             _inputSelectControl.ValueChanged += InputSelectChangedHandler;
-            _fanControl.FanChanged += FanControlOnFanChangedHandler;
         }
 
         private void FanControlOnFanChangedHandler(DmxFan fan)
