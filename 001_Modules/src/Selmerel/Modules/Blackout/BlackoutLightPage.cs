@@ -87,7 +87,11 @@ namespace JaldaLin
                 if (light == null)
                 {
                     var i = configs.IndexOf(config);
-                    light = _lights.ElementAt(i);
+                    light = _lights.ElementAtOrDefault(i);
+                    if (light == null || list.Contains(light))
+                        light = _lights.FirstOrDefault(l => !list.Contains(l));
+                    if (light == null)
+                        break;
                 }
 
                 list.Add(light);
@@ -202,13 +206,13 @@ namespace JaldaLin
 
             var names = Blackout.Configurations
                 .Select(x => x.Name)
-                .Where(x => !string.IsNullOrEmpty(x))
+                .Select(x => x ?? string.Empty)
                 .ToList();
 
-            if (names.Any() & hasConfigurations)
+            if (names.Any(x => !string.IsNullOrEmpty(x)) & hasConfigurations)
             {
                 names.Insert(0, string.Empty);
-                var dic = names.ToDictionary(x =>names.IndexOf(x), x =>(string)x );
+                var dic = names.Select((x, i) => new { x, i }).ToDictionary(p => p.i, p => p.x);
 
                 _nameLabel = new SelmerelLabel
                 {
@@ -286,6 +290,8 @@ namespace JaldaLin
 
         private void CurrentConfigurationChanged()
         {
+            if (_nameControl.Value < 1 || _nameControl.Value > _lights.Count()) return;
+
             SelectConfiguration(_nameControl.Value - 1);
 
             UpdateControls();
@@ -351,6 +357,7 @@ namespace JaldaLin
 
             _controller.UpdateDmxData(dAddr, dPix, strobe, (DmxFan)(-2), 
                 dTab, -2, dFail, dDimmer, dAcf);
+            _runtimeControl.Value = _data.Runtime.Get();
 
             if (_nameControl == null) return;
 
