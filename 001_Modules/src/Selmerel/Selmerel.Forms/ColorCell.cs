@@ -52,6 +52,8 @@ namespace JaldaLin
                 var item = _items[j];
                 var color = j > colors.Count - 1 ? null : colors[j];
                 item.SetColor(color);
+                item.SetSelected(false);
+                _collection.SelectItemIfNeeded_temp(item);
             }
         }
 
