@@ -103,7 +103,8 @@ namespace JaldaLin
                     Param0 = LayerElement.Layer.FxParam0, Param1 = LayerElement.Layer.FxParam1,
                     Param2 = LayerElement.Layer.FxParam2, Param3 = LayerElement.Layer.FxParam3
                 };
-                
+            }
+            {
                 LayerElement.Layer.Fx = e.NewValue;
                 OnLayerChanged(LayerParam.Fx);
 
@@ -198,6 +199,7 @@ namespace JaldaLin
 
                 LayerElement.Layer.FxParam1 = (byte) patternSelector.Value;
                 OnLayerChanged(LayerParam.FxParam1);
+                OnLayerChanged(LayerParam.FxParam2);
             };
         }
         
