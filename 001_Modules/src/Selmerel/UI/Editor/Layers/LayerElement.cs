@@ -193,16 +193,18 @@ namespace JaldaLin
         {
             if (_gridLayout == null || _editorBar == null) return;
 
+            var editorBar = _editorBar;
+
             await Task.Delay(800);
             await Editor.ScrollToControl(null, true);
 
             if (_editor.FindLayerEditor() != null)
-                _editor.ToggleEditor(this, _editorBar.EditorType);
+                _editor.ToggleEditor(this, editorBar.EditorType);
 
-            if (_editorBar.EditorType == LayerEditorType.ColorEditor)
-                _editorBar.DeselectColor();
+            if (editorBar.EditorType == LayerEditorType.ColorEditor)
+                editorBar.DeselectColor();
 
-            Editor.RemoveElementControls(_editorBar);
+            Editor.RemoveElementControls(editorBar);
             _editorBar = null;
 
             IsOpened = false;
