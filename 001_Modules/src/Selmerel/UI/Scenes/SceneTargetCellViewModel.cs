@@ -35,7 +35,7 @@ namespace JaldaLin
                     else
                     {
                         var last = DataService.Instance.GetExistingLastProgram(Target);
-                        IsLastProgramSelected = last.IsTile;
+                        IsLastProgramSelected = last != null && last.IsTile;
                     }
                 }
                 else
