@@ -54,6 +54,12 @@ namespace JaldaLin
             LoadBitmap();
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _tcs.TrySetResult(null);
+        }
+
         void OpacityChangedHandler(object sender, ValueChangedEventArgs e)
         {
             _canvas.InvalidateSurface();
@@ -92,8 +98,8 @@ namespace JaldaLin
                 }
             }
 
-            await Navigation.PopAsync();
             _tcs.TrySetResult(path);
+            await Navigation.PopAsync();
             _bitmap.Dispose();
         }
 
