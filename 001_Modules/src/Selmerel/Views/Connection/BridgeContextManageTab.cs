@@ -99,7 +99,7 @@ namespace JaldaLin
             var showReset = box && connected;
             _resetButton.IsVisible = showReset;
             _disconnectButton.IsVisible = showConnected;
-            _connectButton.IsVisible = connecting;
+            _connectButton.IsVisible = !showConnected;
         }
 
         private void SaveBridge()
