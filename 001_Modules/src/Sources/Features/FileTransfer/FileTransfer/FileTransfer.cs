@@ -206,6 +206,7 @@ namespace JaldaLin
                     Logger.Info(TAG, $"chunk:{chunk}");
                 }
 
+                Array.Resize(ref buffer, (int)file_size);
                 return buffer;
             }
             catch
