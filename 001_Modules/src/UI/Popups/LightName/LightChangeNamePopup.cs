@@ -217,16 +217,17 @@ namespace JaldaLin
 			}
 			else // use original name
 			{
-				nameText = _light.Name;
+				nameText = _light.Name ?? "";
 			}
 
-			_fixtureNumberOriginal = _fixtureNumberEntry.Text = fixtureNameText;
+			if (_fixtureNumberEntry.Text == _fixtureNumberOriginal)
+				_fixtureNumberOriginal = _fixtureNumberEntry.Text = fixtureNameText;
 
 			if (nameIsLockedMemory)
 			{
 				_mainNameLabel.Text = nameText; // locked
 			}
-			else
+			else if (_nameEntry.Text == _nameOriginal)
 			{
 				_nameOriginal = _nameEntry.Text = nameText; // short
 			}
@@ -261,6 +262,7 @@ namespace JaldaLin
 			if (name == null)
 			{
 				await SelmerelNavigation.Current.DisplayAlert(Localization.Current.general_failed);
+				return;
 			}
 			var changeItem = new LightChangeNameItem(_light, name, false, false, masterPin);
 			await SendCommand(new [] { changeItem });

@@ -205,7 +205,7 @@ namespace JaldaLin
             }
             else
             {
-                _nameEntry.Text = _light.Name;
+                _nameEntry.Text = _light.Name ?? "";
             }
 
             NameEntry entry = _tempNameEntryAndDeleteTempNameButton.IsVisible ? _tempNameEntry : _nameEntry;
@@ -215,7 +215,7 @@ namespace JaldaLin
         private void LockButtonClickedHandler()
         {
             _lockButton.IsSelected = !_lockButton.IsSelected;
-            Refresh();
+            _masterPinLabel.IsVisible = _masterPin.IsVisible = _lockButton.IsSelected;
         }
 
         private async void UnlockButtonClickedHandler()
