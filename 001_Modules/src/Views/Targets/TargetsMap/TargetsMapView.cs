@@ -20,6 +20,7 @@ namespace JaldaLin
         private readonly TargetsTab _tab;
         private TargetMapCollectionView _collection;
         private MapView _map;
+        private object _mapSource;
 
         public TargetsMapView(TargetsTab tab)
         {
@@ -164,8 +165,11 @@ namespace JaldaLin
                 }
 
                 // Add map
-                if (_map == null)
+                if (_map == null || !ReferenceEquals(_mapSource, MapService.Instance.SelectedMap))
                 {
+                    if (_map != null)
+                        Children.Remove(_map);
+                    _mapSource = MapService.Instance.SelectedMap;
                     _map = new MapView(MapService.Instance.SelectedMap);
                     Children.Add(_map);
                 }
