@@ -472,6 +472,7 @@ namespace JaldaLin
             catch (Exception ex)
             {
                 Logger.Error(TAG, ex, "", nameof(SendClickedHandler));
+                message = Localization.Current.lights_updating_lights_failed;
             }
             finally
             {
