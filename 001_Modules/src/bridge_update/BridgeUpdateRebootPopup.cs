@@ -12,6 +12,7 @@ namespace JaldaLin
     {
         private const string TAG = "BridgeUpdate/BridgeUpdateRebootPopup";
         private readonly Timer _timeoutTimer;
+        private bool _closed;
 
         public BridgeUpdateRebootPopup()
         {
@@ -58,6 +59,8 @@ namespace JaldaLin
                 BridgeService.Current.Disconnect(false, "reboot");
             }
             
+            if (_closed)
+                return;
             SystemThreadingTimerExtensions.Change(_timeoutTimer, 120000, Timeout.Infinite);
             DeviceDisplay.KeepScreenOn = true;
             PopupResult = PopupResult.Cancel;
@@ -85,6 +88,7 @@ namespace JaldaLin
         private void CloseWithResult(PopupResult pr)
         {
             Logger.Info(TAG, $"pr:{pr}");
+            _closed = true;
             _timeoutTimer.Stop();
             PopupResult = pr;
             Close();
