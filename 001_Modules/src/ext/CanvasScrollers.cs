@@ -89,13 +89,13 @@ namespace JaldaLin
             double scaleY = (height + s * 4f) / height;
             if (hVisible)
             {
-                _hBar.WidthRequest = (width - s * 4) * rx;
+                _hBar.WidthRequest = (width / density - s * 4) * rx;
                 _hBar.TranslationX = -t.X * rx / density / scaleX + s * 2.0;
             }
 
             if (vVisible)
             {
-                _vBar.HeightRequest = (height - s * 4) * ry;
+                _vBar.HeightRequest = (height / density - s * 4) * ry;
                 _vBar.TranslationY = -t.Y * ry / density / scaleY + s * 2.0;
             }
         }
