@@ -76,8 +76,8 @@ namespace JaldaLin
             float dScaleY = ((float)scale - 1) * _scaling.StartY;
             
             //[目前中心點在繪製區域的座標]
-            float x0 = (float)(CanvasWidth * scaleOrigin.X);
-            float y0 = (float)(CanvasHeight * scaleOrigin.Y);
+            float x0 = (float)(DisplayWidth * scaleOrigin.X);
+            float y0 = (float)(DisplayHeight * scaleOrigin.Y);
             PointF c = FromDisplay(new PointF(x0, y0));
 
             //[固定中心點，重設縮放倍率及繪畫位置]
