@@ -409,7 +409,7 @@ namespace JaldaLin
                 entities.Where(x => x.Position == CurrentPage || x.Position == CurrentPage + 1) : 
                 entities.Where(x => x.Position == CurrentPage);
             DataService.Instance.DeleteProgramPages(removed.Select(x => x.Id));
-            var pages = entities.Where(x => x.Position > CurrentPage).ToList(); 
+            var pages = entities.Where(x => x.Position > (smallTiles ? CurrentPage + 1 : CurrentPage)).ToList();
             foreach (var page in pages)
             {
                 page.Position -= GridConfiguration.CellsCount / 12;
