@@ -183,12 +183,17 @@ namespace JaldaLin
 			{
 				TapSyncHelper.SetManualBeat(requestCommand.Params[7006].Equals("0"));
 			}
+			_masterValue = "";
 			foreach (KeyValuePair<int, string> param in requestCommand.Params)
 			{
-				_masterValue = PostProcessParam(updatedTargets, target, boxCommand, param.Key, param.Value, writeNormal, writeMaster);
-				if (writeMaster & writeNormal && _masterValue.Length > 0)
+				string masterValue = PostProcessParam(updatedTargets, target, boxCommand, param.Key, param.Value, writeNormal, writeMaster);
+				if (masterValue.Length > 0)
 				{
-					boxCommand.AddParam(7, _masterValue);
+					_masterValue = masterValue;
+				}
+				if (writeMaster & writeNormal && masterValue.Length > 0)
+				{
+					boxCommand.AddParam(7, masterValue);
 				}
 			}
 			if (SelmerelPref.talkbackplus)
@@ -570,9 +575,10 @@ namespace JaldaLin
 					}
 				}
 				int num = -1;
-				if (_currentRequest != null)
+				CoreServiceRequest currentRequest = _currentRequest;
+				if (currentRequest != null)
 				{
-					num = _currentRequest.LifeTime;
+					num = currentRequest.LifeTime;
 					if (num < 0)
 					{
 						num = 0;
