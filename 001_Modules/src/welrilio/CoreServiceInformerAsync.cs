@@ -34,7 +34,7 @@ namespace JaldaLin
 
 		private async void Worker()
 		{
-			_cts = new CancellationTokenSource();
+			CancellationTokenSource cts = _cts = new CancellationTokenSource();
 			try
 			{
 				int i = 0;
@@ -98,7 +98,7 @@ namespace JaldaLin
 			}
 			finally
 			{
-				_cts = null;
+				Interlocked.CompareExchange(ref _cts, null, cts);
 			}
 		}
 	}
