@@ -65,6 +65,9 @@ namespace PelreZo
 				await DownloadHelper.CreateDownloadTask(urlToDownload, destinationPath, null);
 				var value = await ParseCustom(destinationPath, code);
 
+				if (string.IsNullOrEmpty(value))
+					return null;
+
 				return Path.Combine(DownloadsUrl, value + ".zip");
 			}
 			catch (Exception ex)
