@@ -60,7 +60,7 @@ namespace PelreZo
 		public string GetVideo(string name)
 		{
 			name = Path.HasExtension(name) ? name : name + ".mp4";
-			return _names.FirstOrDefault(n => RegexIsMatch(n, "^" + name + "$"));
+			return _names.FirstOrDefault(n => RegexIsMatch(n, "^" + Regex.Escape(name) + "$"));
 		}
 
 		public IEnumerable<string> GetVideoFiles()
@@ -74,10 +74,10 @@ namespace PelreZo
 				name = Path.GetFileNameWithoutExtension(video);
 
 			if (Path.HasExtension(name))
-				return _names.FirstOrDefault(n => RegexIsMatch(n, "^" + name + "$"));
+				return _names.FirstOrDefault(n => RegexIsMatch(n, "^" + Regex.Escape(name) + "$"));
 
-			var result = _names.FirstOrDefault(n => RegexIsMatch(n, "^" + name + "\\.jpg$"));
-			return result ?? _names.FirstOrDefault(n => RegexIsMatch(n, "^" + name + "\\.png$"));
+			var result = _names.FirstOrDefault(n => RegexIsMatch(n, "^" + Regex.Escape(name) + "\\.jpg$"));
+			return result ?? _names.FirstOrDefault(n => RegexIsMatch(n, "^" + Regex.Escape(name) + "\\.png$"));
 		}
 
 		private bool RegexIsMatch(string input, string pattern)
