@@ -14,7 +14,7 @@ namespace JaldaLin {
     }
 
     private void OnScrolled(object sender, ScrolledEventArgs e) {
-      var delta = Environment.TickCount - _timestamp;
+      var delta = unchecked((uint)(Environment.TickCount - (int)_timestamp));
 
       if (_scrollable && delta > 1000) return;
 
