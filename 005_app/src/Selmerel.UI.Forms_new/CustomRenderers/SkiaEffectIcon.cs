@@ -1158,7 +1158,7 @@ namespace JaldaLin
         {
             canvas.Clear(Colors.Black.ToSKColor());
             var scenePrograms = DataService.Instance.GetScenePrograms(sceneProgram);
-            var programCount = scenePrograms.Count();
+            var programCount = scenePrograms?.Count() ?? 0;
             var saveCount = canvas.Save();
 
             var gridSize = programCount > 9 ? 4 : programCount > 4 ? 3 : 2;
@@ -1190,7 +1190,7 @@ namespace JaldaLin
             for (var i = 0; i < gridSize * gridSize; i++)
             {
                 canvas.Save();
-                var item = scenePrograms.ElementAtOrDefault(i);
+                var item = scenePrograms?.ElementAtOrDefault(i);
                 var column = i % gridSize;
                 var row = i / gridSize;
                 canvas.Scale(cellScale, cellScale, step * column, step * row);
