@@ -330,8 +330,8 @@ namespace JaldaLin
 					popup.SetPopupResult(PopupResult.Cancel);
 				popup.OnDisappearing();
 			}
-			if (Parent is Grid parentPaneGrid)
-				parentPaneGrid.Children.Remove(this);
+			if (Parent is Layout<View> parentPaneLayout)
+				parentPaneLayout.Children.Remove(this);
 		}
 	}
 }
