@@ -120,7 +120,7 @@ namespace JaldaLin
 
         protected virtual int _lastPageIndexFromItems => Items?.Any() != true
                     ? 0
-                    : Items.Where(x => x.TilePosition >= 0).Max(x => x.Page);
+                    : Items.Where(x => x.TilePosition >= 0).Select(x => x.Page).DefaultIfEmpty(0).Max();
 
         private int _pageCount = 0;
 
