@@ -28,8 +28,9 @@ namespace JaldaLin
         {
             if (value != null)
             {
-                if (value.Value.Equals(Value))
+                if (Same && value.Value.Equals(Value))
                 {
+                    _dirtyValue = null;
                     return;
                 }
             }
@@ -59,7 +60,7 @@ namespace JaldaLin
                 return _dirtyValue.Value;
             }
 
-            if (_empty)
+            if (_empty && System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
             }
