@@ -408,7 +408,7 @@ namespace JaldaLin
         public static void ValidatePairedPeripherals()
         {
             foreach (var item in _pairedPeripherals.Peripherals.ToList())
-                if (Controller.IsPaired(item.Identifier))
+                if (!Controller.IsPaired(item.Identifier))
                     _pairedPeripherals.ForgetPeripheral(item);
         }
 
