@@ -33,7 +33,7 @@ namespace JaldaLin
                 return;
             }
 
-            _timer = new Timer(_callback, null, dueTime, period);
+            _timer = new Timer(_callback, Id, dueTime, period);
             _isDisposed = false;
         }
 
