@@ -353,7 +353,8 @@ namespace JaldaLin
         {
             var bin = BinModeHelper.EncodeTelegram(request);
             
-            var disconnected = _connection == null || !_connection.Peripheral.IsConnected;
+            var connection = _connection;
+            var disconnected = connection == null || !connection.Peripheral.IsConnected;
             Logger.Info(BTTAG, $"bin:{BinModeHelper.State} request:{request}, disconnected:{disconnected}, bytes:{bin.ToLoggerString()}");
             if (disconnected)
             {
@@ -361,7 +362,7 @@ namespace JaldaLin
                 return;
             }
 
-            var result = _connection.SendCharacteristic.WriteData(bin);
+            var result = connection.SendCharacteristic.WriteData(bin);
 
             Logger.Info(BTTAG, $"result:{result}");
 
