@@ -43,7 +43,7 @@ namespace JaldaLin
             {
                 if (string.IsNullOrEmpty(response))
                 {
-                    Interlocked.Exchange(ref _cts, new CancellationTokenSource());
+                    Interlocked.Exchange(ref _cts, new CancellationTokenSource())?.Cancel();
                     Task.Delay(TimeSpan.FromMilliseconds(100), _cts.Token).ContinueWith(task =>
                     {
                         OnReceive(null);
@@ -51,6 +51,7 @@ namespace JaldaLin
                     return;
                 }
 
+                _cts?.Cancel();
                 _buffer = _buffer + response;
                 do
                 {
