@@ -103,7 +103,7 @@ namespace JaldaLin
             };
             AppControllerService.OnDiscovered(device);
 
-            if (device.Name.Equals(_peripheralNameToDiscover))
+            if (device.Name != null && device.Name.Equals(_peripheralNameToDiscover))
             {
                 StopDiscovery();
             }
