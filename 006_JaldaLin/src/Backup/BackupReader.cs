@@ -43,7 +43,7 @@ namespace JaldaLin
             bool restore_targets = (load_mode & 2) > 0 && (info.Mode & 2) > 0;
             bool overwrite_targets = (overwrite_mode & 2) != 0;
 
-            if (restore_programs | restore_targets)
+            if (restore_programs | restore_targets | (load_mode & (4 | 32)) > 0)
             {
 				try
 				{
@@ -51,7 +51,8 @@ namespace JaldaLin
 					DataService.Instance.Connection.BeginTransaction();
 
 					//Restore programs and targets
-					ReadTargetsAndPrograms(backup, restore_programs, overwrite_programs, restore_targets, overwrite_targets);
+					if (restore_programs | restore_targets)
+						ReadTargetsAndPrograms(backup, restore_programs, overwrite_programs, restore_targets, overwrite_targets);
 
                     //Restore Brightness
 					if (isRuntimeBackup) 
@@ -63,7 +64,7 @@ namespace JaldaLin
 					ReadColors(info, backup, load_mode, overwrite_mode);
 
 
-					if (isRuntimeBackup)
+					if (isRuntimeBackup && (restore_programs | restore_targets))
                     {
 						//Read runtime data and apply it
 						ReadRuntime(backup.runtime);
