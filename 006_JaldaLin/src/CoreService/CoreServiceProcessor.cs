@@ -312,15 +312,22 @@ namespace JaldaLin
                 TapSyncHelper.SetManualBeat(requestCommand.Params[7006].Equals("0"));
             }
 
+            _masterValue = "";
+
             foreach (KeyValuePair<int, string> kv in requestCommand.Params)
             {
-                _masterValue = PostProcessParam(updatedTargets, target, boxTargetCommand, kv.Key, kv.Value, writeNormal, writeMaster);
+                string paramMasterValue = PostProcessParam(updatedTargets, target, boxTargetCommand, kv.Key, kv.Value, writeNormal, writeMaster);
+
+                if (paramMasterValue.Length > 0)
+                {
+                    _masterValue = paramMasterValue;
+                }
 
                 if ((writeMaster & writeNormal) == true)
                 {
-                    if (_masterValue.Length > 0)
+                    if (paramMasterValue.Length > 0)
                     {
-                        boxTargetCommand.AddParam(7, _masterValue);
+                        boxTargetCommand.AddParam(7, paramMasterValue);
                     }
                 }
             }
