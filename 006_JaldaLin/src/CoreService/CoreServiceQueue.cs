@@ -89,9 +89,11 @@ namespace JaldaLin
 
                 int waitTimeout = -1;
 
-                if (_currentRequest != null)
+                CoreServiceRequest current = _currentRequest;
+
+                if (current != null)
                 {
-                    waitTimeout = _currentRequest.LifeTime;
+                    waitTimeout = current.LifeTime;
 
                     if (waitTimeout < 0)
                     {
