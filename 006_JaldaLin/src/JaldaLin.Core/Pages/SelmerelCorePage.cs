@@ -445,7 +445,7 @@ namespace JaldaLin
                     nix.X();
                     App.Current.IsBusy = true;
                     await Task.Delay(100);
-                    switch (_currentTabIndex)
+                    switch (index)
                     {
                         case 0:
                             tab = new LightsTab();
@@ -475,13 +475,18 @@ namespace JaldaLin
                     nix.X();
                 RaiseReportButton(_layout);
                     nix.X();
-                    _tabs[_currentTabIndex] = tab;
+                    _tabs[index] = tab;
                     nix.X();
                     var buttons = tab.GetToolbarButtons();
                     nix.X();
-                    _navbar.AddTabToolbarButtons(_currentTabIndex, buttons);
+                    _navbar.AddTabToolbarButtons(index, buttons);
                     nix.X();
                     App.Current.IsBusy = false;
+                    if (_currentTabIndex != index)
+                    {
+                        tab.IsVisible = false;
+                        return;
+                    }
                 }
                 nix.X();
                 tab.IsVisible = true;
