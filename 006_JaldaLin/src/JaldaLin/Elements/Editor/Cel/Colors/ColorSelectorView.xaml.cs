@@ -183,6 +183,8 @@ namespace JaldaLin
           _container.Children.Add(_sheet,0,2);
         });
       }
+      else
+        _supressScrollingOnce = false;
 
       EndEditing();
 
