@@ -114,6 +114,7 @@ namespace JaldaLin
         {
             _tcs = new TaskCompletionSource<bool>();
             IsShowingHint = true;
+            IsVisible = true;
             App.CurrentPage.AddView(this);
             if (_anchor == null)
             { 
