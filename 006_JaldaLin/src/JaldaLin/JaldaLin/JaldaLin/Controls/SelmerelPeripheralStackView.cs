@@ -35,6 +35,7 @@ namespace JaldaLin
                 var peripheralCount = _peripherals.Count;
                 var columnCount = Children.Count(x => x as SelmerelPeripheralView != null);
                 var count = (peripheralCount - columnCount);
+                Children.Remove(_showAllButton);
                 if (count > 0)
                 {
                     for (var index = 0; index < count; index++)
