@@ -187,6 +187,7 @@ namespace JaldaLin
                 {
                     continue;
                 }
+                _failedUuids.Add(i.Uuid);
                 _failed++;
                 try
                 {
