@@ -187,7 +187,7 @@ namespace JaldaLin
             else
             {
                 schedule.Active = true;
-                var dt = new DateTime(timestamp*10000000).ToLocalTime();
+                var dt = DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
                 schedule.Hour = dt.Hour;
                 schedule.Minute = dt.Minute;
             }
