@@ -151,7 +151,7 @@ namespace JaldaLin
             catch (Exception) { }
             p += $"{speed:X04}";
             var time = false;
-            var value = Params[60];
+            Params.TryGetValue(60, out var value);
             if (value != null && !value.Equals("65535")) time = true;
             if (time)
             {
