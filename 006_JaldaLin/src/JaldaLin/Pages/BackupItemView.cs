@@ -33,8 +33,8 @@ namespace JaldaLin
             if (BindingContext is BackupViewModel item && item.Name == null)
             {
                 await item.LoadBackupFile();
-                _name.Text = item.Name;
-                _date.Text = item.Date.ToString();
+                _name.SetBinding(Label.TextProperty, nameof(BackupViewModel.Name));
+                _date.SetBinding(Label.TextProperty, nameof(BackupViewModel.Date));
             }
         }
     }
