@@ -165,6 +165,10 @@ namespace JaldaLin
                 cmdsearch = commandarray[0];
                 i = i + 1;
             } while (!UInt16.TryParse(cmdsearch.Substring(i), out cmdnumber) && i < (commandarray[0].Length - 2));
+            if (!UInt16.TryParse(cmdsearch.Substring(i), out cmdnumber))
+            {
+                ret = false;
+            }
 
 
 
