@@ -83,6 +83,10 @@ namespace JaldaLin
         private async void ListItemSelectedHandler(object sender, SelectedItemChangedEventArgs e)
         {
             var info = e.SelectedItem as DmxProfileInfo;
+            if (info == null)
+            {
+                return;
+            }
             _controller.ChangeProfile(info.Pixels, info.Strobe, info.Table);
             SelmerelNavigation.PopAsync();
         }
