@@ -100,8 +100,9 @@ namespace JaldaLin
             ColorButtonClickedHandler(_currentColorButton, false);
         }
 
-        private bool CurrentButtonVisible => 
-            ColumnDefinitions[GetColumn(_currentColorButton)].Width.IsStar;
+        private bool CurrentButtonVisible => _currentColorButton == _backgroundButton
+            ? _hasBackground
+            : ColumnDefinitions[GetColumn(_currentColorButton)].Width.IsStar;
 
         private void UpdateBackgroundAndRandomButtons(Color backgroundColor, bool randomEnabled)
         {
