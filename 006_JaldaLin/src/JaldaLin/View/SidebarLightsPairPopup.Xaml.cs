@@ -58,7 +58,7 @@ namespace JaldaLin
 
       // start progress
       _progress.Opacity = 1;
-      this.Animate(PROGRESS_ANIMATION_KEY, t => _progress.Progress = t, 16, 33000, finished: (f, a) => Close());
+      this.Animate(PROGRESS_ANIMATION_KEY, t => _progress.Progress = t, 16, 33000, finished: (f, a) => { if (!a) Close(); });
 
     }
 
