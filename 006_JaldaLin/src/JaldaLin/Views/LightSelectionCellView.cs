@@ -22,7 +22,9 @@ namespace JaldaLin
 
 		private static void TransactionIdChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			(bindable as LightSelectionCellView).Update();
+			var view = bindable as LightSelectionCellView;
+			if (view._light == null) return;
+			view.Update();
 		}
 
 		private LightSelectionCellViewModel _vm => BindingContext as LightSelectionCellViewModel;
