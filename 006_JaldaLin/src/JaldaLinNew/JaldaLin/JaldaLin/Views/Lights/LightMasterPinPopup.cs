@@ -140,6 +140,7 @@ namespace JaldaLin
 
         private void OnPinChangedUI(bool failed)
         {
+            OnFinishedPinChange();
             if (failed)
             {
                 _resultLabel.Text = Localization.Current.lights_master_pin_failed;
