@@ -101,6 +101,7 @@ namespace JaldaLin
             if (last?.VersionNumber == versionNumber || latest?.VersionNumber == versionNumber)
             {
                 await App.CurrentPage.DisplayAlert(LocalizationTodo.TODO("This firmware version already exists."));
+                return;
             }
 
             SelmerelFileTools.EnsureDirectoryExists(SelmerelFileTools.FirmwaresCustomDirectory);
