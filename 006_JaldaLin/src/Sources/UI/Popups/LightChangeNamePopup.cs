@@ -246,6 +246,7 @@ namespace JaldaLin
             if (name == null)
             {
                 await App.CurrentPage.DisplayAlert(Localization.Current.general_failed);
+                return;
             }
 
             await SendCommand(name, false, false, masterPin);
