@@ -177,7 +177,7 @@ namespace JaldaLin
 
             StopTimer();
 
-            _tcs?.SetCanceled();
+            _tcs?.TrySetCanceled();
         }
 
         private void StartTimer()
@@ -286,9 +286,10 @@ namespace JaldaLin
                 SyncSoloSetName(_item.Light);
             }
 
-            _tcs?.SetResult(success);
+            TaskCompletionSource<bool> tcs = _tcs;
             _tcs = null;
             _item = null;
+            tcs?.TrySetResult(success);
         }
 
         private void SyncSoloSetName(ILight light)
