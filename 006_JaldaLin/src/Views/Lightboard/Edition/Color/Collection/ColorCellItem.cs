@@ -98,6 +98,8 @@ namespace JaldaLin
         {
             Color = color;
 
+            SetSelected(false);
+
             IsVisible = Color != null;
 
             if (Color == null)
