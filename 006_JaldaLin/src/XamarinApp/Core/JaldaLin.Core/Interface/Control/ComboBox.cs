@@ -254,12 +254,15 @@ namespace JaldaLin
 
             var upperScreenHalf = screenPoint.y < _screenHeight - screenPoint.y;
 
-            AddToPage(_box);
+            if (_box.Parent == null)
+                AddToPage(_box);
             _box.IsVisible = true;
 
-            _shadowGrid.Children.Add(_scroll);
+            if (_scroll.Parent == null)
+                _shadowGrid.Children.Add(_scroll);
 
-            AddToPage(_shadowGrid);
+            if (_shadowGrid.Parent == null)
+                AddToPage(_shadowGrid);
 
             _stack.HeightRequest = Data.Keys
                 .Count(IsSelectable) *
