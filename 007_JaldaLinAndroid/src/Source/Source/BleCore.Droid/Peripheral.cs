@@ -350,7 +350,7 @@ namespace JaldaLin.BleCore.Droid
         {
             Logger.Debug(TAG, $"Characteristic {characteristic.Uuid} read");
 
-            var status1 = PeripheralOperationStates.Success;
+            var status1 = status == GattStatus.Success ? PeripheralOperationStates.Success : PeripheralOperationStates.OperationFailed;
 
             var characteristic1 = FindCharacteristic(characteristic.Uuid.ToString());
 
@@ -373,7 +373,7 @@ namespace JaldaLin.BleCore.Droid
         private void OnCharacteristicWrite(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, GattStatus status)
         {
             var characteristic1 = FindCharacteristic(characteristic.Uuid.ToString());
-            var status1 = PeripheralOperationStates.Success;
+            var status1 = status == GattStatus.Success ? PeripheralOperationStates.Success : PeripheralOperationStates.OperationFailed;
 
             if (_taskPending == null || _taskPending.GetType() != typeof(CharacteristicWriteDataTask))
             {
@@ -393,7 +393,7 @@ namespace JaldaLin.BleCore.Droid
         private void OnDescriptorWrite(BluetoothGatt gatt, BluetoothGattDescriptor descriptor, GattStatus status)
         {
             var characteristic1 = FindCharacteristic(descriptor.Characteristic.Uuid.ToString());
-            var status1 = PeripheralOperationStates.Success;
+            var status1 = status == GattStatus.Success ? PeripheralOperationStates.Success : PeripheralOperationStates.OperationFailed;
             if (_taskPending == null || _taskPending.GetType() != typeof(CharacteristicChangeNotificationTask))
             {
                 return;
@@ -514,6 +514,8 @@ namespace JaldaLin.BleCore.Droid
             {
                 lock (_taskQueueLocker)
                 {
+                    if (_taskPending != null)
+                        break;
                     if (_taskQueue.Count > 0)
                         _taskPending = _taskQueue.Dequeue();
                 }
