@@ -41,6 +41,7 @@ namespace JaldaLin
             catch (Exception)
             {
                 Debugger.Break();
+                _sender = null;
             }
         }
 
@@ -74,6 +75,10 @@ namespace JaldaLin
                 do
                 {
                     var count = _receiverHandler.Receive(buffer);
+                    if (count == 0)
+                    {
+                        throw new IOException("Connection closed before all data was received.");
+                    }
                     receivedCount += count;
                     if (receivedCount > expectedCount)
                     {
@@ -95,6 +100,11 @@ namespace JaldaLin
             catch (Exception)
             {
                 Debugger.Break();
+                _receiverHandler?.Close();
+                _receiver?.Close();
+                _receiver = null;
+                _receiverHandler = null;
+                throw;
             }
         }
 
@@ -126,7 +136,7 @@ namespace JaldaLin
         
         private void CloseReceiver()
         {
-            if (_receiverHandler == null)
+            if (_receiver == null)
             {
                 return;
             }
