@@ -86,7 +86,7 @@ namespace JaldaLin
             catch (Exception e)
             {
                 Logger.Error(TAG, e);
-                Debugger.Break();
+                if (Debugger.IsAttached) Debugger.Break();
             }
             finally
             {
