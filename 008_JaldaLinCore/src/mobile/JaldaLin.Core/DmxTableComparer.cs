@@ -4,10 +4,10 @@ using System.Collections.Generic;
 namespace JaldaLin {
 	public class DmxTableComparer : IComparer<DmxTable> {
 		public int Compare (DmxTable x, DmxTable y) {
-			if (x == DmxTable.EFFECT_MODE_FIX_2_13 || x == DmxTable.EFFECT_MODE_RGB_3_14) {
+			if ((x == DmxTable.EFFECT_MODE_FIX_2_13 || x == DmxTable.EFFECT_MODE_RGB_3_14) && y != DmxTable.EFFECT_MODE_FIX_2_13 && y != DmxTable.EFFECT_MODE_RGB_3_14) {
 				return 1;
 			}
-			if (y == DmxTable.EFFECT_MODE_FIX_2_13 || y == DmxTable.EFFECT_MODE_RGB_3_14) {
+			if ((y == DmxTable.EFFECT_MODE_FIX_2_13 || y == DmxTable.EFFECT_MODE_RGB_3_14) && x != DmxTable.EFFECT_MODE_FIX_2_13 && x != DmxTable.EFFECT_MODE_RGB_3_14) {
 				return -1;
 			}
 			return x.CompareTo (y);
@@ -16,10 +16,10 @@ namespace JaldaLin {
 
 	public class DmxProfileComparer : IComparer<DmxProfile> {
 		public int Compare (DmxProfile x, DmxProfile y) {
-			if (x == DmxProfile.i15_Effect_Mode_FIX || x == DmxProfile.i16_Effect_Mode_RGB) {
+			if ((x == DmxProfile.i15_Effect_Mode_FIX || x == DmxProfile.i16_Effect_Mode_RGB) && y != DmxProfile.i15_Effect_Mode_FIX && y != DmxProfile.i16_Effect_Mode_RGB) {
 				return 1;
 			}
-			if (y == DmxProfile.i15_Effect_Mode_FIX || y == DmxProfile.i16_Effect_Mode_RGB) {
+			if ((y == DmxProfile.i15_Effect_Mode_FIX || y == DmxProfile.i16_Effect_Mode_RGB) && x != DmxProfile.i15_Effect_Mode_FIX && x != DmxProfile.i16_Effect_Mode_RGB) {
 				return -1;
 			}
 			return x.CompareTo (y);
