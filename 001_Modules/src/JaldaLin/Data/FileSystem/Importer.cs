@@ -114,6 +114,7 @@ namespace JaldaLin
             if (last?.VersionNumber == number || latest?.VersionNumber == number)
             {
                 await SelmerelNavigation.Current.DisplayAlert(Localization.Current.todo_firmware_version_already_exists);
+                return;
             }
 
             SelmerelFileTools.EnsureDirectoryExists(SelmerelFileTools.FirmwaresCustomDirectory);
