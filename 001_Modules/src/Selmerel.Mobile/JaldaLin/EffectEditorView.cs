@@ -117,7 +117,9 @@ namespace JaldaLin
             }
         }
 
-        private bool CurrentButtonVisible => ColumnDefinitions[Grid.GetColumn(_currentColorButton)].Width.IsStar;
+        private bool CurrentButtonVisible => _currentColorButton == _backgroundButton
+            ? _hasBackground
+            : ColumnDefinitions[Grid.GetColumn(_currentColorButton)].Width.IsStar;
 
         private void UpdateBackgroundAndRandomButtons(Color backgroundColor, bool randomEnabled)
         {
