@@ -86,6 +86,10 @@ namespace JaldaLin
         private async void ListItemSelectedHandler(object sender, SelectedItemChangedEventArgs e)
         {
             var info = (DmxProfileInfo)e.SelectedItem;
+            if (info == null)
+            {
+                return;
+            }
             await SelmerelNavigation.Current.PopAsync();
             _controller.ChangeProfile(info.Pixels, info.Strobe, info.Table, info.Fan);
         }
