@@ -57,7 +57,7 @@ namespace JaldaLin
 			Logger.Info(TAG);
 			// stop timer
 			StopTimer();
-			_tcs?.SetCanceled();
+			_tcs?.TrySetCanceled();
 		}
 
 		//-------------------------------------------------------------
