@@ -316,7 +316,7 @@ namespace JaldaLin
 
             DataService.Instance.DeleteProgramPages(pagesToRemove.Select(x => x.Id));
 
-            var pagesToUpdate = pages.Where(x => x.Position > CurrentPage).ToList();
+            var pagesToUpdate = pages.Where(x => x.Position > (GridConfiguration.SmallTiles ? CurrentPage + 1 : CurrentPage)).ToList();
             foreach (var page in pagesToUpdate) page.Position -= GridConfiguration.CellsCount / 12;
 
             DataService.Instance.InsertOrUpdateProgramPages(pagesToUpdate);
