@@ -125,7 +125,8 @@ namespace JaldaLin
                     Param2 = LayerElement.Layer.FxParam2,
                     Param3 = LayerElement.Layer.FxParam3
                 };
-
+            }
+            {
                 LayerElement.Layer.Fx = e.NewValue;
                 OnLayerChanged(LayerParam.Fx);
 
@@ -259,6 +260,7 @@ namespace JaldaLin
 
                 LayerElement.Layer.FxParam1 = (byte)patternSelector.Value;
                 OnLayerChanged(LayerParam.FxParam1);
+                OnLayerChanged(LayerParam.FxParam2);
             };
         }
 
