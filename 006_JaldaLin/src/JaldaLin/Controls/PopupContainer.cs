@@ -69,7 +69,7 @@ namespace JaldaLin
 				}
 				popup.OnDisappearing();
 			}
-			if (Parent is Grid parent)
+			if (Parent is Layout<View> parent)
 			{
 				parent.Children.Remove(this);
 			}
