@@ -276,7 +276,7 @@ namespace JaldaLin
 			var isIconStretched = IsIconStretched;
 			_sceneRendring = true;
 
-			var items = DataService.Instance.GetScenePrograms(sceneProgram);
+			var items = DataService.Instance.GetScenePrograms(sceneProgram) ?? Enumerable.Empty<ISceneProgram>();
 			var center = (float)_fullRect.Width * 0.5f;
 			int saveCount = _canvas.Save();
 
