@@ -80,6 +80,24 @@ namespace JaldaLin.Tests
             await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && SimWorld.Current.Bridges[0].IsConnected);
         }
 
+        // job 7: Bluetooth switched off drops the bridge; switched on again, the last bridge is connected again
+        [Fact]
+        public async Task BluetoothOffAndOn_TheLastBridgeIsConnectedAgain()
+        {
+            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1");
+            try
+            {
+                global::Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Disable();
+                await WaitFor(() => CoreService.Current.State != CoreServiceState.Online);
+                await Task.Delay(1000); // off for a moment
+            }
+            finally
+            {
+                global::Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Enable();
+            }
+            await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && sim.IsConnected);
+        }
+
         // job 9: a newer firmware in the firmware folder goes to the bridge once it connects; the bridge restarts with
         // it, and the restart popup closes on the reconnect, well before its 120 s timeout
         [Fact]
