@@ -23,6 +23,17 @@ namespace JaldaLin.Tests
             Assert.Equal("s2015=2147470331&sh1000=0&s2004=1&s63=1234&s130&s600=my%20light%3F&s2006=1&s1002", command.GetString());
         }
 
+        // an effect without a time parameter (60) is packed as the no-time macro 802
+        [Fact]
+        public void BoxCommand_MacroWithoutTimeParamIsPackedAs802()
+        {
+            var command = new BoxCommand();
+            foreach (var key in new[] { 805, 6, 8, 5, 51, 32, 43, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23 })
+                command.AddParam(key, 1);
+            command.CheckForMacro();
+            Assert.Equal(new[] { 802 }, command.Params.Keys);
+        }
+
         [Fact]
         public void BoxCommandFactory_AddressesTargetsAsTheBridgeExpects()
         {
