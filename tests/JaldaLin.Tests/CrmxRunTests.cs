@@ -36,5 +36,18 @@ namespace JaldaLin.Tests
 
             await WaitFor(() => CoreService.Current.Status.Crmx.Paired);
         }
+
+        // the TX tab's universe name entry, left before the bridge's name was read, keeps its empty text
+        [Fact]
+        public async Task CrmxTxTab_UniverseNameLeftBeforeItWasReadStaysEmpty()
+        {
+            await ConnectBox();
+            var entry = new CrmxMainTxTab().Descendants().OfType<SelmerelEntry>().Single();
+
+            entry.Focus();
+            entry.Unfocus();
+
+            Assert.Null(entry.Text);
+        }
     }
 }
