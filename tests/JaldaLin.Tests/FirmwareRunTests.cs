@@ -99,5 +99,42 @@ namespace JaldaLin.Tests
 
             await UpdateAndSeeReported(firmware, 0x051002);
         }
+
+        // An opened firmware file of the product's latest version, "Import Firmware" (Importer.AddFirmware): it already
+        // exists, so it is not imported again and no success follows
+        [Fact]
+        public async Task ImportedFileOfTheLatestVersion_IsNotImportedAgain()
+        {
+            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            new Application { MainPage = new NavigationPage(new ContentPage()) };
+            var current = WriteFirmware(SelmerelFileTools.FirmwaresCurrentDirectory, "AX1_LPC4330_5.16.1.U_SELMEREL_2026-01-01_10-00.FR2", 1);
+            var imported = Path.Combine(SelmerelFileTools.FirmwaresCustomDirectory, FirmwareSourceFactory.Generate(ImportDetector.Detect(current).Source));
+            var messages = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Dialogs.Handler = r =>
+            {
+                messages.Enqueue(r.Message);
+                return Task.FromResult(r.Kind == DialogKind.ActionSheet ? Localization.Current.todo_import_firmware : r.Accept);
+            };
+            try
+            {
+                ProductRepositoryHelper.Init();
+                File.Copy(current, SelmerelFileTools.GetImportFilePath(), true); // the opened file
+                new Importer().CheckForImport();
+                await CrmxW3BridgeTests.WaitFor(() => messages.Contains(Localization.Current.todo_firmware_version_already_exists));
+                for (var i = 0; i < 20 && !messages.Contains(Localization.Current.general_success); i++)
+                    await Task.Delay(100);
+
+                Assert.DoesNotContain(Localization.Current.general_success, messages);
+                Assert.False(File.Exists(imported));
+            }
+            finally
+            {
+                Dialogs.Handler = null;
+                File.Delete(current);
+                if (File.Exists(imported))
+                    File.Delete(imported);
+                ProductRepositoryHelper.Init();
+            }
+        }
     }
 }
