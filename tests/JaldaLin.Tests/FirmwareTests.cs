@@ -92,5 +92,31 @@ namespace JaldaLin.Tests
             Assert.Contains("/firmwares/current/" + Ax3, _hits);
             Assert.Empty(Directory.GetFiles(SelmerelFileTools.FirmwaresCurrentDirectory, "AX3_*"));
         }
+
+        // a download broken off in an earlier run left its part behind: the new download replaces it, not appends to it
+        [Fact]
+        public async Task LeftoverPartOfAnEarlierDownloadIsReplaced()
+        {
+            var firmware = new byte[] { 5, 9, 0, 27, 1, 0xAA };
+            using var server = Serve(new Dictionary<string, byte[]>
+            {
+                ["/firmwares/current/index.txt"] = Encoding.ASCII.GetBytes(Ax3 + "\n"),
+                ["/firmwares/current/" + Ax3] = firmware,
+            });
+            var path = Path.Combine(SelmerelFileTools.FirmwaresCurrentDirectory, Ax3);
+            Directory.CreateDirectory(SelmerelFileTools.FirmwaresCurrentDirectory);
+            File.WriteAllBytes(path + DownloadHelper.DOWNLOADED, new byte[] { 5, 9 });
+            try
+            {
+                await Download();
+                Assert.Equal(firmware, File.ReadAllBytes(path));
+            }
+            finally
+            {
+                File.Delete(path);
+                File.Delete(path + DownloadHelper.DOWNLOADED);
+                ProductRepositoryHelper.Init();
+            }
+        }
     }
 }
