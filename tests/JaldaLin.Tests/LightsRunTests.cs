@@ -41,6 +41,29 @@ namespace JaldaLin.Tests
             Assert.Equal(("12", "Stage left", true), (light.Name, light.MainName, light.IsTemporaryName));
         }
 
+        // job 15: a name typed in the change-name popup stays when the lock is tapped after it; OK sends it locked
+        [Fact]
+        public async Task ChangeName_TypedNameIsKeptWhenTheLockIsTapped()
+        {
+            var (sim, _) = await Start(1);
+            var popup = new LightChangeNamePopup(Light(sim.Lights[0]));
+            var shown = SelmerelNavigation.Current.ShowPopup(popup); // as the one-light page shows it
+            var name = popup.Find<LightNameEntry>().Last(); // the fixture number's entry, then the name's
+            name.Focus();
+            name.Text = "Stage left"; // typed
+            name.Unfocus();
+
+            ((Grid)name.Parent).Children.OfType<SelmerelImageButton>().Single().SendClicked(); // the lock
+            var pin = popup.Find<SelmerelLongEntry>().Single();
+            pin.Focus();
+            pin.Text = $"{sim.Lights[0].MasterPin}"; // typed
+            pin.Unfocus();
+            popup.Descendants().OfType<Button>().Single(b => b.Text == Localization.Current.general_ok).SendClicked();
+
+            Assert.Equal(PopupResult.Ok, await shown);
+            Assert.Equal(("Stage left", true), (sim.Lights[0].Name, sim.Lights[0].NameLocked));
+        }
+
         // job 16: the master PIN popup's OK changes the light's PIN (the light answers with ack 200)
         [Fact]
         public async Task MasterPin_PopupChangesTheLightsPin()
