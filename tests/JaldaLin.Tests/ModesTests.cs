@@ -129,6 +129,21 @@ namespace JaldaLin.Tests
         }
 
         [Fact]
+        public async Task Player_FindsVideoAndThumbnailNamedWithParentheses()
+        {
+            var files = new[] { ("config.txt", "Intro (1);Intro (1).jpg"), ("Intro (1).mp4", "video"), ("Intro (1).jpg", "image") };
+            foreach (var (name, text) in files)
+                File.WriteAllText(FileTools.GetPath(name), text);
+
+            var data = await GalleryIO.Reload();
+            foreach (var (name, _) in files)
+                File.Delete(FileTools.GetPath(name));
+
+            Assert.DoesNotContain("'Intro (1)' not found", data.Log);
+            Assert.Equal("Intro (1).jpg", data.Single(i => i.Video == "Intro (1).mp4").Thumbnail);
+        }
+
+        [Fact]
         public async Task RemoteControl_ServesTheTargetsPageOnLoopback()
         {
             if (Localization.Current == null) Localization.Init("en", "en");
