@@ -66,6 +66,21 @@ namespace JaldaLin.Tests
             Assert.Equal(2, SelmerelPref.runtime);
         }
 
+        // job 39, restore with only "Colors" chosen: the backup's favourite colours come back
+        [Fact]
+        public void RestoringOnlyColorsBringsBackFavourites()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".jaldalin");
+            DataService.Instance.CreateFavoriteColor("Sunset", new TrueColor(unchecked((int)0xFFFF8800)));
+            BackupManager.CreateBackup(path, "Show", false);
+            DataService.Instance.DeleteAllFavoriteColors();
+
+            using (var stream = File.OpenRead(path))
+                BackupManager.ReadXml(stream, (int)BackupLoadMode.Colors, 0);
+
+            Assert.Contains(DataService.Instance.GetFavoriteColors(), c => c.Name == "Sunset");
+        }
+
         // the sidebar's manuals and the about page's release notes (Next build) open shipped resources
         [Fact]
         public void ManualsAndNextReleaseNotesAreShipped()
