@@ -212,6 +212,35 @@ namespace JaldaLin.Tests
             Assert.Equal(target.Id, DataService.Instance.GetScenePrograms(scene).Single().SetId);
         }
 
+        // job 24: while a scene is edited, a target without a last program is selected when tapped
+        [Fact]
+        public async System.Threading.Tasks.Task ScenePage_EditedSceneSelectsATargetWithoutALastProgram()
+        {
+            await StartApp();
+            DataService.Instance.AddSetTarget(TargetFactory.Create());
+            var target = DataService.Instance.GetTargets().Single();
+            var scene = ProgramEntity.Create();
+            scene.FunctionType = ProgramFunction.Scene;
+            scene.Name = "Scene";
+            DataService.Instance.SavePrograms(new[] { scene });
+            DataService.Instance.EditedScene = scene;
+            try
+            {
+                var page = new ScenePage(scene);
+                page.SendAppearing();
+                var cell = page.Find<SceneTargetsListView>().Single().ItemsSource.Cast<SceneTargetCellViewModel>().Single(vm => vm.Target.Id == target.Id);
+
+                cell.TargetTappedCommand.Execute(null);
+
+                Assert.True(cell.IsSelected);
+                Assert.False(cell.IsLastProgramSelected);
+            }
+            finally
+            {
+                DataService.Instance.EditedScene = null;
+            }
+        }
+
         // job 10: the lights tab's edit sheet selects all listed lights
         [Fact]
         public async System.Threading.Tasks.Task LightsTab_EditSheetSelectsAllLights()
