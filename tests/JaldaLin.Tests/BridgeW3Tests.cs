@@ -80,7 +80,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && SimWorld.Current.Bridges[0].IsConnected);
         }
 
-        // job 7: Bluetooth switched off drops the bridge; switched on again, the last bridge is connected again
+        // Bluetooth switched off drops the bridge; switched on again, the last bridge is connected again
         [Fact]
         public async Task BluetoothOffAndOn_TheLastBridgeIsConnectedAgain()
         {
@@ -98,7 +98,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => CoreService.Current.State == CoreServiceState.Online && sim.IsConnected);
         }
 
-        // job 9: a newer firmware in the firmware folder goes to the bridge once it connects; the bridge restarts with
+        // a newer firmware in the firmware folder goes to the bridge once it connects; the bridge restarts with
         // it, and the restart popup closes on the reconnect, well before its 120 s timeout
         [Fact]
         public async Task BridgeUpdate_RestartedBridgeIsBackWithTheNewFirmwareBeforeTheTimeout()
@@ -127,7 +127,7 @@ namespace JaldaLin.Tests
             }
         }
 
-        // job 6: Unpair of a bridge over Bluetooth classic (bonded by its secure socket) asks, disconnects and unbonds it
+        // Unpair of a bridge over Bluetooth classic (bonded by its secure socket) asks, disconnects and unbonds it
         [Fact]
         public async Task Unpair_ClassicBridgeIsConfirmedDisconnectedAndUnbonded()
         {
@@ -146,7 +146,7 @@ namespace JaldaLin.Tests
             }
         }
 
-        // job 8: the RF region popup offers every region with a universal firmware, only Russia with an RU one
+        // the RF region popup offers every region with a universal firmware, only Russia with an RU one
         [Fact]
         public async Task RfRegion_UniversalFirmwareOffersAllRegionsRuFirmwareOnlyRussia()
         {
@@ -159,7 +159,7 @@ namespace JaldaLin.Tests
             Assert.Equal(new[] { RadioFreqRegion.RU_13 }, Regions());
         }
 
-        // job 50: Dev Features with COMMAND DEBUGGER on; the Command Debugger opens after a connect, and s2909 typed there and sent shows the bridge's reply
+        // Dev Features with COMMAND DEBUGGER on; the Command Debugger opens after a connect, and s2909 typed there and sent shows the bridge's reply
         [Fact]
         public async Task CommandDebugger_ShowsTheBridgesReply()
         {

@@ -48,7 +48,7 @@ namespace JaldaLin.Tests
         private static string Rgb(SimDevice.SimLight light) =>
             string.Join(",", new[] { 12, 13, 14 }.Select(p => light.Params.TryGetValue(p, out var v) ? v : "-"));
 
-        // job 26: a favourite colour chosen for the editor's first colour reaches the lights
+        // a favourite colour chosen for the editor's first colour reaches the lights
         [Fact]
         public async Task EditorColour_ChosenColourReachesTheLights()
         {
@@ -70,7 +70,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Lights.All(l => Rgb(l) == "255,128,0"));
         }
 
-        // job 27: the navbar's broadcast button sends the program's layers to the bridge, whose lights keep them; then it stops
+        // the navbar's broadcast button sends the program's layers to the bridge, whose lights keep them; then it stops
         [Fact]
         public async Task LayerBroadcast_StartsSendsTheLayersAndStops()
         {
@@ -94,7 +94,7 @@ namespace JaldaLin.Tests
             Assert.True(start.IsVisible);
         }
 
-        // job 28: a set's submaster, and its flash button while held, reach the lights of that set
+        // a set's submaster, and its flash button while held, reach the lights of that set
         [Fact]
         public async Task BrightnessTab_SubmasterAndFlashReachTheSetsLights()
         {
@@ -112,7 +112,7 @@ namespace JaldaLin.Tests
             await Task.Delay(1500); // the flasher sends the release five ticks long
         }
 
-        // job 28: the master set for all lights is what the brightness tab shows again after another tab
+        // the master set for all lights is what the brightness tab shows again after another tab
         [Fact]
         public async Task BrightnessTab_MasterOfAllLightsStaysAfterAnotherTab()
         {
@@ -128,7 +128,7 @@ namespace JaldaLin.Tests
             Assert.Equal(0.4, ((Slider)core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().First().Slider).Value, 3);
         }
 
-        // job 28: a value typed for a set's fader (after a double tap) reaches the lights of that set
+        // a value typed for a set's fader (after a double tap) reaches the lights of that set
         [Fact]
         public async Task BrightnessTab_TypedSubmasterReachesTheSetsLights()
         {
@@ -148,7 +148,7 @@ namespace JaldaLin.Tests
             Assert.All(sim.Lights, l => Assert.Equal("77", l.Params[7]));
         }
 
-        // job 28: a locked fader is disabled, so the phone's finger reaches it no more: a double tap opens no value popup and sends nothing
+        // a locked fader is disabled, so the phone's finger reaches it no more: a double tap opens no value popup and sends nothing
         [Fact]
         public async Task BrightnessTab_LockedFaderTakesNoDoubleTap()
         {
@@ -174,7 +174,7 @@ namespace JaldaLin.Tests
             Assert.All(sim.Lights, l => Assert.False(l.Params.ContainsKey(7)));
         }
 
-        // job 28: the blackout function turns the selected lights' master off, and on again
+        // the blackout function turns the selected lights' master off, and on again
         [Fact]
         public async Task MasterBlackout_TogglesTheLightsMaster()
         {

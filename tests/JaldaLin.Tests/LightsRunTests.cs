@@ -27,7 +27,7 @@ namespace JaldaLin.Tests
 
         private static ILight Light(SimDevice.SimLight sim) => DataService.Instance.GetLights().Single(l => l.Uuid == sim.Uuid);
 
-        // job 15: a fixture number stands in for the name; the main name behind it (ack 17) is still renamed
+        // a fixture number stands in for the name; the main name behind it (ack 17) is still renamed
         [Fact]
         public async Task FixtureNumber_StandsInForTheNameAndTheMainNameBehindItIsRenamed()
         {
@@ -41,7 +41,7 @@ namespace JaldaLin.Tests
             Assert.Equal(("12", "Stage left", true), (light.Name, light.MainName, light.IsTemporaryName));
         }
 
-        // job 15: a name typed in the change-name popup stays when the lock is tapped after it; OK sends it locked
+        // a name typed in the change-name popup stays when the lock is tapped after it; OK sends it locked
         [Fact]
         public async Task ChangeName_TypedNameIsKeptWhenTheLockIsTapped()
         {
@@ -64,7 +64,7 @@ namespace JaldaLin.Tests
             Assert.Equal(("Stage left", true), (sim.Lights[0].Name, sim.Lights[0].NameLocked));
         }
 
-        // job 16: the master PIN popup's OK changes the light's PIN (the light answers with ack 200)
+        // the master PIN popup's OK changes the light's PIN (the light answers with ack 200)
         [Fact]
         public async Task MasterPin_PopupChangesTheLightsPin()
         {
@@ -84,7 +84,7 @@ namespace JaldaLin.Tests
             Assert.Equal(4321u, sim.Lights[0].MasterPin);
         }
 
-        // job 18: the service log comes in chunks (613/614), is unpacked and handed to Share
+        // the service log comes in chunks (613/614), is unpacked and handed to Share
         [Fact]
         public async Task ServiceLog_IsDownloadedInChunksAndUnpacked()
         {
@@ -99,7 +99,7 @@ namespace JaldaLin.Tests
             Assert.Contains($"s3030={sim.Lights[0].Params[3030]}", log);
         }
 
-        // job 19, all lights: a frame rate tapped in the sidebar's anti-flicker popup (selected, then confirmed)
+        // all lights: a frame rate tapped in the sidebar's anti-flicker popup (selected, then confirmed)
         [Fact]
         public async Task AntiFlicker_FrameRateTappedInTheSidebarReachesAllLights()
         {
@@ -119,7 +119,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(2063) == $"{25 * 32768}"));
         }
 
-        // job 19, one light: the PWM the light reports back (ack 14) is what the page shows
+        // one light: the PWM the light reports back (ack 14) is what the page shows
         [Fact]
         public async Task AntiFlicker_OneLightReportsThePwmItWasSent()
         {
@@ -130,7 +130,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => Light(sim.Lights[0]).PwmFreq == 1200f && Light(sim.Lights[0]).PwmFps == 25f);
         }
 
-        // job 12: the DMX address typed on the one-light page reaches the light, clamped, whose ack 01 reports it back (bits 8-9 in its flags)
+        // the DMX address typed on the one-light page reaches the light, clamped, whose ack 01 reports it back (bits 8-9 in its flags)
         [Fact]
         public async Task OneLightPage_ReadsBackTheDmxAddressItWasSent()
         {
@@ -146,7 +146,7 @@ namespace JaldaLin.Tests
             Assert.Equal("512", sim.Lights[0].Params[1]);
         }
 
-        // job 14: the highlighting options' mode and colour go with the list's identify button, which switches on, then off
+        // the highlighting options' mode and colour go with the list's identify button, which switches on, then off
         [Fact]
         public async Task IdentifyOptions_GoWithTheListsIdentifyButtonOnThenOff()
         {
@@ -164,7 +164,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Params.GetValueOrDefault(602) == $"03{sim.Lights[0].Uuid:X8}00");
         }
 
-        // job 13: the DMX address and "turn by 180°" set on the several-lights page reach the selected lights only
+        // the DMX address and "turn by 180°" set on the several-lights page reach the selected lights only
         [Fact]
         public async Task SeveralLightsPage_AddressAndTurnReachOnlyTheSelectedLights()
         {
@@ -182,7 +182,7 @@ namespace JaldaLin.Tests
             Assert.False(sim.Lights[1].Params.ContainsKey(1) || sim.Lights[1].Params.ContainsKey(26));
         }
 
-        // job 17: the auto-address page (from the several-lights page) gives consecutive addresses (footprint + offset) and fixture numbers
+        // the auto-address page (from the several-lights page) gives consecutive addresses (footprint + offset) and fixture numbers
         [Fact]
         public async Task AutoAddress_GivesConsecutiveAddressesAndFixtureNumbers()
         {

@@ -58,7 +58,7 @@ namespace JaldaLin.Tests
             Touch(grid, tile, TouchActionType.Released);
         }
 
-        // job 22: a held flash tile sends its program; released, the lights get their last program back
+        // a held flash tile sends its program; released, the lights get their last program back
         [Fact]
         public async Task FlashTile_HeldSendsItsProgram_ReleaseSendsTheLastProgramBack()
         {
@@ -77,7 +77,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => light.Params[802] == blue);
         }
 
-        // job 22: a strobe flash tile sends its strobe when touched and a faster one when the finger moves away
+        // a strobe flash tile sends its strobe when touched and a faster one when the finger moves away
         [Fact]
         public async Task StrobeTile_TouchSendsTheStrobe_DragRaisesIt()
         {
@@ -94,7 +94,7 @@ namespace JaldaLin.Tests
             Touch(grid, "Strobe", TouchActionType.Released, 10);
         }
 
-        // job 24: a new scene, placed by auto place, is a tile that sends each of its programs to its own target
+        // a new scene, placed by auto place, is a tile that sends each of its programs to its own target
         [Fact]
         public async Task SceneTile_SendsEachProgramToItsOwnTarget()
         {
@@ -121,7 +121,7 @@ namespace JaldaLin.Tests
             Assert.Equal(new[] { "80", "BF" }, sim.Lights.Select(l => l.Params[802].Substring(8, 2))); // each light has its own program's brightness (50%, 75%)
         }
 
-        // job 25: taps on the tap sync tile send the beat they make to the lights running a chaser, and it is kept
+        // taps on the tap sync tile send the beat they make to the lights running a chaser, and it is kept
         [Fact]
         public async Task TapSyncTile_TapsSendTheirIntervalToAChaser()
         {
@@ -141,7 +141,7 @@ namespace JaldaLin.Tests
             Assert.Equal(TapSyncHelper.TapSyncInterval, SelmerelPref.sp_tap_sync_interval);
         }
 
-        // job 23: with named pages, the Jump To popup finds a page by its name and the tab shows it
+        // with named pages, the Jump To popup finds a page by its name and the tab shows it
         [Fact]
         public async Task SearchProgramPagePopup_JumpsToTheNamedPage()
         {
@@ -170,7 +170,7 @@ namespace JaldaLin.Tests
             }
         }
 
-        // job 23: the edit sheet's Remove Tile removes the tile that a tap selected
+        // the edit sheet's Remove Tile removes the tile that a tap selected
         [Fact]
         public async Task EditSheet_RemoveTileRemovesTheSelectedTile()
         {

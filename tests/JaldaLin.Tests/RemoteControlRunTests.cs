@@ -8,7 +8,7 @@ using Xunit;
 
 namespace JaldaLin.Tests
 {
-    // job 48: the remote control's server on 127.0.0.1 hands its /api/ requests on to the registered caller APIs
+    // the remote control's server on 127.0.0.1 hands its /api/ requests on to the registered caller APIs
     [Collection("SimWorld")]
     public class RemoteControlRunTests
     {

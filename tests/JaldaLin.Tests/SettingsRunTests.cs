@@ -53,7 +53,7 @@ namespace JaldaLin.Tests
             Assert.Equal("Evening show", name.Text);
         }
 
-        // job 38, an opened settings file: the check that it is one applies nothing, so Cancel on its restore popup keeps the app's settings
+        // an opened settings file: the check that it is one applies nothing, so Cancel on its restore popup keeps the app's settings
         [Fact]
         public void OpenedSettingsFile_IsRecognisedWithoutApplyingIt()
         {
@@ -66,7 +66,7 @@ namespace JaldaLin.Tests
             Assert.Equal(2, SelmerelPref.runtime);
         }
 
-        // job 39, restore with only "Colors" chosen: the backup's favourite colours come back
+        // restore with only "Colors" chosen: the backup's favourite colours come back
         [Fact]
         public void RestoringOnlyColorsBringsBackFavourites()
         {

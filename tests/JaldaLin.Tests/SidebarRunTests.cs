@@ -106,7 +106,7 @@ namespace JaldaLin.Tests
             Assert.Equal(30, SidebarEnterStandbyView.GetSchedule(UTC_ALARM_STANDBY.OFF).Minute);
         }
 
-        // job 30: the sidebar's FAN MODE → FAST reaches every light (param 27)
+        // the sidebar's FAN MODE → FAST reaches every light (param 27)
         [Fact]
         public async Task FanMode_FastReachesEveryLight()
         {
@@ -117,7 +117,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Lights.All(l => l.Params.GetValueOrDefault(27) == "5"));
         }
 
-        // job 32: Actions for all lights → DMX configuration, address 20 sent: light 3, whose button accepts it, takes it and its fan is not switched off
+        // Actions for all lights → DMX configuration, address 20 sent: light 3, whose button accepts it, takes it and its fan is not switched off
         [Fact]
         public async Task DmxConfiguration_TappedLightTakesTheAddressAndKeepsItsFan()
         {
@@ -139,7 +139,7 @@ namespace JaldaLin.Tests
             Assert.NotEqual("0", sim.Lights[2].Params.GetValueOrDefault(28));
         }
 
-        // job 33: the sidebar's Reset Lights / Unpair CRMX popup sends the reset target of its switches: CRMX only (9), then CRMX and Bluetooth (11)
+        // the sidebar's Reset Lights / Unpair CRMX popup sends the reset target of its switches: CRMX only (9), then CRMX and Bluetooth (11)
         [Fact]
         public async Task ResetLights_EachSwitchCombinationSendsItsOwnTarget()
         {
@@ -157,7 +157,7 @@ namespace JaldaLin.Tests
             Click(popup, Localization.Current.general_done); // ends the popup's one-minute stop timer
         }
 
-        // job 35: the sidebar's Lock Control Panel locks the lights' panel (5002=3, 5000=1), Unlock frees it (5000=0); each alert comes after its send
+        // the sidebar's Lock Control Panel locks the lights' panel (5002=3, 5000=1), Unlock frees it (5000=0); each alert comes after its send
         [Fact]
         public async Task ControlPanel_LockThenUnlockReachesTheLights()
         {

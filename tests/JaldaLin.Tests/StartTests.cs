@@ -75,7 +75,7 @@ namespace JaldaLin.Tests
             Assert.Contains("page: ScanPage", output.Substring(output.LastIndexOf("==== screen")));
         }
 
-        // job 39: Backup and Restore → a new backup, then a program added; Restore Backup → OK: the splash restores the backup
+        // Backup and Restore → a new backup, then a program added; Restore Backup → OK: the splash restores the backup
         [Fact]
         public void BackupRestoredThroughItsConfirmationTakesBackWhatCameAfter()
         {

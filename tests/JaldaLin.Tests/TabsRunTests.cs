@@ -16,7 +16,7 @@ namespace JaldaLin.Tests
                 Localization.Init("en", "en");
         }
 
-        // job 23 from the start: beside the tiles already there, "+" → Static Red Program → Auto place saves the new tile
+        // from the start: beside the tiles already there, "+" → Static Red Program → Auto place saves the new tile
         [Fact]
         public async Task AddedProgramIsPlacedBesideTheSavedOnes()
         {
@@ -41,7 +41,7 @@ namespace JaldaLin.Tests
             Assert.Equal(2, DataService.Instance.GetPrograms().Count());
         }
 
-        // job 42: APP SETTINGS' factory reset; Cancel on its alert keeps an added tile, OK restarts the splash with the default show's tiles
+        // APP SETTINGS' factory reset; Cancel on its alert keeps an added tile, OK restarts the splash with the default show's tiles
         [Fact]
         public async Task FactoryReset_CancelKeepsTheTileAndOkBringsBackTheDefaultShow()
         {

@@ -19,7 +19,7 @@ namespace JaldaLin.Tests
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
         }
 
-        // job 21: the targets filter popup; its OK applies the chosen type and answers what the targets tab waits for
+        // the targets filter popup; its OK applies the chosen type and answers what the targets tab waits for
         [Fact]
         public void TargetsFilter_OkAppliesTheChosenTypeForTheTab()
         {
@@ -35,7 +35,7 @@ namespace JaldaLin.Tests
             DataService.Instance.TargetFilter.ResetFilter();
         }
 
-        // job 21: the targets filter keeps the sets of the chosen type (a sync set is of size 1, a flow set larger)
+        // the targets filter keeps the sets of the chosen type (a sync set is of size 1, a flow set larger)
         [Fact]
         public void TargetsFilter_KeepsTheSetsOfTheChosenType()
         {
@@ -85,7 +85,7 @@ namespace JaldaLin.Tests
             return core;
         }
 
-        // job 22: tapping a program tile on the programs tab sends the program through CoreService
+        // tapping a program tile on the programs tab sends the program through CoreService
         [Fact]
         public async System.Threading.Tasks.Task ProgramsTab_TappedTileIsSent()
         {
@@ -108,7 +108,7 @@ namespace JaldaLin.Tests
             Assert.Equal(7, CoreService.Current.GetCachedProgram().EffectId);
         }
 
-        // job 23: the programs tab's "+" page adds a blackout tile, placed as the core banner places it
+        // the programs tab's "+" page adds a blackout tile, placed as the core banner places it
         [Fact]
         public async System.Threading.Tasks.Task AddProgramPage_BlackoutTileIsPlacedOnTheProgramsTab()
         {
@@ -125,7 +125,7 @@ namespace JaldaLin.Tests
             Assert.Contains(DataService.Instance.GetPrograms(), p => p.FunctionType == ProgramFunction.Blackout && p.IsTile);
         }
 
-        // job 26: the editor tab's brightness slider sends the edited program through CoreService
+        // the editor tab's brightness slider sends the edited program through CoreService
         [Fact]
         public async System.Threading.Tasks.Task EditorTab_BrightnessSliderSendsTheProgram()
         {
@@ -144,7 +144,7 @@ namespace JaldaLin.Tests
             Assert.Equal(editor.Program.Brightness, CoreService.Current.GetCachedProgram().Brightness);
         }
 
-        // job 21: tapping a target tile on the targets tab's grid selects the target (programs then go to it)
+        // tapping a target tile on the targets tab's grid selects the target (programs then go to it)
         [Fact]
         public async System.Threading.Tasks.Task TargetsTab_TappedTileSelectsTheTarget()
         {
@@ -164,7 +164,7 @@ namespace JaldaLin.Tests
             Assert.NotEqual(wasSelected, DataService.Instance.GetTargets().Single(t => t.Name == "Stage left").IsSelected);
         }
 
-        // job 21: renaming the selected target from the targets tab's edit sheet
+        // renaming the selected target from the targets tab's edit sheet
         [Fact]
         public async System.Threading.Tasks.Task TargetsTab_EditSheetRenamesTheSelectedTarget()
         {
@@ -187,7 +187,7 @@ namespace JaldaLin.Tests
             Assert.Equal("Stage", DataService.Instance.GetTargets().Single().Name);
         }
 
-        // job 24: a scene from the programs tab's + page takes the selected target with its last program
+        // a scene from the programs tab's + page takes the selected target with its last program
         [Fact]
         public async System.Threading.Tasks.Task ScenePage_NewSceneTakesTheSelectedTarget()
         {
@@ -212,7 +212,7 @@ namespace JaldaLin.Tests
             Assert.Equal(target.Id, DataService.Instance.GetScenePrograms(scene).Single().SetId);
         }
 
-        // job 24: while a scene is edited, a target without a last program is selected when tapped
+        // while a scene is edited, a target without a last program is selected when tapped
         [Fact]
         public async System.Threading.Tasks.Task ScenePage_EditedSceneSelectsATargetWithoutALastProgram()
         {
@@ -241,7 +241,7 @@ namespace JaldaLin.Tests
             }
         }
 
-        // job 10: the lights tab's edit sheet selects all listed lights
+        // the lights tab's edit sheet selects all listed lights
         [Fact]
         public async System.Threading.Tasks.Task LightsTab_EditSheetSelectsAllLights()
         {
@@ -259,7 +259,7 @@ namespace JaldaLin.Tests
             Assert.Equal(2, DataService.Instance.LightsVmCollection.Count);
         }
 
-        // job 11: the lights tab's filter popup; its OK shows only the chosen product's lights, under the filter bar
+        // the lights tab's filter popup; its OK shows only the chosen product's lights, under the filter bar
         [Fact]
         public async System.Threading.Tasks.Task LightsTab_FilterOkShowsTheChosenProduct()
         {
@@ -281,7 +281,7 @@ namespace JaldaLin.Tests
             DataService.Instance.LightFilter.ResetFilter();
         }
 
-        // job 21: a map renamed from map mode's edit sheet takes the typed name
+        // a map renamed from map mode's edit sheet takes the typed name
         [Fact]
         public async System.Threading.Tasks.Task MapView_RenameTakesTheTypedName()
         {
@@ -302,7 +302,7 @@ namespace JaldaLin.Tests
             MapService.Instance.DeleteAllMaps();
         }
 
-        // job 20: the targets tab's "+" page; tapping "All lights" creates that target
+        // the targets tab's "+" page; tapping "All lights" creates that target
         [Fact]
         public async System.Threading.Tasks.Task AddTargetPage_AllLightsCreatesTheTarget()
         {

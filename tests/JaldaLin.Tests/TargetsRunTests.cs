@@ -45,7 +45,7 @@ namespace JaldaLin.Tests
 
         private static bool Received(SimDevice.SimLight light) => light.Params.Keys.Any(k => k == 801 || k == 802 || k == 6);
 
-        // job 20: "+" → Sync set for each light: the chosen light gets a set of its own, and a program to it reaches only it
+        // "+" → Sync set for each light: the chosen light gets a set of its own, and a program to it reaches only it
         [Fact]
         public async Task SoloSet_TheChosenLightAloneGetsTheProgram()
         {
@@ -62,7 +62,7 @@ namespace JaldaLin.Tests
             Assert.False(Received(sim.Lights[1]));
         }
 
-        // job 20: "+" → Flow set → choose lights: the set is saved with its lights, and a program to it reaches them
+        // "+" → Flow set → choose lights: the set is saved with its lights, and a program to it reaches them
         [Fact]
         public async Task FlowSet_ChosenLightsGetTheProgram()
         {
@@ -82,7 +82,7 @@ namespace JaldaLin.Tests
             Assert.False(Received(sim.Lights[0]));
         }
 
-        // job 20: legacy features → a product tile: the product target reaches that product's lights
+        // legacy features → a product tile: the product target reaches that product's lights
         [Fact]
         public async Task ProductTarget_ReachesTheLightsOfThatProduct()
         {
@@ -99,7 +99,7 @@ namespace JaldaLin.Tests
             await WaitFor(() => sim.Lights.All(Received));
         }
 
-        // job 20: legacy features → tapping target: a program goes to the lights that were tapped (none here), not to all
+        // legacy features → tapping target: a program goes to the lights that were tapped (none here), not to all
         [Fact]
         public async Task TappingTarget_SendsToTheTappedLightsOnly()
         {
@@ -116,7 +116,7 @@ namespace JaldaLin.Tests
             Assert.False(Received(sim.Lights[0]));
         }
 
-        // job 21: the list's brightness button → TargetBrightnessPopup: the set's lights get the new submaster
+        // the list's brightness button → TargetBrightnessPopup: the set's lights get the new submaster
         [Fact]
         public async Task TargetBrightness_ReachesTheSetsLights()
         {
@@ -132,7 +132,7 @@ namespace JaldaLin.Tests
             Assert.False(sim.Lights[1].Params.ContainsKey(7));
         }
 
-        // job 21: map mode's "+" with a photo from the gallery: the map keeps its background when the maps are read again
+        // map mode's "+" with a photo from the gallery: the map keeps its background when the maps are read again
         [Fact]
         public async Task MapWithPhoto_IsKeptWithItsBackground()
         {
