@@ -97,11 +97,11 @@ namespace JaldaLin
             }
 
             var serviceUuid = _context.ServiceId;
-            var receiveCharacteristicUuid = _context.SendCharacteristicId;
-            var sendCharacteristicUuid = _context.ReceiveCharacteristicId;
+            var sendCharacteristicUuid = _context.SendCharacteristicId;
+            var receiveCharacteristicUuid = _context.ReceiveCharacteristicId;
             var airUpdateCharacteristicUuid = _context.StatusCharacteristicId ?? string.Empty;
 
-            _connection = new BleConnection(serviceUuid, receiveCharacteristicUuid, sendCharacteristicUuid, airUpdateCharacteristicUuid, peripheral);
+            _connection = new BleConnection(serviceUuid, sendCharacteristicUuid, receiveCharacteristicUuid, airUpdateCharacteristicUuid, peripheral);
 
             _connection.Peripheral.Connected -= PeripheralConnectedHandler;
             _connection.Peripheral.Connected += PeripheralConnectedHandler;
