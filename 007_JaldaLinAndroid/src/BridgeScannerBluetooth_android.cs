@@ -103,28 +103,28 @@ namespace JaldaLin
 			try
             {
                 var device = result.Device;
-                var deviceName = device.Address;
-                var info = result.ScanRecord.DeviceName;
-                var adr = device.Name;
+                var address = device.Address;
+                var advertisedName = result.ScanRecord.DeviceName;
+                var deviceName = device.Name;
                 var rssi = (short) result.Rssi;
 
 #if LOG_BLUETOOTH
                 if (Flags.HasFlag(BridgeScanFlags.EssentialBleOnly))
                 {
-                    Logger.Info(TAG, $"device:{device}, name:{info}, adr:{adr}, id:{deviceName}");
+                    Logger.Info(TAG, $"device:{device}, name:{advertisedName}, adr:{deviceName}, id:{address}");
                     var data = result.ScanRecord.ServiceData;
 					if (data != null)
 					{
-						var yyy = data.FirstOrDefault(d => d.Key.Equals(_serviceUuid));
+						var serviceData = data.FirstOrDefault(d => d.Key.Equals(_serviceUuid));
 					}
 
 					var serviceUuids = result.ScanRecord.ServiceUuids;
 					if (serviceUuids != null)
 					{
-						var xxx = serviceUuids.FirstOrDefault(serviceId => serviceId.Equals(_serviceUuid));
+						var serviceUuid = serviceUuids.FirstOrDefault(serviceId => serviceId.Equals(_serviceUuid));
 					}
 
-					if (deviceName == null)
+					if (address == null)
 					{
 						return;
                     }
@@ -132,7 +132,7 @@ namespace JaldaLin
 #endif
                 result.ScanRecord.ServiceData.TryGetValue(_serviceUuid, out var bytes);
 
-                OnDiscovery2(deviceName, info, bytes, rssi);
+                OnDiscovery2(address, advertisedName, bytes, rssi);
 
             }
             catch (System.Exception e)
