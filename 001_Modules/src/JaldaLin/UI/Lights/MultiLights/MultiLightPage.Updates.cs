@@ -29,7 +29,7 @@ namespace JaldaLin
 
         private PwmData CreatePwmData()
         {
-            var isLeo = SelectedLights.All(l => l.ProdId == 37);
+            var isLeo = SelectedLights.All(l => l.IsLeoFresnel());
             return new PwmData(isLeo, _data.PwmHighSpeed.Value, _data.PwmFps.Value, _data.PwmFreq.Value);
         }
 

@@ -1200,7 +1200,7 @@ private void StartRefreshTimer()
             var highSpeed = CachedLight.PwmHighSpeed.Value;
             var fps = CachedLight.PwmFps.Value;
             var freq = CachedLight.PwmFreq.Value;
-            var isZylo = Light.ProdId == 37;
+            var isZylo = Light.IsLeoFresnel();
 
             return new PwmData(isZylo, highSpeed, fps, freq);
         }
