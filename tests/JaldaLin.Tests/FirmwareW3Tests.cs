@@ -27,7 +27,7 @@ namespace JaldaLin.Tests
             ProductRepositoryHelper.Init();
         }
 
-        // Job 40 (TalkBack auto update): the product whose lights are behind its latest firmware is picked; lights
+        // TalkBack auto update: the product whose lights are behind its latest firmware is picked; lights
         // holding a received update wait for their reboot first.
         [Fact]
         public void AutoUpdatePicksProductWithLightsBehindLatest_NotWhileLightsWaitForReboot()

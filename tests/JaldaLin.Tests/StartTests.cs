@@ -65,7 +65,7 @@ namespace JaldaLin.Tests
             Assert.DoesNotContain("unable to recognize", output);
         }
 
-        // jobs 3 and 4: a scan tool link that starts the app opens the tool once the splash has started the app
+        // a scan tool link that starts the app opens the tool once the splash has started the app
         [Fact]
         public void ScanToolLinkThatStartsTheAppIsOnTopAfterTheSplash()
         {
