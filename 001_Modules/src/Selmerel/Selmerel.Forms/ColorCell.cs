@@ -53,7 +53,7 @@ namespace JaldaLin
                 var color = j > colors.Count - 1 ? null : colors[j];
                 item.SetColor(color);
                 item.SetSelected(false);
-                _collection.SelectItemIfNeeded_temp(item);
+                _collection.SelectItemIfNeeded(item);
             }
         }
 
@@ -227,7 +227,7 @@ namespace JaldaLin
             _lastItem.SetSelected(true);
         }
 
-        public void SelectItemIfNeeded_temp(ColorCellItem item)
+        public void SelectItemIfNeeded(ColorCellItem item)
         {
             if (item.Color == null) return;
             var selectedColor = SelectedColor?.Id;

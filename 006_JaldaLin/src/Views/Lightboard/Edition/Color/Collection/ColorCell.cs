@@ -53,7 +53,7 @@ namespace JaldaLin
                 var item = _items[i];
                 var color = i > (colors.Count - 1) ? null : colors[i];
                 item.SetColor(color);
-                _collection.SelectItemIfNeeded_temp(item);
+                _collection.SelectItemIfNeeded(item);
             }
         }
 

@@ -58,7 +58,7 @@ namespace JaldaLin
         }
 
         // href: too-lazy-to-scroll
-        public void SelectItemIfNeeded_temp(ColorCellItem item)
+        public void SelectItemIfNeeded(ColorCellItem item)
         {
             if (item.Color == null)
                 return;
