@@ -235,13 +235,13 @@ namespace JaldaLin
                     }
                     if (response != null)
                     {
-                        var payamList = response.All(501).ToList();
+                        var ackStrings = response.All(501).ToList();
 
                         bool isLast = false;
 
-                        foreach (var payam in payamList)
+                        foreach (var ackString in ackStrings)
                         {
-                            var ackData = AckData.Parse(payam);
+                            var ackData = AckData.Parse(ackString);
 
                             if (ackData.timestamp == 1)
                             {

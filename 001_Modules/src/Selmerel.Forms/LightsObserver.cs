@@ -83,7 +83,7 @@ namespace JaldaLin
 
                     _source.LastUuid = 0;
 
-                    string payam = "";
+                    string ackRequest = "";
                     long lastConsideredUuid = 0;
 
                     foreach (var item in allItems)
@@ -100,19 +100,19 @@ namespace JaldaLin
                             {
                                 if (item.Ack1)
                                 {
-                                    payam += AddAck(uuid, 1);
+                                    ackRequest += AddAck(uuid, 1);
                                 }
                                 if (item.Ack2)
                                 {
-                                    payam += AddAck(uuid, 2);
+                                    ackRequest += AddAck(uuid, 2);
                                 }
                                 if (item.Ack13)
                                 {
-                                    payam += AddAck(uuid, 13);
+                                    ackRequest += AddAck(uuid, 13);
                                 }
                                 if (item.Ack14)
                                 {
-                                    payam += AddAck(uuid, 14);
+                                    ackRequest += AddAck(uuid, 14);
                                 }
                             }
                         }
@@ -137,15 +137,15 @@ namespace JaldaLin
 
                     _tcs = new TaskCompletionSource<bool>();
 
-                    if (payam.Length > 0)
+                    if (ackRequest.Length > 0)
                     {
-                        Logger.Info(TAG, "SEND ACK:" + payam);
+                        Logger.Info(TAG, "SEND ACK:" + ackRequest);
                         var command = new BoxCommand
                         {
                             IsLightsObserverCommand = true,
                             IsNoTargetCommand = true
                         };
-                        command.AddParam(606, payam);
+                        command.AddParam(606, ackRequest);
                         CoreService.Current.SendCommand(command);
                     }
 
