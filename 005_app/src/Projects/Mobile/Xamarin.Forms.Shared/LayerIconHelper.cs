@@ -75,40 +75,40 @@ namespace JaldaLin
 
         private static SKPath FireIconPath2()
         {
-            SKPath striuka = new SKPath();
-            striuka.MoveTo(331.4f, 158f);
-            striuka.CubicTo(335.4f, 143.25f, 339.4f, 143f, 347.4f, 99f);
-            striuka.CubicTo(355.4f, 55f, 339.4f, 0f, 339.4f, 0f);
-            striuka.CubicTo(339.4f, 0f, 466.4f, 124f, 444.4f, 244f);
-            striuka.CubicTo(422.4f, 364f, 395.4f, 413f, 436.4f, 453f);
-            striuka.CubicTo(477.4f, 493f, 521.4f, 479f, 535.4f, 432f);
-            striuka.CubicTo(549.4f, 385f, 545.4f, 355f, 545.4f, 355f);
-            striuka.CubicTo(545.4f, 355f, 670.4f, 441f, 734.4f, 685f);
-            striuka.CubicTo(798.4f, 929f, 566.4f, 1084f, 566.4f, 1084f);
-            striuka.CubicTo(566.4f, 1084f, 468.4f, 1146f, 476.4f, 1133f);
-            striuka.CubicTo(484.4f, 1120f, 571.4f, 1069f, 593.4f, 944f);
-            striuka.CubicTo(615.4f, 819f, 528.4f, 755f, 528.4f, 755f);
-            striuka.CubicTo(528.4f, 755f, 505.17f, 734.53f, 476.4f, 713f);
-            striuka.CubicTo(461.28f, 701.69f, 454.6f, 696.19f, 427.4f, 680f);
-            striuka.CubicTo(348.4f, 633f, 331.4f, 587f, 331.4f, 587f);
-            striuka.CubicTo(331.4f, 587f, 302.4f, 544f, 312.4f, 500f);
-            striuka.CubicTo(317.91f, 475.72f, 257f, 618.82f, 280.4f, 673f);
-            striuka.CubicTo(299.4f, 717f, 352.4f, 746f, 353.4f, 794f);
-            striuka.CubicTo(354.4f, 842f, 331.4f, 856f, 312.4f, 870f);
-            striuka.CubicTo(293.4f, 884f, 224.4f, 903f, 223.4f, 765f);
-            striuka.CubicTo(223.37f, 761.36f, 192.51f, 796.39f, 170.4f, 829f);
-            striuka.CubicTo(155.93f, 850.33f, 149.91f, 865.44f, 142.4f, 886f);
-            striuka.CubicTo(118.18f, 952.27f, 137.4f, 996f, 158.4f, 1040f);
-            striuka.CubicTo(203.31f, 1134.1f, 241.4f, 1142f, 228.4f, 1141f);
-            striuka.CubicTo(215.4f, 1140f, 97.4f, 1070f, 54.4f, 996f);
-            striuka.CubicTo(11.4f, 922f, -14.2f, 854.39f, 8.4f, 703f);
-            striuka.CubicTo(18.4f, 636f, 23.84f, 627.08f, 29.4f, 612f);
-            striuka.CubicTo(36.4f, 593f, 40.24f, 574.07f, 85.4f, 486f);
-            striuka.CubicTo(120.41f, 417.71f, 165.48f, 376.05f, 210.4f, 322f);
-            striuka.CubicTo(269.4f, 251f, 272.4f, 271f, 331.4f, 158f);
-            striuka.Close();
+            SKPath fireIconPath = new SKPath();
+            fireIconPath.MoveTo(331.4f, 158f);
+            fireIconPath.CubicTo(335.4f, 143.25f, 339.4f, 143f, 347.4f, 99f);
+            fireIconPath.CubicTo(355.4f, 55f, 339.4f, 0f, 339.4f, 0f);
+            fireIconPath.CubicTo(339.4f, 0f, 466.4f, 124f, 444.4f, 244f);
+            fireIconPath.CubicTo(422.4f, 364f, 395.4f, 413f, 436.4f, 453f);
+            fireIconPath.CubicTo(477.4f, 493f, 521.4f, 479f, 535.4f, 432f);
+            fireIconPath.CubicTo(549.4f, 385f, 545.4f, 355f, 545.4f, 355f);
+            fireIconPath.CubicTo(545.4f, 355f, 670.4f, 441f, 734.4f, 685f);
+            fireIconPath.CubicTo(798.4f, 929f, 566.4f, 1084f, 566.4f, 1084f);
+            fireIconPath.CubicTo(566.4f, 1084f, 468.4f, 1146f, 476.4f, 1133f);
+            fireIconPath.CubicTo(484.4f, 1120f, 571.4f, 1069f, 593.4f, 944f);
+            fireIconPath.CubicTo(615.4f, 819f, 528.4f, 755f, 528.4f, 755f);
+            fireIconPath.CubicTo(528.4f, 755f, 505.17f, 734.53f, 476.4f, 713f);
+            fireIconPath.CubicTo(461.28f, 701.69f, 454.6f, 696.19f, 427.4f, 680f);
+            fireIconPath.CubicTo(348.4f, 633f, 331.4f, 587f, 331.4f, 587f);
+            fireIconPath.CubicTo(331.4f, 587f, 302.4f, 544f, 312.4f, 500f);
+            fireIconPath.CubicTo(317.91f, 475.72f, 257f, 618.82f, 280.4f, 673f);
+            fireIconPath.CubicTo(299.4f, 717f, 352.4f, 746f, 353.4f, 794f);
+            fireIconPath.CubicTo(354.4f, 842f, 331.4f, 856f, 312.4f, 870f);
+            fireIconPath.CubicTo(293.4f, 884f, 224.4f, 903f, 223.4f, 765f);
+            fireIconPath.CubicTo(223.37f, 761.36f, 192.51f, 796.39f, 170.4f, 829f);
+            fireIconPath.CubicTo(155.93f, 850.33f, 149.91f, 865.44f, 142.4f, 886f);
+            fireIconPath.CubicTo(118.18f, 952.27f, 137.4f, 996f, 158.4f, 1040f);
+            fireIconPath.CubicTo(203.31f, 1134.1f, 241.4f, 1142f, 228.4f, 1141f);
+            fireIconPath.CubicTo(215.4f, 1140f, 97.4f, 1070f, 54.4f, 996f);
+            fireIconPath.CubicTo(11.4f, 922f, -14.2f, 854.39f, 8.4f, 703f);
+            fireIconPath.CubicTo(18.4f, 636f, 23.84f, 627.08f, 29.4f, 612f);
+            fireIconPath.CubicTo(36.4f, 593f, 40.24f, 574.07f, 85.4f, 486f);
+            fireIconPath.CubicTo(120.41f, 417.71f, 165.48f, 376.05f, 210.4f, 322f);
+            fireIconPath.CubicTo(269.4f, 251f, 272.4f, 271f, 331.4f, 158f);
+            fireIconPath.Close();
 
-            return striuka;
+            return fireIconPath;
         }
 
         private static SKPath PaparazziIconPath()
