@@ -16,14 +16,14 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task SyncSet_PressedLightsAloneGetTheProgram()
         {
-            var sim = await CrmxW3BridgeTests.Connect("box:AsteraBox 0815:3");
+            var sim = await CrmxBridgeTests.Connect("box:AsteraBox 0815:3");
             CoreService.Current.SetTalkback(false);
             try
             {
                 var sync = new AddTargetPage().Find<TargetGoldButton>().Single(b => b.AutomationId == "sync_button");
                 foreach (var type in new[] { TouchActionType.Pressed, TouchActionType.Released })
                     sync.Effects.OfType<TouchEffect>().Single().OnTouchAction(sync, new TouchActionEventArgs(1, type, Point.Zero, Point.Zero, Point.Zero));
-                await CrmxW3BridgeTests.WaitFor(() => sim.Lights.All(l => l.Waiting != null));
+                await CrmxBridgeTests.WaitFor(() => sim.Lights.All(l => l.Waiting != null));
                 sim.Press(sim.Lights[0]);
                 sim.Press(sim.Lights[1]);
                 await SelmerelNavigation.Current.PopToRootAsync();
@@ -34,7 +34,7 @@ namespace JaldaLin.Tests
                 program.SetDefaultValues();
                 TransmitProgramHelper.TransmitProgram(program);
 
-                await CrmxW3BridgeTests.WaitFor(() => Received(sim.Lights[0]) && Received(sim.Lights[1]));
+                await CrmxBridgeTests.WaitFor(() => Received(sim.Lights[0]) && Received(sim.Lights[1]));
                 Assert.False(Received(sim.Lights[2]));
             }
             finally

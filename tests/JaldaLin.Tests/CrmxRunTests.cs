@@ -10,9 +10,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class CrmxRunTests
     {
-        private static Task<SimDevice.SimBridge> ConnectBox() => CrmxW3BridgeTests.Connect("box:AsteraBox 0815:2");
+        private static Task<SimDevice.SimBridge> ConnectBox() => CrmxBridgeTests.Connect("box:AsteraBox 0815:2");
 
-        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(System.Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         [Fact]
         public async Task CrmxTxMode_IsReadBackAndLinkingLinksTheLights()

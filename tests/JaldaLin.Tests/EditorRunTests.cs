@@ -16,7 +16,7 @@ namespace JaldaLin.Tests
 
             async Task<(SimDevice.SimBridge, SelmerelCorePage)> Open()
             {
-                var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:2");
+                var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:2");
                 EffectsRepository.Init(); // as the app's start does
                 var core = new SelmerelCorePage();
                 new Application { MainPage = new NavigationPage(core) };
@@ -43,7 +43,7 @@ namespace JaldaLin.Tests
             return core.Find<BrightnessTab>().Single().Find<BrightnessTabControl>().Last();
         }
 
-        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(System.Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         private static string Rgb(SimDevice.SimLight light) =>
             string.Join(",", new[] { 12, 13, 14 }.Select(p => light.Params.TryGetValue(p, out var v) ? v : "-"));

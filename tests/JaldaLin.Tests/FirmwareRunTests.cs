@@ -14,21 +14,21 @@ namespace JaldaLin.Tests
     {
         private static async Task UpdateAndSeeReported(ProductFirmware firmware, int buildNumber)
         {
-            var sim = await CrmxW3BridgeTests.Connect("box:AsteraBox 0815:1:V5.15.42.U:35/1");
+            var sim = await CrmxBridgeTests.Connect("box:AsteraBox 0815:1:V5.15.42.U:35/1");
             using (var stream = firmware.GetValueStream())
                 LegacyUpdater.Current.LoadUpdate(LegacyLoader.LoadUpdate(stream));
             LegacyUpdater.Current.StartMagicPacket();
-            await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Loader != null);
+            await CrmxBridgeTests.WaitFor(() => sim.Lights[0].Loader != null);
             LegacyProgress progress = null;
             Action<LegacyProgress> changed = p => progress = p;
             LegacyUpdater.Current.ProgressChanged += changed;
             LegacyUpdater.Current.StartUpload();
-            await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Loader == null);
+            await CrmxBridgeTests.WaitFor(() => sim.Lights[0].Loader == null);
             LegacyUpdater.Current.ProgressChanged -= changed;
             Assert.True(progress.Success); // the page shows "The update is now finished"
 
             CoreService.Current.DiscoverLights();
-            await CrmxW3BridgeTests.WaitFor(() => DataService.Instance.GetLights().Any(l => l.FirmwareVersionBuildNumber == buildNumber));
+            await CrmxBridgeTests.WaitFor(() => DataService.Instance.GetLights().Any(l => l.FirmwareVersionBuildNumber == buildNumber));
         }
 
         private static string WriteFirmware(string folder, string name, byte v3)
@@ -62,7 +62,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task LatestBelowTheLights_CancelSchedulesNothingAndDowngradeOverwrites()
         {
-            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            await CrmxBridgeTests.Start("esp32:TITAN_4711:1");
             new Application { MainPage = new NavigationPage(new ContentPage()) };
             var path = WriteFirmware(SelmerelFileTools.FirmwaresCurrentDirectory, "AX1_LPC4330_5.16.1.U_SELMEREL_2026-01-01_10-00.FR2", 1);
             var scheduler = FirmwareBroadcastScheduler.Current;
@@ -105,7 +105,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task ImportedFileOfTheLatestVersion_IsNotImportedAgain()
         {
-            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            await CrmxBridgeTests.Start("esp32:TITAN_4711:1");
             new Application { MainPage = new NavigationPage(new ContentPage()) };
             var current = WriteFirmware(SelmerelFileTools.FirmwaresCurrentDirectory, "AX1_LPC4330_5.16.1.U_SELMEREL_2026-01-01_10-00.FR2", 1);
             var imported = Path.Combine(SelmerelFileTools.FirmwaresCustomDirectory, FirmwareSourceFactory.Generate(ImportDetector.Detect(current).Source));
@@ -120,7 +120,7 @@ namespace JaldaLin.Tests
                 ProductRepositoryHelper.Init();
                 File.Copy(current, SelmerelFileTools.GetImportFilePath(), true); // the opened file
                 new Importer().CheckForImport();
-                await CrmxW3BridgeTests.WaitFor(() => messages.Contains(Localization.Current.todo_firmware_version_already_exists));
+                await CrmxBridgeTests.WaitFor(() => messages.Contains(Localization.Current.todo_firmware_version_already_exists));
                 for (var i = 0; i < 20 && !messages.Contains(Localization.Current.general_success); i++)
                     await Task.Delay(100);
 

@@ -11,13 +11,13 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class LightsRunTests
     {
-        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(System.Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         internal static Task<(SimDevice.SimBridge, SelmerelCorePage)> Start(int lights) => MainThread.Run(() => Started(lights));
 
         private static async Task<(SimDevice.SimBridge, SelmerelCorePage)> Started(int lights)
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:" + lights);
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:" + lights);
             var core = new SelmerelCorePage();
             new Application { MainPage = new NavigationPage(core) };
             CoreService.Current.DiscoverLights();

@@ -9,7 +9,7 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class ProgramsRunTests
     {
-        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(System.Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         private static IProgram Tile(string name, int position, int brightness, ProgramFunction function = ProgramFunction.PGM)
         {
@@ -28,7 +28,7 @@ namespace JaldaLin.Tests
 
         private static async Task<(SimDevice.SimBridge Sim, ProgramCarouselTileGrid Grid)> Started(IProgram[] tiles)
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:2");
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:2");
             EffectsRepository.Init();
             var all = TargetFactory.Create();
             DataService.Instance.AddAllLightsTarget(all);

@@ -32,7 +32,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task ApiLaunch_SendsTheNamedProgramToTheLights_TileIsAPng()
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1");
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:1");
             var all = TargetFactory.Create();
             DataService.Instance.AddAllLightsTarget(all);
             DataService.Instance.SelectTarget(all);
@@ -47,7 +47,7 @@ namespace JaldaLin.Tests
                 var answer = await Get(remote, "api/programs/launch?name=blue");
 
                 Assert.Contains("\"Name\":\"Blue\"", await answer.Content.ReadAsStringAsync());
-                await CrmxW3BridgeTests.WaitFor(() => sim.Lights[0].Params.ContainsKey(802));
+                await CrmxBridgeTests.WaitFor(() => sim.Lights[0].Params.ContainsKey(802));
                 var tile = await Get(remote, $"api/programs/tile?uuid={DataService.Instance.GetPrograms().Single().UniqueId}&size=64");
                 Assert.Equal("image/png", tile.Content.Headers.ContentType?.MediaType);
             }
@@ -60,7 +60,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task ConnectionBridges_ListsTheConnectedBridge()
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1");
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:1");
             var remote = Serve();
             try
             {
@@ -78,8 +78,8 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task TestTap_PressesTheControlOfTheTopPage()
         {
-            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
-            var core = await TabsW3Tests.StartApp();
+            await CrmxBridgeTests.Start("esp32:TITAN_4711:1");
+            var core = await TabsTests.StartApp();
             ((ISelmerelCorePage)core).ShowTab(1); // the targets tab
             var remote = Serve();
             try
@@ -99,7 +99,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task UnknownOrMalformedRequest_AnswersAnErrorStatus()
         {
-            await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            await CrmxBridgeTests.Start("esp32:TITAN_4711:1");
             var remote = Serve();
             try
             {

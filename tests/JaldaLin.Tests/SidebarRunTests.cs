@@ -10,9 +10,9 @@ namespace JaldaLin.Tests
     [Collection("SimWorld")]
     public class SidebarRunTests
     {
-        private static Task<SimDevice.SimBridge> Connect() => CrmxW3BridgeTests.Connect("esp32:TITAN_4711:2");
+        private static Task<SimDevice.SimBridge> Connect() => CrmxBridgeTests.Connect("esp32:TITAN_4711:2");
 
-        private static Task WaitFor(System.Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(System.Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         private static void Click(Element view, string text) => view.Descendants().OfType<Button>().First(b => b.Text == text).SendClicked();
 
@@ -121,7 +121,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task DmxConfiguration_TappedLightTakesTheAddressAndKeepsItsFan()
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:3");
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:3");
             Click(new SidebarContainer(), Localization.Current.sidebar_dmx_configuration);
             var page = SelmerelNavigation.Current.FindFirst<DmxConfiguratorPage>();
             var address = page.Find<DmxAddressNumericEntryControl>().First().AddressEntry; // "Start from", above the address offset

@@ -20,7 +20,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task AddedProgramIsPlacedBesideTheSavedOnes()
         {
-            var core = await TabsW3Tests.StartApp();
+            var core = await TabsTests.StartApp();
             var red = ProgramEntity.Create();
             red.Name = "Red";
             red.IsTile = true;
@@ -45,7 +45,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task FactoryReset_CancelKeepsTheTileAndOkBringsBackTheDefaultShow()
         {
-            var core = await TabsW3Tests.StartApp();
+            var core = await TabsTests.StartApp();
             var evening = ProgramEntity.Create();
             evening.Name = "Evening";
             evening.IsTile = true;
@@ -61,7 +61,7 @@ namespace JaldaLin.Tests
 
                 Dialogs.Handler = alert => Task.FromResult(alert.Accept);
                 reset.SendClicked();
-                await CrmxW3BridgeTests.WaitFor(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is SelmerelCorePage page && page != core);
+                await CrmxBridgeTests.WaitFor(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is SelmerelCorePage page && page != core);
             }
             finally
             {

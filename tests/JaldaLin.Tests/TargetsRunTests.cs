@@ -15,14 +15,14 @@ namespace JaldaLin.Tests
 
         private static async Task<SimDevice.SimBridge> ConnectedWithLights(int lights)
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:" + lights);
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:" + lights);
             Dialogs.Handler = r => Task.FromResult(r.Accept ?? r.Buttons.FirstOrDefault()); // the finger says yes / takes the first item
             CoreService.Current.DiscoverLights();
             await WaitFor(() => DataService.Instance.GetLights().Count() == lights);
             return sim;
         }
 
-        private static Task WaitFor(Func<bool> done) => CrmxW3BridgeTests.WaitFor(done);
+        private static Task WaitFor(Func<bool> done) => CrmxBridgeTests.WaitFor(done);
 
         private static void Tap(View view)
         {

@@ -16,7 +16,7 @@ namespace JaldaLin.Tests
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");
-            var core = await TabsW3Tests.StartApp();
+            var core = await TabsTests.StartApp();
             var activity = new MainActivity();
             activity.SetGlobalTouchHandler(core); // as NativeService does when the core page appears
             core.Layout(new Rect(0, 0, 400, 800));

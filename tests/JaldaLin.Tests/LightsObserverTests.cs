@@ -6,7 +6,7 @@ using Xunit;
 namespace JaldaLin.Tests
 {
     [Collection("DataService")]
-    public class LightsW3Tests
+    public class LightsObserverTests
     {
         [Fact]
         public void LightsObserverAsksOnlyLightsMissingInfoAndNotRebooting()
@@ -26,9 +26,9 @@ namespace JaldaLin.Tests
     }
 
     [Collection("Localization")]
-    public class LightsW3DmxTests
+    public class LightsDmxTests
     {
-        public LightsW3DmxTests()
+        public LightsDmxTests()
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");

@@ -12,13 +12,13 @@ namespace JaldaLin.Tests
     // The bridge menu on a simulated bridge (JALDALIN_DEVICES' form), the core started as the splash starts it:
     // its connect goes through BridgeService, the controller and CoreService, and the bridge's lights are found.
     [Collection("SimWorld")]
-    public class BridgeW3Tests
+    public class BridgeRunTests
     {
         private static Task<Bridge> Start(string devices) => MainThread.Run(() => Started(devices));
 
         private static async Task<Bridge> Started(string devices)
         {
-            var sim = await CrmxW3BridgeTests.Start(devices);
+            var sim = await CrmxBridgeTests.Start(devices);
             return new Bridge(sim.Address, sim.Name, BridgeScanFlags.Bluetooth, -50) { BluetoothAddress = sim.Address };
         }
 
@@ -84,7 +84,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task BluetoothOffAndOn_TheLastBridgeIsConnectedAgain()
         {
-            var sim = await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1");
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:1");
             try
             {
                 global::Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Disable();
@@ -104,12 +104,12 @@ namespace JaldaLin.Tests
         public async Task BridgeUpdate_RestartedBridgeIsBackWithTheNewFirmwareBeforeTheTimeout()
         {
             var file = Path.Combine(SelmerelFileTools.FirmwaresCurrentDirectory, "TITAN_BTB_ESP32_5.16.0.U_SELMEREL_2026-01-01_10-00.FR2");
-            var sim = await CrmxW3BridgeTests.Start("esp32:TITAN_4711:1");
+            var sim = await CrmxBridgeTests.Start("esp32:TITAN_4711:1");
             Directory.CreateDirectory(SelmerelFileTools.FirmwaresCurrentDirectory);
             File.WriteAllBytes(file, new byte[] { 5, 16, 0, 38, 2 }.Concat(Enumerable.Range(0, 59).Select(i => (byte)i)).ToArray());
             ProductRepositoryHelper.Init();
             SelmerelPref.remind_box_update_timestamp = 0;
-            await TabsW3Tests.StartApp(); // its page shows the popups
+            await TabsTests.StartApp(); // its page shows the popups
             try
             {
                 SystemInfo.Current.IsForeground = true;
@@ -131,7 +131,7 @@ namespace JaldaLin.Tests
         [Fact]
         public async Task Unpair_ClassicBridgeIsConfirmedDisconnectedAndUnbonded()
         {
-            var sim = await CrmxW3BridgeTests.Connect("box:AsteraBox 0815:1");
+            var sim = await CrmxBridgeTests.Connect("box:AsteraBox 0815:1");
             var popup = new BridgeContextPopup(BridgeData.Current.CurrentBridge);
             Xamarin.Forms.Dialogs.Handler = r => Task.FromResult(r.Accept); // Yes
             try
@@ -152,10 +152,10 @@ namespace JaldaLin.Tests
         {
             RadioFreqRegion[] Regions() => new RfRegionPopup().Descendants().OfType<TextRadioButton>().Select(b => (RadioFreqRegion)b.BindingContext).ToArray();
 
-            await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1");
+            await CrmxBridgeTests.Connect("esp32:TITAN_4711:1");
             Assert.Equal(7, Regions().Length);
 
-            await CrmxW3BridgeTests.Connect("esp32:TITAN_4711:1:V5.15.42.RU");
+            await CrmxBridgeTests.Connect("esp32:TITAN_4711:1:V5.15.42.RU");
             Assert.Equal(new[] { RadioFreqRegion.RU_13 }, Regions());
         }
 
@@ -164,7 +164,7 @@ namespace JaldaLin.Tests
         public async Task CommandDebugger_ShowsTheBridgesReply()
         {
             var bridge = await Start("esp32:TITAN_4711:1");
-            var core = await TabsW3Tests.StartApp(); // its page shows the popup
+            var core = await TabsTests.StartApp(); // its page shows the popup
             var navigation = Xamarin.Forms.Application.Current.MainPage.Navigation;
             var features = SelmerelPref.dev_features;
             try

@@ -9,9 +9,9 @@ using Xunit;
 namespace JaldaLin.Tests
 {
     [Collection("DataService")]
-    public class TabsW3Tests
+    public class TabsTests
     {
-        public TabsW3Tests()
+        public TabsTests()
         {
             if (Localization.Current == null)
                 Localization.Init("en", "en");

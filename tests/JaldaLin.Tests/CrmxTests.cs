@@ -10,10 +10,10 @@ namespace JaldaLin.Tests
 {
     // the CRMX popups read the static current language
     [Collection("Localization")]
-    public class CrmxW3Tests
+    public class CrmxTests
     {
         // the keypad's buttons read their font sizes from the preferences, the link-key popup the platform
-        public CrmxW3Tests()
+        public CrmxTests()
         {
             Localization.Init("en", "en");
             SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>()
@@ -84,7 +84,7 @@ namespace JaldaLin.Tests
 {
     // CRMX on a simulated bridge, the core started as the splash starts it
     [Collection("SimWorld")]
-    public class CrmxW3BridgeTests
+    public class CrmxBridgeTests
     {
         // the core started as the splash starts it, on a new simulated world and database
         internal static Task<SimDevice.SimBridge> Start(string devices) => MainThread.Run(() => Started(devices));

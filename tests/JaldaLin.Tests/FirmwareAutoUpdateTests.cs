@@ -7,11 +7,11 @@ using Xunit;
 namespace JaldaLin.Tests
 {
     [Collection("DataService")]
-    public class FirmwareW3Tests : IDisposable
+    public class FirmwareAutoUpdateTests : IDisposable
     {
         private const string Ax1 = "AX1_LPC4330_5.9.0.U_SELMEREL_2019-10-25_15-14.FR2";
 
-        public FirmwareW3Tests()
+        public FirmwareAutoUpdateTests()
         {
             SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>()
                 .AddSingleton<ISystemInfo, SystemInfoImplementation>().BuildServiceProvider());

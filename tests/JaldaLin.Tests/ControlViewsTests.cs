@@ -12,10 +12,10 @@ using Xunit;
 namespace JaldaLin.Tests
 {
     [Collection("DataService")]
-    public class ControlsW3Tests
+    public class ControlViewsTests
     {
         // the entries read their font sizes from the preferences
-        public ControlsW3Tests()
+        public ControlViewsTests()
         {
             if (SelmerelContainer.Current == null)
                 SelmerelContainer.Setup2(new ServiceCollection().AddSingleton<IPrefService, PrefServiceImplementation>().BuildServiceProvider());
