@@ -229,10 +229,6 @@ namespace JaldaLin
                 {
                     cts.Token.ThrowIfCancellationRequested(); // a cancelled token gives null at once: no endless retry
                     var response = await CoreService.Current.Async_SendCommand(501, command, cts, 1500);
-                    if (response == null)
-                    {
-                        return null;
-                    }
                     if (response != null)
                     {
                         var ackStrings = response.All(501).ToList();
@@ -261,6 +257,10 @@ namespace JaldaLin
                         }
 
                         await Task.Delay(100, cts.Token);
+                    }
+                    else
+                    {
+                        return null;
                     }
                 }
 
