@@ -159,6 +159,31 @@ namespace JaldaLin.Tests
             Assert.Equal(new[] { RadioFreqRegion.RU_13 }, Regions());
         }
 
+        // a reply that does not parse: the request it answered is sent again, not left to time out
+        [Fact]
+        public async Task GarbledReply_TheRequestIsSentAgain()
+        {
+            var sim = await CrmxBridgeTests.Connect("esp32:TITAN_4711:1");
+            sim.Silent = true;
+            try
+            {
+                var command = new BoxCommand();
+                command.AddParam(2777, 1);
+                CoreService.Current.SendCommand(command, additionalLifespan: 10000, isGeneralCommand: true);
+                await WaitFor(() => sim.Params.ContainsKey(2777));
+                sim.Params.Remove(2777);
+
+                CoreService.Current.OnResponse("garbled");
+
+                await WaitFor(() => sim.Params.ContainsKey(2777), 5);
+            }
+            finally
+            {
+                sim.Silent = false;
+                CoreService.Current.ResetRequestQueue(); // the resent request, unanswered, would hold the queue for the next test
+            }
+        }
+
         // Dev Features with COMMAND DEBUGGER on; the Command Debugger opens after a connect, and s2909 typed there and sent shows the bridge's reply
         [Fact]
         public async Task CommandDebugger_ShowsTheBridgesReply()

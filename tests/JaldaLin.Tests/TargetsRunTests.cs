@@ -82,6 +82,33 @@ namespace JaldaLin.Tests
             Assert.False(Received(sim.Lights[0]));
         }
 
+        // "+" → Flow set → choose a light already in a set, and "No" to going on: no set is saved
+        [Fact]
+        public async Task FlowSet_CancelledAtTheCheckSavesNoSet()
+        {
+            await ConnectWithLights(1);
+            var light = DataService.Instance.GetLights().Single();
+            var solo = SetHelper.CreateSoloTarget(light);
+            light.SetPrimary = 0;
+            light.Set0Addr = solo.SetAddress;
+            var page = new AddTargetPage();
+            Tap(page.Find<TargetGoldButton>().Single(b => b.AutomationId == "flow_button"));
+            Tap(Top<FlowSetAddTalkbackPage>().Find<View>().Single(b => b.AutomationId == "flow_option2_button"));
+            var asked = false;
+            Dialogs.Handler = r => { asked = true; return Task.FromResult(r.Cancel); };
+            try
+            {
+                Top<SetLightSelectionPage>().Finished(new[] { light });
+
+                await WaitFor(() => asked);
+                Assert.Equal(solo.Id, DataService.Instance.GetTargets().Single(t => t.Type == TargetTypes.Set).Id);
+            }
+            finally
+            {
+                Dialogs.Handler = null;
+            }
+        }
+
         // legacy features → a product tile: the product target reaches that product's lights
         [Fact]
         public async Task ProductTarget_ReachesTheLightsOfThatProduct()

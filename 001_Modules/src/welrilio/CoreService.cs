@@ -654,6 +654,7 @@ namespace JaldaLin
 				else if (faulted)
 				{
 					_currentRequest.IsFaulted = true;
+					_currentRequest = null;
 				}
 			}
 			_autoResetEvent.Set();

@@ -184,6 +184,7 @@ namespace JaldaLin
                     if (faulted == true)
                     {
                         _currentRequest.IsFaulted = true;
+                        _currentRequest = null;
                     }
                 }
             }

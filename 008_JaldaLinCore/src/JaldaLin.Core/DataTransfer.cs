@@ -42,6 +42,7 @@ namespace JaldaLin
             {
                 Debugger.Break();
                 _sender = null;
+                throw;
             }
         }
 

@@ -77,7 +77,6 @@ namespace JaldaLin
 			lightSelectionPage.Finished += async (lights) =>
 			{
 				_target.SetSize = lights.Count();
-				DataService.Instance.AddSetTarget(_target);
 				SetHelper.CleanLights(lights, _target.SetAddress);
 
 				var check = await SetCommon.CheckLights(lights);
@@ -85,6 +84,7 @@ namespace JaldaLin
 				{
 					return;
 				}
+				DataService.Instance.AddSetTarget(_target);
 
 				var cmds = SetHelper.CreateSetupSetsCommands(lights, _target.SetAddress, _target.SetSize);
 				await MultiUuidSenderAsync.SendCommands(cmds);

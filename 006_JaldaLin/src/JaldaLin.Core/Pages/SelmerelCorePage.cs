@@ -683,7 +683,7 @@ namespace JaldaLin
                     return;
                 var app = System.Diagnostics.Process.GetCurrentProcess();
                 app.CloseMainWindow();
-                app.Close(); 
+                app.Kill();
             });
             return true;
         }

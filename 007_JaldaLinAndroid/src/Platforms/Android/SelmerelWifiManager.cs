@@ -73,7 +73,7 @@ class SelmerelWifiManagerTools : SelmerelWifiManagerBroadcastReceiver.IClient
 		{
 			SelmerelWifiManagerBroadcastReceiver.Subscribe(this);
 			_tcs = new TaskCompletionSource<List<string>>();
-			token.RegisterForCancellation(() => _tcs.TrySetResult(null));
+			token.RegisterForCancellation(() => _tcs?.TrySetResult(null));
 
 			if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() != PermissionStatus.Granted)
 			{
@@ -162,6 +162,10 @@ class SelmerelWifiManagerTools : SelmerelWifiManagerBroadcastReceiver.IClient
 				.SetNetworkSpecifier(wifiNetworkSpecifier)
 				.Build();
 
+			if (_wifiCallback != null)
+			{
+				ManagerConnectivity.UnregisterNetworkCallback(_wifiCallback);
+			}
 			_wifiCallback = new WifiCallback();
 			_wifiCallback.OnAvailableEvent += (object sender, Network network) =>
 			{
@@ -254,6 +258,7 @@ class SelmerelWifiManagerTools : SelmerelWifiManagerBroadcastReceiver.IClient
 			if (_wifiCallback != null)
 			{
 				ManagerConnectivity.UnregisterNetworkCallback(_wifiCallback);
+				_wifiCallback = null;
 			}
 		}
 		else

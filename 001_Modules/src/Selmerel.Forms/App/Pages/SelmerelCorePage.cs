@@ -293,7 +293,7 @@ namespace JaldaLin
 
 						var proc = System.Diagnostics.Process.GetCurrentProcess();
 						proc.CloseMainWindow();
-						proc.Close();
+						proc.Kill();
 					}
 					else
 					{

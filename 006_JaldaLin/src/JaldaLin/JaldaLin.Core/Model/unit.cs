@@ -57,7 +57,7 @@ namespace JaldaLin
 		public int int32;
 
 		[FieldOffset(0)]
-		public int uint32;
+		public uint uint32;
 
 		[FieldOffset(0)]
 		public long int64;

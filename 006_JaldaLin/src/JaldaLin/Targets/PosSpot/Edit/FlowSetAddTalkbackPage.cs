@@ -76,12 +76,12 @@ namespace JaldaLin
 			page.Finished += async lights => 
 			{
 			    _target.SetSize = lights.Count();
-				DataService.Instance.AddSetTarget(_target);
 
 				SetHelper.CleanLights(lights, _target.SetAddress);
 
 				if (!await SetCommon.CheckLights(lights))
 					return ;
+				DataService.Instance.AddSetTarget(_target);
 
 				await MultiUuidSenderAsync.SendCommands(SetHelper.CreateSetupSetsCommands(lights, _target.SetAddress, _target.SetSize));
 				await SetCommon.TestUI(_target);
