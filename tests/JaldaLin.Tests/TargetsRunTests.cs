@@ -109,6 +109,31 @@ namespace JaldaLin.Tests
             }
         }
 
+        // "+" → Sync set for each light → choose a light already in a set, and "No" to going on: no set is saved
+        [Fact]
+        public async Task SoloSet_CancelledAtTheCheckSavesNoSet()
+        {
+            await ConnectWithLights(1);
+            var light = DataService.Instance.GetLights().Single();
+            light.SetPrimary = 0;
+            light.Set0Addr = 1;
+            var page = new AddTargetPage();
+            Tap(page.Find<TargetGoldButton>().Single(b => b.AutomationId == "solo_button"));
+            var asked = false;
+            Dialogs.Handler = r => { asked = true; return Task.FromResult(r.Cancel); };
+            try
+            {
+                Top<LightSelectionPage2>().Finished(new[] { light });
+
+                await WaitFor(() => asked);
+                Assert.DoesNotContain(DataService.Instance.GetTargets(), t => t.Type == TargetTypes.Set);
+            }
+            finally
+            {
+                Dialogs.Handler = null;
+            }
+        }
+
         // legacy features → a product tile: the product target reaches that product's lights
         [Fact]
         public async Task ProductTarget_ReachesTheLightsOfThatProduct()

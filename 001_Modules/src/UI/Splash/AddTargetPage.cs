@@ -233,14 +233,14 @@ namespace JaldaLin
 
 			lightSelectionPage.Finished += async (lights) =>
 			{
-				var addresses = SetHelper.CreateSoloTargets(lights);
-				SetHelper.CleanLights(lights, addresses);
-
 				var check = await SetCommon.CheckLights(lights);
 				if (!check)
 				{
 					return;
 				}
+
+				var addresses = SetHelper.CreateSoloTargets(lights);
+				SetHelper.CleanLights(lights, addresses);
 
 				var cmds = SetHelper.CreateSoloSetCommands(lights, addresses);
 				await MultiUuidSenderAsync.SendCommands(cmds);

@@ -234,12 +234,12 @@ namespace JaldaLin
 			var page = new LightSelectionPage(-1, true);
 			page.Finished += async lights =>
 			{
-				var addresses = SetHelper.CreateSoloTargets(lights);
-				SetHelper.CleanLights(lights, addresses);
-				
 				var succeed = await SetCommon.CheckLights(lights);
 				if (!succeed)
 					return;
+				
+				var addresses = SetHelper.CreateSoloTargets(lights);
+				SetHelper.CleanLights(lights, addresses);
 				
 				await MultiUuidSenderAsync.SendCommands(SetHelper.CreateSoloSetCommands(lights, addresses));
 				await SelmerelNavigation.PopToRootAsync();
